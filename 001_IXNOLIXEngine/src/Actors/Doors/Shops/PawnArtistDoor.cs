@@ -1,0 +1,30 @@
+using Pixel3D.Animations;
+using Microsoft.Xna.Framework;
+using Pixel3D;
+using IXNOLIX.Engine.Levels;
+
+namespace IXNOLIX.Engine.Actors.Doors.Shops
+{
+	/// <summary>
+	/// Shut at night before act 3, open by day; a nearby player gets one closed hint.
+	/// </summary>
+	internal class PawnArtistDoor : ShopDoor
+	{
+		
+		public PawnArtistDoor (AnimationSet animationSet) : base(animationSet)
+        {
+        }
+
+        public PawnArtistDoor(Thing thing, UpdateContext updateContext) : base(thing, updateContext)
+        {
+        }
+
+        public override bool OpenAtNight
+        {
+            get
+            {
+                return false;
+            }
+        }
+	}
+}

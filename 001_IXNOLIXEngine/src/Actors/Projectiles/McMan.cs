@@ -1,0 +1,80 @@
+using Pixel3D;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors.Hitboxes;
+using IXNOLIX.Engine.Actors.Players;
+using IXNOLIX.Engine.Levels;
+using System;
+using System.Collections.Generic;
+using Pixel3D.Animations;
+using Microsoft.Xna.Framework;
+using SFX = IXNOLIX.Engine.SFX;
+
+namespace IXNOLIX.Engine.Actors.Projectiles
+{
+    public class McMan : Actor
+    {
+        public byte whiteFlashFrames;
+
+        public Character owner;
+
+        public StateProvider.State damageSource;
+
+        public class IdleState : StateProvider.State { }
+
+        public McMan(AnimationSet animationSet) : base(animationSet) { }
+
+        public McMan(Thing thing, UpdateContext updateContext) : base(thing, updateContext) { }
+
+        public static McMan Create(UpdateContext updateContext, Character owner, StateProvider.State damageSource, Position position, bool facingLeft)
+        {
+            var animationSet = updateContext.Definitions.mcMan;
+            var mcMan = new McMan(animationSet)
+            {
+                position = position,
+                facingLeft = facingLeft,
+                owner = owner,
+                damageSource = damageSource,
+            };
+            mcMan.SetState<IdleState>(updateContext, false);
+            return mcMan;
+        }
+
+        public override void Update(UpdateContext updateContext)
+        {
+            base.Update(updateContext);
+            if (whiteFlashFrames > 0)
+                whiteFlashFrames--;
+        }
+
+        public override void Draw(DrawContext drawContext, int tag, IDrawSmoothProvider sp)
+        {
+            currentAnimation.CurrentFrame.Draw(drawContext, GetRenderPosition(sp), facingLeft, GetSelfColor());
+        }
+
+        public virtual Color GetSelfColor() { if (whiteFlashFrames != 0) return new Color(255, 255, 255, 0); else return Color.White; }
+
+        void State_Idle_BeginState(UpdateContext updateContext, StateProvider.State previousState)
+        {
+            whiteFlashFrames = 6;
+            SetAnimation(TagSet.Empty, updateContext);
+        }
+
+        void State_Idle_Update(UpdateContext updateContext)
+        {
+            if (currentAnimation.frame == 23)
+                whiteFlashFrames = 6;
+            
+            if (currentAnimation.Done)
+                updateContext.Destroy(this);
+        }
+
+        void State_Idle_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
+        {
+            if (triggers.Contains(Symbols.ThrowRelease))
+            {
+                var mcManBolt = new McManBolt(updateContext, owner, damageSource, 73, -3);
+                updateContext.Spawn(mcManBolt);
+            }
+        }
+    }
+}

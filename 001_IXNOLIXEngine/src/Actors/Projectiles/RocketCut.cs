@@ -1,0 +1,19 @@
+using Microsoft.Xna.Framework;
+using Pixel3D;
+using IXNOLIX.Engine.StateProvider;
+using IXNOLIX.Engine.Actors.Effects;
+
+namespace IXNOLIX.Engine.Actors.Projectiles
+{
+    /// <summary>
+    /// Combat effect built from the rocketCut definition. The offsets are passed straight to
+    /// CombatEffect.
+    /// </summary>
+    public class RocketCut : CombatEffect, ISpecialProjectile
+    {
+        public RocketCut(UpdateContext updateContext, Character owner, State damageSource, int offsetX, int offsetY)
+            : base(updateContext.Definitions.rocketCut, owner, damageSource, updateContext, offsetX, offsetY)
+        {
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Pixel3D.Animations;
+using Pixel3D.Engine;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Honks;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Weapons;
+
+namespace IXNOLIX.Engine.Actors.Props
+{
+    /// <summary>
+    /// A rubble prop with no behaviour of its own. All of its appearance comes from Actor and its
+    /// animation set.
+    /// </summary>
+    public class RubblePile : Actor
+    {
+        public RubblePile(AnimationSet animationSet) : base(animationSet)
+        {
+        }
+
+        public RubblePile(Thing thing, UpdateContext updateContext) : base(thing, updateContext)
+        {
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Pixel3D;
+using Microsoft.Xna.Framework;
+
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Input;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Transitions;
+using IXNOLIX.Engine.Collections;
+using IXNOLIX.Engine.Persistent;
+
+using Actors = IXNOLIX.Engine.Actors.Actors;
+using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Street stage that only sets flags: outdoors, RollingwoodWest district, and a helicopter
+    /// zone.
+    /// </summary>
+    internal class HazelAve : LevelBehaviour, IAmActTwoContent
+    {
+         public override MapDistrict District
+        {
+            get { return MapDistrict.RollingwoodWest; }
+        }
+
+        public override bool IsOutdoors
+        {
+            get { return true; }
+        }
+
+        public override bool IsHelicopterZone
+        {
+            get { return true; }
+        }
+    }
+}

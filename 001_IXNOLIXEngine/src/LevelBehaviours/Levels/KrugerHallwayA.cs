@@ -1,0 +1,28 @@
+using Pixel3D;
+using Microsoft.Xna.Framework;
+
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Input;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Transitions;
+using IXNOLIX.Engine.Collections;
+using IXNOLIX.Engine.Persistent;
+
+using Actors = IXNOLIX.Engine.Actors.Actors;
+using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
+using IXNOLIX.Engine.Actors.Heroes;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Hallway flagged not to report crime. It only sets its district, MervilleCentral.
+    /// </summary>
+    internal class KrugerHallwayA : LevelBehaviour, IAmActTwoContent, IDontReportCrime
+    {
+        public override MapDistrict District
+        {
+            get { return MapDistrict.MervilleCentral; }
+        }
+    }
+}

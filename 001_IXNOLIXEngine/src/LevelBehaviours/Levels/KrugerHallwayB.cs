@@ -1,0 +1,27 @@
+using Pixel3D;
+using Microsoft.Xna.Framework;
+
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Input;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Transitions;
+using IXNOLIX.Engine.Collections;
+using IXNOLIX.Engine.Persistent;
+
+using Actors = IXNOLIX.Engine.Actors.Actors;
+using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Hallway flagged not to report crime. Only its district, MervilleCentral, is set.
+    /// </summary>
+    internal class KrugerHallwayB : LevelBehaviour, IAmActTwoContent, IDontReportCrime
+    {
+        public override MapDistrict District
+        {
+            get { return MapDistrict.MervilleCentral; }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.Character;
+using IXNOLIX.Engine.Actors.Heroes;
+using IXNOLIX.Engine.Actors.Items.Weapons;
+using IXNOLIX.Engine.Actors.MortalHost;
+using IXNOLIX.Engine.Actors.NPCs;
+using IXNOLIX.Engine.Actors.NPCs.Humans.Office;
+using IXNOLIX.Engine.Actors.Obstacles;
+using IXNOLIX.Engine.Actors.Props;
+using IXNOLIX.Engine.Actors.Vehicles;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Script;
+using fwd.rollback;
+using fwd.rollback.Units;
+using Pixel3D;
+using Pixel3D.Animations;
+using Pixel3D.FixedMaths;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels {
+  /// <summary>
+  /// Behaves like its base KrugerOfficeLevel and adds nothing except placing this level in the
+  /// Merville Central district of the map.
+  /// </summary>
+  class KrugerOfficeB : KrugerOfficeLevel, IAmActTwoContent {
+    public override MapDistrict District { get {
+      return MapDistrict.MervilleCentral;
+    } }
+  }
+}

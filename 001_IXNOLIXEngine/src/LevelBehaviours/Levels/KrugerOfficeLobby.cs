@@ -1,0 +1,28 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.Heroes;
+using IXNOLIX.Engine.Actors.MortalHost;
+using IXNOLIX.Engine.Actors.NPCs.Chaos.Cows;
+using IXNOLIX.Engine.Actors.NPCs.Humans.DriveThru;
+using IXNOLIX.Engine.Actors.NPCs.Humans.Office;
+using IXNOLIX.Engine.Actors.Obstacles;
+using IXNOLIX.Engine.Actors.Props;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Script;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels {
+  /// <summary>
+  /// The lobby level, in the Merville Central district. It adds no members, so IDontReportCrime
+  /// serves only as a marker here.
+  /// </summary>
+  class KrugerOfficeLobby : LevelBehaviour, IAmActTwoContent, IDontReportCrime {
+
+    public override MapDistrict District { get {
+      return MapDistrict.MervilleCentral;
+    } }
+  }
+}

@@ -1,0 +1,97 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.Bosses;
+using IXNOLIX.Engine.Actors.Enemies;
+using IXNOLIX.Engine.Actors.Gangs;
+using IXNOLIX.Engine.Actors.NPCs;
+using IXNOLIX.Engine.Actors.Props;
+using IXNOLIX.Engine.Actors.Weapons;
+using IXNOLIX.Engine.ContentReloader;
+using IXNOLIX.Engine.Console;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Magic;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Noises;
+using IXNOLIX.Engine.Pickups;
+using IXNOLIX.Engine.SaveLoad;
+using fwd.rollback;
+using Pixel3D;
+using Pixel3D.Animations;
+using Pixel3D.Audio;
+using Pixel3D.Engine;
+using Pixel3D.Game;
+using Pixel3D.Input;
+using Pixel3D.Rendering;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+	class OldSchoolLevelTwo : AboboGallery
+	{
+        public override MapDistrict District
+        {
+			get { return MapDistrict.OldRCHSWest; }
+		}
+
+		
+
+		public override void BeginLevel(UpdateContext updateContext, Level previousLevel, string targetSpawn)
+		{
+			base.BeginLevel(updateContext, previousLevel, targetSpawn);
+
+			// Only the level-two flag decides whether the gallery is cleared.
+			if (updateContext.GameState.storyProgress.oldSchoolLevel2Cleared)
+			{
+				ClearGallery(updateContext);
+			}
+			else
+			{
+				SetUpGallery(updateContext);
+			}
+
+			LevelBehaviour.BeginLevelSpawnCleanup(updateContext);
+		}
+
+		public override void BeforeUpdate(UpdateContext updateContext)
+		{
+			base.BeforeUpdate(updateContext);
+
+			var rubble = GetActor<Rubble>(updateContext);
+			// Drops the camera target once the rubble is gone, so the camera never follows an
+			// actor that no longer exists.
+			if (cameraTarget is Rubble && rubble == null)
+			{
+				cameraTarget = null;
+			}
+
+			if (!updateContext.GameState.storyProgress.oldSchoolLevel2Cleared)
+			{
+				if (LevelIsCleared(updateContext))
+				{
+					// The flag is set before the rubble check, so a level without rubble still
+					// counts as cleared.
+					updateContext.GameState.storyProgress.oldSchoolLevel2Cleared = true;
+
+					if (rubble != null)
+					{
+						cameraTarget = rubble;
+						rubble.Clear(updateContext);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// This does not call base.AfterUpdate. Pit teleporting runs only on pit levels.
+		/// </summary>
+		public override void AfterUpdate(UpdateContext updateContext)
+		{
+			if (updateContext.GameState.currentLevel.isAPitLevel)
+			{
+				PitTeleportTick(updateContext, true);
+			}
+		}
+	}
+}

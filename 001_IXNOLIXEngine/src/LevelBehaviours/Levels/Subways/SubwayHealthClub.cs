@@ -1,0 +1,25 @@
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors.NPCs.Backers;
+using IXNOLIX.Engine.Collision;
+using IXNOLIX.Engine.LevelBehaviours.Levels.Subways;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels.Subways
+{
+    /// <summary>
+    /// Station in Oak Hill East. All behaviour comes from SubwayStation.
+    /// </summary>
+    class SubwayHealthClub : SubwayStation, IAmActOneContent
+    {
+        #region Properties
+
+        public override MapDistrict District
+        {
+            get { return MapDistrict.OakHillEast; }
+        }
+
+
+        #endregion
+
+
+    }
+}

@@ -1,0 +1,50 @@
+using Pixel3D;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.NPCs.Backers;
+using IXNOLIX.Engine.Actors.Props;
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Collecting;
+using IXNOLIX.Engine.Collision;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Itemise;
+using IXNOLIX.Engine.Items.Melee;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Levels.Controls;
+using IXNOLIX.Engine.Levels.Controls.Shops.Karpas;
+using IXNOLIX.Engine.Levels.Scenarios;
+using IXNOLIX.Engine.Media;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Netplay;
+using IXNOLIX.Engine.Overlays;
+using IXNOLIX.Engine.Particles.Environment;
+using IXNOLIX.Engine.Purchasables;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Outdoor street level in Ocean Heights West. It adds no behaviour beyond the district and the
+    /// two flags.
+    /// </summary>
+    class TriggerCityBasketBall : LevelBehaviour, IAmActTwoContent
+    {
+        #region Methods
+
+        public override MapDistrict District
+        {
+            get { return MapDistrict.OceanHeightsWest; }
+        }
+
+        public override bool IsOutdoors
+        {
+            get { return true; }
+        }
+
+        public override bool IsStreet
+        {
+            get { return true; }
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,41 @@
+using Pixel3D;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.NPCs.Backers;
+using IXNOLIX.Engine.Actors.Props;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Itemise;
+using IXNOLIX.Engine.Items.Melee;
+using IXNOLIX.Engine.Items.Throwable;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Levels.Controls;
+using IXNOLIX.Engine.Levels.Controls.Shops.Karpas;
+using IXNOLIX.Engine.Levels.Controls.Weapons;
+using IXNOLIX.Engine.Media;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Overlays;
+using IXNOLIX.Engine.Particles.Environment;
+using IXNOLIX.Engine.Purchasables;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Outdoor level in Ocean Heights East. IsStreet is not overridden, so it keeps the
+    /// LevelBehaviour value.
+    /// </summary>
+    class TriggerCityFireEscape2 : LevelBehaviour, IAmActTwoContent
+    {
+        #region Methods
+
+        public override MapDistrict District
+        {
+            get { return MapDistrict.OceanHeightsEast; }
+        }
+
+        public override bool IsOutdoors
+        {
+            get { return true; }
+        }
+        
+        #endregion
+    }
+}

@@ -1,0 +1,42 @@
+using Pixel3D;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.NPCs.Backers;
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Itemise;
+using IXNOLIX.Engine.Items.Melee;
+using IXNOLIX.Engine.Items.Throwable;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Levels.Controls;
+using IXNOLIX.Engine.Levels.Controls.Shops.Karpas;
+using IXNOLIX.Engine.Levels.Controls.Weapons;
+using IXNOLIX.Engine.Media;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Overlays;
+using IXNOLIX.Engine.Particles.Environment;
+using IXNOLIX.Engine.Purchasables;
+using IXNOLIX.Engine.Actors.Shots;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Outdoor level in Ocean Heights West. IsStreet is not overridden, so it keeps the
+    /// LevelBehaviour value.
+    /// </summary>
+    class TriggerCityGhetto : LevelBehaviour, IAmActTwoContent
+    {
+        #region Methods
+
+        public override MapDistrict District
+        {
+            get { return MapDistrict.OceanHeightsWest; }
+        }
+
+        public override bool IsOutdoors
+        {
+            get { return true; }
+        }
+
+        #endregion
+    }
+}

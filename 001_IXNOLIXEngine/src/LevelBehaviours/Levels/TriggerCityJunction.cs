@@ -1,0 +1,72 @@
+using Pixel3D;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.NPCs.Backers;
+using IXNOLIX.Engine.Actors.Props;
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Collecting;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.Itemise;
+using IXNOLIX.Engine.Items.Melee;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Levels.Controls;
+using IXNOLIX.Engine.Levels.Controls.Shops.Karpas;
+using IXNOLIX.Engine.Levels.Scenarios;
+using IXNOLIX.Engine.Media;
+using IXNOLIX.Engine.Navigation;
+using IXNOLIX.Engine.Netplay;
+using IXNOLIX.Engine.Overlays;
+using IXNOLIX.Engine.Particles.Environment;
+using IXNOLIX.Engine.Purchasables;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    class TriggerCityJunction : LevelBehaviour, IAmActTwoContent
+    {
+        #region Properties
+
+        public override MapDistrict District
+        {
+            get { return MapDistrict.OceanHeightsEast; }
+        }
+
+        public override bool IsOutdoors
+        {
+            get { return true; }
+        }
+
+        public override bool IsStreet
+        {
+            get { return true; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public override void BeginLevel(
+            UpdateContext updateContext,
+            Level previousLevel,
+            string targetSpawn)
+        {
+            base.BeginLevel(updateContext, previousLevel, targetSpawn);
+
+            // Nick is destroyed when this roll comes out true. That is on top of whatever spawn
+            // chance Nick already has.
+            var shouldNickAppear = updateContext.random.NextBoolean(75);
+
+            if (shouldNickAppear)
+            {
+                var nick = GetActor<Nick>(updateContext);
+                if (nick != null)
+                    // NPCs have a natural spawn probability so destroying one
+                    // makes it less likely to appear this instance
+                    updateContext.Destroy(nick);
+            }
+
+            // Called last, after any removal above.
+            BeginLevelSpawnCleanup(updateContext);
+        }
+
+        #endregion
+    }
+}

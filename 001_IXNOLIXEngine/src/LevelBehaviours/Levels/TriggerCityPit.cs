@@ -1,0 +1,37 @@
+using Pixel3D;
+using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Collecting;
+using IXNOLIX.Engine.Particles.Environment;
+using IXNOLIX.Engine.Purchasables;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    class TriggerCityPit : LevelBehaviour, IAmActTwoContent
+    {
+        #region Properties
+
+        public override MapDistrict District
+        {
+            get { return MapDistrict.OceanHeightsEast; }
+        }
+
+        public override bool IsOutdoors
+        {
+            get { return true; }
+        }
+
+        public override bool IsStreet
+        {
+            get { return true; }
+        }
+
+        public override bool HasHiddenBook
+        {
+            get { return true; }
+        }
+
+        #endregion
+
+
+    }
+}

@@ -1,0 +1,16 @@
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.ItemCrates;
+using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors.Doors;
+using Microsoft.Xna.Framework;
+
+namespace IXNOLIX.Engine.LevelBehaviours.Levels
+{
+    /// <summary>
+    /// Only the district differs from the shared underground base behaviour.
+    /// </summary>
+    class UndergroundBasePlayroom : UndergroundBaseLevel, IAmActThreeContent
+    {
+		public override MapDistrict District { get { return MapDistrict.RCHSCentral; } }
+	}
+}

@@ -1,0 +1,16 @@
+using Pixel3D.Animations;
+using IXNOLIX.Engine.Animations;
+using IXNOLIX.Engine.Levels;
+
+namespace IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1
+{
+    /// <summary>
+    /// No overrides; both constructors only forward to Actor.
+    /// </summary>
+    internal class ElevatorTape : Actor
+    {
+        public ElevatorTape(AnimationSet animationSet) : base(animationSet) {}
+        public ElevatorTape(Thing thing, UpdateContext updateContext) : base(thing, updateContext) { }
+
+    }
+}
