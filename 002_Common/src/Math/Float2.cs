@@ -1,0 +1,8 @@
+namespace Common.Math
+{
+    public struct Float2
+    {
+        public float x;
+        public float y;
+    }
+}
