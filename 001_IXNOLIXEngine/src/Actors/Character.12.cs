@@ -1,24 +1,12 @@
 using System;
 using System.Diagnostics.Contracts;
-using fwd;
 using Microsoft.Xna.Framework;
-using IXNOLIX.Actors.Attacks;
-using IXNOLIX.Cameras;
-using IXNOLIX.Core;
-using IXNOLIX.Data;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Extensions;
-using IXNOLIX.Geometry;
-using IXNOLIX.Graphics;
-using IXNOLIX.Scripting;
-using IXNOLIX.Sound;
-using IXNOLIX.States;
-using IXNOLIX.UI;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace IXNOLIX.Engine.Actors
 {
-	public abstract partial class Character : IXNOLIX.Actors.MortalHost, IHaveAName, IXNOLIX.Engine.Actors.Weapons.ICanHoldThings
+	public abstract partial class Character : MortalHost, IHaveAName, IXNOLIX.Engine.Actors.Weapons.ICanHoldThings
 	{
 		/// <summary>
 		/// Zeroed whenever a move is entered.
@@ -46,7 +34,7 @@ namespace IXNOLIX.Engine.Actors
 		/// the victim search last. A rejected move leaves this character's fields untouched; only
 		/// the shared victim list may have been cleared.
 		/// </summary>
-		public bool TryGoToMoveDirectly(IXNOLIX.Core.UpdateContext updateContext, int i, Character target)
+		public bool TryGoToMoveDirectly(UpdateContext updateContext, int i, Character target)
 		{
 			MoveTable moveTable = GetMoveTable();
 			
@@ -206,15 +194,15 @@ namespace IXNOLIX.Engine.Actors
 		/// <summary>
 		/// Immune to hits, grabs and damage.
 		/// </summary>
-		public class SleepingGnomeState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantBeHit, Character.ICantBeGrabbed, IXNOLIX.Actors.Ambulator.ICantBeHurt, IAmAGnome
+		public class SleepingGnomeState : StateProvider.State, Ambulator.ICantBeHit, Character.ICantBeGrabbed, Ambulator.ICantBeHurt, IAmAGnome
 		{
 		}
 		
-		public class StoryCrouchingState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantBeHit
+		public class StoryCrouchingState : StateProvider.State, Ambulator.ICantBeHit
 		{
 		}
 		
-		public class PhysicsState : IXNOLIX.States.StateProvider.State
+		public class PhysicsState : StateProvider.State
 		{
 		}
 		
@@ -222,7 +210,7 @@ namespace IXNOLIX.Engine.Actors
 		/// Base gravity is -51 both rising and falling. Subclasses change the falling value: -102
 		/// (twice as strong) for the no-bounce states and -17 (a third) for the cannonball victims.
 		/// </summary>
-		public class BallisticState : PhysicsState, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
+		public class BallisticState : PhysicsState, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
 		{
 			public virtual int GravityUp { get { return -51; } }
 			public virtual int GravityDown { get { return -51; } }
@@ -281,7 +269,7 @@ namespace IXNOLIX.Engine.Actors
 			public override bool CanBounce { get { return false; } }
 		}
 		
-		public class FlyingState : PhysicsState, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		public class FlyingState : PhysicsState, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
@@ -289,11 +277,11 @@ namespace IXNOLIX.Engine.Actors
 		{
 		}
 		
-		protected class KnockDownState : IXNOLIX.States.StateProvider.State, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
+		protected class KnockDownState : StateProvider.State, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
 		{
 		}
 		
-		protected class KnockDownFallState : IXNOLIX.States.StateProvider.State, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
+		protected class KnockDownFallState : StateProvider.State, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -302,7 +290,7 @@ namespace IXNOLIX.Engine.Actors
 		/// clotheslined, blown-back and wall-hit landings) satisfies moves flagged
 		/// AllRequireDownedCharacter.
 		/// </summary>
-		protected class KnockDownLandState : IXNOLIX.Actors.Ambulator.LandingState, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmFaceUp, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class KnockDownLandState : Ambulator.LandingState, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, Character.IAmFaceUp, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -349,18 +337,18 @@ namespace IXNOLIX.Engine.Actors
 		/// <summary>
 		/// Not a KnockDownState subclass; it repeats that class's interfaces and adds ICanAirPush.
 		/// </summary>
-		protected class TimeFluxBackFlipFallState : IXNOLIX.States.StateProvider.State, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget, ICanAirPush
+		protected class TimeFluxBackFlipFallState : StateProvider.State, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget, ICanAirPush
 		{
 		}
 		
-		protected class BackFlipFallState : IXNOLIX.States.StateProvider.State, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget, ICanAirPush
+		protected class BackFlipFallState : StateProvider.State, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget, ICanAirPush
 		{
 		}
 		
 		/// <summary>
 		/// Unlike KnockDownLandState, this landing implements neither IAmDowned nor ICantBeGrabbed.
 		/// </summary>
-		protected class BackFlipLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class BackFlipLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
@@ -387,7 +375,7 @@ namespace IXNOLIX.Engine.Actors
 		/// <summary>
 		/// Not a KnockDownState, though it reports the same interfaces.
 		/// </summary>
-		protected class WallHitState : IXNOLIX.States.StateProvider.State, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
+		protected class WallHitState : StateProvider.State, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -395,7 +383,7 @@ namespace IXNOLIX.Engine.Actors
 		{
 		}
 		
-		protected class WallHitFallState : IXNOLIX.States.StateProvider.State, IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
+		protected class WallHitFallState : StateProvider.State, IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -432,11 +420,11 @@ namespace IXNOLIX.Engine.Actors
 		{
 		}
 		
-		class KoPunchFallState : IXNOLIX.States.StateProvider.State, Character.IAmBeingKnockedDown, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IWhenAiDeprioritiseTarget
+		class KoPunchFallState : StateProvider.State, Character.IAmBeingKnockedDown, Ambulator.ICantRespondToOutsideInput, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
-		class KoPunchLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IXNOLIX.Actors.Ambulator.IAmLanding
+		class KoPunchLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Ambulator.IAmLanding
 		{
 		}
 		
@@ -448,33 +436,33 @@ namespace IXNOLIX.Engine.Actors
 		{
 		}
 		
-		protected class UppercuttedState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class UppercuttedState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class BelowTheBeltState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class BelowTheBeltState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
 		/// <summary>
 		/// Hidden from the AI and ungrabbable; the bounce state below carries the same interfaces.
 		/// </summary>
-		protected class NitrogenVictimState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.ICantBeGrabbed, IAmInvisibleToAi
+		protected class NitrogenVictimState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.ICantBeGrabbed, IAmInvisibleToAi
 		{
 		}
 		
-		protected class NitrogenVictimBounceState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.ICantBeGrabbed, IAmInvisibleToAi
+		protected class NitrogenVictimBounceState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.ICantBeGrabbed, IAmInvisibleToAi
 		{
 		}
 		
-		protected class NitrogenBreakerState : IXNOLIX.States.StateProvider.State
+		protected class NitrogenBreakerState : StateProvider.State
 		{
 		}
 		
 		/// <summary>
 		/// Cannot be hit or grabbed, and is reset after respawning.
 		/// </summary>
-		public class RoadkillState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IXNOLIX.Actors.Ambulator.ICantBeHit, Character.ICantBeGrabbed, INeedToResetAfterRespawning
+		public class RoadkillState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Ambulator.ICantBeHit, Character.ICantBeGrabbed, INeedToResetAfterRespawning
 		{
 		}
 		
@@ -483,7 +471,7 @@ namespace IXNOLIX.Engine.Actors
 		/// The attack is interrupted by release and by the victim's defeat, but not by gravity.
 		/// Subclasses override only what differs.
 		/// </summary>
-		public abstract class GrappleAttackState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, IAmASpecialAttack, IAmAGrappleAttack, IAmAttacking, IXNOLIX.States.StateProvider.IHaveSymbol, IXNOLIX.Extensions.IDoDamage
+		public abstract class GrappleAttackState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, IAmASpecialAttack, IAmAGrappleAttack, IAmAttacking, StateProvider.IHaveSymbol, IDoDamage
 		{
 			public abstract string Symbol
 			{
@@ -544,8 +532,12 @@ namespace IXNOLIX.Engine.Actors
 		/// afterwards and no downed ending. Subclasses override what differs, and some restate a
 		/// default.
 		/// </summary>
-		protected abstract class GrappledState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected abstract class GrappledState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{	
+			protected GrappledState(bool loopAnimation = true) : base(loopAnimation)
+			{
+			}
+
 			public abstract string Symbol
 			{
 				get;
@@ -604,7 +596,7 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		public class FullNelsonState : IXNOLIX.States.StateProvider.State, IBlockHits
+		public class FullNelsonState : StateProvider.State, IBlockHits
 		{
 		}
 		
@@ -616,11 +608,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		public class FullNelsonGrabbedState : IXNOLIX.States.StateProvider.State, Character.IAmBeingFullNelsoned, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		public class FullNelsonGrabbedState : StateProvider.State, Character.IAmBeingFullNelsoned, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class FullNelsonHurtState : IXNOLIX.States.StateProvider.State, Character.IAmBeingFullNelsoned, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class FullNelsonHurtState : StateProvider.State, Character.IAmBeingFullNelsoned, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
@@ -700,7 +692,7 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class ShoulderThrowVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class ShoulderThrowVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
@@ -708,7 +700,7 @@ namespace IXNOLIX.Engine.Actors
 		/// The thrown victim counts as downed only once landed; the matching fall state does not
 		/// implement IAmDowned. The same split holds for the other victim fall and land pairs.
 		/// </summary>
-		protected class ShoulderThrowVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class ShoulderThrowVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -732,11 +724,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class TrashThrowVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class TrashThrowVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class TrashThrowVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class TrashThrowVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -856,11 +848,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class RollingTossVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class RollingTossVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class RollingTossVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class RollingTossVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -888,11 +880,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class AcornBreakerVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class AcornBreakerVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class AcornBreakerVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class AcornBreakerVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -976,11 +968,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class HipTossVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class HipTossVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class HipTossVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class HipTossVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -1012,11 +1004,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class KickTossVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class KickTossVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class KickTossVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class KickTossVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -1108,11 +1100,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class BusterDriverVictimFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class BusterDriverVictimFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class BusterDriverVictimLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class BusterDriverVictimLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		
@@ -1189,11 +1181,11 @@ namespace IXNOLIX.Engine.Actors
 			}
 		}
 		
-		protected class MoonstalkerVictimLandFallState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput
+		protected class MoonstalkerVictimLandFallState : StateProvider.State, Ambulator.ICantRespondToOutsideInput
 		{
 		}
 		
-		protected class MoonstalkerVictimLandLandState : IXNOLIX.States.StateProvider.State, IXNOLIX.Actors.Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
+		protected class MoonstalkerVictimLandLandState : StateProvider.State, Ambulator.ICantRespondToOutsideInput, Character.IAmDowned, Character.ICantBeGrabbed, Character.IWhenAiDeprioritiseTarget
 		{
 		}
 		

@@ -1,0 +1,55 @@
+namespace IXNOLIX.Engine.Actors
+{
+    public abstract partial class Ambulator
+    {
+        /// <summary>
+        /// Marks states in which the controller's input is not acted on.
+        /// </summary>
+        public interface ICantRespondToOutsideInput
+        {
+        }
+
+        /// <summary>
+        /// Marks states in which attacks pass through the actor.
+        /// </summary>
+        public interface ICantBeHit
+        {
+        }
+
+        /// <summary>
+        /// Marks states in which hits land but do no damage.
+        /// </summary>
+        public interface ICantBeHurt
+        {
+        }
+
+        /// <summary>
+        /// Marks states of an actor standing on another actor.
+        /// </summary>
+        public interface IAmOnSomeone
+        {
+        }
+
+        /// <summary>
+        /// Marks states in which others may land on and stand on this actor.
+        /// </summary>
+        public interface ICanBeJumpedOn
+        {
+        }
+
+        /// <summary>
+        /// Marks states in which the AI may turn the actor.
+        /// </summary>
+        public interface IAiCanChangeFacing
+        {
+        }
+
+        public interface IAmLanding
+        {
+        }
+
+        public interface IAmClimbing
+        {
+        }
+    }
+}

@@ -1,0 +1,181 @@
+using System.Collections.Generic;
+using Pixel3D;
+
+namespace IXNOLIX.Engine.Actors
+{
+    /// <summary>
+    /// An actor that attacks can land on.
+    /// </summary>
+    public interface IHittable
+    {
+        bool IsTargetFor(Actor actor, UpdateContext updateContext);
+
+        /// <summary>
+        /// Returns whether the impact was taken.
+        /// </summary>
+        bool TryTakeImpact(UpdateContext updateContext, List<string> triggers, TransformedMaskData attackMask, TransformedMaskData hitMask, Actor attacker, short damage, bool shouldBump);
+    }
+
+    /// <summary>
+    /// An actor made by an attack; DamageSource is the attacking state.
+    /// </summary>
+    public interface IDamageSource
+    {
+        StateProvider.State DamageSource { get; }
+    }
+
+    /// <summary>
+    /// A state whose hits do damage.
+    /// </summary>
+    public interface IDoDamage
+    {
+        byte BaseDamage { get; }
+    }
+
+    /// <summary>
+    /// A projectile thrown as a special move.
+    /// </summary>
+    public interface ISpecialProjectile
+    {
+    }
+
+    /// <summary>
+    /// An actor the AI tries to dodge.
+    /// </summary>
+    public interface IDodgableActor
+    {
+    }
+
+    /// <summary>
+    /// An actor that blocks the way until it is opened or removed.
+    /// </summary>
+    public interface IGate
+    {
+    }
+
+    public interface IHaveAName
+    {
+        string Name { get; }
+    }
+
+    public interface IAmInterestingToTheCamera
+    {
+    }
+
+    /// <summary>
+    /// Actors and states that bring the rest of the world to a halt: only they update.
+    /// </summary>
+    public interface IPauseTheWorld
+    {
+    }
+
+    public interface IBumpOnGroundShake
+    {
+        void BumpOnGroundShake(UpdateContext updateContext);
+    }
+
+    /// <summary>
+    /// Hits on this count towards the attacker's combo.
+    /// </summary>
+    public interface ICountTowardsCombos
+    {
+    }
+
+    /// <summary>
+    /// An actor set off by a player (its PlayerIndex), whose damage counts as that player's.
+    /// </summary>
+    public interface ICausedByPlayer
+    {
+        sbyte PlayerIndex { get; }
+    }
+
+    public interface IAmHeroAlly
+    {
+    }
+
+    public interface IAmLikeABoss
+    {
+    }
+
+    public interface IAmAnAnimal
+    {
+    }
+
+    public interface IAmFemale
+    {
+    }
+
+    public interface IDontSpeak
+    {
+    }
+
+    public interface IAmRagDollImmune
+    {
+    }
+
+    /// <summary>
+    /// A state in which the actor is a garden gnome.
+    /// </summary>
+    public interface IAmAGnome
+    {
+    }
+
+    /// <summary>
+    /// Attacks from states with this break an opponent's block.
+    /// </summary>
+    public interface IBreakBlocks
+    {
+    }
+
+    public interface IProtoAttack
+    {
+    }
+
+    public interface ICanAcroCircus
+    {
+        bool IsInAcroCircus { get; }
+    }
+}
+
+namespace IXNOLIX.Engine.Actors.Gangs
+{
+    public interface ICanBeCloned
+    {
+        bool IsClone { get; }
+    }
+}
+
+namespace IXNOLIX.Engine.Actors.Effects
+{
+    /// <summary>
+    /// An actor that is not removed on falling into a pit.
+    /// </summary>
+    public interface ISurvivePits
+    {
+    }
+}
+
+namespace IXNOLIX.Engine.Actors.Weapons
+{
+    public interface ICanHoldThings
+    {
+        void DropEverything(UpdateContext updateContext, int xScale = 1, int yScale = 1);
+    }
+}
+
+namespace IXNOLIX.Engine.Actors.Bosses
+{
+    public interface IAnimalWhisperer
+    {
+    }
+}
+
+namespace IXNOLIX.Engine
+{
+    /// <summary>
+    /// A level behaviour in which crimes are not reported to the police.
+    /// </summary>
+    public interface IDontReportCrime
+    {
+    }
+}
