@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine
 {

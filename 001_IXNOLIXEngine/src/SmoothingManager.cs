@@ -5,6 +5,7 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Sorting;
 using Microsoft.Xna.Framework;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine
 {

@@ -1,3 +1,4 @@
+using IXNOLIX.Engine.Actors;
 namespace IXNOLIX.Engine.AI
 {
 	public static class PersonalSpace

@@ -9,27 +9,6 @@ namespace IXNOLIX.Engine.Actors
 	public abstract partial class Character : MortalHost, IHaveAName, IXNOLIX.Engine.Actors.Weapons.ICanHoldThings
 	{
 		/// <summary>
-		/// Zeroed whenever a move is entered.
-		/// </summary>
-		public byte specialTimer;
-	
-		/// <summary>
-		/// Both flags are cleared whenever a move is entered.
-		/// </summary>
-		public bool lastMoveHit;
-		public bool lastMoveHitButWasBoring;
-		
-		/// <summary>
-		/// A null table makes every move attempt fail.
-		/// </summary>
-		public abstract MoveTable GetMoveTable();
-		
-		/// <summary>
-		/// Index of the last move entered, matched against each table entry's prior-move
-		/// requirement.
-		/// </summary>
-		public byte priorMoveIndex;
-		/// <summary>
 		/// Tries move i from this character's table and enters it only if every check passes, with
 		/// the victim search last. A rejected move leaves this character's fields untouched; only
 		/// the shared victim list may have been cleared.

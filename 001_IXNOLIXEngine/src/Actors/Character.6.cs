@@ -9,7 +9,7 @@ using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
 using System.Linq;
-using StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.HideoutSwag;
 using IXNOLIX.Engine.Story;

@@ -7,12 +7,12 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Actors.Ambulator;
+using static IXNOLIX.Engine.Actors.Ambulator;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Actors.Bosses;
-using IXNOLIX.Engine.Actors.PhysicsActor;
+using static IXNOLIX.Engine.Actors.PhysicsActor;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 
 namespace IXNOLIX.Engine.Controllers

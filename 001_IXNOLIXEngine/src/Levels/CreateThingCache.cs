@@ -4,6 +4,7 @@ using System.Reflection.Emit;
 using System.Reflection;
 using IXNOLIX.Persistent;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.Levels
 {

@@ -1,5 +1,6 @@
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Actors;
 using XorShift = Pixel3D.Animations.XorShift;
 
 namespace IXNOLIX.Engine.LocalData

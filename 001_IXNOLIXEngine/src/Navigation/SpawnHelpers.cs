@@ -9,7 +9,7 @@ using Pixel3D.Physics;
 using YamlDotNet.Serialization;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Targeting;

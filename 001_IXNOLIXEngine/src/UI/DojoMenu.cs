@@ -10,7 +10,7 @@ using Pixel3D;
 using Common;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Items;
-using IXNOLIX.Engine.Actors.Ambulator;
+using static IXNOLIX.Engine.Actors.Ambulator;
 
 /// <summary>
 /// Lists the shopping player's moves from this dojo's bank, followed by two fixed rows: Practice

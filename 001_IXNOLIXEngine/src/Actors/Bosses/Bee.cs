@@ -7,7 +7,7 @@ using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Map;
-using StateProvider = Pixel3D.Engine.StateProvider<IXNOLIX.Engine.Actors.Actor, Pixel3D.UpdateContext>;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Bosses
 {

@@ -47,7 +47,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 				updateContext.GameState.definitions.sentinelBlue
 			);
 			// The initial idle state is set without running its init method.
-			sentinel.SetState<IdleState>(updateContext, runInitMethod: false);
+			sentinel.SetState<IdleState>(updateContext, false);
 			return sentinel;
 		}
 

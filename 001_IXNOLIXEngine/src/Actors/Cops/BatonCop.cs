@@ -6,7 +6,7 @@ using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.SerializedActors.Gameplay;
 using IXNOLIX.Engine.Story;
-using StateProvider = IXNOLIX.Engine.SerializeableStateMachine.StateProvider;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Cops
 {
@@ -35,7 +35,7 @@ namespace IXNOLIX.Engine.Actors.Cops
         public BatonCop(Thing thing, UpdateContext updateContext) : base(thing, updateContext)
         {
             // Starts idle without running the idle BeginState during construction.
-            SetState<IdleState>(updateContext, autoBeginState: false);
+            SetState<IdleState>(updateContext, false);
         }
 
         public static BatonCop Create(

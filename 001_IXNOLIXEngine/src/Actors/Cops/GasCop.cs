@@ -7,7 +7,7 @@ using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.SerializedActors.Gameplay;
 using IXNOLIX.Engine.Story;
-using StateProvider = IXNOLIX.Engine.SerializeableStateMachine.StateProvider;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Cops
 {
@@ -33,7 +33,7 @@ namespace IXNOLIX.Engine.Actors.Cops
         /// </summary>
         public GasCop(Thing thing, UpdateContext updateContext) : base(thing, updateContext)
         {
-            SetState<IdleState>(updateContext, autoBeginState: false);
+            SetState<IdleState>(updateContext, false);
         }
 
         public static GasCop Create(

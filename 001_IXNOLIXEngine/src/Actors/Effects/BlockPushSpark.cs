@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.SerializeableStateMachine;
 
 namespace IXNOLIX.Engine.Actors.Effects
 {
@@ -37,7 +36,7 @@ namespace IXNOLIX.Engine.Actors.Effects
                 owner = owner,
                 facingLeft = owner.facingLeft
             };
-            effect.SetState<SparkState>(updateContext, autoBeginState: false);
+            effect.SetState<SparkState>(updateContext, false);
             return effect;
         }
 
@@ -99,7 +98,7 @@ namespace IXNOLIX.Engine.Actors.Effects
             {
                 // The owner is put back into BlockState before the spark is destroyed.
                 hitByContinuousEffect.Clear();
-                owner.SetState<Character.BlockState>(updateContext, autoBeginState: false);
+                owner.SetState<Character.BlockState>(updateContext, false);
                 updateContext.Destroy(this);
             }
         }

@@ -2,9 +2,8 @@ using System;
 using Pixel3D;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
-using IXNOLIX.Engine.SerializeableStateMachine;
 using IXNOLIX.Engine.Actors.NPCs;
-using StateProvider = IXNOLIX.Engine.SerializeableStateMachine.StateProvider;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Effects
 {
@@ -28,7 +27,7 @@ namespace IXNOLIX.Engine.Actors.Effects
 
         public Charm(Levels.Thing thing, UpdateContext updateContext) : base(thing, updateContext)
         {
-            this.SetState<AppearState>(updateContext, autoBeginState: false);
+            this.SetState<AppearState>(updateContext, false);
         }
 
         public override void RegisterPhysics(UpdateContext updateContext)
@@ -58,7 +57,7 @@ namespace IXNOLIX.Engine.Actors.Effects
                 charmType = charmType,
                 charmDuration = durationTicks
             };
-            charm.SetState<AppearState>(updateContext, autoBeginState: false);
+            charm.SetState<AppearState>(updateContext, false);
             // The start frame is what the Idle state measures the duration from.
             charm.charmStarted = updateContext.GameState.frameCounter;
             return charm;
@@ -143,7 +142,7 @@ namespace IXNOLIX.Engine.Actors.Effects
         {
             if (currentAnimation.Done)
             {
-                this.SetState<IdleState>(updateContext, autoBeginState: false);
+                this.SetState<IdleState>(updateContext, false);
             }
         }
 
@@ -210,7 +209,7 @@ namespace IXNOLIX.Engine.Actors.Effects
             if (updateContext.TimeElapsed(charmStarted, charmDuration)  // Charm duration ends
                 || owner != null && !updateContext.GameState.actors.Contains(owner))   // Or owner has died.
             {
-                this.SetState<DisappearState>(updateContext, autoBeginState: false);
+                this.SetState<DisappearState>(updateContext, false);
             }
         }
 

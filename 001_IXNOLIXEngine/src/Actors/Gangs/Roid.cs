@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actors.Gangs.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Diagnostics;
 using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Navigation;
@@ -33,7 +33,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 			: base(thing, updateContext)
 		{
 			// Starts idle without restarting the animation.
-			this.SetState<Ambulator.IdleState>(updateContext, animationChanged: false);
+			this.SetState<Ambulator.IdleState>(updateContext, false);
 		}
 
 		#endregion
@@ -191,7 +191,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 			if (currentAnimation.Done)
 			{
-				SetState<Ambulator.LandingState>(updateContext, animationChanged: false);
+				SetState<Ambulator.LandingState>(updateContext, false);
 			}
 
 			// chainingAttack is also cleared in EndState, so a landed hit only allows a Punch
@@ -202,7 +202,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 				{
 					// Restarting the same state with animationChanged true replays the headbutt
 					// from its first frame.
-					SetState<PushupHeadbuttState>(updateContext, animationChanged: true);
+					SetState<PushupHeadbuttState>(updateContext, true);
 					chainingAttack = false;
 				}
 			}
@@ -235,7 +235,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 			if (OnGround)
 			{
-				SetState<JumpPoseLandState>(updateContext, animationChanged: false);
+				SetState<JumpPoseLandState>(updateContext, false);
 			}
 
 			// No fall is applied while the frame index is 2 or lower.
@@ -261,7 +261,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 				// Facing is flipped before entering GetUpState, so the fighter gets up turned the
 				// other way from how it jumped.
 				facingLeft = !facingLeft;
-				SetState<GetUpState>(updateContext, animationChanged: false);
+				SetState<GetUpState>(updateContext, false);
 			}
 
 			else
@@ -302,12 +302,12 @@ namespace IXNOLIX.Engine.Actors.Gangs
 				// GrabFailState.
 				if (character != null)
 				{
-					SetState<FlexPressStartState>(updateContext, animationChanged: false);
-					character.SetState<FlexPressStartVictimState>(updateContext, animationChanged: false);
+					SetState<FlexPressStartState>(updateContext, false);
+					character.SetState<FlexPressStartVictimState>(updateContext, false);
 				}
 				else
 				{
-					this.SetState<GrabFailState>(updateContext, animationChanged: false);
+					this.SetState<GrabFailState>(updateContext, false);
 					return;
 				}
 			}
@@ -328,7 +328,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 			// FlexPressState's BeginState then moves the held victim into FlexPressVictimState.
 			if (currentAnimation.Done)
 			{
-				SetState<FlexPressState>(updateContext, animationChanged: false);
+				SetState<FlexPressState>(updateContext, false);
 			}
 		}
 
@@ -370,7 +370,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 				if (character != null)
 				{
 					// Victim State
-					character.SetState<FlexPressVictimState>(updateContext, animationChanged: false);
+					character.SetState<FlexPressVictimState>(updateContext, false);
 				}
 			}
 		}
@@ -452,20 +452,20 @@ namespace IXNOLIX.Engine.Actors.Gangs
 				int xDiff = Math.Abs(otherCharacter.position.X - position.X);
 				if (xDiff < 5)
 				{
-					SetState<GrappleRunAttackState>(updateContext, animationChanged: false);
+					SetState<GrappleRunAttackState>(updateContext, false);
 				}
 			}
 
 			if (!OnGround)
 			{
-				SetState<Ambulator.FallingState>(updateContext, animationChanged: false);
+				SetState<Ambulator.FallingState>(updateContext, false);
 			}
 
 			// 60 frames after grappleRunStarted, a run that has not reached a target ends as a
 			// failed grab.
 			if (updateContext.TimeElapsed(grappleRunStarted, duration: 60))
 			{
-				SetState<GrabFailState>(updateContext, animationChanged: false);
+				SetState<GrabFailState>(updateContext, false);
 			}
 		}
 
@@ -477,7 +477,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 				if (otherCharacter != null)
 				{
-					SetState<GrappleRunAttackState>(updateContext, animationChanged: false);
+					SetState<GrappleRunAttackState>(updateContext, false);
 				}
 			}
 		}
@@ -508,11 +508,11 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 				if (otherCharacter != null)
 				{
-					SetState<JavelinTossState>(updateContext, animationChanged: false);
+					SetState<JavelinTossState>(updateContext, false);
 				}
 				else
 				{
-					SetState<GrabFailState>(updateContext, animationChanged: false);
+					SetState<GrabFailState>(updateContext, false);
 					return;
 				}
 			}
@@ -578,7 +578,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 				if (otherCharacter == null)
 				{
-					this.SetState<GrabFailState>(updateContext, animationChanged: false);
+					this.SetState<GrabFailState>(updateContext, false);
 					return;
 				}
 

@@ -961,7 +961,7 @@ namespace IXNOLIX.Engine.Actors.Heroes {
 			if (currentAnimation.Done) {
 				// The slide loops: re-entering the state with executeMove restarts it at frame 1
 				// instead of frame 0. In that frame the grapple update is skipped.
-				SetState<BobsledState>(updateContext, executeMove: true);
+				SetState<BobsledState>(updateContext, true);
 				hitByContinuousEffect.Add(HeldActor);
 				currentAnimation.frame = 1;
 			} else {

@@ -2,7 +2,7 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Fights;
 using IXNOLIX.Engine.Levels;
-using StateProvider = Pixel3D.StateMachines.SingleStates<IXNOLIX.Engine.Actors.Character>;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.OG {
     public sealed class Ivan : Character {

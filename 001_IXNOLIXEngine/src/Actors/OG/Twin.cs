@@ -235,7 +235,7 @@ namespace IXNOLIX.Engine.Actors.OG
             // replaying the restart animation. Returning here skips resetting the Kick animation.
             if (this.CouldAttackHitAVulnerableCharacter(this.CurrentState, updateContext))
             {
-                this.SetState<GroggyKickState>(updateContext, playRestartAnimation: false);
+                this.SetState<GroggyKickState>(updateContext, false);
                 return;
             }
             

@@ -5,7 +5,7 @@ using Pixel3D.Animations;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Models.Behaviors;
-using StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

@@ -8,7 +8,7 @@ using IXNOLIX.Models.Character.States.Double;
 using IXNOLIX.Models.Effects;
 using IXNOLIX.Models.Effects.Moon;
 using IXNOLIX.Models.Effects.Systems;
-using StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using Pixel3D.Physics;
 
 namespace IXNOLIX.Engine.Actors.Projectiles

@@ -2,7 +2,6 @@ using System.Linq;
 using Pixel3D;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Props;
-using IXNOLIX.Engine.SerializeableStateMachine;
 using Microsoft.Xna.Framework;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Cops;
@@ -10,7 +9,7 @@ using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
-using StateProvider = IXNOLIX.Engine.SerializeableStateMachine.StateProvider;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

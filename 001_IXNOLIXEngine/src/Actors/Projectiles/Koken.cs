@@ -7,7 +7,7 @@ using Pixel3D.Drawing;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Levels;

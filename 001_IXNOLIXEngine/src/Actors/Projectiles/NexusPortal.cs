@@ -12,7 +12,7 @@ using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

@@ -11,7 +11,7 @@ using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Actors.Projectiles;
-using IXNOLIX.Engine.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
-using IXNOLIX.Engine.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Actors.Effects;
 
 namespace IXNOLIX.Engine.Actors.Projectiles

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.StateProvider;
+using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Actors.Effects;
 
 namespace IXNOLIX.Engine.Actors.Projectiles

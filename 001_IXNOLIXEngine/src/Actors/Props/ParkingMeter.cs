@@ -18,14 +18,14 @@ namespace IXNOLIX.Engine.Actors.Props
             // Each meter starts with a random amount of money.
             money = updateContext.random.Next(0, 100);
             tags = thing.properties.GetString(Symbols.Tags);
-            SetState<IdleState>(updateContext, autoBeginState: false);
+            SetState<IdleState>(updateContext, false);
         }
         
         public override void OnHit(UpdateContext updateContext, Actor attacker)
         {
             base.OnHit(updateContext, attacker);
 
-            SetState<HitState>(updateContext, autoBeginState: false);
+            SetState<HitState>(updateContext, false);
 
             // CRIME!! CRIME!!
             if (NPCs.Citizen.ShouldRegisterCrime(attacker))
@@ -37,11 +37,11 @@ namespace IXNOLIX.Engine.Actors.Props
             }
         }
 
-        private class HitState : SerializeableStateMachine.StateProvider.State { }
+        private class HitState : StateProvider.State { }
 
         #region Hit state
 
-        void State_Hit_BeginState(UpdateContext updateContext, SerializeableStateMachine.StateProvider.State previousState)
+        void State_Hit_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
             SetAnimation(new TagSet(Symbols.Hit), updateContext);
             // Spills a random part of the remaining money, then subtracts it so later hits draw
@@ -57,7 +57,7 @@ namespace IXNOLIX.Engine.Actors.Props
         {
             if (currentAnimation.Done)
             {
-                SetState<IdleState>(updateContext, autoBeginState: false);
+                SetState<IdleState>(updateContext, false);
             }
         }
         #endregion

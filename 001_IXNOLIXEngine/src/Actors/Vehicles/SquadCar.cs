@@ -4,9 +4,8 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.SerializeableStateMachine;
 using IXNOLIX.Engine.Story;
-using StateProvider = IXNOLIX.Engine.SerializeableStateMachine.StateProvider;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Vehicles
 {
@@ -32,7 +31,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
         /// </summary>
         public SquadCar(Thing thing, UpdateContext updateContext) : base(thing, updateContext)
         {
-            SetState<MovingState>(updateContext, autoBeginState: false);
+            SetState<MovingState>(updateContext, false);
         }
 
         public override bool IsInAttackZRangeOf(Actor actor)
@@ -56,7 +55,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
             // Centres the car's depth on the start Z. For example, physicsStartZ -20 and
             // physicsEndZ 20 lower Z by 20.
             squadCar.position.Z -= (squadCar.animationSet.physicsEndZ - squadCar.animationSet.physicsStartZ) / 2;
-            squadCar.SetState<MovingState>(updateContext, autoBeginState: false);
+            squadCar.SetState<MovingState>(updateContext, false);
             return squadCar;
         }
 
@@ -75,7 +74,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
                 position.X += DirectionX;
             }
 
-            SetState<IdleState>(updateContext, autoBeginState: false);
+            SetState<IdleState>(updateContext, false);
             if (!updateContext.GameState.peaceful)
             {
                 var pos = position;
@@ -110,7 +109,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
                 // "if" instead of "while" because we don't need all of them
                 if (enumerator.MoveNext())
                 {
-                    SetState<StoodOnState>(updateContext, autoBeginState: false);
+                    SetState<StoodOnState>(updateContext, false);
                 }
             }
         }
@@ -152,7 +151,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
 
             if (position.X == goalPosition.X)
             {
-                SetState<BrakingState>(updateContext, autoBeginState: false);
+                SetState<BrakingState>(updateContext, false);
             }
         }
 
@@ -195,7 +194,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
                 }
             }
             // Returns to Idle once nothing is stacked on the car.
-            SetState<IdleState>(updateContext, autoBeginState: false);
+            SetState<IdleState>(updateContext, false);
         }
 
         #region IAmbientSoundSource implementation

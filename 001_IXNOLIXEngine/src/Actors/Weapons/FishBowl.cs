@@ -96,6 +96,6 @@ namespace IXNOLIX.Engine.Actors.Weapons
 		/// <summary>
 		/// Marker state; the State_Explode_ handlers above pair with it by name.
 		/// </summary>
-		class ExplodeState : Pixel3D.StateProvider.State { }
+		class ExplodeState : StateProvider.State { }
 	}
 }

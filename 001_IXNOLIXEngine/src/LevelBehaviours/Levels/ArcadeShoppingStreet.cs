@@ -140,7 +140,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         // She runs under a story controller to the teleporter leading to the back
                         // alley.
                         Position escapeSpot = NavigationHelpers.GetTeleporterNavigationTarget(updateContext, "levels\\arcade-back-alley");
-                        purpleBee.SetState<Ambulator.RunningState>(updateContext, initialize: false);
+                        purpleBee.SetState<Ambulator.RunningState>(updateContext, false);
                         StoryController storyController = GetStoryControllerFor(purpleBee);
                         purpleBee.controller = storyController;
                         cameraTarget = purpleBee;

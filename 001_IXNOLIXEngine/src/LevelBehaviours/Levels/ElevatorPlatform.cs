@@ -4,6 +4,7 @@ using Pixel3D.Extensions;
 using Pixel3D.Physics;
 using Pixel3D.Serialization;
 using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.MortalHost;
+using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs.Chaos.Cows;
 using IXNOLIX.Engine.Actors.NPCs.Humans.DriveThru;
 using IXNOLIX.Engine.Actors.NPCs.Humans.Office;

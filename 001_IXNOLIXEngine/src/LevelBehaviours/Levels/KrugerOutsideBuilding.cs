@@ -258,7 +258,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         UnsuspendCrashees(updateContext);
 
                         if (wes != null)
-                            wes.SetState<Wes.BallisticNoBounceForceRollState>(updateContext, persistAcrossAnimationChange: true);
+                            wes.SetState<Wes.BallisticNoBounceForceRollState>(updateContext, true);
 
                         return 2;
                     }

@@ -4,7 +4,7 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.MortalHost;
+using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Props;

@@ -6,7 +6,7 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.MortalHost;
+using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Controllers;
@@ -54,7 +54,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
 					Position slickSpawn = SpawnHelpers.GetSpawnPositionFailSafe(updateContext);
 					var slick = Slick.CreateBoss(updateContext, slickSpawn, Team.Evil);
-					slick.SetState<IdleState>(updateContext, resetCaringCooldown: false);
+					slick.SetState<IdleState>(updateContext, false);
 					
 					updateContext.GameState.actors.Add(slick);
 					
@@ -186,7 +186,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 					// Existing dialogue is cleared so Slick's entrance is not queued behind older
 					// lines.
 					updateContext.GameState.dialogue.Clear();
-					slick.SetState<TalkingState>(updateContext, resetCaringCooldown: false);
+					slick.SetState<TalkingState>(updateContext, false);
 					
 					CueLines(updateContext, slick,
 					         new TagSet(Symbols.Slick, Symbols.Entrance), player1);

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
-using IXNOLIX.Engine.Actors.MortalHost;
+using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
@@ -77,7 +77,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 // The level needs at least one Abobo position; index 0 throws otherwise.
                 Position spawn = updateContext.GameState.currentLevel.positions[Symbols.Abobo][0].position;
                 Abobo abobo = Abobo.CreateBoss(updateContext, spawn, Team.Evil);
-                abobo.SetState<TalkingState>(updateContext, initialize: false);
+                abobo.SetState<TalkingState>(updateContext, false);
                 updateContext.GameState.actors.Add(abobo);
                 aboboAppeared = true;
             }

@@ -1,5 +1,6 @@
 using Pixel3D.Animations;
 using Pixel3D;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

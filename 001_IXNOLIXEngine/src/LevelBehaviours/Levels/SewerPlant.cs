@@ -2,7 +2,7 @@ using fwd.rollback;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Characters;
-using IXNOLIX.Engine.Actors.MortalHost;
+using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;

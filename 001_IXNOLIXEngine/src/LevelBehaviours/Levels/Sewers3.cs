@@ -1,6 +1,6 @@
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Characters;
-using IXNOLIX.Engine.Actors.MortalHost;
+using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Controllers;

@@ -1,6 +1,7 @@
 using Pixel3D.Animations;
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -84,7 +84,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 				{
 					computer.hitsBeforeBreaking = 0;
 					// The spawn phase of an actor must first run, because the broken state is skipped if spawned at this point
-					computer.SetState<Prop.BrokenState>(updateContext, runNow: false);
+					computer.SetState<Prop.BrokenState>(updateContext, false);
 					// Jump to the last frame so the Computer appears already wrecked instead of
 					// playing its break animation.
 					computer.currentAnimation.frame = computer.currentAnimation.animation.FrameCount-1;
@@ -221,7 +221,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 							if (chris != null) {
 								NavigationHelpers.Face (doctorD, chris);
 							}
-							doctorD.SetState<DoctorD.StoryLaughState>(updateContext, runNow: false);
+							doctorD.SetState<DoctorD.StoryLaughState>(updateContext, false);
                             return 6;
                         }
                         return 5;
@@ -242,7 +242,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 							CueLines (updateContext, doctorD, new TagSet(new string[] { Symbols.DoctorDShowdown, Symbols.Reply, Symbols.Three }), firstPlayer, true);
 							// He laughs while his last line is cued. Step 8 waits only for the
 							// dialogue.
-							doctorD.SetState<DoctorD.StoryLaughState>(updateContext, runNow: false);
+							doctorD.SetState<DoctorD.StoryLaughState>(updateContext, false);
                             return 8;
                         }
                         return 7;

@@ -8,7 +8,7 @@ using IXNOLIX.Engine.Actors.Doors;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Gangs.Bruiser;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Actors.Ambulator;
+using static IXNOLIX.Engine.Actors.Ambulator;
 using IXNOLIX.Engine.Navigation;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Ambulator;
+using static IXNOLIX.Engine.Actors.Ambulator;
 using IXNOLIX.Engine.Actors.Doors;
 using IXNOLIX.Engine.Actors.Gangs.Bruiser;
 using IXNOLIX.Engine.Actors.Gangs.Zealot;

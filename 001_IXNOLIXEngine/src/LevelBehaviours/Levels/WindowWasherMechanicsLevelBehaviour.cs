@@ -8,6 +8,7 @@ using IXNOLIX.Engine.Numerics;
 using IXNOLIX.Engine.Audio;
 using NLog;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

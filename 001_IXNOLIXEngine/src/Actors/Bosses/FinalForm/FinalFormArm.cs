@@ -6,7 +6,7 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Bosses.Boss5;
-using StateProvider = IXNOLIX.Engine.Actors.Character.StateProvider;
+using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
 {

@@ -160,7 +160,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                     arm.position = new Pixel3D.Position(-125, 200, 0);
                     arm.SetState<FinalFormArm.LeftPunchState>(updateContext);
                     updateContext.Spawn(arm);
-                    this.head.SetState<FinalFormHead.LeftPunchState>(updateContext, shouldPropagateToChildren: true);
+                    this.head.SetState<FinalFormHead.LeftPunchState>(updateContext, true);
                     this.SetState<LeftPunchState>(updateContext);
                 }
                 else if (rightTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Shared.Symbols.GroundPound))
@@ -170,7 +170,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                     arm.position = new Pixel3D.Position(-125, 200, -4);
                     arm.SetState<FinalFormArm.GroundPoundState>(updateContext);
                     updateContext.Spawn(arm);
-                    this.head.SetState<FinalFormHead.GroundPoundState>(updateContext, shouldPropagateToChildren: true);
+                    this.head.SetState<FinalFormHead.GroundPoundState>(updateContext, true);
                     this.SetState<GroundPoundState>(updateContext);
                 }
                 else if (!rightTarget && !leftTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Shared.Symbols.LaserMouth))
@@ -230,7 +230,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
         /// </summary>
         private void FireLaserMouth(UpdateContext updateContext)
         {
-            this.head.SetState<FinalFormHead.LaserMouthState>(updateContext, shouldPropagateToChildren: false);
+            this.head.SetState<FinalFormHead.LaserMouthState>(updateContext, false);
             this.SetState<LaserMouthState>(updateContext);
         }
 

@@ -34,7 +34,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 			// If they already have the wondrous lady, handle it in specially here.
 			if (currentInventoryItem.itemTag == Symbols.WondrousLady && updateContext.GameState.storyProgress.posterUnlocked)
 			{
-				player.SetState<Character.NoState>(updateContext, resetAnimation : false);
+				player.SetState<Character.NoState>(updateContext, false);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				this.orderTransition = OrderTransition.Choose;
 
@@ -50,7 +50,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 		{
 			this.SayPurchasePhrase(updateContext, item, player);
 			this.SayBlurbPhrase(updateContext, item, player);
-			player.SetState<Character.TakeoutBoxState>(updateContext, resetAnimation : false);
+			player.SetState<Character.TakeoutBoxState>(updateContext, false);
 
 			if (item.itemTag == Symbols.WondrousLady)
 			{

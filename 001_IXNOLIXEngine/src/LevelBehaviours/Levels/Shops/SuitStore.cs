@@ -40,7 +40,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 			    (item.itemTag == Symbols.Hat && updateContext.GameState.storyProgress.suitParts.HasFlag(SuitParts.Hat))
 			)
 			{
-				player.SetState<Character.NoState>(updateContext, force: false);
+				player.SetState<Character.NoState>(updateContext, false);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				// Returning to Choose keeps the menu open so the player can pick another item.
 				orderTransition = OrderTransition.Choose;
@@ -49,7 +49,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 			}
 			else if (item.itemTag == Symbols.Hat && !updateContext.GameState.storyProgress.suitParts.HasFlag(SuitParts.CanBuyHat))
 			{
-				player.SetState<Character.NoState>(updateContext, force: false);
+				player.SetState<Character.NoState>(updateContext, false);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				var text = updateContext.Definitions.GetSingleString(new TagSet(new[] { Symbols.Hat, Symbols.No }), updateContext.GameState.language);
 				Speaker.SayLine(updateContext, player, text, null, true, true, true, true, false, false, null, player.Name, false);
@@ -72,7 +72,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 			SayPurchasePhrase(updateContext, item, player);
 			SayBlurbPhrase(updateContext, item, player);
 
-			player.SetState<Character.TakeoutBoxState>(updateContext, force: false);
+			player.SetState<Character.TakeoutBoxState>(updateContext, false);
             
             // An item with none of these tags sets no flag.
             if (item.itemTag == Symbols.Hat)

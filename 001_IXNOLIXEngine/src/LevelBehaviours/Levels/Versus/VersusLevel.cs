@@ -1,6 +1,6 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Ambulator;
+using static IXNOLIX.Engine.Actors.Ambulator;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.ItemCrates;
 using IXNOLIX.Engine.Controllers;

@@ -1,6 +1,7 @@
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Animations;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1
 {

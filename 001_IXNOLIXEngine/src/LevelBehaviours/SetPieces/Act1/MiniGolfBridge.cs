@@ -2,6 +2,7 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1
 {

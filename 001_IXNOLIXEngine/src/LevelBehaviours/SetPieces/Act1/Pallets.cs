@@ -1,5 +1,6 @@
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1
 {

@@ -1,3 +1,4 @@
+using IXNOLIX.Engine.Actors;
 namespace IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1
 {
 	/// <summary>
