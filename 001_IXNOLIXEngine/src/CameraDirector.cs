@@ -76,7 +76,7 @@ namespace IXNOLIX.Engine
 			18, 18,
 		};
 
-		public Pixel3D.Camera camera; // used for rendering, also used to offset target from middle
+		public Camera camera; // used for rendering, also used to offset target from middle
 
 		private void StartTween()
 		{

@@ -121,11 +121,11 @@ namespace IXNOLIX.Engine.Actors
         {
         }
 
-        public interface IAmASplitAttackStart : IAmAttacking
+        public interface IAmASplitAttackStart : IAmAttacking, IAmASplitMoveStart
         {
         }
 
-        public interface IAmASplitAttackFall : IAmAttacking
+        public interface IAmASplitAttackFall : IAmAttacking, IAmASplitMoveFall
         {
         }
 

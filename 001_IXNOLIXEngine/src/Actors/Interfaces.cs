@@ -141,7 +141,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 {
     public interface ICanBeCloned
     {
-        bool IsClone { get; }
+        bool IsClone { get; set; }
     }
 }
 
