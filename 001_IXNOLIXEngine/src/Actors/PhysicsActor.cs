@@ -297,7 +297,7 @@ namespace IXNOLIX.Engine.Actors
 
 		public override void RegisterPhysics(UpdateContext updateContext)
 		{
-			updateContext.physics.AddMover(this, animationSet, isPlayer: false, dynamic: false, preventsMovingStackAssent: false, preventsMovingStackDescent: false); // turn off isPlayer, because player is hardcoded as bigger
+			updateContext.physics.AddMover(this, animationSet, false, false, false, false); // turn off isPlayer, because player is hardcoded as bigger
 		}
 		
 		//

@@ -37,7 +37,7 @@ namespace IXNOLIX.Engine.Actors.Effects
             if (forcedPosition)
             {
                 //Add IMover 
-                updateContext.physics.AddMover(this, animationSet, blockedByTile: true, blockedByMover: true, blocksTile: true, blocksMover: true);
+                updateContext.physics.AddMover(this, animationSet, true, true, true, true);
             }
 
             base.RegisterPhysics(updateContext);

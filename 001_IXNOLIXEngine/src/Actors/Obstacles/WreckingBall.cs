@@ -19,8 +19,8 @@ namespace IXNOLIX.Engine.Actors.Obstacles {
 		public override void RegisterPhysics(UpdateContext updateContext) {
 			// Registers the ball as a mover that may turn to face, and that sets off teleporters,
 			// static objects and actors it touches.
-			updateContext.physics.AddMover(this, animationSet, changeFacing: true,
-				triggerTeleporter: true, triggerStaticObjects: true, triggerActors: true);
+			updateContext.physics.AddMover(this, animationSet, true,
+				true, true, true);
 		}
 	}
 }

@@ -23,10 +23,10 @@ namespace IXNOLIX.Engine.Actors.Props
             // GetStackChildren.
             updateContext.physics.AddMover(this,
                                            animationSet,
-                                           pickup: true,
-                                           flying: false,
-                                           checkZ: false,
-                                           allowMoverPush: false);
+                                           true,
+                                           false,
+                                           false,
+                                           false);
 
             // A static heightmap is also added at the current position and facing, so the ring is
             // a solid surface.

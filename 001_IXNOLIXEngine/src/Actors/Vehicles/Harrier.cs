@@ -88,7 +88,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
 			if (!(updateContext.GameState.currentLevelBehaviour is LevelBehaviours.Levels.HarrierLevel))
 				return;
 			
-            updateContext.physics.AddMover(this, animationSet, isOnGround: true, platformCollidable: false, useBackgroundCollision: false, runLineEffects: false);
+            updateContext.physics.AddMover(this, animationSet, true, false, false, false);
 			base.RegisterPhysics(updateContext);
 		}
 

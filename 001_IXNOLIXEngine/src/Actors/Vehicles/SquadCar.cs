@@ -90,8 +90,8 @@ namespace IXNOLIX.Engine.Actors.Vehicles
             // appear as stack children.
             updateContext.physics.AddMover(
                 this, animationSet,
-                blockedByTile: true, blockedByMover: true,
-                blocksTile: true, blocksMover: true);
+                true, true,
+                true, true);
         }
 
         void State_Idle_BeginState(UpdateContext updateContext, State previousState)

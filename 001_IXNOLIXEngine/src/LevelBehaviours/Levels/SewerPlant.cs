@@ -12,7 +12,7 @@ using IXNOLIX.Engine.Shadows;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Text;
 using IXNOLIX.Engine.Triggers;
-using GamePhysics = IXNOLIX.Engine.Physics.GamePhysics;
+using GamePhysics = IXNOLIX.Engine.GamePhysics;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -28,7 +28,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         {
             // A static mover that always touches the ground. It is not an elevator and not
             // one-way.
-            updateContext.physics.AddMover(this, animationSet, alwaysTouchesGround: true, isElevator: false, isMoving: false, isOneWay: false);
+            updateContext.physics.AddMover(this, animationSet, true, false, false, false);
         }
     }
 }
