@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
+using Pixel3D.Physics;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Controllers;
