@@ -510,7 +510,7 @@ namespace IXNOLIX.Engine.Actors
 					GrabPriorities currentEntity;
 					if (asWeapon != null)
 					{
-						currentEntity = asWeapon.IsHeavy ? GrabPriorities.HeavyItem : GrabPriorities.LightItem;
+						currentEntity = asWeapon.IsHeavy ? GrabPriorities.HeavyWeapon : GrabPriorities.LightWeapon;
 					}
 					else if (asCharacter != null)
 					{

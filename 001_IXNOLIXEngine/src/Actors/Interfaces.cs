@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Pixel3D;
+using IXNOLIX.Engine.AI;
 
 namespace IXNOLIX.Engine.Actors
 {
@@ -40,10 +41,13 @@ namespace IXNOLIX.Engine.Actors
     }
 
     /// <summary>
-    /// An actor the AI tries to dodge.
+    /// An attack the AI tries to dodge; GetMovePrediction marks where it will do damage.
     /// </summary>
     public interface IDodgableActor
     {
+        Character Owner { get; }
+
+        unsafe void GetMovePrediction(UpdateContext updateContext, int tickOffset, byte* dangerBuffer, AimSetup* aim = null);
     }
 
     /// <summary>
@@ -157,8 +161,15 @@ namespace IXNOLIX.Engine.Actors.Effects
 
 namespace IXNOLIX.Engine.Actors.Weapons
 {
+    /// <summary>
+    /// An actor that can hold another (HeldActor).
+    /// </summary>
     public interface ICanHoldThings
     {
+        Actor HeldActor { get; }
+
+        void ReleaseHoldOn(UpdateContext updateContext, Actor actorToRelease);
+
         void DropEverything(UpdateContext updateContext, int xScale = 1, int yScale = 1);
     }
 }
