@@ -542,7 +542,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
 
         #region MoveTable Methods
 
-        public override Character.MethodTable.MoveTable GetMoveTable()
+        public override MoveTable GetMoveTable()
         {
             return moveTable;
         }
@@ -551,7 +551,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         {
             // The builder hands the static moveTable back through its out parameter, which this
             // method fills and returns; the standard moves are added before Ryan's own.
-            Character.MethodTable.MoveTableBuilder<Ryan> table = new Character.MethodTable.MoveTableBuilder<Ryan>(out moveTable);
+            MoveTableBuilder<Ryan> table = new MoveTableBuilder<Ryan>(out moveTable);
             Ryan.MoveTableAddStandardMoves(table);
 
             #region Default Actions
