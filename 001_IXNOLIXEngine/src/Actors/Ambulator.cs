@@ -21,7 +21,6 @@ using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LevelBehaviours.Levels.Versus;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Controllers.Menus;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Weapons;

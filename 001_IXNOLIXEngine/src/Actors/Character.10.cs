@@ -11,23 +11,14 @@ using System.IO;
 using IXNOLIX.Engine;
 using IXNOLIX.Helpers;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Operations;
-using IXNOLIX.Game;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Resources;
-using IXNOLIX.Engine.Triggers;
-using IXNOLIX.Engine.Sequences;
-using IXNOLIX.Serialization;
-using IXNOLIX.Resources.Content;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Collections;
 using IXNOLIX.Engine.Actors.Effects;
 
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Sounds;
 
-using FWD.RollbackNetcode;
 
 #region reusable engine code
 namespace IXNOLIX.Engine.Actors

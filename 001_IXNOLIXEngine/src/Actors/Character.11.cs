@@ -3,8 +3,6 @@
 using System;
 using System.Collections.Generic;
 using Common;
-using Common.Enumerations;
-using Common.Extensions;
 using fwd.rollback;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -13,12 +11,10 @@ using Pixel3D.Animations;
 using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.Actors.Interfaces;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
-using IXNOLIX.Engine.Network;
 using IXNOLIX.Engine.Story;
 
 #endregion

@@ -1,15 +1,6 @@
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Engine.Attacks;
-using IXNOLIX.Engine.Collisions;
-using IXNOLIX.Engine.Coroutine;
-using IXNOLIX.Engine.Effects.Rendering;
-using IXNOLIX.Engine.Encounter;
-using IXNOLIX.Engine.Extensions;
-using IXNOLIX.Engine.Items.Recipes;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Other;
-using IXNOLIX.Utils;
 using Microsoft.Xna.Framework;
 
 namespace IXNOLIX.Engine.Actors

@@ -3,18 +3,8 @@ using System.Collections.Generic;
 using Common;
 using NLog;
 using Pixel3D;
-using IXNOLIX.Engine.Actors.Abores;
-using IXNOLIX.Engine.Actors.DualShocks;
-using IXNOLIX.Engine.Actors.Guards;
-using IXNOLIX.Engine.Actors.Objects;
-using IXNOLIX.Engine.Actors.Objects.Misc;
-using IXNOLIX.Engine.Actors.Robots;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Engine.Interface;
-using IXNOLIX.Engine.Presentation;
-using IXNOLIX.RollbackUtilities;
-using xnaCSharp3DGameLib;
 
 namespace IXNOLIX.Engine.Actors {
     public abstract partial class Character : MortalHost, IHaveAName, ICanHoldThings {

@@ -6,7 +6,6 @@ using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Input;
 using fwd.rollback;
 
 namespace IXNOLIX.Engine.Actors

@@ -11,19 +11,8 @@ using Pixel3D.Game.Configs;
 using Pixel3D.Physics;
 using Pixel3D.Serialization.Context;
 using Pixel3D.Undo;
-using TAS;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Movement;
-using IXNOLIX.Engine.Emotes;
-using IXNOLIX.Engine.Actors.Artifacts;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Artifacts;
-using IXNOLIX.Engine.Media;
-using IXNOLIX.Engine.Messages;
-using IXNOLIX.Engine.Core;
-using IXNOLIX.Engine.WorldInfo;
-using IXNOLIX.Engine.Scripts;
-using IXNOLIX.Engine.Cutscenes.ShowDirective;
 
 namespace IXNOLIX.Engine.Actors
 {
@@ -125,7 +114,7 @@ namespace IXNOLIX.Engine.Actors
 		protected void State_MindMeetingVictim_BeginState(UpdateContext updateContext, StateProvider.State previousState)
 		{
 			//Begin new animation
-			SetAnimation(new TagSet(IXNOLIX.Engine.Actors.Weapons.Symbols.MindMeetingVictim), updateContext);
+			SetAnimation(new TagSet(Symbols.MindMeetingVictim), updateContext);
 		}
 		
 		protected void State_MindMeetingVictim_Update(UpdateContext updateContext)
@@ -633,7 +622,7 @@ namespace IXNOLIX.Engine.Actors
 			// jumpToRun is true only when the run starts straight from LandingState.
 			this.jumpToRun = previousState is Ambulator.LandingState;
 		
-			SetAnimation(new TagSet(IXNOLIX.Engine.Actors.Weapons.Symbols.Run), updateContext);
+			SetAnimation(new TagSet(Symbols.Run), updateContext);
 
 			forcedRunStartedAt = updateContext.GameState.frameCounter;
 		}

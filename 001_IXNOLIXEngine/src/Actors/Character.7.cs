@@ -15,7 +15,6 @@ using Pixel3D.Animations.Collisions;
 using IXNOLIX.Engine.Controllers;
 using Random = Pixel3D.RandomWithState;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Controllers.SlideTools;
 using Pixel3D.Lighting;
 
 namespace IXNOLIX.Engine.Actors

@@ -9,8 +9,6 @@ using IXNOLIX.Engine.Story;
 using Pixel3D;
 using IXNOLIX.Engine.Unlocks;
 using Steamworks;
-using IXNOLIX.Engine.Achievements;
-using IXNOLIX.Engine.Story.SteamCloud;
 using IXNOLIX.Engine.Actors.NPCs;
 
 namespace IXNOLIX.Engine.Actors

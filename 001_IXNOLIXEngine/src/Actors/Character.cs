@@ -22,7 +22,6 @@ namespace IXNOLIX.Engine.Actors
 
     using Pixel3D.Physics;
 
-    using IXNOLIX.Engine.Combat;
 
     using IXNOLIX.Engine.Controllers;
 
@@ -309,7 +308,7 @@ namespace IXNOLIX.Engine.Actors
 
 
 
-        public void SetStatsForArena(Actors.Definitions definitions, byte level)
+        public void SetStatsForArena(Definitions definitions, byte level)
 
         {
 

@@ -3,7 +3,6 @@ using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Persistence;
 
 namespace IXNOLIX.Engine.Actors
 {

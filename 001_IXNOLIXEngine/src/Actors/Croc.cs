@@ -7,7 +7,6 @@ using Pixel3D.Physics;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Machines;
 using IXNOLIX.Engine.Actors.Projectiles;
 using Microsoft.Xna.Framework;
 

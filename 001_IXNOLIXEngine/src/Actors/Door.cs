@@ -6,8 +6,6 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D.Serialization;
-using IXNOLIX.Common;
-using IXNOLIX.Engine.Services;
 using Pixel3D.States;
 
 namespace IXNOLIX.Engine.Actors

@@ -4,9 +4,7 @@ using Pixel3D;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D.Physics;
-using IXNOLIX.Engine.Actors.CharacterStates;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Control;
 
 namespace IXNOLIX.Engine.Actors
 {

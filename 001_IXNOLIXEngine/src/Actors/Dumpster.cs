@@ -2,11 +2,8 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Input;
 using Pixel3D.Transitions;
-using IXNOLIX.Engine.Actors.Particles;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Map;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Persistence;
 
 namespace IXNOLIX.Engine.Actors
 {

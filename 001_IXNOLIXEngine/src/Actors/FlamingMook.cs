@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Input;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Lawnmower;
 using Pixel3D.States;
 using IXNOLIX.Engine.Levels;
 

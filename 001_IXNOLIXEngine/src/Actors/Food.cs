@@ -3,9 +3,7 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Services.Achievements;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Time;
 
 namespace IXNOLIX.Engine.Actors
 {

@@ -4,7 +4,6 @@ using Pixel3D;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.LevelEditing;
 using Pixel3D.Sorting;
-using IXNOLIX.Engine.Actors.Player.RicardoCorleone;
 using IXNOLIX.Engine.Actors.NPCs;
 
 namespace IXNOLIX.Engine.Actors

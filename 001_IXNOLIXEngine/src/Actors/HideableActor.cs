@@ -2,7 +2,6 @@ using Common;
 using Pixel3D.Animations;
 using Pixel3D.Engine;
 using Pixel3D.Rooms;
-using IXNOLIX.Engine.Collectables;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 

@@ -34,13 +34,6 @@ namespace IXNOLIX.Engine.Actors
     }
 
     /// <summary>
-    /// A projectile thrown as a special move.
-    /// </summary>
-    public interface ISpecialProjectile
-    {
-    }
-
-    /// <summary>
     /// An attack the AI tries to dodge; GetMovePrediction marks where it will do damage.
     /// </summary>
     public interface IDodgableActor
@@ -138,6 +131,16 @@ namespace IXNOLIX.Engine.Actors
     public interface ICanAcroCircus
     {
         bool IsInAcroCircus { get; }
+    }
+}
+
+namespace IXNOLIX.Engine.Actors.Projectiles
+{
+    /// <summary>
+    /// A projectile thrown as a special move.
+    /// </summary>
+    public interface ISpecialProjectile
+    {
     }
 }
 

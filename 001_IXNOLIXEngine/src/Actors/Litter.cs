@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.NPCs;
 using Pixel3D;
-using IXNOLIX.Engine.Actors.Shops;
 
 namespace IXNOLIX.Engine.Actors
 {

@@ -1,6 +1,5 @@
 using Pixel3D.Animations;
 
-using IXNOLIX.Engine.Actors.Behaviours;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors

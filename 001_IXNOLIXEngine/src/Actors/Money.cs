@@ -6,7 +6,6 @@ using Pixel3D.Animations;
 using Pixel3D.Graphics;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Definition;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors

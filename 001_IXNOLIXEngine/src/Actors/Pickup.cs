@@ -15,7 +15,6 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Collectables;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors

@@ -4,9 +4,7 @@ using Pixel3D.Audio;
 using Pixel3D.Rollback;
 using Pixel3D.Physics;
 
-using IXNOLIX.Data;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Strings;
 
 namespace IXNOLIX.Engine.Actors
 {

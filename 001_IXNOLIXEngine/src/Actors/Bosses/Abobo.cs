@@ -8,10 +8,8 @@ using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Helpers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Performensation;
 
 namespace IXNOLIX.Engine.Actors.Bosses {
 	/// <summary>

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Triggers;
-using IXNOLIX.Engine.Misc;
-using IXNOLIX.Engine.Networking.Messages;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.Projectiles;
-using fwdInput;
 
 namespace IXNOLIX.Engine.Actors.Bosses
 {

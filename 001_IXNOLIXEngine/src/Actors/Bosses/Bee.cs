@@ -6,7 +6,6 @@ using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Map;
 using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Bosses

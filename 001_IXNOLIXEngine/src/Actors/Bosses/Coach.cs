@@ -8,8 +8,7 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Visuals;
-using Symbols = IXNOLIX.Engine.Levels.Symbols;
+using Symbols = IXNOLIX.Engine.Symbols;
 
 namespace IXNOLIX.Engine.Actors.Bosses
 {
@@ -54,7 +53,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.ClipboardSlap; }
+                get { return IXNOLIX.Engine.Symbols.ClipboardSlap; }
             }
         }
 
@@ -62,7 +61,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.ThrustKick; }
+                get { return IXNOLIX.Engine.Symbols.ThrustKick; }
             }
         }
 
@@ -70,7 +69,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.JumpKick; }
+                get { return IXNOLIX.Engine.Symbols.JumpKick; }
             }
         }
 
@@ -112,7 +111,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.YellingUp; }
+                get { return IXNOLIX.Engine.Symbols.YellingUp; }
             }
         }
 
@@ -120,7 +119,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.Yelling; }
+                get { return IXNOLIX.Engine.Symbols.Yelling; }
             }
         }
 
@@ -135,7 +134,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.Yelling; }
+                get { return IXNOLIX.Engine.Symbols.Yelling; }
             }
         }
 
@@ -143,7 +142,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.YellingUp; }
+                get { return IXNOLIX.Engine.Symbols.YellingUp; }
             }
         }
 
@@ -151,7 +150,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.YellingUp; }
+                get { return IXNOLIX.Engine.Symbols.YellingUp; }
             }
         }
 
@@ -159,7 +158,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.Yelling; }
+                get { return IXNOLIX.Engine.Symbols.Yelling; }
             }
         }
 
@@ -181,7 +180,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.Haterade; }
+                get { return IXNOLIX.Engine.Symbols.Haterade; }
             }
 
             public override bool CanCancel { get { return true; } }
@@ -191,7 +190,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
         {
             public override string Symbol
             {
-                get { return IXNOLIX.Engine.Levels.Symbols.ClipboardSlap; }
+                get { return IXNOLIX.Engine.Symbols.ClipboardSlap; }
             }
 
             public override byte Points
@@ -449,7 +448,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 
         private void State_Haterade_BeginState(UpdateContext updateContext, State previousState)
         {
-            this.ResetAnimation(updateContext, IXNOLIX.Engine.Levels.Symbols.Haterade);
+            this.ResetAnimation(updateContext, IXNOLIX.Engine.Symbols.Haterade);
         }
 
         private void State_Haterade_Update(UpdateContext updateContext)

@@ -3,7 +3,6 @@ using Pixel3D.Animations;
 using System;
 using System.Collections.Generic;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Shared;
 
 namespace IXNOLIX.Engine.Actors.Bosses
 {

@@ -1,7 +1,6 @@
 using System;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.LevelBuilder;
 
 namespace IXNOLIX.Engine.Actors.Bosses
 {

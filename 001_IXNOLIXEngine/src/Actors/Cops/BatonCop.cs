@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actions;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.SerializedActors.Gameplay;
 using IXNOLIX.Engine.Story;
 using StateProvider = IXNOLIX.Engine.StateProvider;
 

@@ -2,7 +2,6 @@ using IXNOLIX.Engine.Story;
 using Common;
 using Pixel3D.Animations;
 using Pixel3D.Audio;
-using IXNOLIX.Engine.Levels.Boundaries;
 using Pixel3D;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actions;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.SerializedActors.Gameplay;
 using IXNOLIX.Engine.Story;
 using StateProvider = IXNOLIX.Engine.StateProvider;
 

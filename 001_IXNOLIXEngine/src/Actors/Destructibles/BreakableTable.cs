@@ -1,10 +1,8 @@
-using IXNOLIX.Singletons;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Game.Collision;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Sorting;
-using IXNOLIX.GameStateProxyImplementations;
 
 namespace IXNOLIX.Engine.Actors.Destructibles
 {

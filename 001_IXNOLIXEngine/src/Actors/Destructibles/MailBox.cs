@@ -3,7 +3,6 @@ using Pixel3D;
 using Pixel3D.Sorting;
 using Pixel3D.Animations;
 using Pixel3D.Audio;
-using IXNOLIX.Singletons;
 
 namespace IXNOLIX.Engine.Actors.Destructibles
 {

@@ -1,6 +1,5 @@
 namespace IXNOLIX.Engine.Actors.Destructibles
 {
-	using C3;
 	using Pixel3D;
 	using Pixel3D.Animations;
 	using IXNOLIX.Engine.Levels;

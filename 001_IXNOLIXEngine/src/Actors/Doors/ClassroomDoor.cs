@@ -1,13 +1,9 @@
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Extensions;
-using IXNOLIX.Engine.Actors.Enemies;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
-using IXNOLIX.Engine.LevelBehaviours.Triggers;
-using IXNOLIX.Engine.LevelBehaviours.UI;
-using IXNOLIX.Pieces;
 
 namespace IXNOLIX.Engine.Actors.Doors
 {

@@ -1,9 +1,7 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Definition;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.GameStateProxyImplementations;
 namespace IXNOLIX.Engine.Actors.Doors
 {
 	public class FlashbackGymDoor : Door

@@ -1,7 +1,6 @@
 using Pixel3D;
 using Pixel3D.Input;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Lawnmower;
 using Microsoft.Xna.Framework.Input;
 using IXNOLIX.Engine.Levels;
 

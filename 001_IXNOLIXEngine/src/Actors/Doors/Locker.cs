@@ -1,9 +1,7 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Definition;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.GameStateProxyImplementations;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actors.Enemies;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;

@@ -2,7 +2,6 @@ namespace IXNOLIX.Engine.Actors.Doors
 {
     using Pixel3D.Animations;
     using IXNOLIX.Engine.Levels;
-    using IXNOLIX.GameState;
 
     public class OldSchoolGymDoubleDoor : Door
     {

@@ -2,8 +2,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
-using IXNOLIX.Engine.LevelBehaviours.UI;
-using IXNOLIX.Pieces;
 
 namespace IXNOLIX.Engine.Actors.Doors
 {

@@ -5,7 +5,6 @@ using Pixel3D.Audio;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Players;
 
 namespace IXNOLIX.Engine.Actors.Effects
 {

@@ -9,8 +9,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.Vehicles;
 using IXNOLIX.Engine.Actors.Projectiles;
-using IXNOLIX.Engine.Actors.Sparks;
-using IXNOLIX.Engine.Machines;
 
 namespace IXNOLIX.Engine.Actors.Effects
 {

@@ -2,7 +2,6 @@ using Common;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.CharacterControllers;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.Gangs

@@ -1,7 +1,6 @@
 using System;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.OverlayScreens;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine;

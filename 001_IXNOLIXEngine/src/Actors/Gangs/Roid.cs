@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Pixel3D.Animations;
 using static IXNOLIX.Engine.StateProvider;
-using IXNOLIX.Engine.Diagnostics;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Navigation;
 using System;
 using System.Collections.Generic;

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Animations.Collision;
-using IXNOLIX.Engine.Actors.Brains;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Engine.Actors.Tuples;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Levels;
 

@@ -5,10 +5,8 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Animations.Collision;
 using Pixel3D.Sorting;
-using IXNOLIX.Engine.Actors.Brains;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Projectiles;
-using IXNOLIX.Engine.Actors.Tuples;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Levels;
 

@@ -6,9 +6,7 @@ using Pixel3D.Animations;
 using Pixel3D.Audio;
 using IXNOLIX.Engine.Controllers;
 using Pixel3D.Pathfinding;
-using IXNOLIX.Constructs;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Extensibility;
 
 namespace IXNOLIX.Engine.Actors.Heroes
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Data.Archived;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Gangs;

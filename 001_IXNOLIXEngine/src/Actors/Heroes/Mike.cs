@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Pixel3D.Animations;
 using Pixel3D;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Engine.Maps;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Navigation;

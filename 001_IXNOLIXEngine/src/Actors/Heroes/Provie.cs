@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using IXNOLIX.Engine.Config;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -10,14 +9,8 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Pixel3D;
 
-using Common.Yaml;
 using Common;
-using IXNOLIX.Engine.Particles;
-using IXNOLIX.Engine.GUI;
-using IXNOLIX.Engine.Config;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Network.Messages;
-using IXNOLIX.Engine.Game.Results;
 using IXNOLIX.Engine.Actors.Gangs;
 
 namespace IXNOLIX.Engine.Actors.Heroes

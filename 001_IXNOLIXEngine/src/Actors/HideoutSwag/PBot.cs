@@ -3,9 +3,7 @@ using Pixel3D.Animations;
 using Pixel3D.Audio;
 using Pixel3D.Rollback;
 
-using IXNOLIX.Data;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Strings;
 
 namespace IXNOLIX.Engine.Actors.HideoutSwag
 {

@@ -3,12 +3,10 @@ using Pixel3D;
 using Pixel3D.Input;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Services;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.States;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Common;
 using IXNOLIX.Engine.Navigation;
 
 namespace IXNOLIX.Engine.Actors.NPCs

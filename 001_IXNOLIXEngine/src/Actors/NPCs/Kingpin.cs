@@ -9,7 +9,6 @@ using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Levels.StoryStuff;
 using Microsoft.Xna.Framework;
 using Pixel3D.Animations;
 

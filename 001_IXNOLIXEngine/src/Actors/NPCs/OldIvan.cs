@@ -3,14 +3,10 @@ using Pixel3D;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.NPCs;
-using IXNOLIX.Engine.Actors.Weapons.Attacks;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.ForeBack;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Input3D.Commands;
-using IXNOLIX.Engine.Levels.StoryStuff;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine.Actors.NPCs

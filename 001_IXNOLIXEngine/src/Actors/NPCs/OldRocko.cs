@@ -2,7 +2,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.StoryStuff;
 
 namespace IXNOLIX.Engine.Actors.NPCs
 {

@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Behaviours.EnemyAI;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Geometry;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours;
 using Pixel3D;

@@ -4,7 +4,6 @@ using Pixel3D.IO;
 using XnaColor = Microsoft.Xna.Framework.Color;
 using SerializeXNATypes;
 using Pixel3D;
-using IXNOLIX.Engine.Actors.Characters;
 using IXNOLIX.Engine.Actors.Gangs;
 
 namespace IXNOLIX.Engine.Actors.OG

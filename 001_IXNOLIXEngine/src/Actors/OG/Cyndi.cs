@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actors.Characters;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;

@@ -2,17 +2,7 @@ using System;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Engine;
-using IXNOLIX.Engine.ActorUtil.OG.WorldStates;
-using IXNOLIX.Engine.Actors.Core;
-using IXNOLIX.Engine.AI.Core;
-using IXNOLIX.Engine.Controllers.AI;
-using IXNOLIX.Engine.Controllers.Replay;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Definitions;
-using IXNOLIX.Engine.Levels.Directors;
-using IXNOLIX.Engine.Sequences;
-using IXNOLIX.Engine.Sequences.Attacks;
-using IXNOLIX.Utils;
 
 
 namespace IXNOLIX.Engine.Actors.OG

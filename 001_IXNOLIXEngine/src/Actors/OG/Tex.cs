@@ -3,7 +3,6 @@ using Pixel3D.Audio;
 using Pixel3D.Input;
 using Pixel3D;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Mods;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.OG

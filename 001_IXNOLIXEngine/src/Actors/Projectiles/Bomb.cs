@@ -4,7 +4,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Models.Behaviors;
 using static IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Projectiles

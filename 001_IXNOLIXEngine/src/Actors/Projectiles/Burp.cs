@@ -3,10 +3,8 @@ using Pixel3D.Engine;
 using Pixel3D.Physics;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
-using IXNOLIX.Engine.Out;
 using IXNOLIX.Engine.Actors.Effects;
 using Pixel3D.Audio;
-using IXNOLIX.Engine.Visual;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

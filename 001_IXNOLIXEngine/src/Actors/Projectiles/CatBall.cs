@@ -3,10 +3,8 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Engine.Animations;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Actors.Items;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

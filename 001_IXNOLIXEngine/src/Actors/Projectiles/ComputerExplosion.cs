@@ -3,7 +3,6 @@ using Pixel3D;
 using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Out;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

@@ -7,7 +7,6 @@ using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Maps;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

@@ -1,13 +1,6 @@
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Models.Animation.Master.yml;
-using IXNOLIX.Models.Behaviors.Double.Systems;
-using IXNOLIX.Models.Character;
-using IXNOLIX.Models.Character.States.Double;
-using IXNOLIX.Models.Effects;
-using IXNOLIX.Models.Effects.Moon;
-using IXNOLIX.Models.Effects.Systems;
 using static IXNOLIX.Engine.StateProvider;
 using Pixel3D.Physics;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.TypeExtensions;
 using Pixel3D.Physics;
 
 namespace IXNOLIX.Engine.Actors.Projectiles

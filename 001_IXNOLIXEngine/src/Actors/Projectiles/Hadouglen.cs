@@ -1,7 +1,5 @@
 using Pixel3D.Animations;
 using Pixel3D.Audio;
-using IXNOLIX.Audio;
-using IXNOLIX.Persistence;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

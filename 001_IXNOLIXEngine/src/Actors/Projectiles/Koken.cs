@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using IXNOLIX.Mugen;
 using Pixel3D;
 using Pixel3D.Debugging;
 using Pixel3D.Drawing;
@@ -9,7 +8,6 @@ using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
 using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.Projectiles

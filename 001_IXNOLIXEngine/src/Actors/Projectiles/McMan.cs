@@ -1,7 +1,5 @@
 using Pixel3D;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.Actors.Hitboxes;
-using IXNOLIX.Engine.Actors.Players;
 using IXNOLIX.Engine.Levels;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Shared;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

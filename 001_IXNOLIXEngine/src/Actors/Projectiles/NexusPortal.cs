@@ -10,7 +10,6 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Actors;
 using static IXNOLIX.Engine.StateProvider;
 

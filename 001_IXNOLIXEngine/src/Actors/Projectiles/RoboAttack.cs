@@ -1,9 +1,6 @@
 using Pixel3D;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.Actors.Hitboxes;
-using IXNOLIX.Engine.Actors.Players;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Scripting;
 using System;
 using System.Collections.Generic;
 using Pixel3D.Animations;

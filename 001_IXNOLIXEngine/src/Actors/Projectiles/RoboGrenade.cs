@@ -9,7 +9,6 @@ using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Actors.Projectiles;
 using static IXNOLIX.Engine.StateProvider;
 

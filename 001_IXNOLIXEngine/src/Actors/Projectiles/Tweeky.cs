@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actors.NPCs.Enemies;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;

@@ -5,7 +5,6 @@ using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 using System.Collections.Generic;
 

@@ -2,10 +2,8 @@ using Pixel3D.Animations;
 using Pixel3D.Engine;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Honks;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Weapons;
 
 namespace IXNOLIX.Engine.Actors.Props
 {

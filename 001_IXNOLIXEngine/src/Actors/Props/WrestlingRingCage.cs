@@ -4,8 +4,6 @@ using Pixel3D.Animations;
 using Pixel3D.Sorting;
 
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Data;
-using IXNOLIX.Strings;
 
 namespace IXNOLIX.Engine.Actors.Props
 {

@@ -1,9 +1,7 @@
 using Pixel3D.Animations;
 using Pixel3D.Audio;
 
-using IXNOLIX.Data;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Strings;
 
 namespace IXNOLIX.Engine.Actors.Props
 {

@@ -6,13 +6,9 @@ using Pixel3D.Audio;
 using Pixel3D.Collision;
 using Pixel3D.Rendering.Lighting;
 using IXNOLIX.Engine.Actors.Effects;
-using IXNOLIX.Engine.Actors.Particles;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Collision;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using Editor.AI.PathFinding;
-using IXNOLIX.Engine.Telegraphing;
 
 
 namespace IXNOLIX.Engine.Actors.Vehicles

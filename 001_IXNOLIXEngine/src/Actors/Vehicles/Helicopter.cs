@@ -7,9 +7,6 @@ using Pixel3D.Animations;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Physics;
-using IXNOLIX.Engine.Physics.MoveList;
-using IXNOLIX.Engine.Physics.Movers;
 
 namespace IXNOLIX.Engine.Actors.Vehicles
 {

@@ -2,15 +2,10 @@ using System;
 
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
-using IXNOLIX.Engine.Actors.Animals;
 using Common;
-using GalaxyApi;
 using Pixel3D;
-using IXNOLIX.Engine.Actors.Locomotion;
-using IXNOLIX.Engine.Effects;
 using Pixel3D.Animations;
 using ProjectMercury;
-using IXNOLIX.Engine.Sounds;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Weapons

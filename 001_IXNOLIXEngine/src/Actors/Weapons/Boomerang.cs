@@ -1,11 +1,7 @@
 using System;
-using IXNOLIX.Engine.Actors.Animals;
-using IXNOLIX.Engine.Actors.Pickups;
-using IXNOLIX.Engine.Pickups;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
 using Common;
-using GalaxyApi;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Story;

@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.BaseDefinitions;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.Weapons

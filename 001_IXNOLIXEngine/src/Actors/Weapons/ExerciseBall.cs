@@ -3,7 +3,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Metadata;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Weapons

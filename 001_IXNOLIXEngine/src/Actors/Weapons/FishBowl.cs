@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Pixel3D;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Actors.CharacterStates;
 using Pixel3D.Physics;
 
 namespace IXNOLIX.Engine.Actors.Weapons

@@ -4,7 +4,6 @@ using Pixel3D.Input;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Unlocks;
-using IXNOLIX.Persistence;
 
 namespace IXNOLIX.Engine.Actors.Weapons
 {

@@ -1,7 +1,6 @@
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Physics;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Weapons

@@ -4,7 +4,6 @@ using Pixel3D;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D.Physics;
-using IXNOLIX.Engine.Actors.CharacterStates;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine.Actors.Weapons

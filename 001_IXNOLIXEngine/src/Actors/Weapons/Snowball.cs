@@ -1,6 +1,5 @@
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Physics;
 using Pixel3D;
 using IXNOLIX.Engine.Story;
 

@@ -2,10 +2,8 @@ using System;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Physics;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D.Physics;
-using IXNOLIX.Engine.Actors.CharacterStates;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine.Actors.Weapons

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Pixel3D;
-using IXNOLIX.Engine.Actors.Bosses.Boss4;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actors.Bosses.Boss5;
 using StateProvider = IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Bosses.FinalForm

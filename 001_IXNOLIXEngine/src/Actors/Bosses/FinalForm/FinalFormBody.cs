@@ -2,7 +2,6 @@ using Pixel3D.Animations;
 using System;
 using System.Collections.Generic;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
-using IXNOLIX.Engine.Shared;
 using IXNOLIX.Engine.Navigation;
 
 

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.IO.FromUnity;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Animations.Collision;
-using IXNOLIX.Engine.Services.Achievements;
 
 namespace IXNOLIX.Engine.Actors.NPCs.Animals
 {

@@ -7,9 +7,7 @@ using Pixel3D;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Scripting;
 using Color = Microsoft.Xna.Framework.Color;
-using IXNOLIX.Engine.Scripting.Program.Steps;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 
 namespace IXNOLIX.Engine.Actors.NPCs.Animals

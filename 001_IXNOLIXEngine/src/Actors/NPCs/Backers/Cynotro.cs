@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Common;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;

@@ -1,7 +1,5 @@
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Dialogs;
-using IXNOLIX.Engine.Interactions;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;

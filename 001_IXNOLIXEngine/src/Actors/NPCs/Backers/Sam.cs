@@ -5,7 +5,6 @@ using Pixel3D.Animations;
 using Pixel3D.Collision;
 using Pixel3D.Engine;
 using XnaColor = Microsoft.Xna.Framework.Color;
-using IXNOLIX.Engine.Actors.Characters;
 using IXNOLIX.Engine.Actors.Gangs;
 
 
