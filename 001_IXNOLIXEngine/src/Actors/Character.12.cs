@@ -3,6 +3,7 @@ using System.Diagnostics.Contracts;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.Weapons;
 using Microsoft.Xna.Framework.Graphics;
+using Pixel3D;
 
 namespace IXNOLIX.Engine.Actors
 {

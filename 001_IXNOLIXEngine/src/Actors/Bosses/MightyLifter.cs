@@ -21,14 +21,14 @@ namespace IXNOLIX.Engine.Actors.Bosses
         private MightyLifter(AnimationSet animationSet)
             : base(animationSet)
         {
-            Animation animation = animationSet[new Pixel3D.TagSet(IXNOLIX.Engine.Shared.Symbols.HidingPlaceIn)];
+            Animation animation = animationSet[new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.HidingPlaceIn)];
             this.indicatorPlayer = new AnimationPlayer(animation);
         }
 
         public MightyLifter(Levels.Thing thing, UpdateContext updateContext)
             : base(thing, updateContext)
         {
-            Animation animation = animationSet[new Pixel3D.TagSet(IXNOLIX.Engine.Shared.Symbols.HidingPlaceIn)];
+            Animation animation = animationSet[new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.HidingPlaceIn)];
             this.indicatorPlayer = new AnimationPlayer(animation);
         }
 
@@ -190,7 +190,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 
         private void State_Idle_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
-            this.SetAnimation(new Pixel3D.TagSet(IXNOLIX.Engine.Shared.Symbols.Empty, IXNOLIX.Engine.Shared.Symbols.Idle, IXNOLIX.Engine.Shared.Symbols.Lifter), updateContext);
+            this.SetAnimation(new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.Empty, IXNOLIX.Engine.Symbols.Idle, IXNOLIX.Engine.Symbols.Lifter), updateContext);
         }
 
         private void State_Idle_Update(UpdateContext updateContext)

@@ -86,7 +86,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// A clone uses the single brunoClone animation set and no name. IsClone is set through the
         /// explicit interface, because it is not reachable on Bruno directly.
         /// </summary>
-        public static Bruno CreateClone(Extensibility.UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
+        public static Bruno CreateClone(UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
         {
             Bruno bruno = CharacterFactory.Character<Bruno>(updateContext, position, NamingType.None, controllerType, team, new AnimationSet[] { updateContext.GameState.definitions.brunoClone });
             ((ICanBeCloned)bruno).IsClone = true;
@@ -97,7 +97,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// The playable Bruno gets canonical naming and the full skin list, and IsClone stays
         /// false.
         /// </summary>
-        public static Bruno Create(Extensibility.UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
+        public static Bruno Create(UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
         {
             Bruno bruno = CharacterFactory.Character<Bruno>(updateContext, position, NamingType.Canonical, controllerType, team, updateContext.GameState.definitions.brunoSkins);
             return bruno;
@@ -139,7 +139,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// The punch charge flash depends on the Hellbow unlock and the kick flash on the Moonsault
         /// unlock. These are the charge moves bound to those buttons in SetupMoveTable.
         /// </summary>
-        protected override void FlashTick(Extensibility.UpdateContext updateContext)
+        protected override void FlashTick(UpdateContext updateContext)
         {
             if (IsMoveUnlocked((int)Move.Hellbow))
                 FlashTickPunch(updateContext);
@@ -1140,7 +1140,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// The check `!(HeldActor is Character)` is true both when nothing is held and when the
         /// held actor is not a Character. In either case the move ends instead of releasing.
         /// </summary>
-        protected void State_Bbt_AnimationTriggers(List<string> triggers, Extensibility.UpdateContext updateContext)
+        protected void State_Bbt_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
         {
             // release!
             if (triggers.Contains(Symbols.ThrowRelease))
@@ -1250,7 +1250,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
             MoveTryFallToGround(updateContext);
         }
 
-        protected void State_AtomicDrop_AnimationTriggers(List<string> triggers, Extensibility.UpdateContext updateContext)
+        protected void State_AtomicDrop_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
         {
             // release!
             if (triggers.Contains(Symbols.ThrowRelease))
@@ -1329,7 +1329,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// 256 = -1536, in the 256-scaled units the throw takes. If the held actor is gone or is
         /// not a Character, the move becomes GrabFailState.
         /// </summary>
-        private void State_Hurricanrana_AnimationTriggers(List<string> triggers, Extensibility.UpdateContext updateContext)
+        private void State_Hurricanrana_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
         {
             // release!
             if (triggers.Contains(Symbols.ThrowRelease))
@@ -1515,7 +1515,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// The victim is released on the landing's ThrowRelease trigger and turned to face the
         /// other way. Nothing happens if the held actor is no longer a Character.
         /// </summary>
-        private void State_BusterDriverLand_AnimationTriggers(List<string> triggers, Extensibility.UpdateContext updateContext)
+        private void State_BusterDriverLand_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
         {
             // release!
             if (triggers.Contains(Symbols.ThrowRelease))
@@ -1818,7 +1818,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// This is the same release as the Buster Driver landing: the victim is let go and their
         /// facing is flipped.
         /// </summary>
-        private void State_MoonstalkerLand_AnimationTriggers(List<string> triggers, Extensibility.UpdateContext updateContext)
+        private void State_MoonstalkerLand_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
         {
             // release!
             if (triggers.Contains(Symbols.ThrowRelease))

@@ -29,7 +29,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
             // The body stays hidden until Reveal is called; its name comes from the doctorD
             // behaviour definition.
             this.SetState<HiddenState>(updateContext);
-            this.Name = updateContext.GetSingleStringUppercase(new Pixel3D.TagSet(updateContext.Definitions.doctorD.behaviour, IXNOLIX.Engine.Shared.Symbols.Name));
+            this.Name = updateContext.GetSingleStringUppercase(new Pixel3D.TagSet(updateContext.Definitions.doctorD.behaviour, IXNOLIX.Engine.Symbols.Name));
         }
         #endregion Constructors
         public string Name { get; set; }
@@ -150,7 +150,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                 }
                 // Being on a side is not enough; an opponent must also be inside the named region
                 // for that attack.
-                if (leftTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Shared.Symbols.LeftPunch))
+                if (leftTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Symbols.LeftPunch))
                 {
                     FinalFormArm arm = new FinalFormArm(updateContext.Definitions.doctorDFinalFormArm);
                     arm.body = this;
@@ -162,7 +162,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                     this.head.SetState<FinalFormHead.LeftPunchState>(updateContext, true);
                     this.SetState<LeftPunchState>(updateContext);
                 }
-                else if (rightTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Shared.Symbols.GroundPound))
+                else if (rightTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Symbols.GroundPound))
                 {
                     FinalFormArm arm = new FinalFormArm(updateContext.Definitions.doctorDFinalFormArm);
                     arm.body = this;
@@ -172,7 +172,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                     this.head.SetState<FinalFormHead.GroundPoundState>(updateContext, true);
                     this.SetState<GroundPoundState>(updateContext);
                 }
-                else if (!rightTarget && !leftTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Shared.Symbols.LaserMouth))
+                else if (!rightTarget && !leftTarget && NavigationHelpers.IsAnyOpponentInRegion(updateContext, Team.Evil, IXNOLIX.Engine.Symbols.LaserMouth))
                 {
                     this.FireLaserMouth(updateContext);
                 }
