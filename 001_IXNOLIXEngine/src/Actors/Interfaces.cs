@@ -137,10 +137,11 @@ namespace IXNOLIX.Engine.Actors
 namespace IXNOLIX.Engine.Actors.Projectiles
 {
     /// <summary>
-    /// A projectile thrown as a special move.
+    /// A projectile thrown as a special move; damage from it counts as its Owner's.
     /// </summary>
     public interface ISpecialProjectile
     {
+        Character Owner { get; }
     }
 }
 
