@@ -3,6 +3,18 @@ namespace IXNOLIX.Engine.Actors
     public abstract partial class Ambulator
     {
         /// <summary>
+        /// A fall tick with an ordinary fall's gravity: -102 after a user jump, else -40.
+        /// </summary>
+        protected void FallingTick(UpdateContext updateContext)
+        {
+            FallingTick(updateContext, didUserJump ? -102 : -40);
+        }
+
+        public interface ICantBeGrabbed
+        {
+        }
+
+        /// <summary>
         /// Marks states in which the controller's input is not acted on.
         /// </summary>
         public interface ICantRespondToOutsideInput

@@ -496,7 +496,7 @@ namespace IXNOLIX.Engine.Actors
 			{
 				// we don't hit halfway through jump (because we changed states afterwards) so stay steady
 				MoveHorizontalByInput(updateContext, updateContext.input.GetSimpleMovement());
-				MoveTryFallToGround(updateContext, gravity: -51);
+				MoveTryFallToGround(updateContext, gravity256: -51);
 			}
 			else
 			{

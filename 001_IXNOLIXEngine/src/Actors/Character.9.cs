@@ -193,7 +193,7 @@ namespace IXNOLIX.Engine.Actors
 							{
 								if(otherAsChar.CurrentState is Character.IAmDowned)
 								{
-									otherAsChar.SelectDamageState(updateContext, stunFromHit: true);
+									otherAsChar.SelectDamageState(updateContext, true);
 								}
 								else if(!(otherAsChar.CurrentState is Character.IDontMove))
 								{

@@ -9,10 +9,6 @@ namespace IXNOLIX.Engine.Actors
         {
         }
 
-        public interface ICantBeGrabbed
-        {
-        }
-
         /// <summary>
         /// The AI prefers other targets while the character is in such a state.
         /// </summary>

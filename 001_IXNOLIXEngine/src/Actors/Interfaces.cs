@@ -52,7 +52,7 @@ namespace IXNOLIX.Engine.Actors
 
     public interface IHaveAName
     {
-        string Name { get; }
+        string Name { get; set; }
     }
 
     public interface IAmInterestingToTheCamera

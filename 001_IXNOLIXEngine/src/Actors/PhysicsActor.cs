@@ -505,7 +505,7 @@ namespace IXNOLIX.Engine.Actors
 			}
 			
 			// Vertical Physics and Collisions
-			MotionResult vRes = Motion.PhysicsStepVertical(ref physicsInfo, ref position, ref velocity, ref onGround, CoefficientOfRestitution256, -51, -51, lockVertical: lockVertical, physics: updateContext.physics, isAPitLevel: updateContext.GameState.currentLevel.isAPitLevel);
+			MotionResult vRes = Motion.PhysicsStepVertical(ref physicsInfo, ref position, ref velocity, ref onGround, CoefficientOfRestitution256, -51, -51, lockVertical: lockVertical, physics: updateContext.physics, groundIsAPit: updateContext.GameState.currentLevel.isAPitLevel);
 			// The vertical step may change X as well, so both components are copied back before
 			// the handlers run.
 			velocityX = velocity.X;
