@@ -619,7 +619,7 @@ namespace IXNOLIX.Engine.Controllers
 				if (from is BatonCop)
 					return false;
 
-				return weapon.CurrentState is IdleState;
+				return weapon.CurrentState is PhysicsActor.IdleState;
 			}
 
 			if (to is MightyLifter && from is Calvin)
