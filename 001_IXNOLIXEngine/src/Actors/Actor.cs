@@ -268,12 +268,13 @@ namespace IXNOLIX.Engine.Actors
         }
 
         /// <summary>
-        /// Attacks reach actors whose Z lies within this actor's physics depth.
+        /// Can an attack by the actor reach this one in Z? By default, when this actor stands within
+        /// the attacker's physics depth; large targets override this with their own depth.
         /// </summary>
         public virtual bool IsInAttackZRangeOf(Actor actor)
         {
-            return actor.position.Z >= position.Z + animationSet.physicsStartZ
-                && actor.position.Z < position.Z + animationSet.physicsEndZ;
+            return position.Z >= actor.position.Z + actor.animationSet.physicsStartZ
+                && position.Z < actor.position.Z + actor.animationSet.physicsEndZ;
         }
 
         /// <summary>
