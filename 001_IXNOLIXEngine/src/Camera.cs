@@ -145,13 +145,17 @@ namespace IXNOLIX.Engine
         }
 
         /// <summary>
-        /// Where a sound at the position is heard: -1 to 1 across the content area in X (left to
-        /// right) and Y (bottom to top), beyond that outside it.
+        /// How loud (the fade) a sound at the position is heard: 1 inside the content area, falling
+        /// off to 0 at half the content width outside it.
         /// </summary>
-        public Vector2 WorldToAudio(Position position)
+        public float WorldToAudio(Position position)
         {
-            Position target = WorldTarget;
-            return new Vector2((position.X - target.X) / (ContentSize.X / 2f), (position.Y - target.Y) / (ContentSize.Y / 2f));
+            Rectangle visible = WorldZeroBounds;
+            Point p = position.ToWorldZero;
+            int dx = System.Math.Max(0, System.Math.Max(visible.Left - p.X, p.X - (visible.Right - 1)));
+            int dy = System.Math.Max(0, System.Math.Max(visible.Top - p.Y, p.Y - (visible.Bottom - 1)));
+            float distance = (float)System.Math.Sqrt(dx * dx + dy * dy);
+            return System.Math.Max(0f, 1f - distance / (ContentSize.X / 2f));
         }
     }
 }
