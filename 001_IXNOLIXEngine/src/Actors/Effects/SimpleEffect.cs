@@ -43,7 +43,7 @@ namespace IXNOLIX.Engine.Actors.Effects
         /// comes from the argument or else the owner. Without one, the position is left unchanged
         /// and facing defaults to false.
         /// </summary>
-        public virtual void Initialize(UpdateContext updateContext, Actor owner, int offsetX, int offsetY, bool? facingLeft)
+        public virtual void Initialize(UpdateContext updateContext, Actor owner, int offsetX, int offsetY, bool? facingLeft = null)
         {
             if (owner != null)
             {
