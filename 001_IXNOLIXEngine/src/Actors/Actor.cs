@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
@@ -265,6 +266,16 @@ namespace IXNOLIX.Engine.Actors
             if (CurrentFrame.masks.TryGetBestValue(context, out mask))
                 return mask.GetTransformedMaskData(position, facingLeft);
             return default(TransformedMaskData);
+        }
+
+        /// <summary>
+        /// The current frame's mask for the context laid flat on the ground (X, Z) under this
+        /// actor. The mask data is a copy, so it may be changed.
+        /// </summary>
+        public TransformedMaskData GetMaskXZ(TagSet maskContext)
+        {
+            MaskData data = CurrentFrame.masks[maskContext].maskData;
+            return new TransformedMaskData(data.CopyWithNewBounds(data.Bounds), facingLeft, new Point(position.X, position.Z));
         }
 
         /// <summary>
