@@ -29,6 +29,14 @@ namespace IXNOLIX.Engine.Actors.NPCs
             SetAnimation(TagSet.Empty, updateContext);
         }
 
+        /// <summary>
+        /// Says a random line for the tags, as this shop keeper.
+        /// </summary>
+        public void SayRandomLine(UpdateContext updateContext, TagSet lineTags)
+        {
+            Speaker.SayRandomLine(updateContext, this, lineTags);
+        }
+
         #region State
 
         // Idle state controls animations
