@@ -1,0 +1,29 @@
+using Pixel3D;
+using IXNOLIX.Engine.AI;
+
+namespace IXNOLIX.Engine.Actors.Projectiles
+{
+    /// <summary>
+    /// A thrown propane canister that bursts where it lands.
+    /// </summary>
+    public class Propane : Bomb, ISpecialProjectile
+    {
+        public Propane(UpdateContext updateContext, Character owner, StateProvider.State damageSource, int offsetX, int offsetY, int velocityX256, int velocityY256)
+            : base(updateContext.Definitions.propane, owner, damageSource, updateContext, offsetX, offsetY, velocityX256, velocityY256)
+        {
+        }
+
+        public override bool ExplodesOnGround
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Where a throw with these arguments will be dangerous, before any canister exists.
+        /// </summary>
+        public static unsafe void Predict(Definitions definitions, PredictionStart start, int groundY, int velocityX256, int velocityY256, byte* dangerBuffer, AimSetup* aim)
+        {
+            Predict(definitions.propane, true, start, groundY, velocityX256, velocityY256, dangerBuffer, aim);
+        }
+    }
+}
