@@ -675,12 +675,12 @@ using Story;
 
 		public override TagSet AddContextTo(TagSet tagSet)
 		{
-			const string inAir = Symbols.InAir;
-			const string onGround = Symbols.OnGround;
-			const string holdingCharacterTag = Symbols.HoldingCharacter;
-			const string holdingHeavyItemTag = Symbols.HoldingHeavyItem;
-			const string holdingLightItemTag = Symbols.HoldingLightItem;
-			const string holdingNothingTag = Symbols.HoldingNothing;
+			string inAir = Symbols.InAir;
+			string onGround = Symbols.OnGround;
+			string holdingCharacterTag = Symbols.HoldingCharacter;
+			string holdingHeavyItemTag = Symbols.HoldingHeavyItem;
+			string holdingLightItemTag = Symbols.HoldingLightItem;
+			string holdingNothingTag = Symbols.HoldingNothing;
 
 			string spaceTag = OnGround ? onGround : inAir;
 			string heldTag;
