@@ -9,8 +9,8 @@ namespace IXNOLIX.Engine.AI
 	public class AllPersonalities
 	{
 		AllPersonalities parent;
-		readonly Common.Collections.OrderedDictionary<string, PersonalityCollection> collections =
-			new Common.Collections.OrderedDictionary<string, PersonalityCollection>();
+		readonly OrderedDictionary<string, PersonalityCollection> collections =
+			new OrderedDictionary<string, PersonalityCollection>();
 
 		public AllPersonalities(AllPersonalities parent)
 		{

@@ -17,7 +17,6 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Resources;
 using IXNOLIX.Engine.Triggers;
 using IXNOLIX.Engine.Sequences;
-using IXNOLIX.Serialization;
 using IXNOLIX.Resources.Content;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Collections;

@@ -5,7 +5,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 {
     public class ArenaSelectLevel : MenuLevel
     {
-        public void SetArenaState(IReadOnlyContext context, Definitions definitions, IAudioPlayer audioPlayer, ArenaState arenaState, Levels.Level selectedLevel, bool isMidMatch)
+        public void SetArenaState(IReadOnlyContext context, Definitions definitions, IAudioPlayer audioPlayer, ArenaState arenaState, Engine.Levels.Level selectedLevel, bool isMidMatch)
         {
             this.arenaState = arenaState;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Reflection;
-using IXNOLIX.Persistent;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Levels

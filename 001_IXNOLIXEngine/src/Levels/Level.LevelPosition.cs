@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Items;
 
 namespace IXNOLIX.Engine.Levels
 {
 	public class LevelPosition
 	{
 		public Position position;
-		public readonly Common.Collections.OrderedDictionary<string, string> properties = new Common.Collections.OrderedDictionary<string, string>();
+		public readonly OrderedDictionary<string, string> properties = new OrderedDictionary<string, string>();
 
 		public LevelPosition()
 		{

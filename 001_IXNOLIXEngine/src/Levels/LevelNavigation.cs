@@ -71,7 +71,7 @@ namespace IXNOLIX.Engine.Levels
             sectorMinHeight = Pathfinding.GenerateSectorMinHeights(world, sectorCount, sectorMap);
 
             var navEdgesBySector = Pathfinding.CreateNavEdgeGenerationStorage(sectorCount);
-            NavigationClimbMap climbMap = Pathfinding.GenerateClimbMap(level);
+            MaskData climbMap = Pathfinding.GenerateClimbMap(level);
             Pathfinding.AddDirectNavEdges(world, sectorCount, sectorMap, climbMap, navEdgesBySector);
             Pathfinding.AddJumpPointEdges(level, world, sectorMap, navEdgesBySector);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common.Collections;
 using Microsoft.Xna.Framework;
 using Pixel3D.Serialization;
-using IXNOLIX.Persistent;
 
 namespace IXNOLIX.Engine.Levels
 {

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using fwd.rollback;
-using Symbols = IXNOLIX.Engine.Levels.Symbols;
+using Symbols = IXNOLIX.Engine.Symbols;
 using Pixel3D;
 
 namespace IXNOLIX.Engine.Navigation

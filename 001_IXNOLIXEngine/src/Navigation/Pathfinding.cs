@@ -100,7 +100,7 @@ namespace IXNOLIX.Engine.Navigation
 		/// pathStartSector equals nextSector. floydWarshallEdgeToSectorDistances is indexed
 		/// [sector][edge], as produced by ConvertFloydWarshallDistancesToSectors.
 		/// </summary>
-		public static int FindPath(NavRegion fromNavRegion, byte nextSector, byte goalSector, NavRegion goalNavRegion, List<EdgeRange> sectorEdgeRanges, List<NavEdge> navEdges, int[][] floydWarshallEdgeToSectorDistances, bool canJump, bool canClimb, bool canRun, out byte pathStartSector, out List<PathEdge> path, System.Text.StringBuilder output)
+		public static int FindPath(NavRegion fromNavRegion, byte nextSector, byte goalSector, NavRegion goalNavRegion, List<EdgeRange> sectorEdgeRanges, List<NavEdge> navEdges, int[][] floydWarshallEdgeToSectorDistances, bool canJump, bool canClimb, bool canRun, out byte pathStartSector, out List<PathEdge> path, System.Text.StringBuilder output = null)
 		{
 			path = null;
 			pathStartSector = 0;

@@ -2,8 +2,6 @@ using Pixel3D;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Characters;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Serialization.AI;
-using IXNOLIX.Engine.Serialization.Things;
 using System.Collections.Generic;
 using System;
 using Pixel3D.Animations;

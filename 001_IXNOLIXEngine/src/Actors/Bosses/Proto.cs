@@ -6,7 +6,6 @@ using IXNOLIX.Engine.Actors;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Actors.Projectiles;
-using IXNOLIX.Serialization;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.LevelBehaviours;

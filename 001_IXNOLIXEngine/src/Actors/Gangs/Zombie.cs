@@ -1,6 +1,5 @@
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Level;
 using IXNOLIX.Engine.BehaviourPackage;
 using IXNOLIX.Engine.CollisionDetection;
 using IXNOLIX.Engine.Levels;

@@ -1,7 +1,6 @@
 using System;
 using Pixel3D.Animations;
 using Pixel3D;
-using IXNOLIX.Engine.Serialization;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Serialization;
 
 namespace IXNOLIX.Engine.Actors.OG
 {

@@ -1,3 +1,4 @@
+using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using Pixel3D;
 using Pixel3D.Animations;

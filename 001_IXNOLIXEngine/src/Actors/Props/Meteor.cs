@@ -6,7 +6,6 @@ using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Persistence;
-using IXNOLIX.Engine.Serialization;
 using IXNOLIX.Engine.Story;
 using Serialization;
 

@@ -7,7 +7,6 @@ using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Persistence;
-using IXNOLIX.Engine.Serialization;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Props

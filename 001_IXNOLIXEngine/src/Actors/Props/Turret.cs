@@ -5,7 +5,6 @@ using Pixel3D.Engine;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Persistence;
-using IXNOLIX.Engine.Serialization;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Props

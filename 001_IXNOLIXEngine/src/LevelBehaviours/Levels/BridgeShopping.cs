@@ -202,7 +202,7 @@ internal class BridgeShopping : LevelBehaviour, IAmActOneContent {
     }
 
 
-    public override IXNOLIX.Engine.Levels.MapDistrict District => MapDistrict.SticksvilleCentral;
+    public override IXNOLIX.Engine.LevelBehaviours.MapDistrict District => MapDistrict.SticksvilleCentral;
     public override bool IsOutdoors => true;
     public override bool IsOnProtoPath => true;
     public override bool IsStreet => true;

@@ -8,8 +8,6 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Itemise;
 using IXNOLIX.Engine.Items.Melee;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Controls;
-using IXNOLIX.Engine.Levels.Controls.Shops.Karpas;
 using IXNOLIX.Engine.Levels.Scenarios;
 using IXNOLIX.Engine.Media;
 using IXNOLIX.Engine.Navigation;

@@ -13,19 +13,14 @@ using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Levels.Controls;
-using IXNOLIX.Engine.Levels.Controls.Weapons;
 using IXNOLIX.Engine.Items.Throwable;
 using IXNOLIX.Engine.Items;
-using IXNOLIX.Engine.Levels.Controls.Shops.Karpas;
 using IXNOLIX.Engine.Media;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Overlays;
 using IXNOLIX.Engine.Collision;
 using IXNOLIX.Engine.Levels.Scenarios;
-using IXNOLIX.Engine.Levels.Controls.Shops;
-using IXNOLIX.Engine.Levels.Controls.Shops.BigGameHunters;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {
