@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Serialization.Context;
+using SerializeXNATypes;
 
 namespace Serialization
 {
@@ -13,8 +14,13 @@ namespace Serialization
 	/// state. Value types are written in place; each object is written once and referred to by id
 	/// after that, and objects in the definition table by their table id. A [CustomSerializer] in
 	/// one of EngineSerialization.serializeAssemblies replaces the walk for its type. Fields
-	/// marked [NonSerialized] are skipped.
+	/// marked [NonSerialized] are skipped, and XNA objects and objects holding native pointers are
+	/// left out (see WriteReference).
 	/// </summary>
+	/// <remarks>
+	/// A DefinitionObjectTable is filled by walking the definitions once with a filling context:
+	/// new SerializeContext(bw, true, table) passed to GameStateManager.SerializeDefinitionFields.
+	/// </remarks>
 	public static class Field
 	{
 		const byte NullReference = 0, DefinitionReference = 1, BackReference = 2, NewObject = 3, NewObjectOfType = 4;
@@ -90,6 +96,21 @@ namespace Serialization
 			}
 
 			Type actual = value.GetType();
+
+			// XNA objects and objects holding native pointers are never written. A filling pass
+			// gives them an id like any other definition object, so the game state can refer to
+			// them; otherwise one outside the table is written as null.
+			if (!typeof(Delegate).IsAssignableFrom(actual) && (SerializeIgnoreXNA.IsIgnored(actual) || HasPointerFields(actual)))
+			{
+				if (context.fillObjectTable)
+				{
+					context.VisitObject(value);
+					context.LeaveObject();
+				}
+				bw.Write(NullReference);
+				return;
+			}
+
 			if (actual == type)
 			{
 				bw.Write(NewObject);
@@ -110,7 +131,17 @@ namespace Serialization
 			MethodInfo custom = CustomMethods.Find(actual, true, false);
 			if (custom != null)
 			{
-				custom.Invoke(null, new object[] { context, bw, value });
+				try
+				{
+					custom.Invoke(null, new object[] { context, bw, value });
+				}
+				catch (TargetInvocationException e) when (context.fillObjectTable && e.InnerException is InvalidOperationException)
+				{
+					// A type that refuses this serializer (level navigation, move tables) is still
+					// a definition object: it is numbered without its contents.
+					context.VisitObject(value);
+					context.LeaveObject();
+				}
 				return;
 			}
 
@@ -282,12 +313,28 @@ namespace Serialization
 					for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 					{
 						list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-							.Where(f => !f.IsNotSerialized));
+							.Where(f => (f.Attributes & FieldAttributes.NotSerialized) == 0));
 					}
 					fields = list.ToArray();
 					fieldCache.Add(type, fields);
 				}
 				return fields;
+			}
+		}
+
+		static readonly Dictionary<Type, bool> pointerCache = new Dictionary<Type, bool>();
+
+		static bool HasPointerFields(Type type)
+		{
+			lock (pointerCache)
+			{
+				bool result;
+				if (!pointerCache.TryGetValue(type, out result))
+				{
+					result = GetFields(type).Any(f => f.FieldType.IsPointer || f.FieldType == typeof(IntPtr) || f.FieldType == typeof(UIntPtr));
+					pointerCache.Add(type, result);
+				}
+				return result;
 			}
 		}
 

@@ -1,3 +1,4 @@
+using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.IO;
 using IXNOLIX.Engine.LevelSymbols;

@@ -1,3 +1,4 @@
+using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Collecting;
