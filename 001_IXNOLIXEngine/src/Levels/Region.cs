@@ -29,7 +29,7 @@ namespace IXNOLIX.Engine.Levels
 
 		public bool ContainsXZ(int x, int z)
 		{
-			return mask.GetOrDefault(x, z);
+			return mask.GetOrDefault(x, z, false);
 		}
 
 		public bool Contains(Position position)
