@@ -1,4 +1,5 @@
 using Pixel3D;
+using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine
 {
