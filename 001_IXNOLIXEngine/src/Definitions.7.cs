@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.AssetManagement;
@@ -15,7 +16,8 @@ using IXNOLIX.Engine.Store;
 using IXNOLIX.Engine.Store.Config;
 using IXNOLIX.Engine.Store.Merchandise;
 using IXNOLIX.Engine.Store.Purchases;
-using System.Collections.Generic;
+using IXNOLIX.Serialization;
+using IXNOLIX.Common.Collections;
 using System.IO;
 using System.IO.Compression;
 using Pixel3D.Animations;
