@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Reflection;
+using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Levels

@@ -4,15 +4,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Drawing;
 using Pixel3D.Physics;
 using YamlDotNet.Serialization;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Targeting;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Projectiles;
 
