@@ -1,4 +1,5 @@
 using System;
+using Path = System.IO.Path;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

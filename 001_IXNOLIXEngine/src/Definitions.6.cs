@@ -1,4 +1,5 @@
 using Common;
+using Path = System.IO.Path;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Path = System.IO.Path;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.AssetManagement;

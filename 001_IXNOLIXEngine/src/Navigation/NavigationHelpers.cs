@@ -428,7 +428,7 @@ namespace IXNOLIX.Engine.Navigation
             }
         }
 
-        public static Actor GetGateForTeleporter(Teleporter teleporter, IXNOLIXGameState gameState)
+        public static Actor GetGateForTeleporter(this Teleporter teleporter, IXNOLIXGameState gameState)
         {
             Actor gateActor = null;
             // A gate must have a squared distance below 1601 from the teleporter's region target,

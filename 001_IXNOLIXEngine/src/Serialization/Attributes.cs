@@ -19,9 +19,10 @@ namespace Serialization
 	public sealed class CustomInitializerAttribute : Attribute { }
 
 	/// <summary>
-	/// Marks a type that a serialization pass starts from (the definitions, the game state).
+	/// Marks a type that a serialization pass starts from (the definitions, the game state). It
+	/// may stand on more than one piece of a partial class.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
 	public sealed class SerializationRootAttribute : Attribute { }
 
 	/// <summary>

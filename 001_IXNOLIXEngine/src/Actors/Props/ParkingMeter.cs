@@ -1,4 +1,5 @@
 using Pixel3D;
+using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.Props
 {

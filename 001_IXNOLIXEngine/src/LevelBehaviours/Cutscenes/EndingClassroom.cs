@@ -37,7 +37,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			middleRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomMiddleRow)]);
 			frontRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomFrontRow)]);
 
-			Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.One), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.One), false, cueAsFirst: true);
 		}
 
 		protected override void SetCutscene(UpdateContext updateContext)
@@ -70,7 +70,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			// The second dialogue set is only cued after all current dialogue has finished, and
 			// only on a tick where DutyCycle(300) holds.
 			if (FinishedAllDialogue(updateContext) && updateContext.DutyCycle(300))
-				Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.Two), false, cueAsFirst: false);
+				Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.Two), false, cueAsFirst: false);
 		}
 
 		protected override bool IsCutsceneDone(UpdateContext updateContext)

@@ -27,7 +27,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			background = new AnimationPlayer(updateContext.Definitions.cutsceneEndingNewspaper[Definitions.GetSymbol(winnerCharacterType)]);
 			abobo = new AnimationPlayer(updateContext.Definitions.cutsceneEndingNewspaper[new TagSet(Symbols.Abobo)]);
 
-			Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingNewspaper), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingNewspaper), false, cueAsFirst: true);
 		}
 
 		protected override void SetCutscene(UpdateContext updateContext)

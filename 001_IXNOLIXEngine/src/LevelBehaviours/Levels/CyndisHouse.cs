@@ -68,7 +68,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             CyndiClonePlot = 20,
         }
         
-        public override Pixel3D.MapDistrict District
+        public override MapDistrict District
         {
             get
             {

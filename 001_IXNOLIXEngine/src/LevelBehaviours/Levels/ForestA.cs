@@ -43,7 +43,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
     /// </summary>
     internal class ForestA : LevelBehaviour, IAmActTwoContent
     {
-        public override Pixel3D.MapDistrict District
+        public override MapDistrict District
         {
             get
             {
