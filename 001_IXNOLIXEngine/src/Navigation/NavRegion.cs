@@ -89,8 +89,8 @@ namespace IXNOLIX.Engine.Navigation
 				nearZ = 0;
 				farZ = Math.Max(endZ - 1 - z, z - startZ);
 			}
-			nearShift = speedX.MultiplyTruncate(Frames(nearZ, speedZ));
-			farShift = speedX.MultiplyTruncate(Frames(farZ, speedZ));
+			nearShift = Frames(nearZ, speedZ) * speedX.numerator / speedX.denominator;
+			farShift = Frames(farZ, speedZ) * speedX.numerator / speedX.denominator;
 		}
 
 		/// <summary>
