@@ -331,8 +331,16 @@ namespace Serialization
 				bool result;
 				if (!pointerCache.TryGetValue(type, out result))
 				{
-					result = GetFields(type).Any(f => f.FieldType.IsPointer || f.FieldType == typeof(IntPtr) || f.FieldType == typeof(UIntPtr));
-					pointerCache.Add(type, result);
+					// Entered as false first, so a type met again through its own fields does not
+					// recurse forever. An array counts when its elements are values that do.
+					pointerCache.Add(type, false);
+					if (type.IsArray)
+						result = type.GetElementType().IsValueType && HasPointerFields(type.GetElementType());
+					else
+						result = !IsPrimitive(type) && !type.IsEnum && GetFields(type).Any(f => f.FieldType.IsPointer || f.FieldType == typeof(IntPtr) || f.FieldType == typeof(UIntPtr)
+							|| (f.FieldType.IsValueType && HasPointerFields(f.FieldType)));
+					pointerCache[type] = result;
+					return result;
 				}
 				return result;
 			}
