@@ -27,7 +27,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Sounds;
 
-using FWD.RollbackNetcode;
 
 #region reusable engine code
 namespace IXNOLIX.Engine.Actors

@@ -374,25 +374,25 @@ namespace IXNOLIX.Engine.Navigation
 
 			// An axis already held toward the goal stays on, even if the ratio test dropped it.
 			if (xDelta < 0 &&
-				(fwd.rollback.PlayerButton.Left.AsInput() & lastInput) != 0)
+				(PlayerButton.Left.AsInput() & lastInput) != 0)
 			{
 				useX = true;
 			}
 
 			if (xDelta > 0 &&
-				(fwd.rollback.PlayerButton.Right.AsInput() & lastInput) != 0)
+				(PlayerButton.Right.AsInput() & lastInput) != 0)
 			{
 				useX = true;
 			}
 
 			if (yDelta < 0 &&
-				(fwd.rollback.PlayerButton.Down.AsInput() & lastInput) != 0)
+				(PlayerButton.Down.AsInput() & lastInput) != 0)
 			{
 				useY = true;
 			}
 
 			if (yDelta > 0 &&
-				(fwd.rollback.PlayerButton.Up.AsInput() & lastInput) != 0)
+				(PlayerButton.Up.AsInput() & lastInput) != 0)
 			{
 				useY = true;
 			}

@@ -8,7 +8,6 @@ using IXNOLIX.Engine.Misc;
 using IXNOLIX.Engine.Networking.Messages;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.Projectiles;
-using fwdInput;
 
 namespace IXNOLIX.Engine.Actors.Bosses
 {

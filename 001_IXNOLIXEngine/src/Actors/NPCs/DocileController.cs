@@ -3,7 +3,6 @@ using Pixel3D;
 using fwd.rollback;
 using IXNOLIX.Engine.Levels;
 
-using fwd.rollback.Framework;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Actors.Effects;

@@ -3,7 +3,6 @@ using Pixel3D;
 using fwd.rollback;
 using Pixel3D.Animations;
 using Pixel3D.Collision;
-using fwd.rollback.Framework;
 using Pixel3D.Game;
 using Pixel3D.Audio;
 using Pixel3D.Formats;

@@ -1,7 +1,7 @@
 using IXNOLIX.Engine.Actors.Animals;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
-using GalaxyApi;
+using Galaxy.Api;
 using Pixel3D;
 
 namespace IXNOLIX.Engine.Actors.Vehicles

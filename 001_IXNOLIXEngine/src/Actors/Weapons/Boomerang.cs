@@ -5,7 +5,7 @@ using IXNOLIX.Engine.Pickups;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
 using Common;
-using GalaxyApi;
+using Galaxy.Api;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Story;

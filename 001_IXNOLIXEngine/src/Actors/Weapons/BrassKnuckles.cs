@@ -4,12 +4,11 @@ using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Animals;
 using Common;
-using GalaxyApi;
+using Galaxy.Api;
 using Pixel3D;
 using IXNOLIX.Engine.Actors.Locomotion;
 using IXNOLIX.Engine.Effects;
 using Pixel3D.Animations;
-using ProjectMercury;
 using IXNOLIX.Engine.Sounds;
 using IXNOLIX.Engine.Story;
 

@@ -11,7 +11,7 @@ using IXNOLIX.Engine.Controllers;
 using fwd.rollback;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.Debris;
-using GalaxyCSharp;
+using Galaxy.Api;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Items;

@@ -15,7 +15,6 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Script;
 using fwd.rollback;
-using fwd.rollback.Units;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.FixedMaths;

@@ -173,7 +173,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             }
             else
             {
-                nextInputState = InputState.none;
+                nextInputState = InputState.None;
                 return false;
             }
         }
