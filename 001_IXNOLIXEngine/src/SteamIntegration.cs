@@ -15,7 +15,7 @@ namespace IXNOLIX.Engine
 		{
 			// Set before Steam starts, so the language stays en-US and the names stay null when
 			// Steam is unavailable.
-			Language = Common.Language.enUs;
+			Language = Common.Language.EnUs;
 
 			Available = SteamAPI.Init();
 			

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using Common.GlobalInput;
+using GlobalInput = Common.GlobalInput;
 using fwd.rollback;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -53,7 +54,7 @@ namespace IXNOLIX.Screens
 			{
 				foreach ( var screen in screens )
 				{
-					if ( screen is IAmModal )
+					if ( screen is IAmAModalScreen )
 						return true;
 				}
 				return false;

@@ -1,4 +1,5 @@
 using Common;
+using fwd.rollback;
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Actors;

@@ -1,0 +1,154 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using fwd.rollback;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Pixel3D;
+using Pixel3D.Animations;
+using Serialization;
+using Common.GlobalInput;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.AI;
+using IXNOLIX.Engine.LocalData;
+using IXNOLIX.Screens;
+
+namespace IXNOLIX
+{
+    /// <summary>
+    /// Local play: loads the settings, the definitions and the save game, then each frame feeds
+    /// this machine's input to the game state (simulated once per frame) and draws the world and
+    /// the screens over it.
+    /// </summary>
+    public class IXNOLIXGame : Game
+    {
+        readonly GraphicsDeviceManager graphics;
+        LocalSettings localSettings;
+        AchievementTracker achievementTracker;
+        RollbackDriver rollbackDriver;
+        ScreenManager screenManager;
+        readonly Camera camera = new Camera();
+        readonly Camera screenCamera = new Camera();
+
+        public Definitions definitions;
+        public GameStateManager gameStateManager;
+        public Value128 DefinitionHash { get; private set; }
+        public bool DidFinishLoading { get; private set; }
+
+        /// <summary>
+        /// No build step stamps a commit hash into this program.
+        /// </summary>
+        public readonly string gitHash = null;
+
+        public bool IsNetworkGame { get { return false; } }
+        public bool IsBeta { get { return gameStateManager != null && gameStateManager.GameState.beta; } }
+
+        public IXNOLIXGame()
+        {
+            graphics = new GraphicsDeviceManager(this);
+            Content.RootDirectory = "Content";
+        }
+
+        public string GetTextureStats()
+        {
+            return GraphicsDevice.Metrics.TextureCount + " textures set in the last frame";
+        }
+
+        protected override void Initialize()
+        {
+            // Steam first: the settings take the system language from it when it runs.
+            SteamIntegration.Init();
+            GalaxyIntegration.Init();
+
+            try
+            {
+                localSettings = LocalSettings.ReadFromFile(graphics);
+            }
+            catch (Exception e)
+            {
+                LocalSettings.WriteBadFile(e);
+            }
+            if (localSettings == null)
+            {
+                localSettings = new LocalSettings(graphics);
+                localSettings.SetFirstRunDefaultGraphicsSettings();
+            }
+            localSettings.inputBindings = InputBindings.ReadFromFileAndSync();
+            localSettings.ApplyGraphicsSettings();
+
+            base.Initialize();
+        }
+
+        protected override void LoadContent()
+        {
+            Assembly[] assemblies = { typeof(Definitions).Assembly };
+            Task stateSetupTask = Task.Run(() => StateProvider.Setup(assemblies));
+            Task moveTableSetupTask = stateSetupTask.ContinueWith(t => MoveTable.SetupCharacterMoveTables(assemblies), TaskContinuationOptions.OnlyOnRanToCompletion);
+            Task<AllPersonalities> personalityTask = moveTableSetupTask.ContinueWith(t => AllPersonalities.LoadPackage(
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "traits.ixnolix"), MoveTable.AllMoveTables), TaskContinuationOptions.OnlyOnRanToCompletion);
+            Task<ImageBundleManager> imageBundleManagerTask = Task.Run(() => new ImageBundleManager());
+            definitions = Definitions.Create(Services, GraphicsDevice, stateSetupTask, moveTableSetupTask, imageBundleManagerTask, personalityTask,
+                out Task<AssetManager> assetManagerTask, out Task<Engine.OggVorbis.ReadAudioPackage.Result> readAudioPackageTask).Result;
+
+            DefinitionObjectTable definitionTable = new DefinitionObjectTable(definitions);
+            DefinitionHash = definitionTable.DefinitionHash;
+
+            SaveGame saveGame = SaveGame.LoadSaveGamePreviews(definitions).LastOrDefault()
+                ?? SaveGame.NewGame(definitions, localSettings.language, beta: false, exclusiveKunioRiki: false);
+            localSettings.currentSave = saveGame;
+
+            achievementTracker = new AchievementTracker(developerMode: false);
+            gameStateManager = new GameStateManager(saveGame, definitions, definitionTable, camera, localSettings, achievementTracker);
+            gameStateManager.LoadSaveGame(saveGame);
+            SelectedCharacter player1 = saveGame.FirstSelectedCharacterOrDefault;
+            gameStateManager.LocalAddPlayer(0, saveGame.unlocks, player1.characterType, player1.skinIndex);
+            rollbackDriver = new RollbackDriver(gameStateManager);
+
+            SpriteFont defaultFont = Content.Load<SpriteFont>("DefaultFont");
+            screenManager = new ScreenManager(this, new UIContext(definitions, localSettings, new LocalAudioPlayer(definitions), defaultFont), definitions, localSettings);
+            screenManager.LoadContent(new FadeEffect(Content.Load<Effect>("FadeEffect")), defaultFont, Content.Load<SpriteFont>("ThinFontJP"), achievementTracker.storage);
+
+            DidFinishLoading = true;
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            Input.Update();
+            DevKey.StartFrame();
+            GalaxyIntegration.Update();
+            achievementTracker.storage.Update();
+
+            screenManager.Update(null, gameTime, screenCamera);
+            rollbackDriver.Update(InputMapping.GetMultiInputState(localSettings, !IsActive, screenManager.GetPureLocalScreen()));
+            gameStateManager.UpdateSmoothing();
+
+            base.Update(gameTime);
+        }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            camera.Viewport = GraphicsDevice.Viewport;
+            screenCamera.Viewport = GraphicsDevice.Viewport;
+
+            var sortedDrawList = new SortedDrawList();
+            var shadowCasterList = new ShadowCasterList();
+            IXNOLIXGameState gameState = gameStateManager.GameState;
+            gameState.RegisterForDrawing(sortedDrawList, shadowCasterList, gameStateManager.smoothingManager);
+            gameState.Draw(camera, GraphicsDevice, screenManager.drawContext, sortedDrawList, shadowCasterList, localSettings.displayDamage, null, gameStateManager.smoothingManager);
+
+            // The screens' TV view and root view are the same whole window here.
+            screenManager.Draw(null, gameTime, screenCamera, screenCamera);
+
+            base.Draw(gameTime);
+        }
+
+        protected override void OnExiting(object sender, ExitingEventArgs args)
+        {
+            GalaxyIntegration.Shutdown();
+            SteamIntegration.Shutdown();
+            base.OnExiting(sender, args);
+        }
+    }
+}

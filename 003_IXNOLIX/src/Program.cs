@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
+using IXNOLIX.Engine;
+
+namespace IXNOLIX
+{
+    public static class Program
+    {
+        static void Main()
+        {
+            // The engine calls memcpy and memset from "msvcrt.dll"; here that is the C library.
+            NativeLibrary.SetDllImportResolver(typeof(Definitions).Assembly,
+                (name, assembly, searchPath) => name == "msvcrt.dll" ? NativeLibrary.Load("libc.so.6") : IntPtr.Zero);
+
+            // The target names are the ones CrashHelper looks up.
+            var config = new LoggingConfiguration();
+            config.AddRuleForAllLevels(new FileTarget("logfile") { FileName = Path.GetFullPath("ixnolix.log") });
+            config.AddRuleForAllLevels(new SmallMemoryTarget { Name = "memory" });
+            LogManager.Configuration = config;
+
+            using (var game = new IXNOLIXGame())
+                game.Run();
+        }
+    }
+}

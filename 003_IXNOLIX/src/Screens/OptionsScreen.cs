@@ -1,0 +1,6 @@
+namespace IXNOLIX.Screens
+{
+	public class OptionsScreen : GameScreen
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace IXNOLIX.Screens
+{
+	public enum ScreenTransition
+	{
+		Active,
+		Hidden,
+	}
+}
