@@ -8,13 +8,13 @@ public static unsafe class Vorbisfile
 	const string Library = "libvorbisfile.so.3";
 
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-	public delegate UIntPtr ReadFunction(void* ptr, UIntPtr size, UIntPtr nmemb, void* datasource);
+	public delegate UIntPtr ReadFunction(IntPtr ptr, UIntPtr size, UIntPtr nmemb, IntPtr datasource);
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-	public delegate int SeekFunction(void* datasource, long offset, int whence);
+	public delegate int SeekFunction(IntPtr datasource, long offset, int whence);
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-	public delegate int CloseFunction(void* datasource);
+	public delegate int CloseFunction(IntPtr datasource);
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-	public delegate long TellFunction(void* datasource);
+	public delegate long TellFunction(IntPtr datasource);
 
 	/// <summary>
 	/// A null function tells libvorbisfile that the source cannot do that (a null seek_func makes it unseekable).
