@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.Audio;
 
 namespace IXNOLIX
 {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using fwd.rollback;
 using Microsoft.Xna.Framework;
@@ -9,6 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
 using Serialization;
+using Serialization.Context;
 using Common.GlobalInput;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.AI;
@@ -84,7 +86,9 @@ namespace IXNOLIX
         protected override void LoadContent()
         {
             Assembly[] assemblies = { typeof(Definitions).Assembly };
-            Task stateSetupTask = Task.Run(() => StateProvider.Setup(assemblies));
+            // States are made on first use; making them all here has them ready before the move
+            // tables, which refer to them.
+            Task stateSetupTask = Task.Run(() => StateProvider.AllStateInstances);
             Task moveTableSetupTask = stateSetupTask.ContinueWith(t => MoveTable.SetupCharacterMoveTables(assemblies), TaskContinuationOptions.OnlyOnRanToCompletion);
             Task<AllPersonalities> personalityTask = moveTableSetupTask.ContinueWith(t => AllPersonalities.LoadPackage(
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "traits.ixnolix"), MoveTable.AllMoveTables), TaskContinuationOptions.OnlyOnRanToCompletion);
@@ -92,8 +96,14 @@ namespace IXNOLIX
             definitions = Definitions.Create(Services, GraphicsDevice, stateSetupTask, moveTableSetupTask, imageBundleManagerTask, personalityTask,
                 out Task<AssetManager> assetManagerTask, out Task<Engine.OggVorbis.ReadAudioPackage.Result> readAudioPackageTask).Result;
 
-            DefinitionObjectTable definitionTable = new DefinitionObjectTable(definitions);
-            DefinitionHash = definitionTable.DefinitionHash;
+            // Writing the definitions once fills the table that game states refer to them by; the
+            // hash of what was written tells definitions apart.
+            var definitionTable = new DefinitionObjectTable();
+            var definitionStream = new MemoryStream();
+            var definitionWriter = new BinaryWriter(definitionStream);
+            GameStateManager.SerializeDefinitionFields(new SerializeContext(definitionWriter, true, definitionTable), definitionWriter, definitions);
+            byte[] hash = MD5.HashData(definitionStream.ToArray());
+            DefinitionHash = new Value128 { v1 = BitConverter.ToUInt32(hash, 0), v2 = BitConverter.ToUInt32(hash, 4), v3 = BitConverter.ToUInt32(hash, 8), v4 = BitConverter.ToUInt32(hash, 12) };
 
             SaveGame saveGame = SaveGame.LoadSaveGamePreviews(definitions).LastOrDefault()
                 ?? SaveGame.NewGame(definitions, localSettings.language, beta: false, exclusiveKunioRiki: false);

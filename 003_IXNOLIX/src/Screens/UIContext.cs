@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.LocalData;
 
 namespace IXNOLIX.Screens
