@@ -9,12 +9,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
+using Pixel3D.Sorting;
 using Serialization;
 using Serialization.Context;
 using Common.GlobalInput;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.LocalData;
+using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Screens;
 
 namespace IXNOLIX
