@@ -1,0 +1,8 @@
+// Stand-in for the Pixel3D engine's DrawContext.
+
+namespace Pixel3D.Animations
+{
+    public class DrawContext
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Pixel3D engine's ICustomMaskDataReader.
+
+namespace Pixel3D.Animations
+{
+    public interface ICustomMaskDataReader
+    {
+    }
+}
