@@ -1,8 +1,99 @@
-// Stand-in for the Pixel3D engine's AnimationFrame.
+// Stand-in for the Pixel3D engine's AnimationFrame: one frame's timing, triggers, masks and attachment points; its art is a blank placeholder.
+
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Pixel3D.Animations.Serialization;
 
 namespace Pixel3D.Animations
 {
     public class AnimationFrame
     {
+        /// <summary>Ticks the frame is shown for.</summary>
+        public int delay = 1;
+        public Position positionDelta;
+        public Position shadowOffset;
+        public bool SnapToGround;
+        public bool canDrawLayersAboveSortedAttachees;
+        public string cue;
+        /// <summary>Null when the frame has no triggers.</summary>
+        public List<string> triggers;
+        public readonly List<Cel> layers = new List<Cel>();
+        public readonly TagLookup<Mask> masks = new TagLookup<Mask>();
+        public readonly TagLookup<Position> incomingAttachments = new TagLookup<Position>();
+        public readonly TagLookup<OutgoingAttachment> outgoingAttachments = new TagLookup<OutgoingAttachment>();
+
+        public AnimationFrame()
+        {
+        }
+
+        /// <summary>
+        /// The package layout: delay (Int32), positionDelta and shadowOffset (three Int32 each),
+        /// SnapToGround (Boolean), cue (string), an Int32 count of trigger strings, then an Int32
+        /// count of masks, each a TagSet and its MaskData (OffsetX, OffsetY, Width, Height as Int32,
+        /// then the packed words from the context's mask reader), then an Int32 count of incoming
+        /// attachments, each a TagSet and three Int32.
+        /// </summary>
+        public AnimationFrame(AnimationDeserializeContext context)
+        {
+            BinaryReader br = context.br;
+            delay = br.ReadInt32();
+            positionDelta = context.ReadPosition();
+            shadowOffset = context.ReadPosition();
+            SnapToGround = br.ReadBoolean();
+            cue = br.ReadString();
+            int triggerCount = br.ReadInt32();
+            if (triggerCount > 0)
+            {
+                triggers = new List<string>();
+                for (int i = 0; i < triggerCount; i++)
+                {
+                    triggers.Add(br.ReadString());
+                }
+            }
+            int maskCount = br.ReadInt32();
+            for (int i = 0; i < maskCount; i++)
+            {
+                TagSet tags = context.ReadTagSet();
+                masks.Add(tags, new Mask { maskData = context.ReadMaskData() });
+            }
+            int attachmentCount = br.ReadInt32();
+            for (int i = 0; i < attachmentCount; i++)
+            {
+                TagSet tags = context.ReadTagSet();
+                incomingAttachments.Add(tags, context.ReadPosition());
+            }
+        }
+
+        public Cel firstLayer
+        {
+            get { return layers.Count > 0 ? layers[0] : new Cel(); }
+        }
+
+        public void Draw(DrawContext drawContext, Position position, bool flipX)
+        {
+            Draw(drawContext, position, flipX, Color.White);
+        }
+
+        /// <summary>No art is shipped, so this draws the blank placeholder.</summary>
+        public void Draw(DrawContext drawContext, Position position, bool flipX, Color color)
+        {
+            drawContext.DrawPlaceholder(position, color);
+        }
+
+        public void DrawBeforeAttachment(DrawContext drawContext, Position position, bool flipX, Color color)
+        {
+            Draw(drawContext, position, flipX, color);
+        }
+
+        /// <summary>Everything was drawn before the attachment.</summary>
+        public void DrawAfterAttachment(DrawContext drawContext, Position position, bool flipX, Color color)
+        {
+        }
+
+        /// <summary>Frames have no shadow-receiving heightmaps without art, so none are added.</summary>
+        public void GetShadowReceiverHeightmapViews(Position position, bool flipX, List<HeightmapView> output)
+        {
+        }
     }
 }

@@ -1,8 +1,13 @@
-// Stand-in for the Pixel3D engine's MotionResult.
+// Stand-in for the Pixel3D engine's MotionResult: what one physics step ran into.
 
 namespace Pixel3D.Physics
 {
     public enum MotionResult
     {
+        None,
+        HitWall,
+        HitCeiling,
+        HitGround,
+        HitBottomOfPit,
     }
 }

@@ -1,8 +1,12 @@
-// Stand-in for the Pixel3D engine's SmoothingIdentifiers.
+// Stand-in for the Pixel3D engine's SmoothingIdentifiers: what tells an object apart across a prediction.
+
+using System;
 
 namespace Pixel3D.Sorting
 {
-    public class SmoothingIdentifiers
+    public struct SmoothingIdentifiers
     {
+        public Type type;
+        public int id;
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Pixel3D engine's TagLookup: values keyed by TagSet, found by best match.
 
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Pixel3D.Animations
@@ -8,7 +9,7 @@ namespace Pixel3D.Animations
     /// A value matches a query when all its tags are in the query; the best match is the one with
     /// the most tags. The value stored under the empty TagSet is the base fallback.
     /// </summary>
-    public class TagLookup<T>
+    public class TagLookup<T> : IEnumerable<KeyValuePair<TagSet, T>>
     {
         readonly List<TagSet> keys = new List<TagSet>();
         readonly List<T> values = new List<T>();
@@ -98,15 +99,17 @@ namespace Pixel3D.Animations
             }
         }
 
-        public IEnumerable<KeyValuePair<TagSet, T>> Pairs
+        public IEnumerator<KeyValuePair<TagSet, T>> GetEnumerator()
         {
-            get
+            for (int i = 0; i < keys.Count; i++)
             {
-                for (int i = 0; i < keys.Count; i++)
-                {
-                    yield return new KeyValuePair<TagSet, T>(keys[i], values[i]);
-                }
+                yield return new KeyValuePair<TagSet, T>(keys[i], values[i]);
             }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 }

@@ -1,0 +1,18 @@
+// Stand-in for the Pixel3D engine's OutgoingAttachment: a point where a frame holds something.
+
+namespace Pixel3D.Animations
+{
+    public class OutgoingAttachment
+    {
+        public Position position;
+        public TagSet targetAnimationContext = TagSet.Empty;
+        public TagSet targetAttachmentContext = TagSet.Empty;
+        public Facing facing;
+
+        public enum Facing
+        {
+            Self,
+            OppositeSelf,
+        }
+    }
+}
