@@ -19,6 +19,7 @@ using IXNOLIX.Serialization;
 using IXNOLIX.Common.Collections;
 using System.IO;
 using System.IO.Compression;
+using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Player;
 

@@ -1,4 +1,5 @@
 using System;
+using Pixel3D;
 
 namespace IXNOLIX.Engine
 {

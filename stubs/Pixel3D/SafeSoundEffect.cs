@@ -2,7 +2,7 @@
 
 using Microsoft.Xna.Framework.Audio;
 
-namespace Pixel3D.Audio
+namespace Pixel3D
 {
     public class SafeSoundEffect
     {

@@ -22,6 +22,15 @@ namespace Pixel3D
             }
         }
 
+        /// <summary>The tags of baseTags and the given tags together.</summary>
+        public TagSet(TagSet baseTags, params string[] tags) : this(tags)
+        {
+            foreach (string tag in baseTags.tags)
+            {
+                Add(tag);
+            }
+        }
+
         public static implicit operator TagSet(string tag)
         {
             return new TagSet(tag);

@@ -1,4 +1,5 @@
 using System;
+using Pixel3D;
 using System.Diagnostics.Contracts;
 using fwd;
 using Microsoft.Xna.Framework;

@@ -1,3 +1,4 @@
+using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Debugging;
 using Pixel3D.Entities;

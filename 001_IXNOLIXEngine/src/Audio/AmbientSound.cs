@@ -1,4 +1,5 @@
 using IXNOLIX.Engine.Actors;
+using Pixel3D;
 
 namespace IXNOLIX.Engine.Audio
 {

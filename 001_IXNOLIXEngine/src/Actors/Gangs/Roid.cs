@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Gangs.StateProvider;
 using IXNOLIX.Engine.Diagnostics;

@@ -1,3 +1,4 @@
+using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Audio;
 using Pixel3D.Input;

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 
+using Pixel3D;
 using Pixel3D.Animations;
 
 using IXNOLIX.Engine.Actors;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
+using Pixel3D;
 using Pixel3D.Animations;
 
 using IXNOLIX.Engine.Actors;
