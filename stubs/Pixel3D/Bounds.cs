@@ -47,6 +47,16 @@ namespace Pixel3D
             get { return new Point((startX + endX) / 2, (startY + endY) / 2); }
         }
 
+        public bool HasPositiveArea
+        {
+            get { return Width > 0 && Height > 0; }
+        }
+
+        public bool Contains(Bounds other)
+        {
+            return other.startX >= startX && other.endX <= endX && other.startY >= startY && other.endY <= endY;
+        }
+
         public bool Contains(int x, int y)
         {
             return x >= startX && x < endX && y >= startY && y < endY;
@@ -67,6 +77,11 @@ namespace Pixel3D
         {
             this = Combine(new Bounds(point.X, point.X + 1, point.Y, point.Y + 1));
             return this;
+        }
+
+        public Bounds Grow(int amount)
+        {
+            return Grow(amount, amount);
         }
 
         public Bounds Grow(int x, int y)
