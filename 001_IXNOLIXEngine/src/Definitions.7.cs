@@ -17,7 +17,6 @@ using IXNOLIX.Engine.Store;
 using IXNOLIX.Engine.Store.Config;
 using IXNOLIX.Engine.Store.Merchandise;
 using IXNOLIX.Engine.Store.Purchases;
-using IXNOLIX.Serialization;
 using IXNOLIX.Common.Collections;
 using System.IO;
 using System.IO.Compression;
