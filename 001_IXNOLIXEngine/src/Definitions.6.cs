@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using IXNOLIX.Engine.Audio;
 using System.IO;
 using IXNOLIX.Engine.OggVorbis;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine
 {

@@ -9,6 +9,7 @@ using IXNOLIX.Engine.Audio;
 using Pixel3D;
 using fwd.rollback;
 using IXNOLIX.Engine.Unlocks;
+using IXNOLIX.Engine.Actors;
 #endregion
 
 namespace IXNOLIX.Engine

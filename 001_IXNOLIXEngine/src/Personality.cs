@@ -3,7 +3,6 @@ using Common.Collections;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.GameStates;
-using IXNOLIX.Engine.Items.Definitions;
 using IXNOLIX.Engine.Utilities;
 using System;
 using System.Collections.Generic;

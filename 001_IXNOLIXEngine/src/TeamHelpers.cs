@@ -1,4 +1,5 @@
 using Pixel3D.Sorting;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine
 {

@@ -1,7 +1,6 @@
 using Common;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.GameStates;
-using IXNOLIX.Engine.Items.Definitions;
 using IXNOLIX.Engine.Utilities;
 using System.Collections.Generic;
 using System.IO;

@@ -13,7 +13,7 @@ namespace IXNOLIX.Engine.Actors
 	using Pixel3D.Sorting;
 	using Projectiles;
 	using Weapons;
-using Story;
+using IXNOLIX.Engine.Story;
 
 	public abstract partial class Character : MortalHost, IHaveAName, ICanHoldThings
 	{

@@ -309,7 +309,7 @@ namespace IXNOLIX.Engine.Actors
 
 
 
-        public void SetStatsForArena(Actors.Definitions definitions, byte level)
+        public void SetStatsForArena(Definitions definitions, byte level)
 
         {
 

@@ -79,7 +79,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 					var ucol = updateContext.random.MaskGetRandom(unlocked);
 					// A default result means no character was picked, and this position is left
 					// empty.
-					if (ucol != default(Unlocks.CharacterType))
+					if (ucol != default(CharacterType))
 					{
 						var c = SpawnGnome(updateContext, ucol, pos.position);
 						if (c != null)
@@ -98,22 +98,22 @@ namespace IXNOLIX.Engine.LevelBehaviours
 			}
 		}
 
-		Character SpawnGnome(UpdateContext updateContext, Unlocks.CharacterType characterType, Position position)
+		Character SpawnGnome(UpdateContext updateContext, CharacterType characterType, Position position)
 		{
 			switch (characterType)
 			{
-				case Unlocks.CharacterType.Alex: return Actors.Heroes.Alex.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Bruno: return Actors.Heroes.Bruno.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Chris: return Actors.Heroes.Chris.Create(updateContext, position, Actors.ControllerType.None, Team.Friendly);
-				case Unlocks.CharacterType.Glen: return Actors.Heroes.Glen.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Mike: return Actors.Heroes.Mike.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Paul: return Actors.Heroes.Paul.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Provie: return Actors.Heroes.Provie.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Rudy: return Actors.Heroes.Rudy.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Ryan: return Actors.Heroes.Ryan.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Wes: return Actors.Heroes.Wes.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Kunio: return Actors.OG.Kunio.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
-				case Unlocks.CharacterType.Riki: return Actors.OG.Riki.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Alex: return Actors.Heroes.Alex.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Bruno: return Actors.Heroes.Bruno.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Chris: return Actors.Heroes.Chris.Create(updateContext, position, Actors.ControllerType.None, Team.Friendly);
+				case CharacterType.Glen: return Actors.Heroes.Glen.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Mike: return Actors.Heroes.Mike.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Paul: return Actors.Heroes.Paul.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Provie: return Actors.Heroes.Provie.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Rudy: return Actors.Heroes.Rudy.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Ryan: return Actors.Heroes.Ryan.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Wes: return Actors.Heroes.Wes.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Kunio: return Actors.OG.Kunio.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
+				case CharacterType.Riki: return Actors.OG.Riki.Create(updateContext, position, Actors.ControllerType.None, Team.Dummy);
 
 				default: return null;
 			}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Pixel3D.Animations;
 using Pixel3D.Serialization;
 using IXNOLIX.Engine.Story;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LocalData
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Common;
 using Steamworks;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.Story
 {

@@ -46,7 +46,7 @@ namespace IXNOLIX.Engine.UI
             this.position = position;
         }
 
-        public void Update(Pixel3D.IReadOnlyContext context, Common.Definitions definitions)
+        public void Update(IReadOnlyContext context, Definitions definitions)
         {}
 
 
@@ -75,17 +75,17 @@ namespace IXNOLIX.Engine.UI
             return position;
         }
 
-        public virtual bool SelectItemAt(int itemIndex, Pixel3D.IReadOnlyContext context, Common.Definitions definitions, Pixel3D.IAudioPlayer audioPlayer, Common.ILocalizationProvider loc, int playerIndex)
+        public virtual bool SelectItemAt(int itemIndex, IReadOnlyContext context, Definitions definitions, IAudioPlayer audioPlayer, ILocalizationProvider loc, int playerIndex)
         {
             return false;
         }
 
-        public virtual bool CancelItemAt(int itemIndex, Pixel3D.IReadOnlyContext context, Common.Definitions definitions, Pixel3D.IAudioPlayer audioPlayer, Common.ILocalizationProvider loc, int playerIndex)
+        public virtual bool CancelItemAt(int itemIndex, IReadOnlyContext context, Definitions definitions, IAudioPlayer audioPlayer, ILocalizationProvider loc, int playerIndex)
         {
             return false;
         }
 
-        public int GetCount(Common.Definitions definitions)
+        public int GetCount(Definitions definitions)
         {
             return 2;
         }
@@ -102,7 +102,7 @@ namespace IXNOLIX.Engine.UI
             return null;
         }
 
-        public void CustomInput(Pixel3D.IReadOnlyContext context, Pixel3D.IAudioPlayer audioPlayer, Common.ILocalizationProvider loc, Pixel3D.PlayerInput input, int playerIndex)
+        public void CustomInput(IReadOnlyContext context, IAudioPlayer audioPlayer, ILocalizationProvider loc, PlayerInput input, int playerIndex)
         {}
 
 

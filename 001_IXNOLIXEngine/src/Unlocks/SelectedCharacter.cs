@@ -1,6 +1,7 @@
 using System;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Story;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.Unlocks
 {

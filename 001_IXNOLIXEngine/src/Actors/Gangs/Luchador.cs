@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using IXNOLIX.Engine.Actors.Team;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using Pixel3D.Animations;
@@ -34,7 +33,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 		public static Luchador Create(UpdateContext updateContext,
 			Position position,
 			ControllerType controllerType,
-			Team.Team team)
+			Team team)
 		{
 			return CharacterFactory.Character<Luchador>(updateContext,
 				position,
@@ -47,7 +46,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 		public static Luchador CreateClone(UpdateContext updateContext,
 			Position position,
 			ControllerType controllerType,
-			Team.Team team)
+			Team team)
 		{
 			// Clones get no name and use the clone skin instead of the random luchador skins.
 			var clone = CharacterFactory.Character<Luchador>(updateContext,

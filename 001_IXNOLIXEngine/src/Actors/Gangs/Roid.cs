@@ -39,13 +39,13 @@ namespace IXNOLIX.Engine.Actors.Gangs
 		#endregion
 		#region Factories
 
-		public static Roid Create(UpdateContext updateContext, Position position, ControllerType controllerType, IXNOLIX.Team team)
+		public static Roid Create(UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
 		{
 			var r = CharacterFactory.Character<Roid>(updateContext, position, NamingType.Random, controllerType, team, updateContext.GameState.definitions.roidSkins);
 			return r;
 		}
 
-		public static Roid CreateClone(UpdateContext updateContext, Position position, ControllerType controllerType, IXNOLIX.Team team)
+		public static Roid CreateClone(UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
 		{
 			var r = CharacterFactory.Character<Roid>(updateContext, position, NamingType.None, controllerType, team, updateContext.GameState.definitions.roidClone);
 			((ICanBeCloned)r).IsClone = true;

@@ -8,7 +8,6 @@ using IXNOLIX.Engine.AI.Core;
 using IXNOLIX.Engine.Controllers.AI;
 using IXNOLIX.Engine.Controllers.Replay;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Definitions;
 using IXNOLIX.Engine.Levels.Directors;
 using IXNOLIX.Engine.Sequences;
 using IXNOLIX.Engine.Sequences.Attacks;

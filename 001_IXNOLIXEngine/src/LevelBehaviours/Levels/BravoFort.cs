@@ -8,6 +8,7 @@ using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Engine.Quests;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.MortalHost.Animations;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

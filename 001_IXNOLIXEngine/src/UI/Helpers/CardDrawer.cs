@@ -5,6 +5,7 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Unlocks;
 using RPG;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.UI.Helpers
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Pixel3D;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.UI.Helpers
 {

@@ -1,0 +1,9 @@
+namespace IXNOLIX.Engine.Actors.Projectiles
+{
+	public enum HadouglenType
+	{
+		Regular,
+		Ex,
+		Proto,
+	}
+}

@@ -1,0 +1,9 @@
+namespace IXNOLIX.Engine.Actors.Vehicles
+{
+	public enum HelicopterType
+	{
+		Police,
+		Military,
+		RichKids,
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using Microsoft.Xna.Framework.Audio;
+using Pixel3D;
+using Pixel3D.Audio;
+
+namespace IXNOLIX.Engine.Audio
+{
+	/// <summary>
+	/// Plays a chosen cue sound on the local machine. Does nothing without audio hardware or when
+	/// the cue resolved to no sound.
+	/// </summary>
+	public static class SoundEffectManager
+	{
+		public static void PlayCue(Definitions definitions, Cue cue, PlayCueParameters parameters, FadePitchPan fpp, bool loop = false)
+		{
+			if (!AudioDevice.Available || parameters.soundIndex == PlayCueParameters.NoSound)
+				return;
+
+			SafeSoundEffect sound = definitions.GetSound(cue, parameters.soundIndex);
+			if (sound == null || sound.soundEffect == null)
+				return;
+
+			SoundEffectInstance instance = sound.soundEffect.CreateInstance();
+			instance.Volume = Math.Clamp(parameters.volume * fpp.fade * SafeSoundEffect.SoundEffectVolume, 0f, 1f);
+			instance.Pitch = Math.Clamp(parameters.pitch + fpp.pitch, -1f, 1f);
+			instance.Pan = Math.Clamp(parameters.pan + fpp.pan, -1f, 1f);
+			instance.IsLooped = loop;
+			instance.Play();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace IXNOLIX.Engine
+{
+	public enum GameType
+	{
+		Story,
+		Arena,
+	}
+}

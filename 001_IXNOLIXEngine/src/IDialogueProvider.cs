@@ -1,0 +1,27 @@
+namespace IXNOLIX.Engine
+{
+	/// <summary>
+	/// Types out dialogue lines over time: DialogueManager for the story's conversations,
+	/// SimpleDialogueManager for the one-line news ticker.
+	/// </summary>
+	public interface IDialogueProvider
+	{
+		int Ticks { get; set; }
+		ushort Index { get; set; }
+		Dialogue CurrentLine { get; set; }
+		bool FinishedTyping { get; }
+		bool HasPendingDialog { get; }
+
+		void Tick(UpdateContext updateContext, byte typeSpeed);
+		void Clear();
+		void Add(Dialogue dialogue);
+		int GetPhraseExpirationTicks(byte typeSpeed);
+	}
+
+	/// <summary>
+	/// A level behaviour that keeps the dialogue going when it becomes the current level.
+	/// </summary>
+	public interface IRetainDialogue
+	{
+	}
+}

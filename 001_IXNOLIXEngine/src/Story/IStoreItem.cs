@@ -1,0 +1,10 @@
+namespace IXNOLIX.Engine.Story
+{
+	/// <summary>
+	/// Something a shop or dojo sells.
+	/// </summary>
+	public interface IStoreItem
+	{
+		int Price { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace IXNOLIX.Engine.Story
+{
+	public enum SodaType
+	{
+		Green,
+		Red,
+		Purple,
+		Orange,
+	}
+}
