@@ -6,7 +6,7 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
-using IXNOLIX.Engine.Actors.Character;
+using static IXNOLIX.Engine.Actors.Character;
 using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Heroes;

@@ -3,24 +3,12 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.AssetManagement;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Blending;
-using IXNOLIX.Engine.CoOp;
-using IXNOLIX.Engine.Items;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Menus;
-using IXNOLIX.Engine.Modding.Vanilla;
-using IXNOLIX.Engine.Partying;
-using IXNOLIX.Engine.Phone;
-using IXNOLIX.Engine.Store;
-using IXNOLIX.Engine.Store.Config;
-using IXNOLIX.Engine.Store.Merchandise;
-using IXNOLIX.Engine.Store.Purchases;
 using IXNOLIX.Serialization;
-using IXNOLIX.Common.Collections;
+using Common.Collections;
 using System.IO;
 using System.IO.Compression;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Player;
 
 namespace IXNOLIX.Engine
 {
