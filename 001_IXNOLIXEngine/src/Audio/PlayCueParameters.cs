@@ -1,3 +1,4 @@
+using Pixel3D;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine.Audio

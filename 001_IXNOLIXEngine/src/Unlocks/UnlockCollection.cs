@@ -1,4 +1,5 @@
 using System;
+using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.LocalData;
