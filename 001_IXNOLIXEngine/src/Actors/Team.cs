@@ -25,8 +25,11 @@ namespace IXNOLIX.Engine.Actors
 		MotorCity = Evil,
 		Heroes = Good,
 		Friendly = Good,
+		Player = Good,
 		Player1 = Good,
+		Player2 = Good,
 		PlayerTeam = Good,
+		players = Good,
 		Training = Dummy,
 	}
 }

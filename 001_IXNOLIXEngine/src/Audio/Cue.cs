@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace IXNOLIX.Engine.Audio
 {
@@ -49,6 +50,15 @@ namespace IXNOLIX.Engine.Audio
 			int count = context.br.ReadInt32();
 			for (int i = 0; i < count; i++)
 				this.sounds.Add(context.ReadSound());
+		}
+
+		/// <summary>
+		/// A single cue file (.cue): the cue format version, then the cue.
+		/// </summary>
+		public static Cue ReadFromFile(string path)
+		{
+			using (var br = new BinaryReader(File.OpenRead(path)))
+				return new Cue(new CueDeserializeContext(br));
 		}
 
 		/// <summary>
