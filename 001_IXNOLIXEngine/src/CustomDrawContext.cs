@@ -35,7 +35,7 @@ namespace IXNOLIX.Engine
         /// </summary>
         public SpriteFont defaultFont
         {
-            get { return this.localSettings == null || this.localSettings.language != Language.ja ? this.standardFont : this.thinFontJP; }
+            get { return this.localSettings == null || this.localSettings.language != Language.JaJp ? this.standardFont : this.thinFontJP; }
         }
 
         public void DrawString(SpriteFont spriteFont, Language language, StringBuilder buffer, Vector2 position, Color color, Vector2? origin = null, float scale = 1f)

@@ -5,16 +5,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Common;
-using IXNOLIX.Data;
-using IXNOLIX.Data.Story;
+using Common;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI.Helpers;
 using IXNOLIX.Engine.Story;
-using Symbols = IXNOLIX.Common.Symbols;
+using Symbols = IXNOLIX.Engine.Symbols;
 
 namespace IXNOLIX.Engine.UI
 {
