@@ -1,5 +1,4 @@
 using System;
-using IXNOLIX.Engine.Actors.Moves;
 using IXNOLIX.Engine.UI;
 
 namespace IXNOLIX.Engine.Story

@@ -1,6 +1,5 @@
 using System;
 using Pixel3D;
-using IXNOLIX.Engine.ContentManagement;
 
 
 

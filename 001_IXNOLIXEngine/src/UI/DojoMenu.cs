@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework;
 using Pixel3D;
 using Common;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Actors.Items;
-using IXNOLIX.Engine.Actors.Ambulator;
 
 /// <summary>
 /// Lists the shopping player's moves from this dojo's bank, followed by two fixed rows: Practice

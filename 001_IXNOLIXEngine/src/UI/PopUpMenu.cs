@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Linq;
 using System.Dynamic;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Animations;
 using Pixel3D.Animations;
 using Common;
 using Microsoft.Xna.Framework.Input;

@@ -2,7 +2,6 @@ using Common;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Events;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.UI.Helpers;
 

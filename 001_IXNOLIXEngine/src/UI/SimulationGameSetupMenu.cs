@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Collision;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Unlocks;
@@ -29,7 +28,7 @@ namespace IXNOLIX.Engine.UI
             // The level must be made current before the cast below, because currentLevelBehaviour
             // then refers to the new level. Casting the old behaviour would throw
             // InvalidCastException.
-            updateContext.GameState.SetAsCurrentLevel(level, IXNOLIX.Definitions.Symbols.DefaultSpawn, updateContext);
+            updateContext.GameState.SetAsCurrentLevel(level, Symbols.DefaultSpawn, updateContext);
             ((CharacterSelectLevel)updateContext.GameState.currentLevelBehaviour).
                 SetCharacterState(updateContext, gameType, ArenaState, 4, initiatedByPlayerIndex);
         }
@@ -39,7 +38,7 @@ namespace IXNOLIX.Engine.UI
             var playerIndex = ArenaState.playerIndices[capsuleIndex];
             var updateContext = ((UpdateContext)context);
             var level = updateContext.Definitions.levels["uilevels\\character-select"];
-            updateContext.GameState.SetAsCurrentLevel(level, IXNOLIX.Definitions.Symbols.DefaultSpawn, updateContext);
+            updateContext.GameState.SetAsCurrentLevel(level, Symbols.DefaultSpawn, updateContext);
             ((CharacterSelectLevel)updateContext.GameState.currentLevelBehaviour).
                 SetCharacterState(updateContext, gameType, ArenaState, 1, initiatedByPlayerIndex, playerIndex);
             ((CharacterSelectLevel)updateContext.GameState.currentLevelBehaviour).SetCpuCharacter(updateContext, CharacterSelectMenu.SlotState.Selecting, cpuPlayer, initiatedByPlayerIndex);
@@ -49,7 +48,7 @@ namespace IXNOLIX.Engine.UI
         {
             UpdateContext updateContext = (UpdateContext)context;
             var level = updateContext.Definitions.levels["uilevels\\arena-select"];
-            updateContext.GameState.SetAsCurrentLevel(level, IXNOLIX.Definitions.Symbols.DefaultSpawn, updateContext);
+            updateContext.GameState.SetAsCurrentLevel(level, Symbols.DefaultSpawn, updateContext);
             ((ArenaSelectLevel)updateContext.GameState.currentLevelBehaviour).
                 SetArenaState(updateContext, updateContext.Definitions, updateContext, ArenaState, updateContext.GameState.lastArenaLevel, false);
         }

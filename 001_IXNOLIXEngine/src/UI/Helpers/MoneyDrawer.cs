@@ -10,9 +10,6 @@ using IXNOLIX.Engine.AssetManagement;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Menus.StatusPanels;
-using IXNOLIX.Engine.Names;
-using IXNOLIX.Engine.Phone;
 using IXNOLIX.Engine.UI;
 
 namespace IXNOLIX.Engine.UI.Helpers

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.LocalData;
-using IXNOLIX.Engine.UI.CharacterLoadOuts;
 
 namespace IXNOLIX.Engine.UI.Options
 {

@@ -7,7 +7,6 @@ using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Audio.NetworkXNATriggers;
 using IXNOLIX.Engine.UI.Helpers;
 using fwd.rollback;
 using Pixel3D.Maths;

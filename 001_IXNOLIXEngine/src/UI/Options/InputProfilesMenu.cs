@@ -5,7 +5,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.UI.Helpers;
-using IXNOLIX.Engine.UI.TitleScreen;
 using Steamworks;
 
 namespace IXNOLIX.Engine.UI.Options
