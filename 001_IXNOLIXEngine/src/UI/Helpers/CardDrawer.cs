@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Unlocks;
-using RPG;
+using static IXNOLIX.Engine.RPG;
 using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.UI.Helpers
