@@ -6,16 +6,9 @@ namespace IXNOLIX.Engine
 	/// </summary>
 	public interface IDialogueProvider
 	{
-		int Ticks { get; set; }
-		ushort Index { get; set; }
-		Dialogue CurrentLine { get; set; }
-		bool FinishedTyping { get; }
-		bool HasPendingDialog { get; }
-
 		void Tick(UpdateContext updateContext, byte typeSpeed);
 		void Clear();
 		void Add(Dialogue dialogue);
-		int GetPhraseExpirationTicks(byte typeSpeed);
 	}
 
 	/// <summary>

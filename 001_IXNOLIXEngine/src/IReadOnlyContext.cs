@@ -15,7 +15,6 @@ namespace IXNOLIX.Engine
 		IXNOLIXGameState GameState { get; }
 		PlayerInput[] AllPlayerInputs { get; }
 
-		EnumerablePlayers GetAllPlayers(bool includeInactive);
 		bool TryGetLocalSettings(out LocalSettings localSettings);
 		bool TryGetAchievementTracker(out AchievementTracker achievementTracker);
 	}

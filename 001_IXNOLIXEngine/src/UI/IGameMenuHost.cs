@@ -52,21 +52,18 @@ namespace IXNOLIX.Engine.UI
 	}
 
 	/// <summary>
-	/// A settings page holding edits that are not applied yet.
+	/// Marks a settings page that holds edits not applied yet (IsDirty, AbandonChanges,
+	/// PreserveChanges).
 	/// </summary>
 	public interface IAbandonChanges
 	{
-		bool IsDirty { get; set; }
-		void AbandonChanges();
-		void PreserveChanges();
 	}
 
 	/// <summary>
-	/// A settings page with a "reset to defaults" row that asks for confirmation first.
+	/// Marks a settings page with a "reset to defaults" row that asks for confirmation first
+	/// (IsWaitingToReset, ResetToDefaults).
 	/// </summary>
 	public interface IResetToDefaults
 	{
-		bool IsWaitingToReset { get; set; }
-		void ResetToDefaults(IReadOnlyContext context);
 	}
 }
