@@ -8,6 +8,7 @@ using IXNOLIX.Serialization;
 using Common.Collections;
 using System.IO;
 using System.IO.Compression;
+using Pixel3D;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine
