@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Audio;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 
 namespace IXNOLIX.Engine.Audio
 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Audio;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 
 namespace IXNOLIX.Engine.Audio
 {
