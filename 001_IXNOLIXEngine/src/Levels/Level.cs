@@ -27,7 +27,8 @@ namespace IXNOLIX.Engine.Levels
 		public bool isAPitLevel;
 
 		/// <summary>
-		/// The area the camera may show, in world-zero display coordinates.
+		/// The area the camera may show, in world-zero coordinates: Y points up and a position's Y
+		/// there is its height plus its depth.
 		/// </summary>
 		public Rectangle cameraBounds;
 
@@ -69,11 +70,11 @@ namespace IXNOLIX.Engine.Levels
 
 		/// <summary>
 		/// The highest height still inside the camera bounds, at the front of the walkable area
-		/// where things show highest on screen.
+		/// where the most height fits under the top edge.
 		/// </summary>
 		public int MaxVisibleHeight
 		{
-			get { return (int)new Position(0, 0, Walkable.StartZ).ToDisplay.Y - cameraBounds.Top; }
+			get { return cameraBounds.Y + cameraBounds.Height - Walkable.StartZ; }
 		}
 
 		public bool IsDefinedAsAnArena { get { return properties.GetBoolean(Symbols.Arena); } }
