@@ -1,4 +1,5 @@
 using Common;
+using Path = System.IO.Path;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
@@ -9,6 +10,7 @@ using System.Xml.Serialization;
 using IXNOLIX.Engine.Audio;
 using System.IO;
 using IXNOLIX.Engine.OggVorbis;
+using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine
 {

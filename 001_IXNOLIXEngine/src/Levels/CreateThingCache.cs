@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Reflection;
-using IXNOLIX.Persistent;
+using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors;
 

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Pixel3D;
 using Pixel3D.Animations;
 using static IXNOLIX.Engine.StateProvider;
 using IXNOLIX.Engine.Navigation;
@@ -37,13 +38,13 @@ namespace IXNOLIX.Engine.Actors.Gangs
 		#endregion
 		#region Factories
 
-		public static Roid Create(UpdateContext updateContext, Position position, ControllerType controllerType, IXNOLIX.Team team)
+		public static Roid Create(UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
 		{
 			var r = CharacterFactory.Character<Roid>(updateContext, position, NamingType.Random, controllerType, team, updateContext.GameState.definitions.roidSkins);
 			return r;
 		}
 
-		public static Roid CreateClone(UpdateContext updateContext, Position position, ControllerType controllerType, IXNOLIX.Team team)
+		public static Roid CreateClone(UpdateContext updateContext, Position position, ControllerType controllerType, Team team)
 		{
 			var r = CharacterFactory.Character<Roid>(updateContext, position, NamingType.None, controllerType, team, updateContext.GameState.definitions.roidClone);
 			((ICanBeCloned)r).IsClone = true;

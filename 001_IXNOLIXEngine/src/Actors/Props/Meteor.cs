@@ -5,6 +5,7 @@ using Pixel3D.Audio;
 using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 using Serialization;
 

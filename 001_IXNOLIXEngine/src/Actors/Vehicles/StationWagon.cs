@@ -1,5 +1,6 @@
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
+using Galaxy.Api;
 using Pixel3D;
 
 namespace IXNOLIX.Engine.Actors.Vehicles

@@ -2,6 +2,7 @@ using System;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
 using Common;
+using Galaxy.Api;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Story;

@@ -3,9 +3,10 @@ using System;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;
 using Common;
+using Galaxy.Api;
 using Pixel3D;
 using Pixel3D.Animations;
-using ProjectMercury;
+using IXNOLIX.Engine.Sounds;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Weapons

@@ -11,7 +11,7 @@ using IXNOLIX.Engine.Controllers;
 using fwd.rollback;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.Debris;
-using GalaxyCSharp;
+using Galaxy.Api;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Items;
@@ -202,7 +202,7 @@ internal class BridgeShopping : LevelBehaviour, IAmActOneContent {
     }
 
 
-    public override IXNOLIX.Engine.Levels.MapDistrict District => MapDistrict.SticksvilleCentral;
+    public override IXNOLIX.Engine.LevelBehaviours.MapDistrict District => MapDistrict.SticksvilleCentral;
     public override bool IsOutdoors => true;
     public override bool IsOnProtoPath => true;
     public override bool IsStreet => true;
