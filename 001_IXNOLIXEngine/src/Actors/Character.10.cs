@@ -12,10 +12,6 @@ using IXNOLIX.Engine;
 using IXNOLIX.Helpers;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Resources;
-using IXNOLIX.Engine.Triggers;
-using IXNOLIX.Engine.Sequences;
-using IXNOLIX.Resources.Content;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Actors.Effects;
 

@@ -3,7 +3,6 @@ using Pixel3D.Animations;
 using Pixel3D.Engine;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Persistence;
 
 namespace IXNOLIX.Engine.Actors
 {

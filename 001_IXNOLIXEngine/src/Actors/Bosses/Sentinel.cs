@@ -5,8 +5,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Sound;
-using IXNOLIX.Engine.States;
 using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Projectiles;

@@ -1,7 +1,5 @@
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.BehaviourPackage;
-using IXNOLIX.Engine.CollisionDetection;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using Pixel3D.Collision;

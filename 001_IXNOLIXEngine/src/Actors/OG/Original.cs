@@ -4,7 +4,6 @@ using Pixel3D;
 using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Scripting.Directives;
 
 namespace IXNOLIX.Engine.Actors.OG
 {

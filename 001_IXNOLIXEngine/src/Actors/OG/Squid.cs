@@ -3,10 +3,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Engine;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Directors;
-using IXNOLIX.Engine.Sequences;
-using IXNOLIX.Engine.Sequences.Attacks;
-using IXNOLIX.Utils;
 
 
 namespace IXNOLIX.Engine.Actors.OG

@@ -5,7 +5,6 @@ using Pixel3D.Audio;
 using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 using Serialization;
 

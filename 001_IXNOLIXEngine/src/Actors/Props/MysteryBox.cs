@@ -6,7 +6,6 @@ using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Props

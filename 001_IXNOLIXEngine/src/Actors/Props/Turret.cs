@@ -4,7 +4,6 @@ using Pixel3D.Animations;
 using Pixel3D.Engine;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Props

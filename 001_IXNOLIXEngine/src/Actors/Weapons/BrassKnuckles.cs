@@ -6,7 +6,6 @@ using Common;
 using Galaxy.Api;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Sounds;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Weapons

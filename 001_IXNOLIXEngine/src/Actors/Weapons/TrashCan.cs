@@ -3,7 +3,6 @@ using Pixel3D.Animations;
 using Pixel3D.Audio;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.Actors.Weapons

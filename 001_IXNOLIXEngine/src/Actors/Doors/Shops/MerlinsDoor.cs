@@ -4,25 +4,17 @@ using Pixel3D.Animations;
 using Pixel3D.Audio.Music;
 using Microsoft.Xna.Framework;
 using Pixel3D.Collisions;
-using IXNOLIX.Engine.Artifacts;
-using IXNOLIX.Engine.Events;
-using IXNOLIX.Engine.Events.LayerRuntimes;
-using IXNOLIX.Frames;
-using IXNOLIX.LayerSurfaces;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Rendering;
 using Pixel3D.Serialization;
 using IXNOLIX.Engine;
 using Pixel3D.Sorting;
 using Pixel3D;
 using Pixel3D.Regions;
-using IXNOLIX.SpecialFX;
 using IXNOLIX.Engine.Actors;
 using Pixel3D.Xna.Serialization;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D.Localization;
 using Microsoft.Xna.Framework.Input;
-using IXNOLIX.UI;
 using MathHelper = Microsoft.Xna.Framework.MathHelper;
 
 namespace IXNOLIX.Engine.Actors.Doors.Shops
