@@ -1,9 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Content;
-using IXNOLIX.Engine.Config;
-using IXNOLIX.Engine.ContentManagement;
 using IXNOLIX.Engine.Story;
-using YamlDotNet.RepresentationModel;
 using Pixel3D;
 using Microsoft.Xna.Framework;
 

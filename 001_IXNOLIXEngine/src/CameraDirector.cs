@@ -3,18 +3,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Collision;
-using Pixel3D.Engine;
-using Pixel3D.Engine.Collision;
-using Pixel3D.Localisation;
-using Pixel3D.Network;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Data;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Variables;
 
 using Vec3 = Pixel3D.Position;
 

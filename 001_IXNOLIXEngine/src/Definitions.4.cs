@@ -12,7 +12,6 @@ using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.Audio;
-using Pixel3D.Effects;
 using IXNOLIX.Engine.Story;
 using Pixel3D;
 using IXNOLIX.Engine.UI;

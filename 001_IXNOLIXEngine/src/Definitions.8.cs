@@ -4,7 +4,6 @@ using Common;
 using Common.Collections;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Combat;
 using IXNOLIX.Engine.Story;
 using Serialization;
 

@@ -1,6 +1,5 @@
 using System.Reflection;
 using Pixel3D;
-using Pixel3D.Network;
 using SerializeXNATypes;
 
 namespace IXNOLIX.Engine

@@ -2,8 +2,6 @@ using Common;
 using Common.Collections;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.GameStates;
-using IXNOLIX.Engine.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using fwd.rollback;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Controllers.AttackStates;
 using IXNOLIX.Engine.Navigation;
 
 namespace IXNOLIX.Engine.AI

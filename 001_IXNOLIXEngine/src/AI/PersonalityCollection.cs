@@ -1,7 +1,5 @@
 using Common;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.GameStates;
-using IXNOLIX.Engine.Utilities;
 using System.Collections.Generic;
 using System.IO;
 

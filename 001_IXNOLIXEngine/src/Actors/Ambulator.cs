@@ -14,7 +14,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Navigation;
 

@@ -17,7 +17,6 @@ using IXNOLIX.Engine.Actors.Effects;
 
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Sounds;
 
 
 #region reusable engine code

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors.Projectiles;

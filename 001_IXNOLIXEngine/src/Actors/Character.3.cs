@@ -5,12 +5,7 @@ using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
-using Pixel3D.Animations.Collision;
-using Pixel3D.Audio;
-using Pixel3D.Game.Configs;
 using Pixel3D.Physics;
-using Pixel3D.Serialization.Context;
-using Pixel3D.Undo;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Actors.Weapons;
 

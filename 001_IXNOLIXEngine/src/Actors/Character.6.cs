@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Network;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.Actors.Props;

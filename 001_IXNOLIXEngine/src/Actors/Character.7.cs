@@ -10,12 +10,9 @@ using int2 = Common.Int2;
 using float4x4 = Common.Float4x4;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
-using Pixel3D.Animations.Collisions;
 using IXNOLIX.Engine.Controllers;
 using Random = Pixel3D.RandomWithState;
 using IXNOLIX.Engine.Actors.Weapons;
-using Pixel3D.Lighting;
 
 namespace IXNOLIX.Engine.Actors
 {

@@ -18,7 +18,6 @@ namespace IXNOLIX.Engine.Actors
 
     using Pixel3D.Animations;
 
-    using Pixel3D.Audio;
 
     using Pixel3D.Physics;
 

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
-using YamlDotNet.Serialization;
 
 namespace IXNOLIX.Engine.Actors {
     /// <summary>

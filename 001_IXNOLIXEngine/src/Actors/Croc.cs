@@ -1,9 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Debugging;
-using Pixel3D.Entities;
-using Pixel3D.Graphics;
-using Pixel3D.Network;
 using Pixel3D.Physics;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.AI;

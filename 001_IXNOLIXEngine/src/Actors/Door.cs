@@ -5,8 +5,6 @@ using Pixel3D.Physics;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using Pixel3D.Serialization;
-using Pixel3D.States;
 
 namespace IXNOLIX.Engine.Actors
 {

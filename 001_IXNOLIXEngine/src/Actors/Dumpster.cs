@@ -1,7 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Input;
-using Pixel3D.Transitions;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Story;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Pixel3D;
-using Pixel3D.Input;
 using Pixel3D.Animations;
-using Pixel3D.States;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Pixel3D.Animations;
 using Pixel3D;
 using IXNOLIX.Engine.Levels;
-using Pixel3D.LevelEditing;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.Actors.NPCs;
 

@@ -1,7 +1,5 @@
 using Common;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
-using Pixel3D.Rooms;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Graphics;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Story;

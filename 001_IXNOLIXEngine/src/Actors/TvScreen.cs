@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 

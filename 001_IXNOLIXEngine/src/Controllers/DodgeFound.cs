@@ -2,7 +2,6 @@ using Pixel3D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Engine.Actors.Targeting;
 
 namespace IXNOLIX.Engine.Controllers
 {

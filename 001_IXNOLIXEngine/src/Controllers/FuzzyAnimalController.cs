@@ -1,22 +1,13 @@
 using Microsoft.Xna.Framework;
 
 using Pixel3D;
-using Pixel3D.Collisions;
-using Pixel3D.Audio;
-using Pixel3D.Combat;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
-using Pixel3D.Particles;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine.Actors.Cops;
-using Pixel3D.Network.Generic;
-using Pixel3D.Logging.Actions;
 
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Navigation;
-using YamlDotNet.Serialization;
 using IXNOLIX.Engine.Actors.NPCs.Animals;
 namespace IXNOLIX.Engine.Controllers
 {

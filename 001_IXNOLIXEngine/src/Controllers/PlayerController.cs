@@ -6,7 +6,6 @@ using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Archetypes;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.Unlocks;
 using Common;

@@ -1,11 +1,8 @@
 using Microsoft.Xna.Framework;
 
 using Pixel3D;
-using Pixel3D.Network.Generic;
-using Pixel3D.Logging.Actions;
 
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.NPCs.Animals;
 

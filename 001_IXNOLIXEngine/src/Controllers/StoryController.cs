@@ -1,16 +1,13 @@
 using System;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Levels;
 using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Controllers.AttackStates;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Powerups;
 using Level = IXNOLIX.Engine.Levels.Level;
 
 

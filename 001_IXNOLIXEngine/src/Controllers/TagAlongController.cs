@@ -6,7 +6,6 @@ using Pixel3D.Animations;
 using fwd.rollback;
 using Pixel3D.Physics;
 using Microsoft.Xna.Framework.Input;
-using Pixel3D.GamePadOrKey;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Levels;
 using Color = Microsoft.Xna.Framework.Color;

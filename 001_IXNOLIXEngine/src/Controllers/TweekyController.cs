@@ -1,11 +1,9 @@
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Behaviours.EnemyAI;
 using IXNOLIX.Engine.Navigation;
 using fwd.rollback;
 using Common;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.FluidScript;
 
 namespace IXNOLIX.Engine.Controllers
 {

@@ -2,23 +2,16 @@ using System;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Cutscenes.Sequencing;
-using IXNOLIX.Engine.Interpolation;
 using IXNOLIX.Engine.LevelBehaviours.Levels.Shops;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Generation;
-using IXNOLIX.Engine.Platform;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Text;
 using IXNOLIX.Engine.UI;
-using IXNOLIX.Engine.Weapons;
 
 namespace IXNOLIX.Engine.LevelBehaviours
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Quests;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Actors.Weapons;
 

@@ -1,6 +1,5 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.ItemCrates;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Story;
 

@@ -1,5 +1,4 @@
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Controls;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;

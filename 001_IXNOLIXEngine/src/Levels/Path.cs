@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Common.Collections;
 using Microsoft.Xna.Framework;
-using Pixel3D.Serialization;
 
 namespace IXNOLIX.Engine.Levels
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Pixel3D.Animations;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Actors;
 

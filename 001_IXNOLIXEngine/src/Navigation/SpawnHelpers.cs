@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
-using YamlDotNet.Serialization;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;

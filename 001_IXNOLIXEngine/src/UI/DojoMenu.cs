@@ -3,7 +3,6 @@ using System;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Actors;
 using Helpers;
-using Drawing;
 using IXNOLIX.Engine.Story;
 using Microsoft.Xna.Framework;
 using Pixel3D;

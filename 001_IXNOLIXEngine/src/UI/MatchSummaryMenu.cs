@@ -4,7 +4,6 @@ using Common;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.UI;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.UI.Helpers;
 

@@ -2,7 +2,6 @@ using System;
 using Pixel3D;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
-using Pixel3D.Extensions;
 
 namespace IXNOLIX.Engine.UI
 {

@@ -10,7 +10,6 @@ using IXNOLIX.Engine.Actors;
 using Pixel3D.Animations;
 using Common;
 using Microsoft.Xna.Framework.Input;
-using Pixel3D.Collision;
 
 namespace IXNOLIX.Engine.UI
 {

@@ -3,10 +3,8 @@ using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using Microsoft.Xna.Framework;
 using Common;
-using Pixel3D.UI;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework.Graphics;
-using Pixel3D.Collision;
 
 namespace IXNOLIX.Engine.UI
 {

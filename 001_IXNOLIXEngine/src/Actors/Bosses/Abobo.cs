@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Performensation;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Projectiles;

@@ -7,9 +7,6 @@ using IXNOLIX.Engine.Levels;
 
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Engine;
-using Pixel3D.Navigation;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Navigation;
 

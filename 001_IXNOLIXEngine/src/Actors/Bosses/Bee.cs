@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;

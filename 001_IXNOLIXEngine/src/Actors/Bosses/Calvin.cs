@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Projectiles;

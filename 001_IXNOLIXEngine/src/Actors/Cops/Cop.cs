@@ -1,7 +1,6 @@
 using IXNOLIX.Engine.Story;
 using Common;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D;
 using IXNOLIX.Engine.Levels;
 using Pixel3D.Physics;

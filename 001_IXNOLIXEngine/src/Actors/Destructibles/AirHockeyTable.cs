@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Sorting;
 using IXNOLIX.Engine.Levels;
 namespace IXNOLIX.Engine.Actors.Destructibles

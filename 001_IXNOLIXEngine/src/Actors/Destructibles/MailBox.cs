@@ -2,7 +2,6 @@ using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using Pixel3D.Sorting;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 
 namespace IXNOLIX.Engine.Actors.Destructibles
 {

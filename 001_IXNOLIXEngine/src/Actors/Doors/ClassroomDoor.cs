@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Extensions;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;

@@ -1,5 +1,4 @@
 using Pixel3D.Animations;
-using Pixel3D.Debugging;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;

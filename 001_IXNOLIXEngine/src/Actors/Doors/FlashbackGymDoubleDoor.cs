@@ -1,5 +1,4 @@
 using Pixel3D;
-using Pixel3D.Input;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework.Input;
 using IXNOLIX.Engine.Levels;

@@ -1,10 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Collision;
-using Pixel3D.Engine;
-using Pixel3D.Particles;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Pixel3D;
-using Pixel3D.Input;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Projectiles;
-using Pixel3D.States;
 using IXNOLIX.Engine.AI;
 using Pixel3D.Sorting;
 

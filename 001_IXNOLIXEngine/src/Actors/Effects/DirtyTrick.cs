@@ -1,8 +1,6 @@
 using Pixel3D;
-using Pixel3D.Input;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Projectiles;
-using Pixel3D.States;
 
 namespace IXNOLIX.Engine.Actors.Effects
 {

@@ -3,7 +3,6 @@
 using Pixel3D;
 
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Sorting;
 
 #endregion // Using Statements

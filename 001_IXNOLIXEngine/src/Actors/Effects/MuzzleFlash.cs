@@ -1,8 +1,6 @@
 using System;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Debugging;
-using Pixel3D.Entities;
 using Pixel3D.Physics;
 using Pixel3D.Sorting;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Debugging;
-using Pixel3D.Entities;
 using Pixel3D.Physics;
 using Pixel3D.Sorting;
 

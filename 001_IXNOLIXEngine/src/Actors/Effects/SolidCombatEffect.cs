@@ -1,9 +1,7 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Physics;
 using Pixel3D.Sorting;
-using Pixel3D.States;
 
 namespace IXNOLIX.Engine.Actors.Effects
 {

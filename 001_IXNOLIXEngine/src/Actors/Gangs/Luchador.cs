@@ -4,9 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Collision;
-using Pixel3D.Engine;
 
 namespace IXNOLIX.Engine.Actors.Gangs
 {

@@ -1,6 +1,5 @@
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Projectiles;
-using Pixel3D.OperatorSyntax;
 using Pixel3D;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Pixel3D.Animations;
-using Pixel3D.OperatorSyntax;
 using Pixel3D;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Animations.Collision;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Levels;

@@ -2,10 +2,7 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
-using Pixel3D.Collision;
-using Pixel3D.Extensions;
 using Pixel3D.Animations;
-using Pixel3D.Edit;
 using System;
 using System.Collections.Generic;
 

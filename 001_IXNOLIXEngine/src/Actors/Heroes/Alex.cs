@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Network;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Projectiles;
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using IXNOLIX.Engine.Controllers;
-using Pixel3D.Pathfinding;
 using IXNOLIX.Engine.Actors.Gangs;
 
 namespace IXNOLIX.Engine.Actors.Heroes

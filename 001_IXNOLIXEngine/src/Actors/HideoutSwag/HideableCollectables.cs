@@ -1,8 +1,6 @@
 using Common;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
-using Pixel3D.Rooms;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Pixel3D;
-using Pixel3D.Input;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using Pixel3D.States;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Navigation;

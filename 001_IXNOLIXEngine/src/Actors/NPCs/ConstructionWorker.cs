@@ -1,6 +1,5 @@
 using Pixel3D;
 using IXNOLIX.Engine.Levels;
-using Pixel3D.LevelEditing;
 using IXNOLIX.Engine.Actors.Weapons;
 
 namespace IXNOLIX.Engine.Actors.NPCs

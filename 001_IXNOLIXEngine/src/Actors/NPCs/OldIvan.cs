@@ -6,7 +6,6 @@ using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.Levels;
-using Pixel3D.Input3D.Commands;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine.Actors.NPCs

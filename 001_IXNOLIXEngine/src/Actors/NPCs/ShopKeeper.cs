@@ -5,7 +5,6 @@ using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours;
 using Pixel3D;
-using Pixel3D.Maths;
 
 namespace IXNOLIX.Engine.Actors.NPCs
 {

@@ -1,9 +1,6 @@
 using fwd.rollback;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Engine;
-using Pixel3D.Formats;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.NPCs {

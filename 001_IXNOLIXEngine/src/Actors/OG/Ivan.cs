@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Fights;
 using IXNOLIX.Engine.Levels;
 using StateProvider = IXNOLIX.Engine.StateProvider;
 

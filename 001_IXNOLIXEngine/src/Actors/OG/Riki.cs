@@ -1,7 +1,5 @@
 using System;
 using Pixel3D;
-using Pixel3D.Audio;
-using Pixel3D.Input;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 

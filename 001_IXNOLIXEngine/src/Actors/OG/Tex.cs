@@ -1,6 +1,4 @@
 using System;
-using Pixel3D.Audio;
-using Pixel3D.Input;
 using Pixel3D;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;

@@ -1,6 +1,5 @@
 using System;
 using Pixel3D.Animations;
-using Pixel3D.IO;
 using XnaColor = Microsoft.Xna.Framework.Color;
 using SerializeXNATypes;
 using Pixel3D;

@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using Pixel3D;
 using fwd.rollback;
 using Pixel3D.Animations;
-using Pixel3D.Collision;
-using Pixel3D.Game;
-using Pixel3D.Audio;
-using Pixel3D.Formats;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.Obstacles {

@@ -1,10 +1,8 @@
 using Pixel3D;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors.Effects;
-using Pixel3D.Audio;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

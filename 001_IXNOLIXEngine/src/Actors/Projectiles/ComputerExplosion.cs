@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Effects;
 

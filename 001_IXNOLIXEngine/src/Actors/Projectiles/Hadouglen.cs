@@ -1,5 +1,4 @@
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
-using Pixel3D.Debugging;
-using Pixel3D.Drawing;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;

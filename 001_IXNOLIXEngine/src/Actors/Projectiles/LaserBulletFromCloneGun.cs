@@ -1,5 +1,4 @@
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
 

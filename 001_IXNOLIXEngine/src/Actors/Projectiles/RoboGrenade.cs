@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
-using Pixel3D.Debugging;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.AI;

@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.AI;

@@ -1,12 +1,10 @@
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D.Sorting;
 using Microsoft.Xna.Framework;
-using Pixel3D.Extensions;
 using Pixel3D;
 
 namespace IXNOLIX.Engine.Actors.Props

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;

@@ -1,7 +1,6 @@
 using System;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Audio;

@@ -1,9 +1,6 @@
 using Common;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Collision;
-using Pixel3D.Rendering.Lighting;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;

@@ -4,7 +4,6 @@ using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Story;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Animations.Serialize;
 
 namespace IXNOLIX.Engine.Actors.Props
 {

@@ -1,5 +1,4 @@
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;

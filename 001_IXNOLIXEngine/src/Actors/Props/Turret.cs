@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;

@@ -1,5 +1,4 @@
 using Pixel3D;
-using Pixel3D.Rollback;
 using Pixel3D.Animations;
 using Pixel3D.Sorting;
 

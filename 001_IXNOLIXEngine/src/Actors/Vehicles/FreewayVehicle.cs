@@ -1,8 +1,6 @@
 using System;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Rollback;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.Actors.Vehicles

@@ -2,8 +2,6 @@ using Common;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Collision;
 using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;

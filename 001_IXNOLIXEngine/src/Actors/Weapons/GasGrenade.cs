@@ -1,7 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Input;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Unlocks;

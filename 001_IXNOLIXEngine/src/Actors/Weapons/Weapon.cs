@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Pixel3D.Animations;
 using Pixel3D;
-using Pixel3D.Audio;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Levels;

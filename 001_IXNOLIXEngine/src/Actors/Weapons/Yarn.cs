@@ -1,6 +1,5 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Levels;

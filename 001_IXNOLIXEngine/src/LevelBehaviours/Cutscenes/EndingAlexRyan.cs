@@ -2,12 +2,8 @@ using IXNOLIX.Engine.Actors;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Network;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Cutscenes;
-using IXNOLIX.Engine.Geometry;
-using IXNOLIX.Engine.Visuals;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 {

@@ -4,12 +4,10 @@ using Microsoft.Xna.Framework.Content;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.LevelBehaviours.Cutscenes;
-using IXNOLIX.Engine.LevelBehaviours.SubConditions;
 using IXNOLIX.Engine.Levels;
 using Common;
 using fwd.rollback;
 using Pixel3D;
-using Pixel3D.Engine;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {
     /// <summary>

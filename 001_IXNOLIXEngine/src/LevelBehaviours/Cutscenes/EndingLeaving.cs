@@ -4,12 +4,8 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Network;
 using Pixel3D;
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Cutscenes;
-using IXNOLIX.Engine.Geometry;
-using IXNOLIX.Engine.Visuals;
 using Common;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes

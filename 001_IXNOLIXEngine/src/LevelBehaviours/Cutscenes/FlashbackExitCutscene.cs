@@ -1,11 +1,8 @@
 using Common;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
-using Pixel3D.Visuals;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.LevelBehaviours;
-using IXNOLIX.Engine.LevelBehaviours.SubConditions;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {

@@ -3,7 +3,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.LevelBehaviours;
-using IXNOLIX.Engine.LevelBehaviours.SubConditions;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {

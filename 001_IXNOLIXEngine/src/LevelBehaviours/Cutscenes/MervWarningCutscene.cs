@@ -3,7 +3,6 @@ using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.LevelBehaviours;
-using IXNOLIX.Engine.LevelBehaviours.SubConditions;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {

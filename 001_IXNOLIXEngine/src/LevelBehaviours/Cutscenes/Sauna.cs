@@ -4,11 +4,9 @@ using fwd.rollback;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.LevelBehaviours;
-using IXNOLIX.Engine.LevelBehaviours.SubConditions;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX;
-using IXNOLIX.Engine.Cutscenes;
 using Pixel3D.Animations;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes

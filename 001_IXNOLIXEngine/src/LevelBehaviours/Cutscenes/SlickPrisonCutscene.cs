@@ -1,7 +1,6 @@
 using Common;
 using Pixel3D;
 using IXNOLIX.Engine.LevelBehaviours;
-using IXNOLIX.Engine.LevelBehaviours.SubConditions;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {

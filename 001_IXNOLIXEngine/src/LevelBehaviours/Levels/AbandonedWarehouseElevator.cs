@@ -2,12 +2,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Bosses;
-using IXNOLIX.Engine.Actors.Grunts;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using Microsoft.Xna.Framework;
-using IXNOLIX.Engine.Parameters;
 using IXNOLIX.Engine.Controllers;
 
 class AbandonedWarehouseElevator : LevelBehaviour, IAmActOneContent {

@@ -5,7 +5,6 @@ using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors;
 using Pixel3D;
 using Microsoft.Xna.Framework;
-using IXNOLIX.Engine.Parameters;
 using IXNOLIX.Engine.Controllers;
 
 class AbandonedWarehouseInside : LevelBehaviour, IAmActOneContent {

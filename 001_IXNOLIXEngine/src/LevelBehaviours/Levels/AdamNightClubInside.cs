@@ -1,12 +1,10 @@
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Devices;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act2;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -4,11 +4,9 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Devices;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act2;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

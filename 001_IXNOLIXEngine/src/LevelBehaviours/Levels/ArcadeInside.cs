@@ -9,7 +9,6 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
     using IXNOLIX.Engine.Actors.NPCs.Backers;
     using IXNOLIX.Engine.Actors.Props;
     using IXNOLIX.Engine.Controllers;
-    using IXNOLIX.Engine.Events;
     using IXNOLIX.Engine.Levels;
     using IXNOLIX.Engine.Story;
 

@@ -3,26 +3,20 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.PropsStatic.Containers;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.Vehicles;
-using IXNOLIX.Engine.AI.Tags;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;
 using Microsoft.Xna.Framework;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Graphics;
-using IXNOLIX.Engine.Devices;
 using IXNOLIX.Engine.Story;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.UI;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act2;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

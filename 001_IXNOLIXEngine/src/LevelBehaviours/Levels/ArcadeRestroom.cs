@@ -5,21 +5,16 @@ using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Props;
-using IXNOLIX.Engine.Actors.PropsStatic.Containers;
 using IXNOLIX.Engine.Actors.Vehicles;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.AI;
-using IXNOLIX.Engine.AI.Tags;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Graphics;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act2;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

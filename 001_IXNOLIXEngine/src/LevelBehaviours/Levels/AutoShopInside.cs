@@ -2,17 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pixel3D;
-using Pixel3D.Audio;
 using Pixel3D.Animations;
-using Pixel3D.Animations.CAF;
-using Pixel3D.Collision;
-using Pixel3D.Graphics;
-using Pixel3D.Localization;
-using Pixel3D.Network;
-using Pixel3D.Organizer;
-using Pixel3D.Rendering;
-using Pixel3D.Streaming;
-using Pixel3D.UI;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.NPCs;
@@ -21,9 +11,6 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Gui;
-using IXNOLIX.Engine.Gui.MainMenus;
-using IXNOLIX.Engine.Gui.StoryMenus;
 using IXNOLIX.Engine.Actors.OG;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

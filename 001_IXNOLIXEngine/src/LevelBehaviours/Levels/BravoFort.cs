@@ -5,7 +5,6 @@ using Pixel3D;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Unlocks;
-using IXNOLIX.Engine.Quests;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.MortalHost.Animations;
 using IXNOLIX.Engine.Actors;

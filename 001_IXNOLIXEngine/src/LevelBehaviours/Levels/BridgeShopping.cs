@@ -1,7 +1,6 @@
 namespace IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine;
 using Pixel3D;
-using Pixel3D.Extensions;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using static IXNOLIX.Engine.Actors.Ambulator;
@@ -10,15 +9,11 @@ using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Controllers;
 using fwd.rollback;
 using Microsoft.Xna.Framework;
-using IXNOLIX.Engine.Actors.Debris;
 using Galaxy.Api;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Props;
-using IXNOLIX.Engine.Actors.Items;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Engine.Font;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Content.Procedural;
 using IXNOLIX.Engine.UI.Helpers;
 
 /// <summary>

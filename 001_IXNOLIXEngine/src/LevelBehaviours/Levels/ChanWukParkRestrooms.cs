@@ -10,7 +10,6 @@ using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
 using System;

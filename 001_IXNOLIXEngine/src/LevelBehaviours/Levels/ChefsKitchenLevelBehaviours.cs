@@ -2,9 +2,7 @@ using IXNOLIX.Engine.Actors;
 using Pixel3D;
 using Pixel3D.Animations;
 using NLog;
-using Pixel3D.Extensions;
 using IXNOLIX.Engine.Audio;
-using Pixel3D.Serialization;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
-using Pixel3D.Network.Generic;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Audio;
@@ -10,7 +8,6 @@ using Pixel3D.Physics;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Actors.Vehicles;
-using Pixel3D.Combat;
 using IXNOLIX.Engine.Controllers;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

@@ -3,7 +3,6 @@ using Pixel3D;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Unlocks;
-using IXNOLIX.Engine.Quests;
 using IXNOLIX.Engine.Actors.Bosses;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

@@ -1,8 +1,6 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Extensions;
 using Pixel3D.Physics;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Actors;
 

@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using IXNOLIX.Engine;
-using Pixel3D.Audio;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
-using IXNOLIX.Engine.Actors.Items;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Props;
@@ -12,7 +10,6 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.Tutorial;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -1,12 +1,10 @@
 using Pixel3D;
 using Microsoft.Xna.Framework;
-using Pixel3D.Collisions;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using Pixel3D.Combat;
 using Pixel3D.Physics;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

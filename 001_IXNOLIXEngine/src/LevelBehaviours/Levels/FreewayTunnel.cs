@@ -1,9 +1,7 @@
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Vehicles;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Framework;
 using System.Collections.Generic;
 using Pixel3D;
 using IXNOLIX.Engine.Navigation;

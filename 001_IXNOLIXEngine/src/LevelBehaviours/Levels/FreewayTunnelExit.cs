@@ -1,7 +1,5 @@
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.IO;
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.UI;
 using Pixel3D;
 using IXNOLIX.Engine.Actors.NPCs;

@@ -3,7 +3,6 @@ using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Story;
 using Pixel3D;
 

@@ -2,7 +2,6 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Story;
 using Pixel3D;
 

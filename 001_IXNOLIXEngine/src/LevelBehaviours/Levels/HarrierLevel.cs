@@ -9,13 +9,9 @@ using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Actors.Vehicles;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Transitions;
-using IXNOLIX.Engine.Collections;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Persistent;
 
 using Actors = IXNOLIX.Engine.Actors.Actors;
 using Pickup = IXNOLIX.Engine.Actors.Pickup;

@@ -3,7 +3,6 @@ using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
 

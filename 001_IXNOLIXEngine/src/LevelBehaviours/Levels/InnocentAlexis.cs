@@ -2,7 +2,6 @@ using IXNOLIX.Engine.Actors;
 using Pixel3D;
 using Pixel3D.Animations;
 using NLog;
-using Pixel3D.Extensions;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

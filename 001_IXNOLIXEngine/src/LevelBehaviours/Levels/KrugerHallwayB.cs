@@ -2,12 +2,8 @@ using Pixel3D;
 using Microsoft.Xna.Framework;
 
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Transitions;
-using IXNOLIX.Engine.Collections;
-using IXNOLIX.Engine.Persistent;
 
 using Actors = IXNOLIX.Engine.Actors.Actors;
 using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;

@@ -6,18 +6,15 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using static IXNOLIX.Engine.Actors.Character;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.Items.Weapons;
 using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs.Animals;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Script;
 using fwd.rollback;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.FixedMaths;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels {
   /// <summary>

@@ -4,15 +4,11 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
 using static IXNOLIX.Engine.Actors.MortalHost;
-using IXNOLIX.Engine.Actors.NPCs.Chaos.Cows;
-using IXNOLIX.Engine.Actors.NPCs.Humans.DriveThru;
-using IXNOLIX.Engine.Actors.NPCs.Humans.Office;
 using IXNOLIX.Engine.Actors.Obstacles;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Script;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels {
   /// <summary>

@@ -5,16 +5,12 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Props;
-using IXNOLIX.Engine.Effects;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Physics;
-using IXNOLIX.Engine.Content.Descriptions;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Actors.Vehicles;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Levels.Specification;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -4,7 +4,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Behaviours;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Levels;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IXNOLIX.Cues;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
 using Microsoft.Xna.Framework;

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine; 
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
-using IXNOLIX.Engine.ContentReloader;
-using IXNOLIX.Engine.Console;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

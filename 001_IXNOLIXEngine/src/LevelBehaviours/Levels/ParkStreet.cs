@@ -1,23 +1,16 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
-using Pixel3D.Audio;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
-using IXNOLIX.Engine.Actors.CharacterSelects;
-using IXNOLIX.Engine.Actors.Enemies.Vagrants;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.OG;
-using IXNOLIX.Engine.Actors.SetPieces;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Keith;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Toph;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.NonStoryModules;
 using fwd.rollback;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

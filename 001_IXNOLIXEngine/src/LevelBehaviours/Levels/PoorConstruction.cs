@@ -1,12 +1,9 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.CharacterSelects;
-using IXNOLIX.Engine.Actors.Enemies.Vagrants;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Obstacles;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act4;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
 using fwd.rollback;

@@ -1,5 +1,4 @@
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.ContentReloader;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

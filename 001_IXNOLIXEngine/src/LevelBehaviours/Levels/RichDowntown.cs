@@ -4,10 +4,8 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
-using IXNOLIX.Engine.ContentReloader;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
-using Pixel3D.Engine;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

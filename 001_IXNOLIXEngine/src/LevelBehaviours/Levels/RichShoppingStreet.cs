@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using IXNOLIX.Engine; 
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
-using IXNOLIX.Engine.ContentReloader;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

@@ -1,5 +1,4 @@
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.ContentReloader;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Levels;
 

@@ -1,5 +1,4 @@
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.CharacterSelects;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;

@@ -6,7 +6,6 @@ using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
 using fwd.rollback;
 using IXNOLIX.Engine.Actors.Bosses;
-using IXNOLIX.Engine.Actors.CharacterSelects;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using IXNOLIX.Engine.Story;

@@ -4,7 +4,6 @@ using Pixel3D;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Actors.Blockers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Navigation;

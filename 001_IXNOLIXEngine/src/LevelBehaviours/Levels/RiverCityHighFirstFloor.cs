@@ -6,11 +6,8 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Actors.Blockers;
-using IXNOLIX.Engine.Attacks;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
-using IXNOLIX.Engine.UI.Menus;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -1,13 +1,9 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Weapons;
-using IXNOLIX.Engine.Interpolation;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Generation;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
-using IXNOLIX.Engine.Text;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

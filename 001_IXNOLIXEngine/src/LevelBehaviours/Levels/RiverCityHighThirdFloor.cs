@@ -5,11 +5,7 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.AssetManagement;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Gangs;
-using IXNOLIX.Engine.Gangs.Raichi;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Menus;
-using IXNOLIX.Engine.Sitemap;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

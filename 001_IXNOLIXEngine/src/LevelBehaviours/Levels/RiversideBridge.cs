@@ -6,8 +6,6 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Menus;
-using IXNOLIX.Engine.Sitemap;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

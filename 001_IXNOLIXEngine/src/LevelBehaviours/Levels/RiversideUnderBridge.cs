@@ -1,13 +1,11 @@
 using fwd.rollback;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
 using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Text;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -1,17 +1,12 @@
 using fwd.rollback;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
 using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Generation;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Shadows;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Text;
-using IXNOLIX.Engine.Triggers;
 using GamePhysics = IXNOLIX.Engine.GamePhysics;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

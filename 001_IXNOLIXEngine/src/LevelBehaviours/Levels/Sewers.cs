@@ -1,11 +1,8 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
-using IXNOLIX.Engine.Levels.Generation;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Text;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

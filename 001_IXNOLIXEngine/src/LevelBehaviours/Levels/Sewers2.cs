@@ -1,13 +1,9 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
 using IXNOLIX.Engine.Actors.NPCs;
-using IXNOLIX.Engine.Levels.Generation;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Physics;
-using IXNOLIX.Engine.Text;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -1,15 +1,12 @@
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Characters;
 using static IXNOLIX.Engine.Actors.MortalHost;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Levels.Generation;
 using IXNOLIX.Engine.LevelBehaviours.Levels;
 using IXNOLIX.Engine.LevelBehaviours.SetPieces.Act1;
 using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Engine.Text;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

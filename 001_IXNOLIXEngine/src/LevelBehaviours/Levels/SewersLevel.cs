@@ -1,27 +1,13 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Audio;
-using Pixel3D.Collisions;
-using Pixel3D.Combat;
-using Pixel3D.Logging.Actions;
-using Pixel3D.Network.Generic;
-using Pixel3D.Particles;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Input;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Logs;
-using IXNOLIX.Engine.Logs.LogTypes;
-using IXNOLIX.Engine.LuaScripting;
-using IXNOLIX.Engine.Message;
 using IXNOLIX.Engine.Story;
-using YamlDotNet.Serialization;
 using Pixel3D.Physics;
-using Pixel3D.Misc;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

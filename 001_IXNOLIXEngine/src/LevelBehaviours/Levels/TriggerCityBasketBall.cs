@@ -3,19 +3,9 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Collecting;
-using IXNOLIX.Engine.Collision;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Itemise;
-using IXNOLIX.Engine.Items.Melee;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Levels.Scenarios;
-using IXNOLIX.Engine.Media;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Netplay;
-using IXNOLIX.Engine.Overlays;
-using IXNOLIX.Engine.Particles.Environment;
-using IXNOLIX.Engine.Purchasables;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -1,9 +1,6 @@
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Collecting;
-using IXNOLIX.Engine.Particles.Environment;
-using IXNOLIX.Engine.Purchasables;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -3,18 +3,8 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Itemise;
-using IXNOLIX.Engine.Items.Melee;
-using IXNOLIX.Engine.Items.Throwable;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Media;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Overlays;
-using IXNOLIX.Engine.Particles.Environment;
-using IXNOLIX.Engine.Purchasables;
-using IXNOLIX.Engine.Netplay;
-using IXNOLIX.Engine.Levels.Scenarios;
-using IXNOLIX.Engine.Actors.Shots;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

@@ -2,25 +2,16 @@ using System;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Heroes;
-using IXNOLIX.Engine.Items.Melee;
-using IXNOLIX.Engine.Actors.Glass;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Actors.NPCs;
 using Pixel3D;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
-using IXNOLIX.Engine.Actors.Traps;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Items.Throwable;
-using IXNOLIX.Engine.Items;
-using IXNOLIX.Engine.Media;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Controllers;
-using IXNOLIX.Engine.Overlays;
-using IXNOLIX.Engine.Collision;
-using IXNOLIX.Engine.Levels.Scenarios;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

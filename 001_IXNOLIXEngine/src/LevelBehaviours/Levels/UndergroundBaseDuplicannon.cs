@@ -9,7 +9,6 @@ using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Props;
-using Pixel3D.Network;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

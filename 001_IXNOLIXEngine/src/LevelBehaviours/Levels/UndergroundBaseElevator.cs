@@ -6,12 +6,9 @@ using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses.FinalForm;
 using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Projectiles;
-using IXNOLIX.Engine.Animations;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Sfx;
-using IXNOLIX.Engine.States;
 using IXNOLIX.Engine.Story;
 using fwd.rollback;
 

@@ -4,7 +4,6 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Story;
 using System.Reflection.Emit;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.ItemCrates;
 using IXNOLIX.Engine.Actors.Doors;
 using IXNOLIX.Engine.Levels;
 

@@ -1,6 +1,4 @@
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.NPCs.Residents;
-using IXNOLIX.Engine.Actors.ItemCrates;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.Doors;
 using Microsoft.Xna.Framework;

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.IndoorFurniture;
-using IXNOLIX.Engine.Actors.ItemCrates;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;

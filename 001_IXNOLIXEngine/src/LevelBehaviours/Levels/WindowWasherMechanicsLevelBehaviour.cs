@@ -1,10 +1,6 @@
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Extensions;
-using Pixel3D.Content.Serialization;
-using Pixel3D.Serialization;
 using IXNOLIX;
-using IXNOLIX.Engine.Numerics;
 using IXNOLIX.Engine.Audio;
 using NLog;
 using IXNOLIX.Engine.Levels;

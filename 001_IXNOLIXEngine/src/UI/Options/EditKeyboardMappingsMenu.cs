@@ -9,8 +9,6 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.UI.Helpers;
 using fwd.rollback;
-using Pixel3D.Maths;
-using Pixel3D.Network;
 using Common;
 
 namespace IXNOLIX.Engine.UI.Options

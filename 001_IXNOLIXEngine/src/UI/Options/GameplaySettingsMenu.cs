@@ -2,7 +2,6 @@ using System;
 using Common;
 using Microsoft.Xna.Framework;
 using Pixel3D;
-using Pixel3D.UI;
 
 namespace IXNOLIX.Engine.UI.Options
 {

@@ -1,19 +1,12 @@
 using System.Xml.Serialization;
-using Pixel3D.Audio;
 using Pixel3D.Animations;
-using Pixel3D.Audio.Music;
 using Microsoft.Xna.Framework;
-using Pixel3D.Collisions;
 using IXNOLIX.Engine.Levels;
-using Pixel3D.Serialization;
 using IXNOLIX.Engine;
 using Pixel3D.Sorting;
 using Pixel3D;
-using Pixel3D.Regions;
 using IXNOLIX.Engine.Actors;
-using Pixel3D.Xna.Serialization;
 using Microsoft.Xna.Framework.Graphics;
-using Pixel3D.Localization;
 using Microsoft.Xna.Framework.Input;
 using MathHelper = Microsoft.Xna.Framework.MathHelper;
 

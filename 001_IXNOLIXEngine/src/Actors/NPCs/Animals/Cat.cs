@@ -3,11 +3,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Extensions;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Levels;
-using YamlDotNet.Serialization;
 
 namespace IXNOLIX.Engine.Actors.NPCs.Animals
 {

@@ -7,7 +7,6 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Animations.Collision;
 
 namespace IXNOLIX.Engine.Actors.NPCs.Animals
 {

@@ -4,9 +4,7 @@ using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using Pixel3D;
-using Pixel3D.Input;
 using Pixel3D.Animations;
-using Pixel3D.States;
 
 namespace IXNOLIX.Engine.Actors.NPCs.Backers
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
-using Pixel3D.Collision;
-using Pixel3D.Engine;
 using XnaColor = Microsoft.Xna.Framework.Color;
 using IXNOLIX.Engine.Actors.Gangs;
 

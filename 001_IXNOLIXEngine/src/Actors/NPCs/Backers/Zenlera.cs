@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pixel3D.Engine;
 using Pixel3D.Physics;
 using Pixel3D;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
-using Pixel3D.Audio;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 

@@ -1,7 +1,6 @@
 using System;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.UI;
-using IXNOLIX.Engine.Store.Minigames;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Dojos
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
-using Pixel3D.Extensions;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.HideoutSwag;
 using IXNOLIX.Engine.Actors.NPCs.Animals;
@@ -12,7 +11,6 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LevelBehaviours.Levels.Shops;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.NonStoryModules;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Hideouts

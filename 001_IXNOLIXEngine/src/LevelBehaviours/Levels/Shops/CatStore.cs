@@ -1,7 +1,6 @@
 using System;
 using IXNOLIX.Engine.Actors.NPCs.Animals;
 using IXNOLIX.Engine.Actors.NPCs;
-using IXNOLIX.Persistence;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.Story;

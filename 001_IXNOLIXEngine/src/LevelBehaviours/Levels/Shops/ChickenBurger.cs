@@ -1,8 +1,6 @@
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Audio;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.UI;
 using System;

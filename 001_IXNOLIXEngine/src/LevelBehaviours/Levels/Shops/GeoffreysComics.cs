@@ -1,18 +1,15 @@
 #define VERBOSE
 #define VERBOSE_PLANS
 
-using IXNOLIX.Engine.LevelSymbols;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Navigation;
-using IXNOLIX.Engine.Persistence;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.UI;
 using System;
 using Pixel3D;
-using IXNOLIX.Framework;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Engine.Actors.Heroes;

@@ -3,7 +3,6 @@ using System;
 using IXNOLIX.Engine.Story;
 
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Actors.Enemies;
 using IXNOLIX.Engine.Levels;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Cues;
 using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;

@@ -3,7 +3,6 @@ using IXNOLIX.Engine.Navigation;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Story;
-using IXNOLIX.Cues;
 using IXNOLIX.Engine.UI;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops

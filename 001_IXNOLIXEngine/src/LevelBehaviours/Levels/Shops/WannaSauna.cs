@@ -1,6 +1,5 @@
 using System;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Sitemap;
 
 // ReSharper disable InconsistentNaming
 

@@ -1,6 +1,5 @@
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors.NPCs.Backers;
-using IXNOLIX.Engine.Collision;
 using IXNOLIX.Engine.LevelBehaviours.Levels.Subways;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Subways

@@ -1,10 +1,8 @@
 using System;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Levels;
-using IXNOLIX.Engine.Map;
 using IXNOLIX.Engine.UI;
 using Pixel3D;
-using Pixel3D.Audio;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Actors;
 using Common;

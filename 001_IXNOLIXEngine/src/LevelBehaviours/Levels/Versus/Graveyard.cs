@@ -2,7 +2,6 @@ using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Engine.Actors.Gangs.Zealot;
 using IXNOLIX.Engine.Levels;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus

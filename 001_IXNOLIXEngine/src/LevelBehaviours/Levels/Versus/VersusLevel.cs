@@ -2,7 +2,6 @@ using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using static IXNOLIX.Engine.Actors.Ambulator;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Engine.Actors.ItemCrates;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;

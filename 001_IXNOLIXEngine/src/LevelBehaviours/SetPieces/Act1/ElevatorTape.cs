@@ -1,5 +1,4 @@
 using Pixel3D.Animations;
-using IXNOLIX.Engine.Animations;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Actors;
 

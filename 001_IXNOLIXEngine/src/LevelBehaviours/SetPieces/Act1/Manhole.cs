@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Actors;
-using IXNOLIX.Engine.Animations;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Saving;
 
