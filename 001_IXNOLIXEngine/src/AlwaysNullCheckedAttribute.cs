@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework.Content;
 using IXNOLIX.Engine.Story;
+using YamlDotNet.RepresentationModel;
 using Pixel3D;
 using Microsoft.Xna.Framework;
 

@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Levels;
+using YamlDotNet.Serialization;
 
 namespace IXNOLIX.Engine.Actors {
     /// <summary>

@@ -8,6 +8,7 @@ using IXNOLIX.Engine.Actors.Cops;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Navigation;
+using YamlDotNet.Serialization;
 using IXNOLIX.Engine.Actors.NPCs.Animals;
 namespace IXNOLIX.Engine.Controllers
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
+using YamlDotNet.Serialization;
 
 namespace IXNOLIX.Engine.LocalData
 {

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Pixel3D;
 using Pixel3D.Animations;
 using Pixel3D.Physics;
+using YamlDotNet.Serialization;
 using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;

@@ -9,6 +9,7 @@ using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
+using YamlDotNet.Serialization;
 using Pixel3D.Physics;
 using IXNOLIX.Engine.Actors.Props;
 using IXNOLIX.Engine.Actors.Vehicles;

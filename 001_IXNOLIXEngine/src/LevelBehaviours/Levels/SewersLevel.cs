@@ -7,6 +7,7 @@ using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
+using YamlDotNet.Serialization;
 using Pixel3D.Physics;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

@@ -6,6 +6,7 @@ using Pixel3D.Animations;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors.Weapons;
 using IXNOLIX.Engine.Levels;
+using YamlDotNet.Serialization;
 
 namespace IXNOLIX.Engine.Actors.NPCs.Animals
 {
