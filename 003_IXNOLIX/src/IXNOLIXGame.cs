@@ -96,7 +96,7 @@ namespace IXNOLIX
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "traits.ixnolix"), MoveTable.AllMoveTables), TaskContinuationOptions.OnlyOnRanToCompletion);
             Task<ImageBundleManager> imageBundleManagerTask = Task.Run(() => new ImageBundleManager());
             definitions = Definitions.Create(Services, GraphicsDevice, stateSetupTask, moveTableSetupTask, imageBundleManagerTask, personalityTask,
-                out Task<AssetManager> assetManagerTask, out Task<Engine.OggVorbis.ReadAudioPackage.Result> readAudioPackageTask).Result;
+                out Task<Engine.AssetManagement.AssetManager> assetManagerTask, out Task<Engine.OggVorbis.ReadAudioPackage.Result> readAudioPackageTask).Result;
 
             // Writing the definitions once fills the table that game states refer to them by; the
             // hash of what was written tells definitions apart.

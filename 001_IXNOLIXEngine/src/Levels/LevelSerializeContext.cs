@@ -58,30 +58,6 @@ namespace IXNOLIX.Engine.Levels
 				throw new Exception("Tried to load Level with a version that is too new");
 		}
 
-		/// <summary>
-		/// For the levels package, whose things take their animation sets from the animations
-		/// package's asset manager.
-		/// </summary>
-		public LevelDeserializeContext(BinaryReader br, ImageBundle imageBundle, AssetManager assetManager, GraphicsDevice graphicsDevice)
-			: this(br, imageBundle, new AssetManagerProvider(assetManager), graphicsDevice)
-		{
-		}
-
-		sealed class AssetManagerProvider : IAssetProvider
-		{
-			readonly AssetManager assetManager;
-
-			public AssetManagerProvider(AssetManager assetManager)
-			{
-				this.assetManager = assetManager;
-			}
-
-			public T Load<T>(string assetPath) where T : class
-			{
-				return assetManager.Load<T>(assetPath);
-			}
-		}
-
 		public int Version { get; private set; }
 
 		/// <summary>
