@@ -25,14 +25,14 @@ namespace Pixel3D.Animations
         }
 
         /// <summary>
-        /// The package layout: friendlyName, cue (strings), isLooped, preventDropMotion (Boolean),
-        /// then an Int32 count of frames, each an AnimationFrame.
+        /// The package layout: friendlyName, cue (nullable strings), isLooped, preventDropMotion
+        /// (Boolean), then an Int32 count of frames, each an AnimationFrame.
         /// </summary>
         public Animation(AnimationDeserializeContext context)
         {
             BinaryReader br = context.br;
-            friendlyName = br.ReadString();
-            cue = br.ReadString();
+            friendlyName = br.ReadNullableString();
+            cue = br.ReadNullableString();
             isLooped = br.ReadBoolean();
             preventDropMotion = br.ReadBoolean();
             int count = br.ReadInt32();
@@ -45,6 +45,20 @@ namespace Pixel3D.Animations
                 Frames.Add(new AnimationFrame());
             }
             RecalculateCachedBounds();
+        }
+
+        public void Serialize(AnimationSerializeContext context)
+        {
+            BinaryWriter bw = context.bw;
+            bw.WriteNullableString(friendlyName);
+            bw.WriteNullableString(cue);
+            bw.Write(isLooped);
+            bw.Write(preventDropMotion);
+            bw.Write(Frames.Count);
+            foreach (AnimationFrame frame in Frames)
+            {
+                frame.Serialize(context);
+            }
         }
 
         public int FrameCount

@@ -29,19 +29,19 @@ namespace Pixel3D.Animations
 
         /// <summary>
         /// The package layout: delay (Int32), positionDelta and shadowOffset (three Int32 each),
-        /// SnapToGround (Boolean), cue (string), an Int32 count of trigger strings, then an Int32
-        /// count of masks, each a TagSet and its MaskData (OffsetX, OffsetY, Width, Height as Int32,
-        /// then the packed words from the context's mask reader), then an Int32 count of incoming
-        /// attachments, each a TagSet and three Int32.
+        /// SnapToGround (Boolean), cue (nullable string), an Int32 count of trigger strings, then an
+        /// Int32 count of masks, each a TagSet and its MaskData (OffsetX, OffsetY, Width, Height as
+        /// Int32, then the packed words from the context's mask reader), then an Int32 count of
+        /// incoming attachments, each a TagSet and three Int32.
         /// </summary>
         public AnimationFrame(AnimationDeserializeContext context)
         {
             BinaryReader br = context.br;
             delay = br.ReadInt32();
-            positionDelta = context.ReadPosition();
-            shadowOffset = context.ReadPosition();
+            positionDelta = br.ReadPosition();
+            shadowOffset = br.ReadPosition();
             SnapToGround = br.ReadBoolean();
-            cue = br.ReadString();
+            cue = br.ReadNullableString();
             int triggerCount = br.ReadInt32();
             if (triggerCount > 0)
             {
@@ -61,7 +61,37 @@ namespace Pixel3D.Animations
             for (int i = 0; i < attachmentCount; i++)
             {
                 TagSet tags = context.ReadTagSet();
-                incomingAttachments.Add(tags, context.ReadPosition());
+                incomingAttachments.Add(tags, br.ReadPosition());
+            }
+        }
+
+        public void Serialize(AnimationSerializeContext context)
+        {
+            BinaryWriter bw = context.bw;
+            bw.Write(delay);
+            bw.Write(positionDelta);
+            bw.Write(shadowOffset);
+            bw.Write(SnapToGround);
+            bw.WriteNullableString(cue);
+            bw.Write(triggers == null ? 0 : triggers.Count);
+            if (triggers != null)
+            {
+                foreach (string trigger in triggers)
+                {
+                    bw.Write(trigger);
+                }
+            }
+            bw.Write(masks.Count);
+            foreach (KeyValuePair<TagSet, Mask> entry in masks)
+            {
+                context.WriteTagSet(entry.Key);
+                context.WriteMaskData(entry.Value.maskData);
+            }
+            bw.Write(incomingAttachments.Count);
+            foreach (KeyValuePair<TagSet, Position> entry in incomingAttachments)
+            {
+                context.WriteTagSet(entry.Key);
+                bw.Write(entry.Value);
             }
         }
 

@@ -11,12 +11,15 @@ namespace Pixel3D.Animations
         public Animation animation;
         public int frame;
         public int tick;
+        /// <summary>Set once the animation has run through to its end, looped or not.</summary>
+        public bool reachedEnd;
 
         public AnimationPlayer(Animation animation)
         {
             this.animation = animation ?? Animation.Blank;
             frame = 0;
             tick = 0;
+            reachedEnd = false;
         }
 
         public AnimationFrame CurrentFrame
@@ -33,6 +36,42 @@ namespace Pixel3D.Animations
         public bool Done
         {
             get { return !animation.isLooped && OnLastFrame && tick >= CurrentFrame.delay; }
+        }
+
+        /// <summary>True after the first full play, even for a looped animation.</summary>
+        public bool DoneOnce
+        {
+            get { return reachedEnd || Done; }
+        }
+
+        /// <summary>The tick after this one starts the animation over (or, unlooped, is past its end).</summary>
+        public bool OnLastTickOfCurrentLoop
+        {
+            get { return OnLastFrame && tick == CurrentFrame.delay - 1; }
+        }
+
+        public void SetCurrentFrame(int frame)
+        {
+            this.frame = frame;
+            tick = 0;
+        }
+
+        /// <summary>Moves straight to the start of the next frame, as if the current one had run out.</summary>
+        public void AdvanceFrame()
+        {
+            if (!OnLastFrame)
+            {
+                SetCurrentFrame(frame + 1);
+            }
+            else if (animation.isLooped)
+            {
+                SetCurrentFrame(0);
+                reachedEnd = true;
+            }
+            else
+            {
+                tick = CurrentFrame.delay;
+            }
         }
 
         public void Tick()
@@ -55,6 +94,7 @@ namespace Pixel3D.Animations
             {
                 frame = 0;
                 tick = 0;
+                reachedEnd = true;
             }
         }
 
@@ -80,6 +120,26 @@ namespace Pixel3D.Animations
         public Position PositionDeltaThisTick()
         {
             return tick == 0 ? CurrentFrame.positionDelta : Position.Zero;
+        }
+
+        public static bool operator ==(AnimationPlayer a, AnimationPlayer b)
+        {
+            return a.animation == b.animation && a.frame == b.frame && a.tick == b.tick && a.reachedEnd == b.reachedEnd;
+        }
+
+        public static bool operator !=(AnimationPlayer a, AnimationPlayer b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is AnimationPlayer && this == (AnimationPlayer)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return System.HashCode.Combine(animation, frame, tick, reachedEnd);
         }
     }
 }

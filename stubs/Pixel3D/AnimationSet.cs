@@ -21,6 +21,8 @@ namespace Pixel3D.Animations
         public int physicsHeight;
 
         public Heightmap Heightmap;
+        /// <summary>The undersides of what hangs overhead, as heights; null when nothing does.</summary>
+        public Heightmap Ceiling;
         public List<ShadowLayer> shadowLayers;
         public Bounds cachedShadowBounds;
 
@@ -31,26 +33,52 @@ namespace Pixel3D.Animations
         }
 
         /// <summary>
-        /// The package layout: friendlyName, behaviour, cue (strings), physicsStartX, physicsEndX,
-        /// physicsStartZ, physicsEndZ, physicsHeight (Int32), then an Int32 count of animations,
-        /// each a TagSet (Int32 count, then strings) followed by an Animation.
+        /// The package layout: friendlyName, behaviour, cue (nullable strings: a Boolean "present",
+        /// then the string), physicsStartX, physicsEndX, physicsStartZ, physicsEndZ, physicsHeight
+        /// (Int32), Heightmap and Ceiling (each a Boolean "present", then the heightmap), then an
+        /// Int32 count of animations, each a TagSet (Int32 count, then strings) followed by an
+        /// Animation.
         /// </summary>
         public AnimationSet(AnimationDeserializeContext context)
         {
             BinaryReader br = context.br;
-            friendlyName = br.ReadString();
-            behaviour = br.ReadString();
-            cue = br.ReadString();
+            friendlyName = br.ReadNullableString();
+            behaviour = br.ReadNullableString();
+            cue = br.ReadNullableString();
             physicsStartX = br.ReadInt32();
             physicsEndX = br.ReadInt32();
             physicsStartZ = br.ReadInt32();
             physicsEndZ = br.ReadInt32();
             physicsHeight = br.ReadInt32();
+            Heightmap = context.ReadNullableHeightmap();
+            Ceiling = context.ReadNullableHeightmap();
             int count = br.ReadInt32();
             for (int i = 0; i < count; i++)
             {
                 TagSet tags = context.ReadTagSet();
                 animations.Add(tags, new Animation(context));
+            }
+        }
+
+        /// <summary>Writes what the deserializing constructor reads.</summary>
+        public void Serialize(AnimationSerializeContext context)
+        {
+            BinaryWriter bw = context.bw;
+            bw.WriteNullableString(friendlyName);
+            bw.WriteNullableString(behaviour);
+            bw.WriteNullableString(cue);
+            bw.Write(physicsStartX);
+            bw.Write(physicsEndX);
+            bw.Write(physicsStartZ);
+            bw.Write(physicsEndZ);
+            bw.Write(physicsHeight);
+            context.WriteNullableHeightmap(Heightmap);
+            context.WriteNullableHeightmap(Ceiling);
+            bw.Write(animations.Count);
+            foreach (KeyValuePair<TagSet, Animation> entry in animations)
+            {
+                context.WriteTagSet(entry.Key);
+                entry.Value.Serialize(context);
             }
         }
 

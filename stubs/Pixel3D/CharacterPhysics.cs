@@ -69,6 +69,18 @@ namespace Pixel3D.Physics
             return false;
         }
 
+        /// <summary>With moveThroughSolids, moves the whole delta whatever is in the way and hits no wall.</summary>
+        public static bool TryMoveHorizontalDidHitWall(ref CharacterPhysicsInfo cpi, WorldPhysics physics, int deltaX, int deltaZ, ref Position position, bool moveThroughSolids)
+        {
+            if (!moveThroughSolids)
+            {
+                return TryMoveHorizontalDidHitWall(ref cpi, physics, deltaX, deltaZ, OnGround(ref cpi, physics, position), ref position);
+            }
+            position.X += deltaX;
+            position.Z += deltaZ;
+            return false;
+        }
+
         /// <summary>Up stops under a ceiling; down stops on the ground.</summary>
         public static void TryMoveVertical(ref CharacterPhysicsInfo cpi, WorldPhysics physics, int deltaY, ref Position position, bool staticOnly = false)
         {
@@ -100,9 +112,11 @@ namespace Pixel3D.Physics
         /// <summary>
         /// Walks like a lemming: up stair steps, and with snapToGround down onto lower ground too.
         /// A wall stops the axis it blocks. The direction arguments give the way the character faces.
+        /// Returns true when the position changed.
         /// </summary>
-        public static void DoLemmingsMotion(ref CharacterPhysicsInfo cpi, WorldPhysics physics, int directionX, int directionZ, int deltaX, int deltaZ, bool snapToGround, bool onGround, ref Position position)
+        public static bool DoLemmingsMotion(ref CharacterPhysicsInfo cpi, WorldPhysics physics, int directionX, int directionZ, int deltaX, int deltaZ, bool snapToGround, bool onGround, ref Position position)
         {
+            Position start = position;
             bool grounded = onGround || snapToGround;
             TryMoveHorizontalDidHitWall(ref cpi, physics, deltaX, 0, grounded, ref position);
             TryMoveHorizontalDidHitWall(ref cpi, physics, 0, deltaZ, grounded, ref position);
@@ -110,6 +124,7 @@ namespace Pixel3D.Physics
             {
                 position.Y = GroundHeight(ref cpi, physics, position);
             }
+            return position != start;
         }
     }
 }

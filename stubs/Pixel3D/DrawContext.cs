@@ -68,12 +68,7 @@ namespace Pixel3D.Animations
 
         public void DrawWorld(Sprite sprite, Position position, Color color, bool flipX = false)
         {
-            if (sprite.texture == null)
-            {
-                return;
-            }
-            Vector2 display = position.ToDisplay;
-            sb.Draw(sprite.texture, display, sprite.sourceRectangle, color, 0f, sprite.DrawOrigin, 1f, flipX ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0f);
+            sb.DrawWorld(sprite, position, color, flipX);
         }
 
         public void DrawWorldPixel(Position position, Color color, Vector2 origin, bool flipX, Vector2 scale)

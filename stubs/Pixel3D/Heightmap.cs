@@ -41,6 +41,11 @@ namespace Pixel3D
             get { return heights.EndY; }
         }
 
+        public byte this[int x, int z]
+        {
+            get { return heights.GetOrDefault(x, z, DefaultHeight); }
+        }
+
         public int GetHeightAt(int x, int z)
         {
             return heights.GetOrDefault(x, z, DefaultHeight);

@@ -90,7 +90,7 @@ namespace Pixel3D
             }
         }
 
-        public bool GetOrDefault(int x, int y, bool defaultValue)
+        public bool GetOrDefault(int x, int y, bool defaultValue = false)
         {
             return Contains(x, y) ? this[x, y] : defaultValue;
         }

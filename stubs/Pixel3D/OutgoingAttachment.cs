@@ -5,6 +5,8 @@ namespace Pixel3D.Animations
     public class OutgoingAttachment
     {
         public Position position;
+        /// <summary>Relative to the owner: where an incoming attachment may be taken from.</summary>
+        public AABB attachRange;
         public TagSet targetAnimationContext = TagSet.Empty;
         public TagSet targetAttachmentContext = TagSet.Empty;
         public Facing facing;

@@ -40,6 +40,12 @@ namespace Pixel3D
             get { return new Vector2(X, -(Y + Z)); }
         }
 
+        /// <summary>The point on the ground plane: (X, Z).</summary>
+        public Point GetXZ()
+        {
+            return new Point(X, Z);
+        }
+
         public Position FlipX
         {
             get { return new Position(-X, Y, Z); }

@@ -31,8 +31,16 @@ namespace Pixel3D.Sorting
         readonly List<OrderPair> forcedOrders = new List<OrderPair>();
         readonly List<int[]> pendingTagOrders = new List<int[]>();
         int[] backToFront = new int[0];
+        /// <summary>After Sort: an edge a→b (indices in the order added) where a's bounds overlap b's and a draws behind b.</summary>
+        public uint[] edgeBits = new uint[0];
 
         public bool IsSorted { get; private set; }
+
+        /// <summary>The drawing side of sortingInfo (each item's draw object and tag).</summary>
+        public List<DrawItem> drawingInfo
+        {
+            get { return sortingInfo; }
+        }
 
         public int Count
         {
@@ -108,7 +116,7 @@ namespace Pixel3D.Sorting
         }
 
         /// <summary>
-        /// Further back (higher Z) draws first, then lower; then the forced orders move a front draw
+        /// Ordered by DrawOrdering.Compare; then the forced orders move a front draw
         /// to just after its back draw. debugRemovedEdge hears of forced orders that name a draw not
         /// in the list.
         /// </summary>
@@ -121,13 +129,8 @@ namespace Pixel3D.Sorting
             }
             order.Sort((a, b) =>
             {
-                int byZ = sortingInfo[b].position.Z.CompareTo(sortingInfo[a].position.Z);
-                if (byZ != 0)
-                {
-                    return byZ;
-                }
-                int byY = sortingInfo[a].position.Y.CompareTo(sortingInfo[b].position.Y);
-                return byY != 0 ? byY : a.CompareTo(b);
+                int byPosition = DrawOrdering.Compare(sortingInfo[a].animationSet, sortingInfo[b].animationSet, sortingInfo[a].position, sortingInfo[b].position, sortingInfo[a].facingLeft, sortingInfo[b].facingLeft, null);
+                return byPosition != 0 ? byPosition : a.CompareTo(b);
             });
             foreach (OrderPair pair in forcedOrders)
             {
@@ -148,6 +151,17 @@ namespace Pixel3D.Sorting
                 }
             }
             backToFront = order.ToArray();
+            edgeBits = EdgeBits.Create(Count);
+            for (int i = 0; i < backToFront.Length; i++)
+            {
+                for (int j = i + 1; j < backToFront.Length; j++)
+                {
+                    if (bounds[backToFront[i]].Intersects(bounds[backToFront[j]]))
+                    {
+                        EdgeBits.SetEdge(edgeBits, Count, backToFront[i], backToFront[j]);
+                    }
+                }
+            }
             IsSorted = true;
         }
 

@@ -31,9 +31,10 @@ namespace Pixel3D.Animations.Serialization
             return new TagSet(tags);
         }
 
-        public Position ReadPosition()
+        /// <summary>A Boolean "present", then the heights as Data2D bytes and the DefaultHeight byte.</summary>
+        public Heightmap ReadNullableHeightmap()
         {
-            return new Position(br.ReadInt32(), br.ReadInt32(), br.ReadInt32());
+            return br.ReadBoolean() ? new Heightmap(br.ReadData2DBytes(), br.ReadByte()) : null;
         }
 
         /// <summary>OffsetX, OffsetY, Width, Height as Int32, then the packed words.</summary>
