@@ -34,5 +34,13 @@ namespace Serialization
 		public uint v2;
 		public uint v3;
 		public uint v4;
+
+		/// <summary>
+		/// The four parts in hex, as the crash archive and the lobby filters show it.
+		/// </summary>
+		public override string ToString()
+		{
+			return v1.ToString("x8") + v2.ToString("x8") + v3.ToString("x8") + v4.ToString("x8");
+		}
 	}
 }
