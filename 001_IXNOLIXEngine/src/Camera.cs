@@ -8,7 +8,8 @@ namespace IXNOLIX.Engine
     /// Maps the world onto the screen. The content area (ContentSize pixels of world) shows
     /// WorldTarget at ContentTargetInPixels; it is drawn at a whole-number zoom, centred in the
     /// viewport. Bounds named WorldZero are in world-zero coordinates (Position.ToWorldZero: X right,
-    /// Y down the screen).
+    /// Y up the screen); display bounds and the ViewMatrix are in display coordinates
+    /// (Position.ToDisplay: Y down the screen).
     /// </summary>
     public class Camera
     {
@@ -97,6 +98,14 @@ namespace IXNOLIX.Engine
         }
 
         /// <summary>
+        /// The content area in display coordinates.
+        /// </summary>
+        private Rectangle ContentDisplayBounds
+        {
+            get { return WorldZeroBounds.FlipYNonIndexable(); }
+        }
+
+        /// <summary>
         /// The part of the world the whole viewport shows (the content area where there is no
         /// viewport).
         /// </summary>
@@ -104,7 +113,7 @@ namespace IXNOLIX.Engine
         {
             get
             {
-                Rectangle content = WorldZeroBounds;
+                Rectangle content = ContentDisplayBounds;
                 if (!IsViewportValid)
                     return content;
                 Point offset = ContentOffsetInViewport;
@@ -123,13 +132,13 @@ namespace IXNOLIX.Engine
         }
 
         /// <summary>
-        /// World-zero coordinates to viewport pixels.
+        /// Display coordinates to viewport pixels.
         /// </summary>
         public Matrix ViewMatrix
         {
             get
             {
-                Rectangle content = WorldZeroBounds;
+                Rectangle content = ContentDisplayBounds;
                 Point offset = ContentOffsetInViewport;
                 return Matrix.CreateTranslation(-content.X, -content.Y, 0)
                         * Matrix.CreateScale(RenderContentZoom, RenderContentZoom, 1)
@@ -139,9 +148,9 @@ namespace IXNOLIX.Engine
 
         public Point ScreenToWorldZero(Point screen)
         {
-            Rectangle content = WorldZeroBounds;
+            Rectangle content = ContentDisplayBounds;
             Point offset = ContentOffsetInViewport;
-            return new Point(content.X + (screen.X - Viewport.X - offset.X) / RenderContentZoom, content.Y + (screen.Y - Viewport.Y - offset.Y) / RenderContentZoom);
+            return new Point(content.X + (screen.X - Viewport.X - offset.X) / RenderContentZoom, -(content.Y + (screen.Y - Viewport.Y - offset.Y) / RenderContentZoom));
         }
 
         /// <summary>
