@@ -12,5 +12,6 @@ namespace IXNOLIX.Engine
 		public static readonly byte[] Strings = { (byte)'I', (byte)'X', (byte)'S', (byte)'T' };
 		public static readonly byte[] Cues = { (byte)'I', (byte)'X', (byte)'C', (byte)'U' };
 		public static readonly byte[] Traits = { (byte)'I', (byte)'X', (byte)'T', (byte)'R' };
+		public static readonly byte[] Audio = { (byte)'I', (byte)'X', (byte)'A', (byte)'U' };
 	}
 }

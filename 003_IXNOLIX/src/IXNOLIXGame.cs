@@ -97,6 +97,9 @@ namespace IXNOLIX
             Task<ImageBundleManager> imageBundleManagerTask = Task.Run(() => new ImageBundleManager());
             definitions = Definitions.Create(Services, GraphicsDevice, stateSetupTask, moveTableSetupTask, imageBundleManagerTask, personalityTask,
                 out Task<Engine.AssetManagement.AssetManager> assetManagerTask, out Task<Engine.OggVorbis.ReadAudioPackage.Result> readAudioPackageTask).Result;
+            // Only the audio package's header is read so far: the sounds decode in the background and
+            // each plays once it is ready.
+            Task.Run(() => Engine.OggVorbis.ReadAudioPackage.ReadSounds(readAudioPackageTask.Result));
 
             // Writing the definitions once fills the table that game states refer to them by; the
             // hash of what was written tells definitions apart.

@@ -9,7 +9,8 @@ namespace Pixel3D
         /// <summary>Scales every sound effect, from 0 to 1.</summary>
         public static float SoundEffectVolume = 1f;
 
-        public readonly SoundEffect soundEffect;
+        /// <summary>Null until the sound is loaded; it plays nothing till then.</summary>
+        public SoundEffect soundEffect;
 
         public SafeSoundEffect(SoundEffect soundEffect)
         {
