@@ -59,6 +59,11 @@ namespace IXNOLIX.Engine
         {
             return this.Sequence<TState>((InputState)0, currentInput);
         }
+        public MoveSequencer<T> Sequence<TState>(PlayerButton previousInput, PlayerButton currentInput)
+            where TState : IXNOLIX.Engine.StateProvider.State, new()
+        {
+            return this.Sequence<TState>(previousInput.AsInput(), currentInput.AsInput());
+        }
         public MoveSequencer<T> Sequence<TState>(PlayerButton currentInput)
             where TState : IXNOLIX.Engine.StateProvider.State, new()
         {

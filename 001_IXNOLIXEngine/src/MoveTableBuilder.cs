@@ -21,6 +21,11 @@ namespace IXNOLIX.Engine
             this.buildInFlags = 0;
         }
 
+        public static void Create(out MoveTable moveTable, out MoveTableBuilder<T> builder)
+        {
+            builder = new MoveTableBuilder<T>(out moveTable);
+        }
+
         public MoveSequencer<T> CreateSequencer(MoveFlags moveFlags, byte priorMoveIndex = 255)
         {
             return new MoveSequencer<T>(this, moveFlags, priorMoveIndex);

@@ -50,7 +50,7 @@ namespace IXNOLIX.Engine {
     }
 
     public static unsafe partial class MovePrediction {
-        public static readonly Bounds defaultGrabBounds = new Bounds(x: -10, width: 31, y: 0, height: 20);
+        public static readonly Bounds defaultGrabBounds = new Bounds(-10, -10 + 31, 0, 20);
         public const int FadeOutTime = 90;
         public const int DefaultThrowPredictTime = 45;
 
@@ -82,7 +82,7 @@ namespace IXNOLIX.Engine {
             WorldPhysics physics,
             Definitions definitions,
             byte* dangerBuffer,
-            AimSetup* aim) {
+            AimSetup* aim = null) {
             var state = owner.CurrentState;
             if (!(state is StateProvider.IHaveSymbol))
                 return;

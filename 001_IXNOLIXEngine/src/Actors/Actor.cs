@@ -23,6 +23,8 @@ namespace IXNOLIX.Engine.Actors
         public AnimationSet animationSet;
         public AnimationPlayer currentAnimation;
 
+        protected const int drawTag0 = 0;
+
         protected State currentState;
 
         protected Actor(AnimationSet animationSet)
@@ -146,7 +148,15 @@ namespace IXNOLIX.Engine.Actors
         /// </summary>
         public void ResetAnimation(TagSet tagSet, UpdateContext updateContext)
         {
-            currentAnimation = new AnimationPlayer(animationSet[AddContextTo(tagSet)]);
+            ResetAnimation(animationSet[AddContextTo(tagSet)], updateContext);
+        }
+
+        /// <summary>
+        /// Plays an animation from anywhere (such as a shared effect set) from its start.
+        /// </summary>
+        public void ResetAnimation(Animation animation, UpdateContext updateContext)
+        {
+            currentAnimation = new AnimationPlayer(animation);
             AnimationDidChange(updateContext);
         }
 
@@ -226,7 +236,7 @@ namespace IXNOLIX.Engine.Actors
         public virtual void RegisterToDraw(SortedDrawList sortedDrawList, IXNOLIXGameState readOnlyGameState, ISortSmoothProvider sp)
         {
             Position renderPosition = GetRenderPosition(sp);
-            sortedDrawList.Add(this, 0, renderPosition, facingLeft, animationSet, currentAnimation.animation.GetBoundsInWorld(renderPosition, facingLeft));
+            sortedDrawList.Add(this, drawTag0, renderPosition, facingLeft, animationSet, currentAnimation.animation.GetBoundsInWorld(renderPosition, facingLeft));
         }
 
         public virtual void RegisterShadow(ShadowCasterList shadowCasterList, Definitions definitions, IDrawSmoothProvider sp)

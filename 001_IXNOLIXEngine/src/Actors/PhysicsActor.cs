@@ -257,6 +257,48 @@ namespace IXNOLIX.Engine.Actors
 		}
 
 		/// <summary>
+		/// As above, from start in the world with the ground at groundY: while the speed squared is
+		/// above finalReachY256, each tick writes mainAnimation's attack mask for the AI. With
+		/// lockSimulation, it stops on hitting the ground. Returns whether the ground was hit;
+		/// start is left where and when the prediction ended.
+		/// </summary>
+		public static unsafe bool PredictPhysics(ref PredictionStart start, PackedVelocity velocityX, PackedVelocity velocityY, bool onGround, bool flying,
+			int coefficientOfRestitution, int groundFriction, int estimatedNumberOfFrames, int finalReachY256, bool lockSimulation,
+			AnimationPlayer mainAnimation, int groundY, byte* dangerBuffer, AI.AimSetup* aim)
+		{
+			bool hitGround = false;
+			for (int i = 0; i < estimatedNumberOfFrames; i++, start.tick++)
+			{
+				start.position.X = velocityX.Update(start.position.X);
+				if (onGround)
+				{
+					velocityX.Scale256(groundFriction);
+				}
+				else if (!flying)
+				{
+					start.position.Y = velocityY.Update(start.position.Y, -51);
+					if (start.position.Y < groundY)
+					{
+						start.position.Y = groundY;
+						hitGround = true;
+						if (lockSimulation)
+							break;
+						velocityX.Scale256(coefficientOfRestitution);
+						velocityY.Scale256(-coefficientOfRestitution);
+					}
+				}
+
+				int vx = velocityX.Velocity256, vy = velocityY.Velocity256;
+				if (vx * vx + vy * vy > finalReachY256)
+					MovePrediction.WriteMask(mainAnimation.CurrentFrame, start.position, start.facingLeft, start.tick, AI.DangerBuffer.FlagForDirection(vx), dangerBuffer, aim);
+				mainAnimation.Tick();
+			}
+			if (aim != null)
+				aim->WriteEndPosition(start.position, start.tick);
+			return hitGround;
+		}
+
+		/// <summary>
 		/// Assumes that during the prediction period, this PhysicsActor will be idle.
 		/// </summary>
 		public PredictionResult PredictPhysics(UpdateContext updateContext, int framesToPredict, int predictAboveSpeedSq65536, bool stopOnHitGround)

@@ -61,5 +61,22 @@ namespace IXNOLIX.Engine.Actors.Projectiles
                 }
             }
         }
+
+        /// <summary>
+        /// Bats flying from start as State_Idle_Update moves them, until they reach groundY.
+        /// </summary>
+        public static unsafe void GetPredictionForBats(Animation animation, PredictionStart start, int groundY, byte* dangerBuffer, AimSetup* aim, int framesToPredict)
+        {
+            var player = new AnimationPlayer(animation);
+            for (int i = 0; i < framesToPredict && start.position.Y > groundY; i++, start.tick++)
+            {
+                start.position.X += start.facingLeft ? -3 : 3;
+                start.position.Y += batSpeedY;
+                MovePrediction.WriteMask(player.CurrentFrame, start.position, start.facingLeft, start.tick, DangerBuffer.FlagForDirection(start.facingLeft), dangerBuffer, aim);
+                player.Tick();
+            }
+            if (aim != null)
+                aim->WriteEndPosition(start.position, start.tick);
+        }
     }
 }

@@ -329,6 +329,22 @@ namespace IXNOLIX.Engine.Actors.Projectiles
                 GetPredictionForProjectile(this.currentAnimation.animation, new PredictionStart(this.position, this.facingLeft, tickOffset), dangerBuffer, aim);
             }
         }
+
+        /// <summary>
+        /// A shot flying from start at speedX, striking with its attack mask each tick.
+        /// </summary>
+        public static unsafe void GetPredictionForProjectile(Animation animation, PredictionStart start, byte* dangerBuffer, AimSetup* aim, int framesToPredict = 45)
+        {
+            var player = new AnimationPlayer(animation);
+            for (int i = 0; i < framesToPredict; i++, start.tick++)
+            {
+                start.position.X += start.facingLeft ? -speedX : speedX;
+                MovePrediction.WriteMask(player.CurrentFrame, start.position, start.facingLeft, start.tick, DangerBuffer.FlagForDirection(start.facingLeft), dangerBuffer, aim);
+                player.Tick();
+            }
+            if (aim != null)
+                aim->WriteEndPosition(start.position, start.tick);
+        }
     }
 
     /// <summary>
