@@ -28,8 +28,7 @@ namespace IXNOLIX.Engine {
                 position.X + -8, position.X + 9,
                 position.Z,
                 position.Y, position.Y + 32,
-                source,
-                legLocked: false);
+                source);
             this.didHitGround = false;
         }
 

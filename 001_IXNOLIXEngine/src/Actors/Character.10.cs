@@ -1076,7 +1076,7 @@ namespace IXNOLIX.Engine.Actors
 			var item = p.GetSelectedInventoryItem(updateContext);
 			if (item == null)
 			{
-				updateContext.PlayCueUI(CueName.NavNegativeSound, (int)p.playerIndex);
+				updateContext.PlayCueUI(CueName.NavNegativeSound, (int)p.playerIndex, false);
 				return;
 			}
 
@@ -1086,7 +1086,7 @@ namespace IXNOLIX.Engine.Actors
 			{
 				var success = p.ConsumeCurrentInventoryItem(updateContext, self);
 				if (!success)
-					updateContext.PlayCueUI(CueName.NavNegativeSound, (int)p.playerIndex);
+					updateContext.PlayCueUI(CueName.NavNegativeSound, (int)p.playerIndex, false);
 			}
 			else
 			{

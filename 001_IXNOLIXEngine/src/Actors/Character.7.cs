@@ -3,15 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Fixed = System.Int64;
-using float2 = Common.Float2;
-using float3 = Common.Float3;
-using float4 = Common.Float4;
-using int2 = Common.Int2;
-using float4x4 = Common.Float4x4;
 using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Controllers;
-using Random = Pixel3D.RandomWithState;
 using IXNOLIX.Engine.Actors.Weapons;
 
 namespace IXNOLIX.Engine.Actors

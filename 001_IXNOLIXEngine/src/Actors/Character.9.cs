@@ -101,7 +101,7 @@ namespace IXNOLIX.Engine.Actors
 			{
 				grabbedBy.haveDoneDamage = true;
 				if(grabbedBy.IsPlayer)
-					((PlayerController)grabbedBy.controller).comboHitCounter += (short)hitAndKnockdownCounter;
+					((PlayerController)grabbedBy.controller).comboHitCounter += (byte)hitAndKnockdownCounter;
 
 				if(hitAndKnockdownCounter > 0)
 					grabbedBy.ResetComboCounterWindow(updateContext);

@@ -87,7 +87,7 @@ namespace IXNOLIX.Engine.Actors
                 updateContext.GameState.RegisterStartProtoBossFight();
             }
 
-            updateContext.GameState.SetMusicToCharacterTheme(updateContext, animationSet, animationSet);
+            updateContext.GameState.SetMusicToCharacterTheme(updateContext, character, animationSet);
 
             return character;
         }

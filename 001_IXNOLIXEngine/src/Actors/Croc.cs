@@ -114,7 +114,7 @@ namespace IXNOLIX.Engine.Actors
             short damage = GetDamage(updateContext);
 
             CombatFunctions.TryHitSomething(
-                actor: this,
+                @this: this,
                 updateContext: updateContext,
                 owner: Owner,
                 damage: damage,

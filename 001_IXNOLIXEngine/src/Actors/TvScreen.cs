@@ -70,7 +70,7 @@ namespace IXNOLIX.Engine.Actors
             if (this.audible && tvStaticAmbientSound == null)
             {
                 Cue cue = updateContext.Definitions.GetCue(CueName.TvStaticSound, this);
-                SafeSoundEffect sound = updateContext.Definitions.GetSound(cue);
+                SafeSoundEffect sound = updateContext.Definitions.GetSound(cue, 0);
                 tvStaticAmbientSound = new AmbientSound(sound, 100, cue.volume, cue.pitch, cue.pan);
             }
         }

@@ -1242,7 +1242,7 @@ namespace IXNOLIX.Engine.Controllers
 			outMoveAim = default(Aim);
 			selectingBestEffort = false;
 
-			var initial = new MovePrediction.InitialConditions(owner, updateContext.physics, unlockState: true);
+			var initial = new MovePrediction.InitialConditions(owner, updateContext.physics, relative: true);
 			initial.movementX = 1; // [assume moving forwards because we are NPC]
 
 			var aimSetup = new AimSetup(initial.position, initial.groundY);
@@ -1318,7 +1318,7 @@ namespace IXNOLIX.Engine.Controllers
 					MovePrediction.GetPredictionForMove(
 						owner, moveTable, moveIndex, ref initial, updateContext.Definitions, &aimSetup);
 
-					if (aimSetup.aim.IsGrounded && target != null)
+					if ((aimSetup.aim.flags & AimFlags.Set) != 0 && target != null)
 					{
 						// next condition: can't hit/cancel useful now 
 						// (i.e. the aim's start time isn't inside our AI's useful window)
@@ -1397,7 +1397,7 @@ namespace IXNOLIX.Engine.Controllers
 				// require landing on ground after move or not
 				if (flags.RequiresAir())
 				{
-					if ((aimSetup.aim.flags & Aim.Flags.IsGrounded) != 0)
+					if ((aimSetup.aim.flags & AimFlags.Set) != 0)
 					{
 						// discourage landing moves in air
 						runningScale256 = personality.JumpMoveScaleGround256;
@@ -1528,7 +1528,7 @@ namespace IXNOLIX.Engine.Controllers
 		/// </summary>
 		static unsafe byte TrySelectDodgeMove(Character owner, MoveTable moveTable, Personality personality, UpdateContext updateContext, byte* dangerBuffer)
 		{
-			var initial = new MovePrediction.InitialConditions(owner, updateContext.physics, unlockState: true);
+			var initial = new MovePrediction.InitialConditions(owner, updateContext.physics, relative: true);
 
 			var aimSetup = new AimSetup(initial.position, initial.groundY);
 
@@ -1815,7 +1815,7 @@ namespace IXNOLIX.Engine.Controllers
 
 		void StartFlee(UpdateContext updateContext, Character owner, Character fleeFrom)
 		{
-			Position fleeTarget;
+			Position fleeTarget = default(Position);
 			// Needs a reachable teleporter target and an owner not already fleeing.
 			var ok = this.currentState != State.Flee && CanFlee(owner) &&
 				NavigationHelpers.TryGetNearestTeleporterNavigationTarget(updateContext, owner.position, out fleeTarget);

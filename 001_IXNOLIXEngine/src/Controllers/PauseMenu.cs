@@ -382,7 +382,9 @@ namespace IXNOLIX.Engine.Controllers
                         this.playerInFocus.playerIndex,
                         GameType.Story,
                         this.gameMenu,
-                        true);
+                        true,
+                        null,
+                        null);
                     characterMenu.SetCharacter(this.playerInFocus.playerIndex, uc, CharacterSelectMenu.SlotState.InMenu);
                     this.gameMenu.host = characterMenu;
                     this.gameMenu.playerIndex = (sbyte)this.playerInFocus.playerIndex;
@@ -392,7 +394,8 @@ namespace IXNOLIX.Engine.Controllers
                 case 4:
                     OptionsMenu optionsMenu = new OptionsMenu(
                         this.gameMenu, 
-                        new Position(-174, 183, 0));
+                        new Position(-174, 183, 0),
+                        false);
                     optionsMenu.SetCharacter(this.playerInFocus.playerIndex, context);
                     optionsMenu.Update(context, definitions);
 
@@ -459,7 +462,8 @@ namespace IXNOLIX.Engine.Controllers
                 case 1:
                     OptionsMenu optionsMenu = new OptionsMenu(
                         this.gameMenu, 
-                        new Position(-174, 183, 0));
+                        new Position(-174, 183, 0),
+                        false);
                     optionsMenu.SetCharacter(this.playerInFocus.playerIndex, context);
                     optionsMenu.Update(context, definitions);
 

@@ -803,10 +803,10 @@ namespace IXNOLIX.Engine.Controllers
             // plays.
             if (backpack == null || backpack.inventory.Count <= 1)
             {
-                updateContext.PlayCueUI(CueName.NavNegativeSound, playerIndex);
+                updateContext.PlayCueUI(CueName.NavNegativeSound, playerIndex, false);
                 return;
             }
-            updateContext.PlayCueUI(CueName.NavPositiveSound, playerIndex);
+            updateContext.PlayCueUI(CueName.NavPositiveSound, playerIndex, false);
             itemIndex++;
             if (itemIndex > backpack.inventory.Count - 1)
             {

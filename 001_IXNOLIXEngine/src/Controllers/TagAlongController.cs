@@ -210,7 +210,7 @@ namespace IXNOLIX.Engine.Controllers
       {
         // Silently fix the sectorId issue by setting the position to the goal.
         owner.position = this.navigator.Goal;
-        owner.PositionWasSetExternally(updateContext, snapToGround: true);
+        owner.PositionWasSetExternally(updateContext, true);
         return true;
       }
       return false;

@@ -357,7 +357,7 @@ namespace IXNOLIX.Engine.Actors.Bosses {
 			// facing. EndState flips it back, so the move leaves facing unchanged.
 			facingLeft = !facingLeft;
 			ExecuteGrapple<AboreStunnerVictimState>(updateContext, Symbols.AboreStunner);
-			updateContext.Spawn(new AboreStunnerHit(updateContext, this, -40));
+			updateContext.Spawn(new AboreStunnerHit(updateContext, this, -40, 0));
 		}
 
 		void State_AboreStunner_AnimationTriggers(List<string> triggers, UpdateContext updateContext) {

@@ -457,7 +457,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 
             {
                 // Grounded normal attacks
-                MoveSequencer<Alexis> groundSequencer = tableBuilder.CreateSequencer(MoveFlags.Grounded, MoveFlags.None);
+                MoveSequencer<Alexis> groundSequencer = tableBuilder.CreateSequencer(MoveFlags.Grounded | MoveFlags.None);
                 groundSequencer.Sequence<HighKickState>(PlayerButton.Kick);
                 groundSequencer.Sequence<CatStraightState>(PlayerButton.Special);
                 groundSequencer.Sequence<DiveKickState>(Character.Combine(PlayerButton.Up, PlayerButton.Special));
@@ -475,7 +475,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 
             {
                 // Running normal attacks
-                MoveSequencer<Alexis> groundSequencer = tableBuilder.CreateSequencer(MoveFlags.Running, MoveFlags.None);
+                MoveSequencer<Alexis> groundSequencer = tableBuilder.CreateSequencer(MoveFlags.Running | MoveFlags.None);
                 groundSequencer.Sequence<RunningHighFlipKickState>(PlayerButton.Punch);
 
                 groundSequencer.Sequence<RunningFlipKickState>(PlayerButton.Kick);
@@ -483,7 +483,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 
             {
                 // Airborne normal attacks
-                MoveSequencer<Alexis> airborneSequencer = tableBuilder.CreateSequencer(MoveFlags.Airborne, MoveFlags.None);
+                MoveSequencer<Alexis> airborneSequencer = tableBuilder.CreateSequencer(MoveFlags.Airborne | MoveFlags.None);
                 // In the air, punch and kick both give the jump kick.
                 airborneSequencer.Sequence<JumpKickState>(PlayerButton.Kick);
                 airborneSequencer.Sequence<JumpKickState>(PlayerButton.Punch);

@@ -162,14 +162,14 @@ namespace IXNOLIX.Engine.Actors.Bosses
 			// never runs.
 			if (triggers.Contains(Symbols.GrabCharacter))
 			{
-				var character = TryGrabCharacter(updateContext, false, allowTeammates: false);
+				var character = TryGrabCharacter(updateContext, false);
 				if (character != null)
 				{
 					SetState<IdleState>(updateContext, false);
 					return;
 				}
 
-				if (TryGrabWeapon(updateContext, allowGroggyTeamMates: true))
+				if (TryGrabWeapon(updateContext, false))
 				{
 					if (TryHoldWeapon(updateContext))
 						SetState<IdleState>(updateContext);
@@ -472,23 +472,23 @@ namespace IXNOLIX.Engine.Actors.Bosses
 			var b = new MoveTableBuilder<Calvin>(out moveTable);
 			MoveTableAddStandardMoves<Calvin>(b);
 
-			b.Add<NervousFartState>(MoveFlags.Grounded,											PlayerButton.Punch, Priority.Medium);
-			b.Add<NervousFartState>(MoveFlags.Grounded,											PlayerButton.Kick,  Priority.Medium);
+			b.Add<NervousFartState>(MoveFlags.Grounded,											PlayerButton.Punch, 255);
+			b.Add<NervousFartState>(MoveFlags.Grounded,											PlayerButton.Kick,  255);
 
 			var alt = b.CreateAltMoveBuilder();
 			// Holding a weapon or grappling maps Punch to the throw. Every other holding-nothing
 			// category gets the unarmed lifter moves, so the two sets never overlap.
 			const MoveFlags mightyFlags = MoveFlags.Weapon | MoveFlags.GrappleFront | MoveFlags.GrappleBack;
-			alt.Add<MightyThrowState>(mightyFlags,												PlayerButton.Punch, Priority.Medium);
+			alt.Add<MightyThrowState>(mightyFlags,												PlayerButton.Punch, 255);
 			const MoveFlags unmightyFlags = (MoveFlags)(MoveFlags.CategoriesHoldingNothing & ~mightyFlags);
-			alt.Add<JabState>(unmightyFlags,													PlayerButton.Punch, Priority.Medium);
-			alt.Add<StompState>(unmightyFlags,													PlayerButton.Kick, Priority.Medium);
-			alt.Add<BlowTorchState>(unmightyFlags,												PlayerButton.Special, Priority.Medium);
-			alt.Add<LaserCutterState>(unmightyFlags,											Combine(PlayerButton.Down, PlayerButton.Special), Priority.Medium);
-			alt.Add<LungePunchState>(unmightyFlags,												Combine(PlayerButton.Right, PlayerButton.Special), Priority.Medium);
-			alt.Add<EjectingState>(unmightyFlags,												Combine(PlayerButton.Punch, PlayerButton.Jump), Priority.Medium);
+			alt.Add<JabState>(unmightyFlags,													PlayerButton.Punch, 255);
+			alt.Add<StompState>(unmightyFlags,													PlayerButton.Kick, 255);
+			alt.Add<BlowTorchState>(unmightyFlags,												PlayerButton.Special, 255);
+			alt.Add<LaserCutterState>(unmightyFlags,											Combine(PlayerButton.Down, PlayerButton.Special), 255);
+			alt.Add<LungePunchState>(unmightyFlags,												Combine(PlayerButton.Right, PlayerButton.Special), 255);
+			alt.Add<EjectingState>(unmightyFlags,												Combine(PlayerButton.Punch, PlayerButton.Jump), 255);
 
-            alt.AddStatelessAction(GrabAction, MoveFlags.CategoriesHoldingNothing, 0, PlayerButton.Grab.AsInput(), Priority.Medium, null, GrabMoveCondition);
+            alt.AddStatelessAction(GrabAction, MoveFlags.CategoriesHoldingNothing, 0, PlayerButton.Grab.AsInput(), 255, null, GrabMoveCondition);
 
 			return moveTable;
 		}

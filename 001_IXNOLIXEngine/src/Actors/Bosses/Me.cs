@@ -405,7 +405,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 		private void State_ChainsawBlitz_Update(UpdateContext updateContext)
 		{
 			// The boss moves 2 units per tick in his facing direction during every blitz pass.
-			MoveTryHorizontal(updateContext, DirectionX * 2);
+			MoveTryHorizontal(updateContext, DirectionX * 2, 0);
 			if (currentAnimation.Done)
 			{
 				// chainsawCount is zeroed when the whip-out finishes. The blitz therefore always

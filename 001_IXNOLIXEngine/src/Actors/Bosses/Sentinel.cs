@@ -11,7 +11,6 @@ using IXNOLIX.Engine.Actors.Projectiles;
 using IXNOLIX.Engine.UI;
 using static IXNOLIX.Engine.Actors.Ambulator;
 using static IXNOLIX.Engine.Actors.Character;
-using static IXNOLIX.Engine.Util.VectorUtility;
 using static IXNOLIX.Engine.StateProvider;
 
 namespace IXNOLIX.Engine.Actors.Bosses
@@ -89,28 +88,28 @@ namespace IXNOLIX.Engine.Actors.Bosses
 			builder.Add<HairThrowForwardsBehindState>(MoveFlags.GrappleFront, Combine(PlayerButton.Right, PlayerButton.Kick));
 			builder.Add<SuperUppercutFrontState>(
 				MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running,
-				PlayerButton.Kick, nextState: typeof(LandingState));
+				PlayerButton.Kick, fromState: typeof(LandingState));
 			builder.Add<SuperUppercutBehindState>(
 				MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running,
-				PlayerButton.Punch, nextState: typeof(LandingState));
+				PlayerButton.Punch, fromState: typeof(LandingState));
 			builder.Add<RisingKneeForwardsState>(
 				MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running,
-				Combine(PlayerButton.Right, PlayerButton.Punch, PlayerButton.Kick), nextState: typeof(LandingState));
-			// This registers the same input again with AiRepeatAction. That entry ends in
+				Combine(PlayerButton.Right, PlayerButton.Punch, PlayerButton.Kick), fromState: typeof(LandingState));
+			// This registers the same input again with AiRepeatAction. That entry starts from
 			// RisingKneeLandState instead of LandingState.
 			builder.Add<RisingKneeForwardsState>(
 				MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running | MoveFlags.AiRepeatAction,
-				Combine(PlayerButton.Right, PlayerButton.Punch, PlayerButton.Kick), nextState: typeof(RisingKneeLandState));
+				Combine(PlayerButton.Right, PlayerButton.Punch, PlayerButton.Kick), fromState: typeof(RisingKneeLandState));
 			builder.Add<RisingKneeBackwardsState>(
 				MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running,
-				Combine(PlayerButton.Left, PlayerButton.Punch, PlayerButton.Kick), nextState: typeof(LandingState));
+				Combine(PlayerButton.Left, PlayerButton.Punch, PlayerButton.Kick), fromState: typeof(LandingState));
 			builder.Add<RisingKneeBackwardsState>(
 				MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running | MoveFlags.AiRepeatAction,
-				Combine(PlayerButton.Left, PlayerButton.Punch, PlayerButton.Kick), nextState: typeof(RisingKneeLandState));
+				Combine(PlayerButton.Left, PlayerButton.Punch, PlayerButton.Kick), fromState: typeof(RisingKneeLandState));
 
 
 			// Ground attacks.
-			MoveSequencer<Sentinel> grounded = builder.CreateSequencer(MoveFlags.Grounded, priorityLevel: 255);
+			MoveSequencer<Sentinel> grounded = builder.CreateSequencer(MoveFlags.Grounded, priorMoveIndex: 255);
 			// Facing right, Kick starts the jab, cross, uppercut chain and Punch gives the back
 			// kick. Facing left, the buttons swap.
 			grounded.Sequence<JabPunchFrontState>(PlayerButton.Kick)
@@ -124,14 +123,14 @@ namespace IXNOLIX.Engine.Actors.Bosses
 			grounded.Sequence<BurpState>(PlayerButton.Special);
 
 			// Running attacks.
-			MoveSequencer<Sentinel> running = builder.CreateSequencer(MoveFlags.Running, priorityLevel: 255);
+			MoveSequencer<Sentinel> running = builder.CreateSequencer(MoveFlags.Running, priorMoveIndex: 255);
 			running.Sequence<RunningUppercutFrontState>(PlayerButton.Kick);
 			running.Sequence<RunningUppercutBehindState>(PlayerButton.Punch);
 			running.Sequence<RunningBackKickFrontState>(PlayerButton.Punch);
 			running.Sequence<RunningBackKickBehindState>(PlayerButton.Kick);
 
 			// Aerial attacks.
-			MoveSequencer<Sentinel> airborne = builder.CreateSequencer(MoveFlags.Airborne, priorityLevel: 255);
+			MoveSequencer<Sentinel> airborne = builder.CreateSequencer(MoveFlags.Airborne, priorMoveIndex: 255);
 			airborne.Sequence<JumpKickFrontState>(PlayerButton.Kick);
 			airborne.Sequence<JumpKickBehindState>(PlayerButton.Punch);
 			airborne.Sequence<JumpBackKickFrontState>(PlayerButton.Punch);

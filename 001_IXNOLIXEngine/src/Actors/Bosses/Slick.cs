@@ -105,12 +105,12 @@ namespace IXNOLIX.Engine.Actors.Bosses {
             MoveTableAddStandardMoves<Slick>(builder);
 
             #region Grappling
-            builder.Add<GrappleKneeSmashState>(MoveFlags.GrappleFront, PlayerButton.Kick, priority: byte.MaxValue);
-            builder.Add<ChainReactionState>(MoveFlags.GrappleFront, PlayerButton.Punch, priority: byte.MaxValue);
+            builder.Add<GrappleKneeSmashState>(MoveFlags.GrappleFront, PlayerButton.Kick, priorMoveIndex: byte.MaxValue);
+            builder.Add<ChainReactionState>(MoveFlags.GrappleFront, PlayerButton.Punch, priorMoveIndex: byte.MaxValue);
             #endregion 
 
             #region Standing
-            var standingSequencer = builder.CreateSequencer(MoveFlags.Grounded, priority: byte.MaxValue);
+            var standingSequencer = builder.CreateSequencer(MoveFlags.Grounded, priorMoveIndex: byte.MaxValue);
 
             standingSequencer.Sequence<DemonSphereState>(PlayerButton.Special);
             standingSequencer.Sequence<BackKickState>(PlayerButton.Kick);
@@ -128,22 +128,22 @@ namespace IXNOLIX.Engine.Actors.Bosses {
 
             MoveTableAddGroundPound<Slick>(builder);
 
-            // Registered under every move flag, but execInState limits it to ChainReactionState. A
+            // Registered under every move flag, but fromState limits it to ChainReactionState. A
             // Punch press during a Chain Reaction queues one more repeat while the count condition
             // holds.
             builder.AddStatelessAction(ChainReactionRepeatAction, MoveFlags.State|MoveFlags.Grounded|MoveFlags.Airborne|
                 MoveFlags.Weapon|MoveFlags.Running|MoveFlags.GrappleFront|MoveFlags.GrappleBack|MoveFlags.FullNelson|
-                MoveFlags.AiRepeatAction, InputState.None, PlayerButton.Punch.AsInput(), priority: byte.MaxValue, 
-                execInState: typeof(ChainReactionState), moveCondition: ChainReactionRepeatMoveCondition);
+                MoveFlags.AiRepeatAction, InputState.None, PlayerButton.Punch.AsInput(), priorMoveIndex: byte.MaxValue, 
+                fromState: typeof(ChainReactionState), moveCondition: ChainReactionRepeatMoveCondition);
 
             #region Running 
-            var runningSequnecer = builder.CreateSequencer(MoveFlags.Running, priority: byte.MaxValue);
+            var runningSequnecer = builder.CreateSequencer(MoveFlags.Running, priorMoveIndex: byte.MaxValue);
             runningSequnecer.Sequence<AgroCircusState>(PlayerButton.Punch);
             runningSequnecer.Sequence<CrescentKickState>(PlayerButton.Kick);
             #endregion 
 
             #region Air 
-            var airSequencer = builder.CreateSequencer(MoveFlags.Airborne, priority: byte.MaxValue);
+            var airSequencer = builder.CreateSequencer(MoveFlags.Airborne, priorMoveIndex: byte.MaxValue);
             // Punch and Kick both give the same stomp in the air.
             airSequencer.Sequence<JumpStompState>(PlayerButton.Punch);
             airSequencer.Sequence<JumpStompState>(PlayerButton.Kick);

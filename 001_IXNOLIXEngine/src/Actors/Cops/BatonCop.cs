@@ -82,7 +82,7 @@ namespace IXNOLIX.Engine.Actors.Cops
 
             // Punch is registered twice: a plain swing here and a charged stunner below at 2 * 60
             // ticks.
-            builder.Add<SwingBatonState>(MoveFlags.Grounded, PlayerButton.Punch, null, null);
+            builder.Add<SwingBatonState>(MoveFlags.Grounded, PlayerButton.Punch, 255, null, null);
             builder.AddChargeMove<BatonStunnerState>(MoveFlags.Grounded, PlayerButton.Punch, 2 * 60);
 
             return moveTable;

@@ -58,7 +58,7 @@ namespace IXNOLIX.Engine.Actors.Cops
             MoveTableAddStandardMoves(builder);
 
             // Punch only throws a grenade; there is no charge move.
-            builder.Add<ThrowGrenadeState>(MoveFlags.Grounded, PlayerButton.Punch, null, null);
+            builder.Add<ThrowGrenadeState>(MoveFlags.Grounded, PlayerButton.Punch, 255, null, null);
 
             return moveTable;
         }

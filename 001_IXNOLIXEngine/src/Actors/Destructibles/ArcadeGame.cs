@@ -19,7 +19,7 @@ namespace IXNOLIX.Engine.Actors.Destructibles
 			// animation's cue.
 			var arcadeCue = updateContext.Definitions.GetCue(animationSet.DefaultAnimation.cue, this);
 
-			AmbientSound = new AmbientSound(updateContext.Definitions.GetSound(arcadeCue), arcadeCue.radius, arcadeCue.volume, arcadeCue.pitch, arcadeCue.pan);
+			AmbientSound = new AmbientSound(updateContext.Definitions.GetSound(arcadeCue, 0), arcadeCue.radius, arcadeCue.volume, arcadeCue.pitch, arcadeCue.pan);
 		}
 
 		public override short StartingStamina

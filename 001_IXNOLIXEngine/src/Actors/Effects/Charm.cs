@@ -68,9 +68,9 @@ namespace IXNOLIX.Engine.Actors.Effects
             // Asymmetric types have their own Reverse animations, so sprite mirroring applies only
             // to the symmetric ones.
             currentAnimation.CurrentFrame.Draw(
-                drawContext: drawContext,
-                position: GetRenderPosition(sp),
-                reverse: !IsAsymmetric && facingLeft
+                drawContext,
+                GetRenderPosition(sp),
+                !IsAsymmetric && facingLeft
             );
         }
 

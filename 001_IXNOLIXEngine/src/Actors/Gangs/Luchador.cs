@@ -235,8 +235,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 		void State_Moonsault_Update(UpdateContext updateContext)
 		{
 			this.TryHitSomething(updateContext,
-				this.CurrentFrame.triggers,
-				isSpecialAttack: true);
+				this.CurrentFrame.triggers);
 			if(this.currentAnimation.Done)
 			{
 				if(!this.OnGround)
@@ -270,8 +269,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 			// Hits are checked every update of the fall, before the landing check, so the update
 			// that lands can still connect.
 			this.TryHitSomething(updateContext,
-				this.CurrentFrame.triggers,
-				isSpecialAttack: true);
+				this.CurrentFrame.triggers);
 			if(this.currentAnimation.Done && OnGround)
 				this.SetState<MoonsaultLandState>(updateContext);
 			MoveTryFallToGround(updateContext);
@@ -292,8 +290,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 		void State_MoonsaultLand_Update(UpdateContext updateContext)
 		{
 			this.TryHitSomething(updateContext,
-				this.CurrentFrame.triggers,
-				isSpecialAttack: true);
+				this.CurrentFrame.triggers);
 			if(this.currentAnimation.Done)
 				ReplaceWithGeneralStateOrJump(updateContext);
 			else
@@ -408,7 +405,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 					// From frame 3 onward the knee drifts down with -230 and moves 3 units per
 					// update in the facing direction; frames 0 to 2 hold position in the air.
 					this.MoveTryFallToGround(updateContext, -230);
-					this.MoveTryHorizontal(updateContext, 3 * this.DirectionX);
+					this.MoveTryHorizontal(updateContext, 3 * this.DirectionX, 0);
 				}
 			}
 		}

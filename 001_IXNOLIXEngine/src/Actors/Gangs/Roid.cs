@@ -183,7 +183,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 		void State_PushupHeadbutt_Update(UpdateContext updateContext)
 		{
-			if (TryHitSomething(updateContext, CurrentFrame.triggers, doesDamage: true, allowGrabs: true))
+			if (TryHitSomething(updateContext, CurrentFrame.triggers))
 			{
 				chainingAttack = true;
 			}
@@ -229,7 +229,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 		void State_JumpPose_Update(UpdateContext updateContext)
 		{
-			TryHitSomething(updateContext, CurrentFrame.triggers, doesDamage: true);
+			TryHitSomething(updateContext, CurrentFrame.triggers);
 
 
 			if (OnGround)
@@ -389,7 +389,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 						var damage = GetDamage(updateContext);
 
 						character.TryTakeImpact(updateContext, CurrentFrame.triggers, GetAlphaMask(), character.GetAlphaMask(),
-							attacker: this, damage: damage, forceKnockDown: false);
+							attacker: this, damage: damage);
 
 						this.hitByContinuousEffect.Add(character);
 
@@ -437,7 +437,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 			// When the run tick fails, the target, ground and timeout checks are all skipped for
 			// this frame.
-			if (!RunMotionTick(updateContext, ref s))
+			if (!RunMotionTick(updateContext, ref s, false))
 			{
 				return;
 			}
@@ -462,7 +462,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 			// 60 frames after grappleRunStarted, a run that has not reached a target ends as a
 			// failed grab.
-			if (updateContext.TimeElapsed(grappleRunStarted, duration: 60))
+			if (updateContext.TimeElapsed(grappleRunStarted, durationTicks: 60))
 			{
 				SetState<GrabFailState>(updateContext, false);
 			}
@@ -541,7 +541,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 			// Reset here because the counter carries across throws and is only advanced in
 			// State_JavelinToss_Update.
 			walkFrameCounter = 0;
-			ExecuteGrapple<JavelinTossVictimState>(updateContext, animation: new TagSet(Symbols.JavelinToss));
+			ExecuteGrapple<JavelinTossVictimState>(updateContext, tagSet: new TagSet(Symbols.JavelinToss));
 		}
 
 		void State_JavelinToss_Update(UpdateContext updateContext)

@@ -321,7 +321,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
                     else
                     {
                         // Without a chase, the zombie wanders straight in the direction it faces.
-                        MoveTryHorizontal(updateContext, DirectionX);
+                        MoveTryHorizontal(updateContext, DirectionX, 0);
                         if (position.X == previousPosition.X)
                         {
                             // If the zombie hits walls on both sides within 30 frames, it is

@@ -151,8 +151,8 @@ namespace IXNOLIX.Engine.Actors.Heroes
             builder.Add<SpartanKickFromBehindState>(MoveFlags.GrappleBack, PlayerButton.Kick);
             builder.Add<GrapplePopKickState>(MoveFlags.GrappleBoth, Combine(PlayerButton.Up, PlayerButton.Kick));
             // General
-            builder.Add<RisingKneeState>(MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running, Combine(PlayerButton.Special, PlayerButton.Kick), buttonPolicy: ButtonPolicy.Never, sourceState: typeof(LandingState));
-            builder.Add<RisingKneeState>(MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running | MoveFlags.AiRepeatAction, Combine(PlayerButton.Special, PlayerButton.Kick), buttonPolicy: ButtonPolicy.Never, sourceState: typeof(RisingKneeLandState));
+            builder.Add<RisingKneeState>(MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running, Combine(PlayerButton.Special, PlayerButton.Kick), fromState: typeof(LandingState));
+            builder.Add<RisingKneeState>(MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running | MoveFlags.AiRepeatAction, Combine(PlayerButton.Special, PlayerButton.Kick), fromState: typeof(RisingKneeLandState));
             // TrashThrow and HammerThrow share Down+Grab on a downed character. Their victim
             // finders differ: head range here, held or feet range for HammerThrow.
             builder.Add<TrashThrowState>(MoveFlags.Grounded | MoveFlags.HintRequireDownedCharacter, Combine(PlayerButton.Down, PlayerButton.Grab));

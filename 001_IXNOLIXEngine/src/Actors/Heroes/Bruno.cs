@@ -228,8 +228,8 @@ namespace IXNOLIX.Engine.Actors.Heroes
             // These reuse the Down+Special and Special inputs of the poof kick and the Haymaker.
             // The typeof(BlockState) argument is the only thing that sets these entries apart, and
             // AiDodge exposes them as dodges.
-            builder.Add<EvadeBackwards>(MoveFlags.Grounded | MoveFlags.AiDodge, Combine(PlayerButton.Down, PlayerButton.Special), typeof(BlockState));
-            builder.Add<EvadeForwards>(MoveFlags.Grounded | MoveFlags.AiDodge, PlayerButton.Special, typeof(BlockState));
+            builder.Add<EvadeBackwards>(MoveFlags.Grounded | MoveFlags.AiDodge, Combine(PlayerButton.Down, PlayerButton.Special), 255, typeof(BlockState));
+            builder.Add<EvadeForwards>(MoveFlags.Grounded | MoveFlags.AiDodge, PlayerButton.Special, 255, typeof(BlockState));
             
             // Running moves.
             MoveSequencer<Bruno> running = builder.CreateSequencer(MoveFlags.Running);
@@ -256,11 +256,11 @@ namespace IXNOLIX.Engine.Actors.Heroes
             builder.AddChargeMove<MoonsaultState>(MoveFlags.Grounded, PlayerButton.Kick, 90);
 
             // Acrotactic Sub-States.
-            builder.Add<BladeKickState>(MoveFlags.State | MoveFlags.Airborne, PlayerButton.Kick, typeof(IAcrotacticsStates));
-            builder.Add<BusterDriverState>(MoveFlags.State | MoveFlags.Airborne, PlayerButton.Punch, typeof(IAcrotacticsStates));
+            builder.Add<BladeKickState>(MoveFlags.State | MoveFlags.Airborne, PlayerButton.Kick, 255, typeof(IAcrotacticsStates));
+            builder.Add<BusterDriverState>(MoveFlags.State | MoveFlags.Airborne, PlayerButton.Punch, 255, typeof(IAcrotacticsStates));
             // The Hurricanrana is registered twice: here as an acrotactics follow-up and above as
             // a plain airborne grab.
-            builder.Add<HurricanranaState>(MoveFlags.State | MoveFlags.Airborne, PlayerButton.Grab, typeof(IAcrotacticsStates));
+            builder.Add<HurricanranaState>(MoveFlags.State | MoveFlags.Airborne, PlayerButton.Grab, 255, typeof(IAcrotacticsStates));
             return moveTable;
         }
 
@@ -1303,7 +1303,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
         /// </summary>
         private void State_Hurricanrana_MoveFindVictims(StateProvider.State state, UpdateContext updateContext, List<Actor> moveVictimList)
         {
-            var foundCharacter = FindGrabCharacter(updateContext, Symbols.Hurricanrana);
+            var foundCharacter = FindGrabCharacter(updateContext, Symbols.Hurricanrana, null);
 
             if (foundCharacter != null)
                 moveVictimList.Add(foundCharacter);
@@ -1447,7 +1447,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
 
         private void State_BusterDriver_MoveFindVictims(StateProvider.State state, UpdateContext updateContext, List<Actor> moveVictimList)
         {
-            var foundCharacter = FindGrabCharacter(updateContext, Symbols.BusterDriver);
+            var foundCharacter = FindGrabCharacter(updateContext, Symbols.BusterDriver, null);
 
             if (foundCharacter != null)
                 moveVictimList.Add(foundCharacter);

@@ -422,7 +422,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
             // down
             mtb.Add<DownedPunchState>(MoveFlags.Grounded | MoveFlags.CouldAttackHitADownedCharacter, PlayerButton.Punch);
             // dodge / counter
-            mtb.Add<DodgeCounterState>(MoveFlags.Grounded, PlayerButton.Special, typeof(BlockState));
+            mtb.Add<DodgeCounterState>(MoveFlags.Grounded, PlayerButton.Special, 255, typeof(BlockState));
 
             // Special gives ViperBite when running as well as when grounded. Running Kick and
             // Punch give the Gazelle and Kidney punches instead of the jab chains.
@@ -440,8 +440,8 @@ namespace IXNOLIX.Engine.Actors.Heroes
             mtba.Sequence<JumpJabState>(PlayerButton.Kick).Sequence<JumpHeavyPunchState>(PlayerButton.Punch);
             mtba.Sequence<JumpJabState>(PlayerButton.Kick).Sequence<JumpCrossState>(PlayerButton.Kick).Sequence<JumpUppercutState>(PlayerButton.Kick).
                 Sequence<JumpHeavyPunchState>(PlayerButton.Punch);
-            mtb.AddChargeMove<SneakDodgeState>(MoveFlags.Grounded, PlayerButton.Punch, chargeTime: 90);
-            mtb.AddChargeMove<SnakeStraightState>(MoveFlags.Grounded, PlayerButton.Kick, chargeTime: 90);
+            mtb.AddChargeMove<SneakDodgeState>(MoveFlags.Grounded, PlayerButton.Punch, chargeFrames: 90);
+            mtb.AddChargeMove<SnakeStraightState>(MoveFlags.Grounded, PlayerButton.Kick, chargeFrames: 90);
 
             return moveTable;
         }
@@ -475,7 +475,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
 
             if (TryHitSomething(
                 updateContext, CurrentFrame.triggers,
-                allowDownedHits: state.AllowDownedHits))
+                allowDownedHit: state.AllowDownedHits))
             {
                 TrackSpecialsLanded(updateContext);
             }
@@ -575,7 +575,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
             }
             if (TryHitSomething(
                 updateContext, CurrentFrame.triggers,
-                allowDownedHits: true, downedHitsOnly: true))
+                allowDownedHit: true, downedHitOnly: true))
             {
                 chainingDownedPunch = true;
                 // Each hit turns Paul round, so chained punches alternate sides.

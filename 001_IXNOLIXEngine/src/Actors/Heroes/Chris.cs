@@ -2190,7 +2190,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
 				return;
 			}
 
-			var grabTarget = FindGrabCharacter(updateContext, Symbols.GrabCharacter, ignoreFacing: true);
+			var grabTarget = FindGrabCharacter(updateContext, Symbols.GrabCharacter, null);
 			if (grabTarget != null)
 			{
 				moveVictimList.Add(grabTarget);
@@ -2409,7 +2409,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
 			// parts.
 			if (triggers.Contains(Symbols.GrabCharacter))
 			{
-				var grabTarget = TryGrabCharacter(updateContext, ignoreFacing: false);
+				var grabTarget = TryGrabCharacter(updateContext);
 				if (grabTarget != null)
 				{
 					SetState<WreckingBallGrabState>(updateContext);

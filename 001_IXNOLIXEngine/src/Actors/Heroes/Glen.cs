@@ -7,7 +7,7 @@ using IXNOLIX.Engine.AI;
 using IXNOLIX.Engine.Navigation;
 using System;
 using System.Collections.Generic;
-using static IXNOLIX.Engine.AI.MovePrediction;
+using static IXNOLIX.Engine.MovePrediction;
 
 namespace IXNOLIX.Engine.Actors.Heroes
 {

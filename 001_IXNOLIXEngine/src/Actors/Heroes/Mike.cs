@@ -621,7 +621,7 @@ namespace IXNOLIX.Engine.Actors.Heroes {
 
 			#region Untracked Actions
 			// butt bounce
-			moveTableBuilder.Add<ButtBounceState>(MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running, PlayerButton.Kick, typeof(ButtBounceState), delegate (Character self, State state, UpdateContext updateContext, bool moveSelection) { return moveSelection || (self.currentAnimation.frame > 10 && self.currentAnimation.frame < 13); });
+			moveTableBuilder.Add<ButtBounceState>(MoveFlags.State | MoveFlags.Grounded | MoveFlags.Airborne | MoveFlags.Running, PlayerButton.Kick, 255, typeof(ButtBounceState), delegate (Character self, State state, UpdateContext updateContext, bool moveSelection) { return moveSelection || (self.currentAnimation.frame > 10 && self.currentAnimation.frame < 13); });
 			#endregion
 
 			#region ChargeMoves
@@ -849,7 +849,7 @@ namespace IXNOLIX.Engine.Actors.Heroes {
 			if (HeldActor is Character) {
 				moveVictimList.Add(HeldActor);
 			} else {
-				Character grabVictim = FindGrabCharacter(updateContext, Symbols.SpikeyMikey);
+				Character grabVictim = FindGrabCharacter(updateContext, Symbols.SpikeyMikey, null);
 				if (null != grabVictim) {
 					moveVictimList.Add(grabVictim);
 				}
@@ -933,10 +933,10 @@ namespace IXNOLIX.Engine.Actors.Heroes {
 		}
 		void State_BobsledFail_AnimationTriggers(List<string> triggers, UpdateContext updateContext) {
 			if (triggers.Contains(Symbols.GrabCharacter)) {
-				// Bobsled is tried first, with the grab reaching up and down. If that finds nobody
+				// Bobsled is tried first, with the grab reaching downed characters too. If that finds nobody
 				// or Bobsled is locked, a second grab with the default reach may lead to
 				// TwirlyNoodle. If neither connects, the fail state plays on.
-				var otherCharacter = TryGrabCharacter(updateContext, grabUpward: true, grabDownward: true);
+				var otherCharacter = TryGrabCharacter(updateContext, allowDownedGrabs: true);
 				if (otherCharacter != null) {
 					if (IsMoveUnlocked((byte)Move.Bobsled)) {
 						SetState<BobsledState>(updateContext);

@@ -640,7 +640,7 @@ namespace IXNOLIX.Engine.Actors.Heroes
                 // Blinking happens only on the first defeat, because the flag is read here before
                 // it is set below.
                 if(!updateContext.GameState.storyProgress.wesDefeated) StartBlinking(1800);
-                Actors.Projectiles.Money.SpawnMoneyExplosion(GetMoneyReward(updateContext), updateContext, position, Engine.Story.WantedFor.NotWanted, false);
+                Actors.Money.SpawnMoneyExplosion(GetMoneyReward(updateContext), updateContext, position, Engine.Story.WantedFor.NotWanted, false);
                 allDead = false;
                 updateContext.GameState.storyProgress.wesDefeated = true;
             }

@@ -1,3 +1,4 @@
+using System;
 using Common;
 using Pixel3D;
 using Pixel3D.Animations;

@@ -293,7 +293,7 @@ namespace IXNOLIX.Engine.Actors.NPCs
                     facingLeft = !facingLeft;
 
                 // A red flash lasting 4/60 of a second.
-                redFlashFrames = Frames.Seconds( 4.0/60.0);
+                redFlashFrames = (byte)Frames.Seconds( 4.0/60.0);
 
                 SetState<CaughtState>(updateContext, false);
                 whoDefeatedMe = attacker;

@@ -368,7 +368,7 @@ namespace IXNOLIX.Engine.Actors.OG
             // horizontally before running the shared special-attack update.
             if(this.currentAnimation.Done)
             {
-                this.MoveTryHorizontal(updateContext, 3 * this.DirectionX);
+                this.MoveTryHorizontal(updateContext, 3 * this.DirectionX, 0);
             }
 
             State_SpecialAttack_Update(updateContext);

@@ -200,8 +200,8 @@ namespace IXNOLIX.Engine.Actors.OG
 
             MoveTableAddStandardMoves(table);
 
-            table.Add<GrapplePunchState>(MoveFlags.GrappleBoth, b: PlayerButton.Punch);
-            table.Add<GroggyKickState>(MoveFlags.GrappleBoth, b: PlayerButton.Kick);
+            table.Add<GrapplePunchState>(MoveFlags.GrappleBoth, currentInput: PlayerButton.Punch);
+            table.Add<GroggyKickState>(MoveFlags.GrappleBoth, currentInput: PlayerButton.Kick);
             
             var sGround = table.CreateSequencer(MoveFlags.Grounded);
             sGround.Sequence<PunchState>(PlayerButton.Punch);

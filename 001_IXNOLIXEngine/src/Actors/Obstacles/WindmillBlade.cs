@@ -34,8 +34,7 @@ namespace IXNOLIX.Engine.Actors.Obstacles
             {
                 this.hitByContinuousEffect.Clear();
             }
-            CombatFunctions.TryHitSomething(this, updateContext, null, windmillAttackRange, hitByContinuousEffect,
-                useGroundAttackSphere: true);
+            CombatFunctions.TryHitSomething(this, updateContext, null, windmillAttackRange, hitByContinuousEffect);
         }
 
         public override bool IsInAttackZRangeOf(Actor actor)

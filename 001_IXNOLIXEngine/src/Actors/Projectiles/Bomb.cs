@@ -90,7 +90,7 @@ namespace IXNOLIX.Engine.Actors.Projectiles
         protected void TryHitSomething(UpdateContext updateContext, short damage)
         {
             CombatFunctions.TryHitSomething(
-                this, updateContext, Owner, damage, hitByContinuousEffect, dontAddToHitList: false, allowDownedHits: AllowDownedHits
+                this, updateContext, Owner, damage, hitByContinuousEffect, allowDownedHits: AllowDownedHits
             );
         }
 

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using Pixel3D.Animations;
 using Microsoft.Xna.Framework;
-using SFX = IXNOLIX.Engine.SFX;
 
 namespace IXNOLIX.Engine.Actors.Projectiles
 {

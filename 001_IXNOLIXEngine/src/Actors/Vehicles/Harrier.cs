@@ -67,7 +67,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
 			if (harrier.engineAmbientSound == null)
 			{
                 Cue engineCue = updateContext.Definitions.GetCue(CueName.EngineLoopSound, harrier);
-                var engineSound = updateContext.Definitions.GetSound(engineCue);
+                var engineSound = updateContext.Definitions.GetSound(engineCue, 0);
                 harrier.engineAmbientSound = new AmbientSound(engineSound, 300, engineCue.volume, engineCue.pitch, engineCue.pan);
 			}
 
@@ -90,7 +90,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
 			if (readOnlyGameState.currentLevelBehaviour is LevelBehaviours.Levels.KrugerOfficeLevel)
 			{
 				IXNOLIX.Engine.Actors.Effects.MuzzleFlash muzzleFlash =
-					readOnlyGameState.currentLevelBehaviour.GetActor<Effects.MuzzleFlash>(readOnlyGameState);
+					readOnlyGameState.currentLevelBehaviour.GetActor<Effects.MuzzleFlash>(readOnlyGameState, true);
 
 				if (muzzleFlash != null)
 				{

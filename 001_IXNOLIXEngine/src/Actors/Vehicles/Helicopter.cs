@@ -69,7 +69,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
             if (helicopter.helicopterAmbientSound == null)
             {
                 var cue = updateContext.Definitions.GetCue(CueName.HelicopterLoopSound, helicopter);
-                var sound = updateContext.Definitions.GetSound(cue);
+                var sound = updateContext.Definitions.GetSound(cue, 0);
 
                 helicopter.helicopterAmbientSound = new AmbientSound(sound, 300, cue.volume, cue.pitch, cue.pan);
             }
@@ -123,11 +123,11 @@ namespace IXNOLIX.Engine.Actors.Vehicles
             // AddPassenger puts every passenger into hitByContinousEffect, so passengers are
             // already in this list when it is passed here.
             CombatFunctions.TryHitSomething(this, updateContext, null, 10,
-                                            hitByContinousEffect, mustOverlapInZ: true, useAnimationForHorizontalBounds: false);
+                                            hitByContinousEffect);
 
 
-            var groundHeight = updateContext.physics.GetGroundHeightAt(position.X, position.Z, ignoreJumpthroughHeight: 10000,
-                                                                       ignorePitHeight: 10000, myInstance: this);
+            var groundHeight = updateContext.physics.GetGroundHeightAt(position.X, position.Z, 10000,
+                                                                       10000, this);
 
             if (!HasPassengers)
             {

@@ -123,7 +123,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
             if (squadCarAmbientSound == null)
             {
                 Cue cue = updateContext.Definitions.GetCue(CueName.EngineLoopSound, this);
-                var sound = updateContext.Definitions.GetSound(cue);
+                var sound = updateContext.Definitions.GetSound(cue, 0);
                 squadCarAmbientSound = new AmbientSound(sound, 300, cue.volume, cue.pitch, cue.pan);
             }
         }

@@ -188,7 +188,7 @@ namespace IXNOLIX.Engine.Actors.Weapons
 		private void State_Hit_Update(UpdateContext updateContext)
 		{
 			// Hits are off while reacting, so the ball cannot strike again before it settles.
-			DoPhysics(updateContext, checkHits: false);
+			DoPhysics(updateContext, false);
 
 			if (currentAnimation.Done)
 			{
@@ -204,7 +204,7 @@ namespace IXNOLIX.Engine.Actors.Weapons
 
 		private void State_Bounce_Update(UpdateContext updateContext)
 		{
-			var hit = DoPhysics(updateContext, checkHits: false);
+			var hit = DoPhysics(updateContext, false);
 			// Stop if the physics step already changed state, so that change is not overwritten
 			// below.
 			if (hit) return;

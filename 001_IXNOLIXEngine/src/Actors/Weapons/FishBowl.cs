@@ -75,14 +75,14 @@ namespace IXNOLIX.Engine.Actors.Weapons
 
 		void State_Explode_BeginState(UpdateContext updateContext, StateProvider.State previousState)
 		{
-			SetAnimation(IXNOLIX.Engine.Story.Symbols.ExplodeFishBowl, updateContext);
+			SetAnimation(IXNOLIX.Engine.Symbols.ExplodeFishBowl, updateContext);
 		}
 
 		void State_Explode_Update(UpdateContext updateContext)
 		{
 			// Damage lands only on frames carrying the Attack trigger, not on every frame of the
 			// explosion.
-			if (CurrentFrame.triggers != null && CurrentFrame.triggers.Contains(IXNOLIX.Engine.Story.Symbols.Attack)) TryHitSomething(updateContext);
+			if (CurrentFrame.triggers != null && CurrentFrame.triggers.Contains(IXNOLIX.Engine.Symbols.Attack)) TryHitSomething(updateContext);
 			if (currentAnimation.Done)
 			{
 				// The goldfish spawns at this bowl's position and is given the opposite of

@@ -282,7 +282,7 @@ namespace IXNOLIX.Engine.Actors.Weapons
 			// Resting weapons have no motion to predict for the AI.
 			if (CurrentState is PhysicsState && !(CurrentState is IdleState))
 			{
-				PredictionStart start = new PredictionStart(position: position, facingLeft: facingLeft, tickOffset: tickOffset);
+				PredictionStart start = new PredictionStart(position: position, facingLeft: facingLeft, tick: tickOffset);
 				PhysicsActor.PredictPhysics(
 					ref start,
 					velocityX: velocityX,
@@ -358,11 +358,11 @@ namespace IXNOLIX.Engine.Actors.Weapons
 				short weaponDamage = this.GetWeaponDamage(updateContext);
 				hittable.TryTakeImpact(updateContext,
 										this.currentAnimation.CurrentFrame.triggers,
-										 sourceMask: sourceMask,
-										 targetMask: hitMask,
-										 attacker: this,
-										 damagePoints: weaponDamage,
-										 aimedAtTargetMask: true);
+										 sourceMask,
+										 hitMask,
+										 this,
+										 weaponDamage,
+										 true);
 
 				becameHeld = true;
 			}
@@ -489,7 +489,7 @@ namespace IXNOLIX.Engine.Actors.Weapons
 					// it twice in the same frame.
 					hitByContinuousEffect.Add(other);
 
-					if (hittable.TryTakeImpact(updateContext, currentAnimation.CurrentFrame.triggers, sourceMask: ourAttackMask, targetMask: theirHitMask, attacker: this, damagePoints: weaponDamage, aimedAtTargetMask: true))
+					if (hittable.TryTakeImpact(updateContext, currentAnimation.CurrentFrame.triggers, ourAttackMask, theirHitMask, this, weaponDamage, true))
 					{
 						// Hitting a non-character object while swinging ends the holder's combo.
 						if(IsHeld && owner != null)
@@ -539,7 +539,7 @@ namespace IXNOLIX.Engine.Actors.Weapons
 					{
 						short weaponDamage = this.GetWeaponDamage(updateContext);
 
-						if (character.TryTakeImpact(updateContext, currentAnimation.CurrentFrame.triggers, sourceMask: ourAttackMask, targetMask: theirHitMask, attacker: this, damagePoints: weaponDamage, aimedAtTargetMask: true))
+						if (character.TryTakeImpact(updateContext, currentAnimation.CurrentFrame.triggers, ourAttackMask, theirHitMask, this, weaponDamage, true))
 						{
 							var ownerChr = owner as Character;
 							if (ownerChr != null)

@@ -261,7 +261,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                 if (levelBehaviour != null)
                 {
                     levelBehaviour.OpenTrap(updateContext);
-                    levelBehaviour.CueLinesToRandomPlayers(updateContext, new Pixel3D.TagSet(Symbols.DoctorDDefeated), null, randomlySkipSomeLines: true);
+                    levelBehaviour.CueLinesToRandomPlayers(updateContext, new Pixel3D.TagSet(Symbols.DoctorDDefeated), null);
                     levelBehaviour.cameraTarget = null;
                     updateContext.GameState.UnlockForEveryone(CharacterType.DoctorD);
                     // Example: with frameCounter 5000 and baseDestructTimeRemaining 12000, the

@@ -136,13 +136,13 @@ namespace IXNOLIX.Engine.Actors.NPCs.Animals
 		public override void RegisterShadow(ShadowCasterList shadowCasterList, Definitions definitions, IDrawSmoothProvider sp)
 		{
 			shadowCasterList.AddShadowCaster(
-				shadowLayer: definitions.characterShadow.shadowLayers,
-				bounds: definitions.characterShadow.cachedShadowBounds,
-				depthOffset: animationSet.physicsStartX,
-				depthSize: animationSet.physicsEndX,
-				position: this.GetRenderPosition(sp),
-				shadowOffset: CurrentFrame.shadowOffset,
-				flipped: facingLeft);
+				definitions.characterShadow.shadowLayers,
+				definitions.characterShadow.cachedShadowBounds,
+				animationSet.physicsStartX,
+				animationSet.physicsEndX,
+				this.GetRenderPosition(sp),
+				CurrentFrame.shadowOffset,
+				facingLeft);
 		}
 		#endregion
 

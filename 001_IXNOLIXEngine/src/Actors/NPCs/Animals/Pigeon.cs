@@ -42,7 +42,7 @@ namespace IXNOLIX.Engine.Actors.NPCs.Animals
 
     private void State_Idle_Update(UpdateContext updateContext)
     {
-      Character closestCharacter = this.GetClosestAliveCharacter(updateContext, anyPlayer: false);
+      Character closestCharacter = this.GetClosestAliveCharacter(updateContext);
       // Strict bounds: an X distance of exactly 10 or a Z distance of exactly 20 does not scare
       // it.
       if (closestCharacter != null &&

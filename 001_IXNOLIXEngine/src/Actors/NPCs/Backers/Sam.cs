@@ -164,7 +164,7 @@ namespace IXNOLIX.Engine.Actors.NPCs.Backers
                 Money.SpawnMoneyExplosion(rng, updateContext, position, IXNOLIX.Engine.Story.WantedFor.Mugging, false);
                 droppedCoins = true;
             }
-            if (ShouldRegisterCrime(attacker))
+            if (Citizen.ShouldRegisterCrime(attacker))
             {
                 updateContext.GameState.RegisterCrime(updateContext, this, IXNOLIX.Engine.Story.WantedFor.Harassment);
             }

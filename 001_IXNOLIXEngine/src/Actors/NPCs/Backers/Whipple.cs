@@ -31,7 +31,7 @@ namespace IXNOLIX.Engine.Actors.NPCs.Backers
 
         public override void RegisterAttack(UpdateContext updateContext, Actor attacker, bool canDropCoins = true)
         {
-            GameState gameState = updateContext.GameState;
+            IXNOLIXGameState gameState = updateContext.GameState;
 
             // Once the story flag is set, hits get the ordinary citizen reaction.
             if (gameState.storyProgress.whippled == true)
