@@ -17,7 +17,7 @@ using IXNOLIX.Engine.LevelBehaviours.Levels;
 
 namespace IXNOLIX.Engine.Controllers
 {
-	public class CombatController : IController, IHasNavigator, ICanRespawn, IMoveController
+	public partial class CombatController : IController, IHasNavigator, ICanRespawn, IMoveController
 	{
 		#region Stuff
 
