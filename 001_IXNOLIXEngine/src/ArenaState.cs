@@ -4,6 +4,16 @@ using IXNOLIX.Engine.Levels;
 namespace IXNOLIX.Engine
 {
 	/// <summary>
+	/// The values held in ArenaState.slotStates.
+	/// </summary>
+	public enum ArenaSlotState : byte
+	{
+		Closed,
+		Open,
+		AI,
+	}
+
+	/// <summary>
 	/// Per-match arena settings and per-fight results. Arrays indexed by player slot use slots 0 to
 	/// 3. teamIndices, slotStates and teamWins stay null until NewMatch creates them, and the team
 	/// helpers and resets need them.

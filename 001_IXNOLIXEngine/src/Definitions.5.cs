@@ -1,6 +1,7 @@
 using Pixel3D.Animations;
 using System;
 using System.Collections.Generic;
+using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LevelBehaviours;
 using Serialization;

@@ -33,6 +33,11 @@ namespace IXNOLIX.Engine
         Drops = 1 << 2,
         All = Enemies | Weapons | Drops,
         /// <summary>
+        /// What the setup menu sets to switch modifiers on; BeforeBeginLevel rolls the flags for
+        /// each level from then on.
+        /// </summary>
+        RandomizedTutorial = All,
+        /// <summary>
         /// Three flags give 8 combinations, 0 to 7. 8 is also the next free bit, so a new flag at 1
         /// &lt;&lt; 3 would equal Count.
         /// </summary>

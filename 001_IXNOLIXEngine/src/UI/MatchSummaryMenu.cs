@@ -368,7 +368,7 @@ namespace IXNOLIX.Engine.UI
             }
             else
             {
-                if (this.arenaState.slotStates[0] == SlotState.CPU)
+                if (this.arenaState.slotStates[0] == (byte)ArenaSlotState.AI)
                     DrawBackdropPawn(drawContext, 0, drawContext.definitions.GetAnimationSet(this.arenaState.arenaPlayers[0].characterType, new UnsanitizedSkinIndex(0)));
             }
 
@@ -378,7 +378,7 @@ namespace IXNOLIX.Engine.UI
             }
             else
             {
-                if (this.arenaState.slotStates[1] == SlotState.CPU)
+                if (this.arenaState.slotStates[1] == (byte)ArenaSlotState.AI)
                     DrawBackdropPawn(drawContext, 1, drawContext.definitions.GetAnimationSet(this.arenaState.arenaPlayers[1].characterType, new UnsanitizedSkinIndex(0)));
             }
 
@@ -388,7 +388,7 @@ namespace IXNOLIX.Engine.UI
             }
             else
             {
-                if (this.arenaState.slotStates[2] == SlotState.CPU)
+                if (this.arenaState.slotStates[2] == (byte)ArenaSlotState.AI)
                     DrawBackdropPawn(drawContext, 2, drawContext.definitions.GetAnimationSet(this.arenaState.arenaPlayers[2].characterType, new UnsanitizedSkinIndex(0)));
             }
 
@@ -398,7 +398,7 @@ namespace IXNOLIX.Engine.UI
             }
             else
             {
-                if (this.arenaState.slotStates[3] == SlotState.CPU)
+                if (this.arenaState.slotStates[3] == (byte)ArenaSlotState.AI)
                     DrawBackdropPawn(drawContext, 3, drawContext.definitions.GetAnimationSet(this.arenaState.arenaPlayers[3].characterType, new UnsanitizedSkinIndex(0)));
             }
         }

@@ -29,12 +29,12 @@ namespace IXNOLIX.Engine.UI.Options
 
 		protected override bool NextLanguage()
 		{
-			return language.NextLanguage(out language);
+			return LanguageExtensions.NextLanguage(language, out language);
 		}
 
 		protected override bool PreviousLanguage()
 		{
-			return language.PreviousLanguage(out language);
+			return LanguageExtensions.PreviousLanguage(language, out language);
 		}
 
 		/// <summary>
