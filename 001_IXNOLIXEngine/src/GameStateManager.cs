@@ -183,7 +183,7 @@ namespace IXNOLIX.Engine
 			// Local joins and leaves always run as a first-time simulation.
 			gameState.FillUpdateContextNoInput(updateContext, /*firstTimeSimulated*/ true);
 			// 0xF sets all four low bits, unlike the single bit used for a networked join.
-			gameState.PlayerJoin(playerIndex: playerIndex, playerName: null, localPlayerMask: 0xF, updateContext: updateContext, unlocks: unlockCollection, characterType: characterType, skinIndex: new UnsanitizedSkinIndex(skinIndex));
+			gameState.PlayerJoin(playerIndex: playerIndex, playerName: null, playerGroupBits: 0xF, updateContext: updateContext, unlockCollection: unlockCollection, characterType: characterType, skinIndex: new UnsanitizedSkinIndex(skinIndex));
 		}
 
 		public void LocalRemovePlayer(int playerIndex)

@@ -14,5 +14,20 @@ namespace IXNOLIX.Engine
 			list[index] = list[last];
 			list.RemoveAt(last);
 		}
+
+		/// <summary>
+		/// Removes the first entry that is this very object, as RemoveAtUnordered does.
+		/// </summary>
+		public static void RemoveUnorderedWithReferenceEquality<T>(this List<T> list, T item) where T : class
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (ReferenceEquals(list[i], item))
+				{
+					list.RemoveAtUnordered(i);
+					return;
+				}
+			}
+		}
 	}
 }

@@ -56,7 +56,7 @@ namespace IXNOLIX.Engine
         /// Keys compare by reference, so two distinct actors never share an entry even if Actor
         /// overrides Equals.
         /// </summary>
-        public Dictionary<Actor,DeferredAttachment> deferredAttachments = new Dictionary<Actor, DeferredAttachment>(ReferenceEqualityComparer<Actor>.Instance);
+        public Dictionary<Actor,DeferredAttachment> deferredAttachments = new Dictionary<Actor, DeferredAttachment>(ReferenceEqualityComparer.Instance);
 
         public List<Actor> actorsToRemove = new List<Actor>();
         public List<Actor> deferredSpawn = new List<Actor>();

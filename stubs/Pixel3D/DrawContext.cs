@@ -117,6 +117,11 @@ namespace Pixel3D.Animations
             sb.DrawString(font, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
         }
 
+        public void DrawString(SpriteFont font, StringBuilder text, Vector2 position, Color color, Vector2 origin, float scale = 1f)
+        {
+            sb.DrawString(font, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
+        }
+
         public void DrawString(SpriteFont font, string text, Vector2 position, Color color, float scale = 1f)
         {
             sb.DrawString(font, text, position, color, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Pixel3D;
 using Pixel3D.Animations;
+using Pixel3D.Sorting;
 using IXNOLIX.Engine.Audio;
 
 namespace IXNOLIX.Engine.Levels
@@ -10,7 +11,7 @@ namespace IXNOLIX.Engine.Levels
 	/// animation set of its own. Shims may loop an animation, scroll with parallax and play an
 	/// ambient cue.
 	/// </summary>
-	public class Shim : IAmbientSoundSource
+	public class Shim : IAmbientSoundSource, IDrawObject
 	{
 		public AnimationSet AnimationSet { get; set; }
 		public Position Position { get; set; }
@@ -54,6 +55,14 @@ namespace IXNOLIX.Engine.Levels
 		public TransformedMaskData GetAlphaMask()
 		{
 			return AnimationSet.DefaultAnimation.Frames[0].masks[TagSet.Empty].GetTransformedMaskData(Position, FacingLeft);
+		}
+
+		/// <summary>
+		/// The game state adds a shim to the draw list with its current frame as the tag.
+		/// </summary>
+		public void Draw(DrawContext drawContext, int tag, IDrawSmoothProvider sp)
+		{
+			AnimationSet.DefaultAnimation.Frames[tag].Draw(drawContext, Position, FacingLeft);
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 using Pixel3D;
 using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Actors;
-using XorShift = Pixel3D.Animations.XorShift;
+using XorShift = Pixel3D.XorShift;
 
 namespace IXNOLIX.Engine.LocalData
 {

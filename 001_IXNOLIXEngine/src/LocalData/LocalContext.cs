@@ -118,7 +118,7 @@ namespace IXNOLIX.Engine.LocalData
                 throw new Exception("Tried to set level while network connected!");
 
             UpdateContext updateContext = this.gameStateManager.updateContext; // A little pointless explaining, but this is a harmless trick that works because UpdateContext is a class.
-            this.gameState.FillUpdateContextNoInput(updateContext, skipGuiUpdate: true); // Since the call to gameStateManager.updateContext is no longer in all the places there used to be,
+            this.gameState.FillUpdateContextNoInput(updateContext, firstTimeSimulated: true); // Since the call to gameStateManager.updateContext is no longer in all the places there used to be,
                                                                                          // this makes sure the level code used after the call has valid context.
 
             this.gameState.SetAsCurrentLevel(level, targetSpawn, updateContext);

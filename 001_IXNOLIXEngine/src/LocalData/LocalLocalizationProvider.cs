@@ -1,5 +1,5 @@
 using Pixel3D;
-using XorShift = Pixel3D.Animations.XorShift;
+using XorShift = Pixel3D.XorShift;
 
 namespace IXNOLIX.Engine.LocalData
 {

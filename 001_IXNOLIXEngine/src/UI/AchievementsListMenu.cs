@@ -100,7 +100,7 @@ namespace IXNOLIX.Engine.UI
 
             var pos3 = pos2;
             pos3.Y -= 30;
-            ribbon.Draw(drawContext, pos3);
+            ribbon.Draw(drawContext, pos3, false);
 
             const int textToRojoX = 13;
 

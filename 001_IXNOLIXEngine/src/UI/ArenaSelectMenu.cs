@@ -410,21 +410,21 @@ namespace IXNOLIX.Engine.UI
             if (itemIndex == 0)
             {
                 if (backgroundPlayer.animation != null)
-                    backgroundPlayer.CurrentFrame.Draw(drawContext, Position.Zero);
+                    backgroundPlayer.CurrentFrame.Draw(drawContext, Position.Zero, false);
 
                 if (titlePlayer.animation != null)
-                    titlePlayer.CurrentFrame.Draw(drawContext, new Position(0, 191));
+                    titlePlayer.CurrentFrame.Draw(drawContext, new Position(0, 191), false);
 
                 // Slots sit 207 pixels apart, and transitionOffset moves all of them together
                 // during a slide.
                 if (leftLevelPlayer.animation != null)
-                    leftLevelPlayer.CurrentFrame.Draw(drawContext, new Position(-207, 92) + transitionOffset);
+                    leftLevelPlayer.CurrentFrame.Draw(drawContext, new Position(-207, 92) + transitionOffset, false);
 
                 if (selectedLevelPlayer.animation != null)
-                    selectedLevelPlayer.CurrentFrame.Draw(drawContext, new Position(0, 92) + transitionOffset);
+                    selectedLevelPlayer.CurrentFrame.Draw(drawContext, new Position(0, 92) + transitionOffset, false);
 
                 if (rightLevelPlayer.animation != null)
-                    rightLevelPlayer.CurrentFrame.Draw(drawContext, new Position(207, 92) + transitionOffset);
+                    rightLevelPlayer.CurrentFrame.Draw(drawContext, new Position(207, 92) + transitionOffset, false);
 
                 if (extraLevelPlayer.animation != null)
                 {
@@ -432,11 +432,11 @@ namespace IXNOLIX.Engine.UI
                     // from: the right going forward, the left going back.
                     if (transitionTick > -1)
                     {
-                        extraLevelPlayer.CurrentFrame.Draw(drawContext, new Position(414, 92) + transitionOffset);
+                        extraLevelPlayer.CurrentFrame.Draw(drawContext, new Position(414, 92) + transitionOffset, false);
                     }
                     else if (transitionTick < -1)
                     {
-                        extraLevelPlayer.CurrentFrame.Draw(drawContext, new Position(-414, 92) + transitionOffset);
+                        extraLevelPlayer.CurrentFrame.Draw(drawContext, new Position(-414, 92) + transitionOffset, false);
                     }
                 }
 
@@ -446,7 +446,7 @@ namespace IXNOLIX.Engine.UI
 
                     if (descriptionBoxPlayer.animation != null)
                     {
-                        descriptionBoxPlayer.CurrentFrame.Draw(drawContext, descriptionBoxPos);
+                        descriptionBoxPlayer.CurrentFrame.Draw(drawContext, descriptionBoxPos, false);
 
                         if (description != null)
                         {
@@ -474,8 +474,8 @@ namespace IXNOLIX.Engine.UI
                                                                0);
                         }
 
-                        leftArrowPlayer.CurrentFrame.Draw((DrawContext)drawContext, new Position(-105, 126));
-                        rightArrowPlayer.CurrentFrame.Draw((DrawContext)drawContext, new Position(104, 126));
+                        leftArrowPlayer.CurrentFrame.Draw((DrawContext)drawContext, new Position(-105, 126), false);
+                        rightArrowPlayer.CurrentFrame.Draw((DrawContext)drawContext, new Position(104, 126), false);
 
                         int width = descriptionBoxPlayer.animation.cachedBounds.Width;
                         int height = descriptionBoxPlayer.animation.cachedBounds.Height;

@@ -1622,7 +1622,7 @@ namespace IXNOLIX.Engine.UI
                 {
                     // A new CPU gets the next team index. With three or four teams it joins team
                     // 3, because four teams is the cap; more than four throws.
-                    var teamIndex = teamCount switch
+                    byte teamIndex = teamCount switch
                     {
                         0 => 0,
                         1 => 1,
@@ -1805,8 +1805,8 @@ namespace IXNOLIX.Engine.UI
                 {
                     if (player.IsPlayer)
                     {
-                        // Human players start the arena with 20 health and full meters.
-                        player.SetStatsForArena(context.Definitions, startingHealth: 20);
+                        // Human players start the arena with level 20 stats and full meters.
+                        player.SetStatsForArena(context.Definitions, 20);
                         LevelBehaviour.RefillArenaMeters(player);
                     }
                 }

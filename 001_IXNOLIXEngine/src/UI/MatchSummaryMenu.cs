@@ -82,7 +82,7 @@ namespace IXNOLIX.Engine.UI
             {
                 // Order is the draw order: the animated backdrop first, then the fighters, header
                 // and award text on top of it.
-                this.backgroundPlayer.CurrentFrame.Draw(drawContext, Pixel3D.Position.Zero, lightingLayer: false);
+                this.backgroundPlayer.CurrentFrame.Draw(drawContext, Pixel3D.Position.Zero, false);
 
                 DrawBackdrop(drawContext);
                 
@@ -155,7 +155,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                             drawPosition.Y -= 13;
                             textRectangle.Y -= 13;
                         }
@@ -166,7 +166,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                             drawPosition.Y -= 13;
                             textRectangle.Y -= 13;
                         }
@@ -177,7 +177,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                             drawPosition.Y -= 13;
                             textRectangle.Y -= 13;
                         }
@@ -191,7 +191,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                         }
                     }
 
@@ -239,7 +239,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                             drawPosition.Y -= 13;
                             textRectangle.Y -= 13;
                         }
@@ -250,7 +250,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                             drawPosition.Y -= 13;
                             textRectangle.Y -= 13;
                         }
@@ -261,7 +261,7 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                             drawPosition.Y -= 13;
                             textRectangle.Y -= 13;
                         }
@@ -272,13 +272,13 @@ namespace IXNOLIX.Engine.UI
                             var tickerString = string.Format("{0} ({1})", GetNamesFor(names), statistic);
 
                             var x = new Rectangle(textRectangle.X, -textRectangle.Y, textRectangle.Width, textRectangle.Height);
-                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, force: false);
+                            this.DrawScrollingLine(parent, drawContext, x, drawPosition, itemIndex, tickerString, color, false, 0, centerIfFits: false);
                         }
                     }
                 }
 
                 // Framed box drawn after the award rows, so it sits on top of anything beneath it.
-                WindowDrawer.Draw(drawContext, new Pixel3D.Position(-35, 55, 0), 67, 20, lightingLayer: true);
+                WindowDrawer.Draw(drawContext, new Pixel3D.Position(-35, 55, 0), 67, 20, drawBackground: true);
             }
 
             // The OK row has a fixed Y, independent of the incoming itemPosition.

@@ -513,7 +513,7 @@ namespace IXNOLIX.Engine.UI
 			// A horizontal caret uses one animation for both directions; facing comes from the
 			// flip argument to Draw.
 			Animation caretAnimation = drawContext.definitions.hud[caretVertical ? (caretFacingLeft ? CaretVerticalReverseTags : CaretVerticalTags) : CaretTags];
-			Frame caretFrame = caretAnimation.Frames[0];
+			AnimationFrame caretFrame = caretAnimation.Frames[0];
 
 			caretFrame.Draw(drawContext, caretPosition, caretFacingLeft, caretColor);
 		}

@@ -16,7 +16,7 @@ namespace IXNOLIX.Engine.UI
 
         }
 
-        public override IXNOLIX.Engine.Dialogue.DialogueManager GetDialogueManager(IReadOnlyContext context)
+        public override IXNOLIX.Engine.DialogueManager GetDialogueManager(IReadOnlyContext context)
         {
             return context.GameState.dialogue;
         }
@@ -30,7 +30,7 @@ namespace IXNOLIX.Engine.UI
             // InvalidCastException.
             updateContext.GameState.SetAsCurrentLevel(level, Symbols.DefaultSpawn, updateContext);
             ((CharacterSelectLevel)updateContext.GameState.currentLevelBehaviour).
-                SetCharacterState(updateContext, gameType, ArenaState, 4, initiatedByPlayerIndex);
+                SetCharacterState(updateContext, gameType, ArenaState, 4, initiatedByPlayerIndex, null);
         }
 
         public override void SelectCpuCharacter(IReadOnlyContext context, int initiatedByPlayerIndex, int capsuleIndex, Character cpuPlayer)

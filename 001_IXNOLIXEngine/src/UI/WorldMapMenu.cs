@@ -188,7 +188,7 @@ namespace IXNOLIX.Engine.UI
                     mapDescriptionString,
                     new Position(83, 65).ToDisplay,
                     lineColor,
-                    null,
+                    Vector2.Zero,
                     1f
                 );
 
@@ -201,7 +201,7 @@ namespace IXNOLIX.Engine.UI
                     mapDescriptionString,
                     new Position(83, 54).ToDisplay,
                     lineColor,
-                    null,
+                    Vector2.Zero,
                     1f
                 );
 
@@ -214,7 +214,7 @@ namespace IXNOLIX.Engine.UI
                     mapDescriptionString,
                     new Position(83, 44).ToDisplay,
                     lineColor,
-                    null,
+                    Vector2.Zero,
                     1f
                 );
 

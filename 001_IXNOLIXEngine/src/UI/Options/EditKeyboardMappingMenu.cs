@@ -526,7 +526,7 @@ namespace IXNOLIX.Engine.UI.Options
             parent.host = previous;
 
             // The same negative cue as a refused selection.
-            audioPlayer.PlayCueGlobal(CueName.NavNegativeSound, owner: null);
+            audioPlayer.PlayCueGlobal(CueName.NavNegativeSound, source: null);
         }
 
         public void CustomInput(IReadOnlyContext context, IAudioPlayer audioPlayer, ILocalizationProvider loc,

@@ -334,12 +334,12 @@ namespace IXNOLIX.Engine.UI.Options
 			linePosition2.X -= 3;
 			// The left caret is mirrored and sits 3 units left of X = -69. The right caret sits at
 			// -69 + 58 + 1 = -10, which matches the 59-unit text width.
-			caret.CurrentFrame.Draw(drawContext, linePosition2, reverse: true, color: NESColors.Jasmine);
+			caret.CurrentFrame.Draw(drawContext, linePosition2, true, NESColors.Jasmine);
 			linePosition.X += 58;
 			Position linePosition3 = linePosition;
 			linePosition3.Y -= 11;
 			linePosition3.X += 1;
-			caret.CurrentFrame.Draw(drawContext, linePosition3, color: NESColors.Jasmine);
+			caret.CurrentFrame.Draw(drawContext, linePosition3, false, NESColors.Jasmine);
 		}
 
 		/// <summary>
