@@ -232,7 +232,7 @@ namespace IXNOLIX.Engine
             this.PlayCueWorld(this.Definitions.GetCue(symbol, source), source);
         }
 
-        public void PlayCueUI(string symbol, int playerIndex, bool useHudStereo)
+        public void PlayCueUI(string symbol, int playerIndex, bool useHudStereo = true)
         {
             this.PlayCueUI(this.Definitions.GetCue(symbol, "PlayCueUI"), playerIndex, useHudStereo);
         }

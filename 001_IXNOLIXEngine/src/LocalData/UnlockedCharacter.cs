@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Pixel3D;
 using Pixel3D.Animations;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Actors;

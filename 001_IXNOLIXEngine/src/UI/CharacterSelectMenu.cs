@@ -111,7 +111,7 @@ namespace IXNOLIX.Engine.UI
 
         public CharacterSelectMenu(IReadOnlyContext context, IXNOLIXGameState gameState, byte slots,
             byte? playerIndexForSlot, GameType gameType, GameMenu parent,
-            bool inSimulation, byte[] playerIndices, UnlockCollection localUnlocks)
+            bool inSimulation, byte[] playerIndices = null, UnlockCollection localUnlocks = null)
         {
             this.parent = parent;
             this.inSimulation = inSimulation;

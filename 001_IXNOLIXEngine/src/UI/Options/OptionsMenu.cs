@@ -140,7 +140,7 @@ namespace IXNOLIX.Engine.UI.Options
             }
         }
 
-        public OptionsMenu(GameMenu parent, Position position, bool fromTitleScreen)
+        public OptionsMenu(GameMenu parent, Position position, bool fromTitleScreen = false)
         {
             this.parent = parent;
             this.position = position;
