@@ -34,6 +34,7 @@ namespace IXNOLIX.Engine
 public class IXNOLIXGameState
 {
 #region Constants
+public const int maxPlayers = 4;
 public const int teleportTimeOut = 16;
 public const int fadeOutTime = 16;
 public const int fadeInTime = 36;

@@ -1,8 +1,9 @@
 namespace IXNOLIX.Engine.LocalData
 {
     /// <summary>
-    /// Move unlock indices that the save game migrations test and grant. Each value is the slot of
-    /// that move in its hero's own Move list; -1 is a move with no unlock bit, always unlocked.
+    /// Move unlock indices that the save game migrations and the story's collection rewards test
+    /// and grant. Each value is the slot of that move in its hero's own Move list; -1 is a move
+    /// with no unlock bit, always unlocked.
     /// </summary>
     public enum CharacterMove
     {
@@ -33,5 +34,13 @@ namespace IXNOLIX.Engine.LocalData
         CompletionistAlex = 15,
         CompletionistBruno = 24,
         CompletionistMike = 4,
+
+        // The same rewards as the story grants them, and Robo Rudy's taunt for all his parts.
+        HeroJumpKickMike = CompletionistMike,
+        BrunoEvade = CompletionistBruno,
+        HeroTaunt3 = Jetpack,
+
+        // Glen's reward for every record: the slot after his own moves.
+        WD40 = 26,
     }
 }
