@@ -395,7 +395,7 @@ namespace IXNOLIX.Engine
         }
 
         //This gets the sound of a given cue within the seletion provided within the cue. If no valid sound is found, null is returned.
-        public SafeSoundEffect GetSound(Cue cue, int index)
+        public SafeSoundEffect GetSound(Cue cue, int index = 0)
         {
             // This must run before cue.sounds is touched. A null cue and the missingCue returned
             // by GetCue both mean "no cue" and produce null instead of an exception.

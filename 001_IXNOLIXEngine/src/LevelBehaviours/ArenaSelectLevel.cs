@@ -16,7 +16,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
             arenaSelectMenu.Update(context, context.Definitions);
 
             // Title music loops until the level changes to a non-menu screen.
-            audioPlayer.PlayMenuMusic(CueName.TitlesMusic, loop: true, echo: false);
+            audioPlayer.PlayMenuMusic(CueName.TitlesMusic, loop: true, synchronise: false);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
         {
             if (gameMenu != null)
             {
-                gameMenu.Draw(drawContext, drawBack: true, drawTitle: true, drawContent: true);
+                gameMenu.Draw(drawContext, true, true, true);
             }
         }
 
@@ -122,7 +122,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
             // Moving between menu screens keeps the current music playing.
             if (!(nextLevelBehaviour is MenuLevel))
             {
-                updateContext.PlayMenuMusic(null, loop: true, echo: false);
+                updateContext.PlayMenuMusic(null, loop: true, synchronise: false);
             }
         }
     }

@@ -62,7 +62,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 			{
 				if (actor is ShopKeeper sk)
 				{
-					sk.Name = updateContext.GetSingleStringUppercase(Symbol, Symbols.ShopKeeper, Symbols.Name);
+					sk.Name = updateContext.GetSingleStringUppercase(new Pixel3D.TagSet(Symbol, Symbols.ShopKeeper, Symbols.Name));
 					shopKeeper = sk;
 				}
 			}
@@ -613,7 +613,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 
 		public void SayPurchasePhrase(UpdateContext updateContext, InventoryItem item, Character purchaser)
 		{
-			var itemName = updateContext.GetSingleString(item.itemTag, Symbols.Name);
+			var itemName = updateContext.GetSingleString(new Pixel3D.TagSet(item.itemTag, Symbols.Name));
 			var phrase = updateContext.GetRandomString(Symbols.ShopPurchase);
 
 			// The final flag is false when the item name already ends with a period.
@@ -622,7 +622,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 
 		public void SayBlurbPhrase(UpdateContext updateContext, InventoryItem item, Character purchaser)
 		{
-			var phrase = updateContext.GetRandomString(item.itemTag, Symbols.Blurb);
+			var phrase = updateContext.GetRandomString(new Pixel3D.TagSet(item.itemTag, Symbols.Blurb));
 
 			Speaker.Sentence(updateContext, phrase, purchaser.Name, null, false, true, false, purchaser);
 		}

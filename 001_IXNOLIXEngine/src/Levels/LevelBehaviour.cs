@@ -703,7 +703,7 @@ namespace IXNOLIX.Engine.Levels
 			{
 				host = new PopUpMenu(tutorialSymbol, titleSymbol)
 			};
-			popupMenu.Show();
+			popupMenu.Show(playerIndex);
 
 			updateContext.GameState.dialogPause = true;
 		}

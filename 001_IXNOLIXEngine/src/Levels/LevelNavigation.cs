@@ -251,7 +251,7 @@ namespace IXNOLIX.Engine.Levels
             target.Y = centerHeight;
             target.Z = centerPoint.Y;
 
-            if (region.mask.GetOrDefault(centerPoint.X, centerPoint.Y) && centerHeight >= region.startY && centerHeight < region.endY)
+            if (region.mask.GetOrDefault(centerPoint.X, centerPoint.Y, false) && centerHeight >= region.startY && centerHeight < region.endY)
                 return target;
 
             // If no cell qualifies, the target keeps the centre point and its height, even when
@@ -358,7 +358,7 @@ namespace IXNOLIX.Engine.Levels
                 context.bw.Write(regionTargets.Length);
                 for (int i = 0; i < regionTargets.Length; i++)
                 {
-                    PositionExtensions.Write(context.bw, regionTargets[i]);
+                    context.bw.Write(regionTargets[i]);
                 }
             }
         }

@@ -125,7 +125,7 @@ namespace IXNOLIX.Engine.Actors.Cops
         }
 
         public static FistCop Create(UpdateContext updateContext, Position position, 
-            ControllerType controllerType, Team team, bool hasShield)
+            ControllerType controllerType, Team team, bool hasShield = false)
         {
             FistCop fistCop = CharacterFactory.Character<FistCop>(updateContext, position, 
                 NamingType.Random, controllerType, team, updateContext.GameState.definitions.fistCopSkins);

@@ -23,7 +23,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			frontRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingAlexRyan[new TagSet(Symbols.One)]);
 			border = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomBorder)]);
 
-			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingAlexRyan), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingAlexRyan), false);
 		}
 
 		protected override bool IsCutsceneDone(UpdateContext updateContext)

@@ -33,7 +33,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			middleRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomMiddleRow)]);
 			frontRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomFrontRow)]);
 
-			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.One), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.One), false);
 		}
 
 		protected override void SetCutscene(UpdateContext updateContext)
@@ -66,7 +66,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			// The second dialogue set is only cued after all current dialogue has finished, and
 			// only on a tick where DutyCycle(300) holds.
 			if (FinishedAllDialogue(updateContext) && updateContext.DutyCycle(300))
-				Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.Two), false, cueAsFirst: false);
+				Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.Two), false);
 		}
 
 		protected override bool IsCutsceneDone(UpdateContext updateContext)

@@ -23,7 +23,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			background = new AnimationPlayer(updateContext.Definitions.cutsceneEndingNewspaper[Definitions.GetSymbol(winnerCharacterType)]);
 			abobo = new AnimationPlayer(updateContext.Definitions.cutsceneEndingNewspaper[new TagSet(Symbols.Abobo)]);
 
-			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingNewspaper), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingNewspaper), false);
 		}
 
 		protected override void SetCutscene(UpdateContext updateContext)

@@ -31,11 +31,11 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {
         protected override bool IsCutsceneDone(UpdateContext updateContext) {
             bool wasDone = FinishedAllDialogue(updateContext);
             if (!one && wasDone) {
-                Chris chris = this.GetActor<Chris>(updateContext, includeFlyers: false);
+                Chris chris = this.GetActor<Chris>(updateContext);
                 if (chris == null) {
                     // With no Chris in the level, a Docile story Chris is created at zero only to
                     // speak the lines. It is never spawned.
-                    chris = Chris.Create(updateContext, Position.Zero, Chris.ChrisType.Story, ControllerType.Docile);
+                    chris = Chris.Create(updateContext, Position.Zero, Chris.ChrisType.Story, ControllerType.Docile, Team.Heroes);
                     updateContext.GameState.GetCustomName(CharacterType.Chris);
                 }
                 updateContext.GameState.SetBackgroundPlayer(updateContext.Definitions.cutsceneMervWarning[new TagSet(Symbols.Two)]);

@@ -70,7 +70,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels {
             if (!dueForPostlude && pinkBeeTriggered && updateContext.GameState.storyProgress.pinkBeeDefeatedInWarehouse) {
                 // the player may defeat pink bee with a weapon during Scenario 0, so put it here to catch that most time
                 // plus, with this method, kind of teleporting out of the fight or suiciding in combat doesn't have any bad consequences
-                PinkBee boss = this.GetActor<PinkBee>(updateContext, includeFlyers: true);
+                PinkBee boss = this.GetActor<PinkBee>(updateContext);
                 // The postlude waits until no PinkBee actor, flyers included, is left.
                 // dueForPostlude keeps it from being set again.
                 if (boss == null) {
@@ -100,7 +100,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels {
             // An interruption before any player comes in range still starts the scenario.
             // PinkBeeBossFight then sees the interruption and starts the fight at once.
             if (pinkBeeAppeared && !pinkBeeTriggered) {
-                PinkBee boss = this.GetActor<PinkBee>(updateContext, includeFlyers: true);
+                PinkBee boss = this.GetActor<PinkBee>(updateContext);
                 if (boss != null) {
                     if (WasInterrupted(boss, updateContext)) {
                         SetScenarioIfNotStarted(updateContext, (sbyte) Scenarios.PinkBeeBossFight);
@@ -161,7 +161,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels {
                     // tick.
                     return 5;
                 case 5:
-                    Alex alexBoss = this.GetActor<Alex>(updateContext, includeFlyers: false);
+                    Alex alexBoss = this.GetActor<Alex>(updateContext);
                     cameraTarget = alexBoss;
                     // Clears Alex's earlier dialogue before cueing his post-fight line, with the
                     // camera on him.
@@ -169,7 +169,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels {
                     LevelBehaviour.CueLines(updateContext, alexBoss, new TagSet(Symbols.PinkBee, Symbols.Hurt, Symbols.Alex), null, true);
                     return 6;
                 case 6:
-                    Ryan ryanBoss = this.GetActor<Ryan>(updateContext, includeFlyers: false);
+                    Ryan ryanBoss = this.GetActor<Ryan>(updateContext);
                     cameraTarget = ryanBoss;
                     LevelBehaviour.ClearMyDialogue(ryanBoss, updateContext);
                     LevelBehaviour.CueLines(updateContext, ryanBoss, new TagSet(Symbols.PinkBee, Symbols.Hurt, Symbols.Ryan), null, true);
@@ -190,7 +190,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels {
             // Set on the first tick so BeforeUpdate stops retrying the start and the defeat check
             // can fire.
             pinkBeeTriggered = true;
-            PinkBee boss = this.GetActor<PinkBee>(updateContext, includeFlyers: true);
+            PinkBee boss = this.GetActor<PinkBee>(updateContext);
             if (boss == null) {
                 return (sbyte) Scenarios.None;
             }

@@ -8,6 +8,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
     using IXNOLIX.Engine.Actors.Effects;
     using IXNOLIX.Engine.Actors.NPCs.Backers;
     using IXNOLIX.Engine.Actors.Props;
+    using IXNOLIX.Engine.Actors.Weapons;
     using IXNOLIX.Engine.Controllers;
     using IXNOLIX.Engine.Levels;
     using IXNOLIX.Engine.Story;

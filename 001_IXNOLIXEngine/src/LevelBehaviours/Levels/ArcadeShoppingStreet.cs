@@ -94,7 +94,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     Position spawn = updateContext.GameState.currentLevel.positions[Symbols.PurpleBee][0].position;
                     // The boss is spawned only if the scenario actually starts, so the two stay
                     // together. The level needs a PurpleBee position.
-                    if(TryStartScenarioIfAnyPlayerWithinXRangeOf(updateContext, spawn, range: 150, scenario: (sbyte)Scenarios.PurpleBeeAppeared))
+                    if(TryStartScenarioIfAnyPlayerWithinXRangeOf(updateContext, spawn, distanceX: 150, scenario: (sbyte)Scenarios.PurpleBeeAppeared))
                     {
                         PurpleBee purpleBee = PurpleBee.CreateBoss(updateContext, spawn, Team.Evil);
                         updateContext.Spawn(purpleBee);
@@ -160,7 +160,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             // camera.
             if(purpleBee != null)
             {
-                purpleBee.BecomeInvincibleAfterRespawn(updateContext, ignoreSpawnPosition: false);
+                purpleBee.BecomeInvincibleAfterRespawn(updateContext, false);
             }
             cameraTarget = null;
             return (sbyte)Scenarios.None;

@@ -1555,7 +1555,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// While the trapdoor animation is still running, every character counts as in story mode.
         /// A rival boss fight turns story mode off entirely, whatever the trapdoor or base say.
         /// </summary>
-        public override bool IsInStoryMode(Pixel3D.UpdateContext updateContext, IXNOLIX.Engine.Controllers.IController controller, IXNOLIX.Engine.Actors.Ambulator owner)
+        public override bool IsInStoryMode(IXNOLIX.Engine.UpdateContext updateContext, IXNOLIX.Engine.Controllers.IController controller, IXNOLIX.Engine.Actors.Ambulator owner)
         {
             // If trapdoor combat animation is active, take over control of all characters
             return !sceneInterrupted && (!trapdoor.currentAnimation.Done || base.IsInStoryMode(updateContext, controller, owner));

@@ -6,7 +6,6 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Engine.Actors.Gangs;
-using IXNOLIX.Engine.Actors.MortalHost.Animations;
 using IXNOLIX.Engine.Actors;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

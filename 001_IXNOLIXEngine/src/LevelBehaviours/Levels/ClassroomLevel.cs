@@ -48,7 +48,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 			// While gangs are peaceful, a Teacher must exist, because GetActor throws otherwise.
 			if(!updateContext.GameState.storyProgress.GangsAreHostile)
 			{
-				var teacher = GetActor<Teacher>(updateContext, throwIfNull:true);
+				var teacher = GetActor<Teacher>(updateContext);
 				teacher.SetState<Teacher.TalkingState>(updateContext);
 				Speaker.SayRandomLine(updateContext, teacher, new TagSet ( Symbols.Teacher, Symbols.Entrance ) );
 			}
@@ -83,7 +83,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 			base.BeforeUpdate(updateContext);
 		
 			// GetActor throws if there is no Teacher.
-			var teacher = GetActor<Teacher>(updateContext, throwIfNull:true);
+			var teacher = GetActor<Teacher>(updateContext);
 
 			// The flag is set on the frame the teacher turns angry. The warp is checked from the
 			// next frame on, once the teacher's dialogue has finished.

@@ -65,7 +65,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             }
         }
         
-        public override void BeginLevel(Pixel3D.UpdateContext updateContext, IXNOLIX.Engine.Levels.Level previousLevel, string targetSpawn)
+        public override void BeginLevel(IXNOLIX.Engine.UpdateContext updateContext, IXNOLIX.Engine.Levels.Level previousLevel, string targetSpawn)
         {
             base.BeginLevel(updateContext, previousLevel, targetSpawn);
             // Only what players hold at level entry counts here.
@@ -76,13 +76,13 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     this.hadMilkOnLevelEntry = true;
                 }
             }
-            IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext);
-            IXNOLIX.Engine.Actors.Bosses.Misc.William william = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.William>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.William william = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.William>(updateContext);
             // On a return in act 3 after the clone scene, William starts already defeated and
             // Cyndi faces left.
             if (updateContext.GameState.storyProgress.arrivedAtCyndisHouseInAct3)
             {
-                william.SetState<IXNOLIX.Engine.Actors.Bosses.Misc.William.DefeatedState>(updateContext);
+                william.SetState<IXNOLIX.Engine.LevelBehaviours.Levels.William.DefeatedState>(updateContext);
                 if ((oldCyndi != null))
                 {
                     oldCyndi.facingLeft = true;
@@ -101,7 +101,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// Picks at most one scenario per update from story progress. Companions are flashed in
         /// before each request so the scene's checks for Alex and Ryan can find them.
         /// </summary>
-        public override void BeforeUpdate(Pixel3D.UpdateContext updateContext)
+        public override void BeforeUpdate(IXNOLIX.Engine.UpdateContext updateContext)
         {
             base.BeforeUpdate(updateContext);
             bool act2IntroNotYetStarted = ((updateContext.GameState.storyProgress.Act == 2) 
@@ -143,7 +143,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// <summary>
         /// Any step outside 0-29, including None, ends the scenario by returning None.
         /// </summary>
-        public override sbyte ScenarioTick(Pixel3D.UpdateContext updateContext)
+        public override sbyte ScenarioTick(IXNOLIX.Engine.UpdateContext updateContext)
         {
             if (((this.currentScenarioStep >= 0) 
                         && (this.currentScenarioStep < ((sbyte)(Scenarios.CyndiMilk)))))
@@ -172,7 +172,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             }
         }
         
-        public override IXNOLIX.Engine.Actors.Actor SpawnThing(IXNOLIX.Engine.Levels.Thing thing, Pixel3D.UpdateContext updateContext)
+        public override IXNOLIX.Engine.Actors.Actor SpawnThing(IXNOLIX.Engine.Levels.Thing thing, IXNOLIX.Engine.UpdateContext updateContext)
         {
             // Once the first visit has happened, FishBowl things on the map are skipped by
             // returning null.
@@ -197,9 +197,9 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// <summary>
         /// The first act 2 visit, using steps 0-8.
         /// </summary>
-        public sbyte CyndiFirstTime(Pixel3D.UpdateContext updateContext)
+        public sbyte CyndiFirstTime(IXNOLIX.Engine.UpdateContext updateContext)
         {
-            IXNOLIX.Engine.Actors.Bosses.Misc.William william = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.William>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.William william = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.William>(updateContext);
             // If any of the five actors is missing, the scene ends without setting
             // arrivedAtCyndisHouse. BeforeUpdate then keeps asking for it for as long as act 2
             // lasts.
@@ -207,7 +207,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             {
                 return -1;
             }
-            IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext);
             if ((oldCyndi == null))
             {
                 return -1;
@@ -265,7 +265,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         this.cameraTarget = oldCyndi;
                         // The camera follows Cyndi from here until the tail clears it.
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Heroes.Alex>(updateContext, alex, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Alex, IXNOLIX.Engine.Symbols.One), oldCyndi, true);
-                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.One), alex, true);
+                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.One), alex, true);
                         return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 4));
                     }
                 case ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 4)):
@@ -274,8 +274,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         // batch, so batches never interleave.
                         if (this.FinishedAllDialogue(updateContext))
                         {
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.William>(updateContext, william, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.William, IXNOLIX.Engine.Symbols.One), alex, true);
-                            william.SetState<IXNOLIX.Engine.Actors.Bosses.Misc.William.TalkingState>(updateContext);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.William>(updateContext, william, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.William, IXNOLIX.Engine.Symbols.One), alex, true);
+                            william.SetState<IXNOLIX.Engine.LevelBehaviours.Levels.William.TalkingState>(updateContext);
                             return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 5));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 4));
@@ -284,11 +284,11 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     {
                         if (this.FinishedAllDialogue(updateContext))
                         {
-                            william.SetState<IXNOLIX.Engine.Actors.Bosses.Misc.William.IdleState>(updateContext);
+                            william.SetState<IXNOLIX.Engine.LevelBehaviours.Levels.William.IdleState>(updateContext);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Heroes.Ryan>(updateContext, ryan, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Ryan, IXNOLIX.Engine.Symbols.One), oldCyndi, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Two), ryan, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Two), ryan, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Heroes.Ryan>(updateContext, ryan, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Ryan, IXNOLIX.Engine.Symbols.Two), ryan, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Three), ryan, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Three), ryan, true);
                             return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 6));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 5));
@@ -300,12 +300,12 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         if (IXNOLIX.Engine.Levels.LevelBehaviour.FinishedMyDialogue(ryan, updateContext))
                         {
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.One), oldCyndi, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Four), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Four), character, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Two), oldCyndi, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Five), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Five), character, true);
                             this.CueLinesToRandomPlayers(updateContext, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Three), oldCyndi, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Six), character, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Seven), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Six), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Seven), character, true);
                             return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 7));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 6));
@@ -314,8 +314,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     {
                         if (this.FinishedAllDialogue(updateContext))
                         {
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.William>(updateContext, william, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.William, IXNOLIX.Engine.Symbols.Two), character, true);
-                            william.SetState<IXNOLIX.Engine.Actors.Bosses.Misc.William.TalkingState>(updateContext);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.William>(updateContext, william, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiFirstTime, IXNOLIX.Engine.Symbols.William, IXNOLIX.Engine.Symbols.Two), character, true);
+                            william.SetState<IXNOLIX.Engine.LevelBehaviours.Levels.William.TalkingState>(updateContext);
                             return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 8));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiFirstTime)) + 7));
@@ -343,14 +343,14 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// The milk delivery, using steps 10-17. A full run ends by unlocking Alexis for everyone
         /// and autosaving.
         /// </summary>
-        public sbyte CyndiMilk(Pixel3D.UpdateContext updateContext)
+        public sbyte CyndiMilk(IXNOLIX.Engine.UpdateContext updateContext)
         {
-            IXNOLIX.Engine.Actors.Bosses.Misc.William william = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.William>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.William william = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.William>(updateContext);
             if ((william == null))
             {
                 return -1;
             }
-            IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext);
             if ((oldCyndi == null))
             {
                 return -1;
@@ -408,7 +408,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         if ((characterHoldingMilk == null))
                         {
                             oldCyndi.SetState<OldCyndi.AngryState>(updateContext);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.NoMilk), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.NoMilk), character, true);
                         }
                         else
                         {
@@ -435,7 +435,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                                         // define one.
                                         spawnedMilk.position = updateContext.GameState.currentLevel.positions[IXNOLIX.Engine.Symbols.Milk][0].position;
                                         spawnedMilk.whiteFlashFrames = 4;
-                                        updateContext.PlayCueWorld(Pixel3D.Audio.CueName.LevelUpSound, spawnedMilk);
+                                        updateContext.PlayCueWorld(IXNOLIX.Engine.CueName.LevelUpSound, spawnedMilk);
                                         break;
                                     }
                                 }
@@ -443,7 +443,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                                 {
                                     spawnedMilk = IXNOLIX.Engine.Actors.Weapons.Weapon.Create(updateContext, IXNOLIX.Engine.Story.WeaponType.Milk, updateContext.GameState.currentLevel.positions[IXNOLIX.Engine.Symbols.Milk][0].position);
                                     spawnedMilk.whiteFlashFrames = 4;
-                                    updateContext.PlayCueWorld(Pixel3D.Audio.CueName.LevelUpSound, spawnedMilk);
+                                    updateContext.PlayCueWorld(IXNOLIX.Engine.CueName.LevelUpSound, spawnedMilk);
                                     // A newly made Milk goes through Spawn, unlike the companions,
                                     // which are added to the actor list directly.
                                     updateContext.Spawn(spawnedMilk);
@@ -459,7 +459,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                                     characterHoldingMilk.ReleaseHoldOn(updateContext, spawnedMilk);
                                     spawnedMilk.position = updateContext.GameState.currentLevel.positions[IXNOLIX.Engine.Symbols.Milk][0].position;
                                     spawnedMilk.whiteFlashFrames = 4;
-                                    updateContext.PlayCueWorld(Pixel3D.Audio.CueName.LevelUpSound, spawnedMilk);
+                                    updateContext.PlayCueWorld(IXNOLIX.Engine.CueName.LevelUpSound, spawnedMilk);
                                     characterHoldingMilk.SetState<IXNOLIX.Engine.Actors.Ambulator.IdleState>(updateContext, true);
                                 }
                             }
@@ -471,9 +471,9 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                                 william.SetState<William.BurpingState>(updateContext);
                                 return -1;
                             }
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.One), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.One), character, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Two), oldCyndi, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Two), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Two), character, true);
                             return ((sbyte)(((int)(Scenarios.CyndiMilk)) + 3));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiMilk)) + 2));
@@ -518,7 +518,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         IXNOLIX.Engine.Navigation.NavigationHelpers.Face(oldCyndi, alexis);
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Alexis>(updateContext, alexis, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Alexis, IXNOLIX.Engine.Symbols.One), oldCyndi, true);
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Three), alexis, true);
-                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Three), alexis, true);
+                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Three), alexis, true);
                         return ((sbyte)(((int)(Scenarios.CyndiMilk)) + 6));
                     }
                 case ((sbyte)(((int)(Scenarios.CyndiMilk)) + 6)):
@@ -534,7 +534,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Heroes.Ryan>(updateContext, ryan, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Ryan, IXNOLIX.Engine.Symbols.One), oldCyndi, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Heroes.Alex>(updateContext, alex, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Alex, IXNOLIX.Engine.Symbols.One), alexis, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Four), oldCyndi, true);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Four), null, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Four), null, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Alexis>(updateContext, alexis, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiMilk, IXNOLIX.Engine.Symbols.Alexis, IXNOLIX.Engine.Symbols.Three), null, true);
                             return ((sbyte)(((int)(Scenarios.CyndiMilk)) + 7));
                         }
@@ -565,7 +565,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// game is won, so the scenes that need him then end at their Alex check unless one is
         /// already present.
         /// </summary>
-        private static void FlashInAlexAndRyanIfNeeded(Pixel3D.UpdateContext updateContext)
+        private static void FlashInAlexAndRyanIfNeeded(IXNOLIX.Engine.UpdateContext updateContext)
         {
             if (!updateContext.GameState.storyProgress.WonTheGame)
             {
@@ -612,15 +612,15 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         /// The act 3 return scene, using steps 20-27. Only a full run sets
         /// arrivedAtCyndisHouseInAct3, which BeginLevel later uses to start William defeated.
         /// </summary>
-        public sbyte CyndiClonePlot(Pixel3D.UpdateContext updateContext)
+        public sbyte CyndiClonePlot(IXNOLIX.Engine.UpdateContext updateContext)
         {
             this.cyndiCloneTriggered = true;
-            IXNOLIX.Engine.Actors.Bosses.Misc.William william = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.William>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.William william = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.William>(updateContext);
             if ((william == null))
             {
                 return -1;
             }
-            IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext);
+            IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi oldCyndi = GetActor<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext);
             if ((oldCyndi == null))
             {
                 return -1;
@@ -644,10 +644,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             // left alone while in ExplodeState, so his facing holds during that animation.
             if ((this.currentScenarioStep > ((sbyte)(Scenarios.CyndiClonePlot))))
             {
-                IXNOLIX.Engine.Controllers.FacingHelper.FaceClosestPlayerForStory(oldCyndi, updateContext);
-                if (!(william.CurrentState is IXNOLIX.Engine.Actors.Bosses.Misc.William.ExplodeState))
+                IXNOLIX.Engine.FacingHelper.FaceClosestPlayerForStory(oldCyndi, updateContext);
+                if (!(william.CurrentState is IXNOLIX.Engine.LevelBehaviours.Levels.William.ExplodeState))
                 {
-                    IXNOLIX.Engine.Controllers.FacingHelper.FaceClosestPlayerForStory(william, updateContext);
+                    IXNOLIX.Engine.FacingHelper.FaceClosestPlayerForStory(william, updateContext);
                 }
             }
             switch (this.currentScenarioStep)
@@ -688,15 +688,15 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     }
                 case ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 3)):
                     {
-                        IXNOLIX.Engine.Controllers.FacingHelper.FaceClosestPlayerForStory(oldCyndi, updateContext);
+                        IXNOLIX.Engine.FacingHelper.FaceClosestPlayerForStory(oldCyndi, updateContext);
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.One), oldCyndi, true);
-                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.One), character, true);
+                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.One), character, true);
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Two), oldCyndi, true);
-                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Two), character, true);
+                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Two), character, true);
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Three), oldCyndi, true);
-                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Three), character, true);
+                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Three), character, true);
                         IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Four), oldCyndi, true);
-                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Four), character, true);
+                        IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Four), character, true);
                         // easterEggActive stays on only during this dialogue and is cleared just
                         // before the explosion.
                         william.easterEggActive = true;
@@ -722,7 +722,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                             }
                             this.cameraTarget = william;
                             william.easterEggActive = false;
-                            william.SetState<IXNOLIX.Engine.Actors.Bosses.Misc.William.ExplodeState>(updateContext);
+                            william.SetState<IXNOLIX.Engine.LevelBehaviours.Levels.William.ExplodeState>(updateContext);
                             return ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 5));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 4));
@@ -743,9 +743,9 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                                 ryan.DismissCharms(updateContext);
                             }
                             alex.SpawnCharm(updateContext, IXNOLIX.Engine.Actors.CharmType.NoCharm);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Five), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Five), character, true);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Five), oldCyndi, !(character is IXNOLIX.Engine.Actors.Heroes.Alex));
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Six), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Six), character, true);
                             return ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 6));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 5));
@@ -756,7 +756,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         {
                             character.SpawnCharm(updateContext, IXNOLIX.Engine.Actors.CharmType.MasterMushrooms);
                             IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Character>(updateContext, character, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Player, IXNOLIX.Engine.Symbols.Six), oldCyndi, false);
-                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.Actors.Bosses.Misc.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Seven), character, true);
+                            IXNOLIX.Engine.Levels.LevelBehaviour.CueLines<IXNOLIX.Engine.LevelBehaviours.Levels.OldCyndi>(updateContext, oldCyndi, new Pixel3D.TagSet(IXNOLIX.Engine.Symbols.CyndiClonePlot, IXNOLIX.Engine.Symbols.Cyndi, IXNOLIX.Engine.Symbols.Seven), character, true);
                             return ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 7));
                         }
                         return ((sbyte)(((int)(Scenarios.CyndiClonePlot)) + 6));

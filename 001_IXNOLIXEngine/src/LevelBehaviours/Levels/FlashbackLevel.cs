@@ -26,13 +26,13 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 		{
 			base.BeforeUpdate ( updateContext );
 
-			bool kunioAndRikiHaveDefeatedOtis = updateContext.GameState.storyProgress.otisDefeated || GetActor<Otis>(updateContext, throwIfNull: true) != null;
+			bool kunioAndRikiHaveDefeatedOtis = updateContext.GameState.storyProgress.otisDefeated || GetActor<Otis>(updateContext) != null;
 			if(kunioAndRikiHaveDefeatedOtis)
 			{
 				// The unlocks run again on every update while the condition holds.
 				UnlockKunioAndRikiSpecials(updateContext);
 			}
-			bool kunioAndRikiHaveDefeatedRandyAndAndy = ( updateContext.GameState.storyProgress.randyDefeated && updateContext.GameState.storyProgress.andyDefeated ) || (GetActor<Randy>(updateContext, throwIfNull: true) != null || GetActor<Andy>(updateContext, throwIfNull: true) != null);
+			bool kunioAndRikiHaveDefeatedRandyAndAndy = ( updateContext.GameState.storyProgress.randyDefeated && updateContext.GameState.storyProgress.andyDefeated ) || (GetActor<Randy>(updateContext) != null || GetActor<Andy>(updateContext) != null);
 			if(kunioAndRikiHaveDefeatedRandyAndAndy)
 			{
 				UnlockKunioAndRikiAcroCircus(updateContext);

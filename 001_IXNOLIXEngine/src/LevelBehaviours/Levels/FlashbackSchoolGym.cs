@@ -56,7 +56,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
                 foreach (LevelPosition plaguePosition in updateContext.GameState.currentLevel.positions[Symbols.SpawnEnemy])
                 {
-                    Plague enemy = Plague.Create(updateContext, plaguePosition.position, ControllerType.None);
+                    Plague enemy = Plague.Create(updateContext, plaguePosition.position, ControllerType.None, Team.Evil);
                     // Face the actor towards the closest player
                     Character closestPlayer = NavigationHelpers.GetClosestAliveHumanPlayer(enemy, updateContext);
                     if (closestPlayer != null)

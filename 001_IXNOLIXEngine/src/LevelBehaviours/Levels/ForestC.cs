@@ -98,7 +98,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             // Starts the scenario when any player comes within 100 on X of the pink bee.
             if (!beesTriggered)
             {
-                TryStartScenarioIfAnyPlayerWithinXRangeOf<PinkBee>(updateContext, 100);
+                TryStartScenarioIfAnyPlayerWithinXRangeOf<PinkBee>(updateContext, 100, (sbyte)Scenarios.BeesBossFight);
             }
 
             // The bees were hit before any dialogue ran, so the scenario starts anyway. The first

@@ -40,7 +40,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 				engineAmbientSound = new AmbientSound(engineSfx, -1, engineCue.volume, engineCue.pitch, engineCue.pan);
 			}
 
-			FreewayVehicleGenerator.FillLane(updateContext, targetWidth, updateContext.GameState.currentLevel.cameraBounds.Left, laneZ, FreewayVehicleType.Junk, lane1);
+			FreewayVehicleGenerator.FillLane(updateContext, targetWidth, updateContext.GameState.currentLevel.cameraBounds.Left, laneZ, FreewayVehicleType.Junk, lane1, false);
 
 			foreach (var vehicle in lane1)
 				updateContext.GameState.actors.Add(vehicle);
@@ -100,7 +100,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 					updateContext,
 					new Position(lastVehicle.position.X + lastVehicleBounds.endX, 0, laneZ),
 					false,
-					type: lastVehicle.type);
+					lastType: lastVehicle.type);
 
 				var newVehicleBounds = newVehicle.currentAnimation.animation.cachedBounds;
 

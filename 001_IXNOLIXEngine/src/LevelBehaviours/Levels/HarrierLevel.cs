@@ -13,15 +13,12 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Navigation;
 
-using Actors = IXNOLIX.Engine.Actors.Actors;
 using Pickup = IXNOLIX.Engine.Actors.Pickup;
-using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
 using CharmType = IXNOLIX.Engine.Actors.CharmType;
 using State = IXNOLIX.Engine.Actors.MortalHost.State;
 using IdleState = IXNOLIX.Engine.Actors.Ambulator.IdleState;
 using LandingState = IXNOLIX.Engine.Actors.Ambulator.LandingState;
 using CharacterType = IXNOLIX.Engine.Actors.CharacterType;
-using CharacterSelect = IXNOLIX.Engine.Actors.CharacterSelect;
 using InputState = fwd.rollback.InputState;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels

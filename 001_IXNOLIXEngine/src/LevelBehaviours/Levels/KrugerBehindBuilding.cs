@@ -6,13 +6,10 @@ using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
 
-using Actors = IXNOLIX.Engine.Actors.Actors;
 using Pickup = IXNOLIX.Engine.Actors.Pickup;
-using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
 using CharmType = IXNOLIX.Engine.Actors.CharmType;
 using State = IXNOLIX.Engine.Actors.MortalHost.State;
 using CharacterType = IXNOLIX.Engine.Actors.CharacterType;
-using CharacterSelect = IXNOLIX.Engine.Actors.CharacterSelect;
 using InputState = fwd.rollback.InputState;
 using IXNOLIX.Engine.Actors;
 

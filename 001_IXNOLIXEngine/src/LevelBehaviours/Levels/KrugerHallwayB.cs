@@ -5,8 +5,6 @@ using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
 
-using Actors = IXNOLIX.Engine.Actors.Actors;
-using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
 {

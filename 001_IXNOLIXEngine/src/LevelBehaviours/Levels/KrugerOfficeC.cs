@@ -16,7 +16,6 @@ using IXNOLIX.Engine.Navigation;
 using fwd.rollback;
 using Pixel3D;
 using Pixel3D.Animations;
-using AirFadeRectangle = IXNOLIX.Engine.Actors.AirFadeRectangle;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels {
   /// <summary>

@@ -162,7 +162,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         // Map Y here equals Y + Z, so Y is mapY minus the Z height. For example,
                         // mapY 100 at startZ 30 gives Y 70, Z 30.
                         Position boomPosition = new Position(mapX, mapY - startZ, startZ);
-                        RocketBoomEffect boom = RocketBoomEffect.Create(updateContext, boomPosition, parentAffectingVelocityOrNull: rubble);
+                        RocketBoomEffect boom = RocketBoomEffect.Create(updateContext, boomPosition, drawInFrontOf: rubble);
                         updateContext.Spawn(boom);
                     }
                 }
@@ -240,9 +240,9 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         // left free.
                         SuspendCrashees(updateContext);
 
-                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.One), chris, unskippable: true);
-                        CueLine(updateContext, chris, new TagSet(Symbols.Act2Closer, Symbols.Chris, Symbols.One), merv, unskippable: true);
-                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Two), chris, unskippable: true);
+                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.One), chris);
+                        CueLine(updateContext, chris, new TagSet(Symbols.Act2Closer, Symbols.Chris, Symbols.One), merv);
+                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Two), chris);
 
                         return 1;
                     }
@@ -284,19 +284,19 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         // player is present.
                         var tagSet = new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Three, manyPlayers ? Symbols.Many : Symbols.Single);
                         if (manyPlayers)
-                            CueLine(updateContext, merv, tagSet, wes, unskippable: false);
+                            CueLine(updateContext, merv, tagSet, wes);
                         else
-                            CueLine(updateContext, merv, tagSet, wes, unskippable: false);
+                            CueLine(updateContext, merv, tagSet, wes);
                     }
 
-                    CueLine(updateContext, wes, new TagSet(Symbols.Act2Closer, Symbols.Wes, Symbols.One), merv, unskippable: true);
-                    CueLine(updateContext, firstPlayer, new TagSet(Symbols.Act2Closer, Symbols.Player, Symbols.One), wes, unskippable: true);
+                    CueLine(updateContext, wes, new TagSet(Symbols.Act2Closer, Symbols.Wes, Symbols.One), merv);
+                    CueLine(updateContext, firstPlayer, new TagSet(Symbols.Act2Closer, Symbols.Player, Symbols.One), wes);
                     {
                         var tagSet = new TagSet(Symbols.Act2Closer, Symbols.Wes, Symbols.Two, manyPlayers ? Symbols.Many : Symbols.Single);
                         if (manyPlayers)
-                            CueLine(updateContext, wes, tagSet, merv, unskippable: true);
+                            CueLine(updateContext, wes, tagSet, merv);
                         else
-                            CueLine(updateContext, wes, tagSet, merv, unskippable: true);
+                            CueLine(updateContext, wes, tagSet, merv);
                     }
                     
                     return 4;
@@ -304,7 +304,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 case 4:
                     if (this.FinishedAllDialogue(updateContext))
                     {
-                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Four), wes, unskippable: true);
+                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Four), wes);
                         return 5;
                     }
                     else
@@ -313,7 +313,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 case 5:
                     if (this.FinishedAllDialogue(updateContext))
                     {
-                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Five), wes, unskippable: true);
+                        CueLine(updateContext, merv, new TagSet(Symbols.Act2Closer, Symbols.Merv, Symbols.Five), wes);
                         merv.SetState<Merv.AngryState>(updateContext); // Want this to happen after they spawned in
                         return 6;
                     }
@@ -326,10 +326,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     if (this.FinishedAllDialogue(updateContext))
                     {
                         merv.SetState<Merv.IdleState>(updateContext); // Get him back to reloading that laser
-                        CueLine(updateContext, wes, new TagSet(Symbols.Act2Closer, Symbols.Wes, Symbols.Three), merv, unskippable: true);
-                        CueLine(updateContext, chris, new TagSet(Symbols.Act2Closer, Symbols.Chris, Symbols.Two), wes, unskippable: true);
-                        CueLine(updateContext, firstPlayer, new TagSet(Symbols.Act2Closer, Symbols.Player, Symbols.Two), chris, unskippable: true);
-                        CueLinesToRandomPlayers(updateContext, new TagSet(Symbols.Act2Closer, Symbols.Player, Symbols.Three), chris, unskippable: true);
+                        CueLine(updateContext, wes, new TagSet(Symbols.Act2Closer, Symbols.Wes, Symbols.Three), merv);
+                        CueLine(updateContext, chris, new TagSet(Symbols.Act2Closer, Symbols.Chris, Symbols.Two), wes);
+                        CueLine(updateContext, firstPlayer, new TagSet(Symbols.Act2Closer, Symbols.Player, Symbols.Two), chris);
+                        CueLinesToRandomPlayers(updateContext, new TagSet(Symbols.Act2Closer, Symbols.Player, Symbols.Three), chris);
                         return 7;
                     }
                     else
@@ -465,7 +465,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 position.X += 1;
                 position.Z += 18;
                 position.Y -= 18;
-                var boom = IXNOLIX.Engine.Actors.Projectiles.RocketBoomEffect.Create(updateContext, position, parentAffectingVelocityOrNull: fuseBox );
+                var boom = IXNOLIX.Engine.Actors.Projectiles.RocketBoomEffect.Create(updateContext, position, drawInFrontOf: fuseBox );
                 updateContext.Spawn(boom);
             }
 
@@ -523,7 +523,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     Symbols.MervSideOfBuilding,
                     Symbols.ScaredGuy,
                     updateContext.players.Count == 1 ? Symbols.Single : Symbols.Many);
-                CueLinesToRandomPlayers(updateContext, tags, unskippable: true);
+                CueLinesToRandomPlayers(updateContext, tags);
                 // This reset can't re-trigger, because scrollY never returns to -201.
                 scaredGuyTriggeredAt = -1;
             }
@@ -576,7 +576,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             {
                 StopElevator(updateContext, false);
                 this.reachedTopAt = updateContext.GameState.frameCounter;
-                CueLinesToRandomPlayers(updateContext, new TagSet(Symbols.MervSideOfBuilding, Symbols.ReachedTop), unskippable: true);
+                CueLinesToRandomPlayers(updateContext, new TagSet(Symbols.MervSideOfBuilding, Symbols.ReachedTop));
             }
 
             bool enemiesDefeated = GetActor<IXNOLIX.Engine.Actors.Vehicles.Helicopter>(updateContext) == null;
@@ -684,7 +684,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 case (byte)3:
                     {
                         // The backer line is cued before the last wave spawns.
-                        CueLinesToRandomPlayers(updateContext, new TagSet(Symbols.MervSideOfBuilding, Symbols.Backer), unskippable: true);
+                        CueLinesToRandomPlayers(updateContext, new TagSet(Symbols.MervSideOfBuilding, Symbols.Backer));
 
                         var p1 = GetRandomNonRepeatingBacker(updateContext);
                         updateContext.Spawn(p1);

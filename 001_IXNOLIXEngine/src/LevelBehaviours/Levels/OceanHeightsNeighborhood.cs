@@ -134,7 +134,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 				// power. The loop then stops.
 				if (!IsArena)
 				{
-					TimeOfDay time = updateContext.GameState.storyProgress.clock;
+					Clock time = updateContext.GameState.storyProgress.clock;
 					if (time.IsNight)
 					{
 						foreach (Actor actor in updateContext.GameState.actors)

@@ -86,7 +86,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 			// actor remains, inactive ones included.
 			if(!dueForPostlude && slickTriggered && updateContext.GameState.storyProgress.slickDefeatedOnRooftop)
 			{
-				var slick = this.GetActor<Slick>(updateContext, allowInactive: true);
+				var slick = this.GetActor<Slick>(updateContext);
 				if(slick == null)
 				{
 					SetScenario(updateContext, 1);
@@ -134,9 +134,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 					// player.
 					if(multipleSinners)
 						this.CueLinesToRandomPlayers(updateContext,
-						                                  yamlPath,
-						                                  repeatPath: null, 
-						                                  loop: true);
+						                                  yamlPath);
 					else
 						CueLines(updateContext, player1, yamlPath,
 						         null, 
@@ -162,7 +160,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
 		public sbyte SlickBossFight(UpdateContext updateContext)
 		{
-			var slick = this.GetActor<Slick>(updateContext, allowInactive: true);
+			var slick = this.GetActor<Slick>(updateContext);
 			if(slick == null) return -1;
 			
 			var player1 = GetFirstPlayer(updateContext);

@@ -78,7 +78,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 			{
 				// The scenario starts when any player comes within 150 units of a Slick. The flag
 				// stops further attempts.
-				if (TryStartScenarioIfAnyPlayerWithinXRangeOf<Slick>(updateContext, 150))
+				if (TryStartScenarioIfAnyPlayerWithinXRangeOf<Slick>(updateContext, 150, (sbyte)Scenarios.SlickBossFight))
 				{
 					slickTriggered = true;
 				}

@@ -48,7 +48,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         {
             base.BeforeUpdate(updateContext);
 
-            if (this.finishedAt > -1 && updateContext.TimeElapsed(this.finishedAt, ticks: 300))
+            if (this.finishedAt > -1 && updateContext.TimeElapsed(this.finishedAt, 300))
             {
                 // turnedAt is cleared here, so the next stamp is taken when this turn animation
                 // finishes, not when it starts.
@@ -71,7 +71,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
             // turnedAt stays set for the rest of the sweep, so the tick runs every frame from here
             // until the next turn.
-            if (this.turnedAt > -1 && updateContext.TimeElapsed(turnedAt, ticks: 120))
+            if (this.turnedAt > -1 && updateContext.TimeElapsed(turnedAt, 120))
                 this.WreckingBallTick(updateContext);
         }
 
@@ -79,7 +79,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         {
             // The ball can hit even while resting at an end. Targets already in
             // hitByContinuousEffect are skipped, so each target is hit once per sweep.
-            CombatFunctions.TryHitSomething(this.wreckingBall, updateContext, hitSound: null, damage: 10, initialTargetsToSkip: this.wreckingBall.hitByContinuousEffect);
+            CombatFunctions.TryHitSomething(this.wreckingBall, updateContext, owner: null, damage: 10, hitByContinuousEffect: this.wreckingBall.hitByContinuousEffect);
 
             if (this.finishedAt == -1)
             {
@@ -107,7 +107,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             }
             else
             {
-                if (updateContext.TimeElapsed(this.finishedAt, ticks: 300))
+                if (updateContext.TimeElapsed(this.finishedAt, 300))
                     this.finishedAt = -1;
             }
         }

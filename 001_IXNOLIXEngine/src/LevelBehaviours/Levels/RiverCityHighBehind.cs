@@ -69,7 +69,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             if (this.manholeOpenedAt == -1 && this.manhole.IsOpen)
                 this.manholeOpenedAt = updateContext.GameState.frameCounter;
 
-            if (this.manholeOpenedAt > -1 && updateContext.TimeElapsed(this.manholeOpenedAt, ticks: 30))
+            if (this.manholeOpenedAt > -1 && updateContext.TimeElapsed(this.manholeOpenedAt, 30))
                 this.WarpToNextLevel(updateContext);
         }
     }

@@ -44,10 +44,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 		{
 			base.BeginLevel(updateContext, previousLevel, targetSpawn);
 
-			var aboboSmash = GetActor<AboboSmash>(updateContext, makeEmptyIfNone: true);
+			var aboboSmash = GetActor<AboboSmash>(updateContext);
 			aboboSmash.active = false; // just as a precaution - make sure Proto isn't pummelled to death needlessly
 
-			locker = GetActor<Locker>(updateContext, makeEmptyIfNone: true);
+			locker = GetActor<Locker>(updateContext);
 			// A won game takes precedence over protoDefeated. Once lastCutscenePlayed is set,
 			// neither branch runs and the locker keeps its default state.
 			if (locker != null && updateContext.GameState.storyProgress.WonTheGame && !updateContext.GameState.storyProgress.lastCutscenePlayed)
@@ -955,7 +955,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 				var chris = actor as Chris;
 				if (chris != null) return chris;
 			}
-			Chris chrisNPC = Chris.Create(updateContext, updateContext.GameState.currentLevel.positions[Symbols.Chris][0].position, Chris.ChrisType.Story);
+			Chris chrisNPC = Chris.Create(updateContext, updateContext.GameState.currentLevel.positions[Symbols.Chris][0].position, Chris.ChrisType.Story, ControllerType.Docile, Team.Good);
 			chrisNPC.whiteFlashFrames = 4;
 			updateContext.Spawn(chrisNPC);
 			return chrisNPC;

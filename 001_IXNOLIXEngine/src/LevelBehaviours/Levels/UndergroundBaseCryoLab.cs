@@ -80,7 +80,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             // Tried every frame until the fight scenario sets doctorDTriggered.
             if (!doctorDTriggered && doctorDAppeared)
             {
-                TryStartScenarioIfAnyPlayerWithinXRangeOf<DoctorD>(updateContext, 125);
+                TryStartScenarioIfAnyPlayerWithinXRangeOf<DoctorD>(updateContext, 125, (sbyte)Scenarios.DoctorDBossFight);
             }
         }
 
@@ -151,7 +151,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     // Cues DoctorD
                     cameraTarget = doctorD;
                     var doctorDQuote = new TagSet(Symbols.DoctorD, Symbols.Hurt);
-                    CueLines(updateContext, doctorD, doctorDQuote, silent: true);
+                    CueLines(updateContext, doctorD, doctorDQuote);
                     return 7;
 
                 // Several players get a Many quote from random players, one player gets a Single
@@ -181,7 +181,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
                     // Cues doctord
                     var doctorDQuoteTwo = new TagSet(Symbols.DoctorD, Symbols.Hurt, Symbols.Two);
-                    CueLines(updateContext, doctorD, doctorDQuoteTwo, silent:true);
+                    CueLines(updateContext, doctorD, doctorDQuoteTwo);
                     return 9;
 
                 case Scenarios.PhoenixProtocol + 3:
@@ -234,7 +234,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     // Existing dialogue is cleared so the entrance line starts alone.
                     updateContext.GameState.dialogue.Clear();
                     var doctorDQuote = new TagSet(Symbols.DoctorD, Symbols.Entrance, Symbols.One);
-                    CueLines(updateContext, doctorD, doctorDQuote, player1, silent: true);
+                    CueLines(updateContext, doctorD, doctorDQuote, player1);
                     return 1;
 
                 case Scenarios.DoctorDBossFight + 1:
@@ -250,7 +250,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     if (moreThanOnePlayer)
                         CueLinesToRandomPlayers(updateContext, playerQuote, doctorD, true);
                     else
-                        LevelBehaviour.CueLines(updateContext, player1, playerQuote, doctorD, silent: true);
+                        LevelBehaviour.CueLines(updateContext, player1, playerQuote, doctorD);
 
                     return 2;
 
@@ -262,7 +262,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
                     // Cues DoctorD
                     var doctorDQuoteTwo = new TagSet(Symbols.DoctorD, Symbols.Entrance, Symbols.Two); 
-                    LevelBehaviour.CueLines(updateContext, doctorD, doctorDQuoteTwo, player1, silent: true);
+                    LevelBehaviour.CueLines(updateContext, doctorD, doctorDQuoteTwo, player1);
                     return 3;
 
                 case Scenarios.DoctorDBossFight + 3:
@@ -286,7 +286,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                             if (player is Mike)
                             {
                                 var mikeQuote = new TagSet(Symbols.DoctorD, Symbols.Mike);
-                                LevelBehaviour.CueLines(updateContext, doctorD, mikeQuote, player, silent: true);
+                                LevelBehaviour.CueLines(updateContext, doctorD, mikeQuote, player);
                                 if (updateContext.achievementTracker != null)
                                     updateContext.achievementTracker.RegisterCharacterStoryBonus(player.GetPlayerIndex(),
                                                                                                   doctorD.Type);
@@ -300,7 +300,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                             if (dodgeball != null)
                             {
                                 var weaponQuote = new TagSet(Symbols.DoctorD, Symbols.Weapon);
-                                LevelBehaviour.CueLines(updateContext, doctorD, weaponQuote, silent: true);
+                                LevelBehaviour.CueLines(updateContext, doctorD, weaponQuote);
                                 if (updateContext.achievementTracker != null)
                                     updateContext.achievementTracker.RegisterWeaponStoryBonus(player.GetPlayerIndex(),
                                                                                                doctorD.Type);

@@ -245,7 +245,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     if (SpawnHelpers.TryGetRandomSpawnPosition(updateContext, out position, PreferSpawnHeight.High))
                     {
                         position.Y = position.Y - 60;
-                        RocketBoomEffect boom = RocketBoomEffect.Create(updateContext, position);
+                        RocketBoomEffect boom = RocketBoomEffect.Create(updateContext, position, null);
                         this.storyBooms.Add(boom);
 
                         string cue = boom.CurrentFrame.cue;

@@ -75,7 +75,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     // at expiry and whenever no countdown is running.
                     if (countdownAmbientSound == null)
                     {
-                        Cue doorsCue = updateContext.Definitions.GetCue(Media.CueName.ArenaTimeoutWarningSound, this);
+                        Cue doorsCue = updateContext.Definitions.GetCue(CueName.ArenaTimeoutWarningSound, this);
                         SafeSoundEffect soundtype = updateContext.Definitions.GetSound(doorsCue, 0);
                         countdownAmbientSound = new Audio.AmbientSound(soundtype,
                             -1, doorsCue.volume, doorsCue.pitch,
@@ -93,7 +93,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     Position rocketBoomPosition;
                     if (SpawnHelpers.TryGetRandomSpawnPosition(updateContext, out rocketBoomPosition, PreferSpawnHeight.High))
                     {
-                        RocketBoomEffect boom = RocketBoomEffect.Create(updateContext, rocketBoomPosition);
+                        RocketBoomEffect boom = RocketBoomEffect.Create(updateContext, rocketBoomPosition, null);
                         updateContext.Spawn(boom);
                     }
                     if (updateContext.DutyCycle(2))
@@ -111,7 +111,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         var character = actor as Character;
                         if (character != null)
                         {
-                            character.KnockDown(updateContext);
+                            character.KnockDown(updateContext, null);
                         }
                         var prop = actor as Prop;
                         if (prop != null && prop.IsBreakable)
@@ -128,7 +128,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                         if (ambulator != null)
                         {
                             ambulator.facingLeft = !ambulator.facingLeft;
-                            ambulator.FireDamaged(updateContext);
+                            ambulator.FireDamaged(updateContext, null);
                         }
                     }
                 }
@@ -143,7 +143,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                             if (character.IsPlayer)
                                 ((PlayerController)character.controller).willPower = 0;
                             character.facingLeft = !character.facingLeft;
-                            character.FireDamaged(updateContext);
+                            character.FireDamaged(updateContext, null);
                         }
                     }
                 }
@@ -163,7 +163,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                                 !(character.CurrentState is Character.IAmBeingKnockedDown))
                             {
                                 character.facingLeft = !character.facingLeft;
-                                character.FireDamaged(updateContext);
+                                character.FireDamaged(updateContext, null);
                             }
                         }
                     }

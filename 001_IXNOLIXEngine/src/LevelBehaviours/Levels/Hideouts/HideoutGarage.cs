@@ -232,7 +232,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Hideouts
                         {
                             // The toy is spawned before the cat takes hold of it and the toy marks
                             // itself as held by that cat.
-                            var toy = Weapon.Create(updateContext, catToyType);
+                            var toy = Weapon.Create(updateContext, catToyType, cat.position);
                             updateContext.Spawn(toy);
                             cat.AcquireHoldOn(updateContext, toy);
                             toy.BecomeHeld(cat, updateContext);

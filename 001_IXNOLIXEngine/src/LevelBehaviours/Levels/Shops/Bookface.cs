@@ -38,7 +38,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 						// Sends the menu back to choosing, and the shopkeeper's refusal does not
 						// cut off a line already being spoken.
 						orderTransition = OrderTransition.Choose;
-						Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwned), interruptExisting: false);
+						Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwned), resetWhenSpoken: false);
 						return;
 					}
 				}

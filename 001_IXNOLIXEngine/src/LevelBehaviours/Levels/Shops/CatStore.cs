@@ -41,7 +41,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				player.SetState<Character.NoState>(updateContext);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				orderTransition = OrderTransition.Choose;
-				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwnedPet), interruptExisting: false);
+				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwnedPet), resetWhenSpoken: false);
 				return;
 			}
 			base.TryBuySomething(updateContext, player, shopkeeper);

@@ -35,7 +35,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				this.orderTransition = OrderTransition.Choose;
 
-				Speaker.SayRandomLine(updateContext, shopkeeper, new TagSet(Symbols.ShopAlreadyOwned), reuseChoice : false, stopTalking : true, backgroundDialog : true);
+				Speaker.SayRandomLine(updateContext, shopkeeper, new TagSet(Symbols.ShopAlreadyOwned), false, true, true);
 				return;
 			}
 

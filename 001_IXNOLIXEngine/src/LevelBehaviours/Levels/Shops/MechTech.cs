@@ -33,7 +33,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				player.SetState<Character.NoState>(updateContext);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				orderTransition = OrderTransition.Choose;
-				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwned), interruptExisting: false);
+				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwned), resetWhenSpoken: false);
 				return;
 			}
 			// HasFlag(All) is true only when every bit in All is set. Until then the player speaks
@@ -43,7 +43,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				player.SetState<Character.NoState>(updateContext);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				var request = updateContext.Definitions.GetSingleString(new Pixel3D.TagSet(Symbols.RoboRecharge, Symbols.No), updateContext.GameState.language);
-				Speaker.SayLine(updateContext, player, request, null, inBox: true, displayName: player.Name);
+				Speaker.SayLine(updateContext, player, request, null, true, prefix: player.Name);
 				orderTransition = OrderTransition.Choose;
 				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopStart), false, false, false);
 				return;

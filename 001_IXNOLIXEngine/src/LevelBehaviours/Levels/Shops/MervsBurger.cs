@@ -26,7 +26,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				{
 					var blurbPhrase = updateContext.Definitions.GetSingleString(new Pixel3D.TagSet(Symbols.FreeSmile, Symbols.Blurb),
 						updateContext.GameState.language);
-					Speaker.SayLine(updateContext, smilingAtPlayer, blurbPhrase, null, inBox: true);
+					Speaker.SayLine(updateContext, smilingAtPlayer, blurbPhrase, null, true);
 					orderTransition = OrderTransition.Choose;
 					Speaker.SayRandomLine(updateContext, shopKeeper, new Pixel3D.TagSet(Symbols.ShopStart), false, false, false);
 					smilingAtPlayer = null;

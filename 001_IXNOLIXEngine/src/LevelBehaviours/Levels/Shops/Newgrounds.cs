@@ -28,7 +28,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				player.SetState<Character.NoState>(updateContext);
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				orderTransition = OrderTransition.Choose;
-				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwned), interruptExisting: false);
+				Speaker.SayRandomLine(updateContext, shopkeeper, new Pixel3D.TagSet(Symbols.ShopAlreadyOwned), resetWhenSpoken: false);
 				return;
 			}
 			base.TryBuySomething(updateContext, player, shopkeeper);

@@ -1,7 +1,6 @@
 using System;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using Symbols = IXNOLIX.Engine.Story.Symbols;
 using IXNOLIX.Engine.Story;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops

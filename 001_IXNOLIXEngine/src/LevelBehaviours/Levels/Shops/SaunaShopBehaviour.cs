@@ -82,11 +82,11 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 					// Effect de groupe = first costs money, rest do NOT cost money
 					if (frist)
 					{
-						PlayerController.ConsumeInventoryItem(updateContext, pl, saunaInventory[0], free: false);
+						PlayerController.ConsumeInventoryItem(updateContext, pl, saunaInventory[0], false);
 						frist = false;
 					}
 					else
-						PlayerController.ConsumeInventoryItem(updateContext, pl, saunaInventory[0], free: true);
+						PlayerController.ConsumeInventoryItem(updateContext, pl, saunaInventory[0], true);
 				}
 			}
 

@@ -1,6 +1,5 @@
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
-using Symbols = IXNOLIX.Engine.Story.Symbols;
 using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Story;
 using IXNOLIX.Engine.UI;

@@ -1,4 +1,3 @@
-using Symbols = IXNOLIX.Engine.Story.Symbols;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 {

@@ -1,5 +1,4 @@
 using IXNOLIX.Engine.Actors;
-using Symbols = IXNOLIX.Engine.Story.Symbols;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 {

@@ -173,8 +173,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
                 var newVehicle = FreewayVehicle.Create(
                     updateContext,
 								new Position(lastVehicle.position.X + lastVehicleBounds.endX, 0, laneZ),
-									facingLeft: true,
-									color: lastVehicle.type
+									versusMode: true,
+									lastType: lastVehicle.type
 
 				);
 				var newVehicleBounds = newVehicle.currentAnimation.animation.cachedBounds;
@@ -339,8 +339,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
 
             character.position =  position;
 
-            character.PositionWasSetExternally(updateContext, resetHistory: true);
-            character.BecomeInvincibleAfterRespawn(updateContext, endFlying: true);
+            character.PositionWasSetExternally(updateContext, true);
+            character.BecomeInvincibleAfterRespawn(updateContext, true);
             character.ReplaceWithGeneralStateOrJump(updateContext);
         }
 

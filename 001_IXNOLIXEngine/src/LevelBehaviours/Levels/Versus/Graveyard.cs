@@ -97,7 +97,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
 
 				int spawnY = updateContext.physics.GetGroundHeightInXRange(
 					spawnX + animationSet.physicsStartX, spawnX + animationSet.physicsEndX, spawnZ,
-					maxLargeValue: 10000, belowZ: 10000);
+					10000, 10000);
 				if (spawnY > maxZombies)
 				{
 					continue;

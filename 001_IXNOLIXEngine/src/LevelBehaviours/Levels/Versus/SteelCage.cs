@@ -15,7 +15,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
 
             // Looked up once per level start and reused every update and by
             // AmbulatorTryBounceOffRopes.
-            ring = GetActor<WrestlingRing>(updateContext, mustBePresent: true);
+            ring = GetActor<WrestlingRing>(updateContext);
         }
 
         public override void BeforeUpdate(UpdateContext updateContext)
@@ -50,10 +50,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
             if (ambulator.facingLeft)
             {
                 int frontX = ambulator.position.X + ambulator.animationSet.physicsStartX;
-                var shape = ring.GetWrestlingRingSurfaceMaskXZ(new TagSet(new[] { Story.Symbols.RunLeft }));
+                var shape = ring.GetWrestlingRingSurfaceMaskXZ(new TagSet(new[] { Symbols.RunLeft }));
                 if (shape.GetOrDefault(frontX, ambulator.position.Z, false))
                 {
-                    var ropes2 = GetActor<WrestlingRingRopesLeft>(updateContext, mustBePresent: true);
+                    var ropes2 = GetActor<WrestlingRingRopesLeft>(updateContext);
                     ropes2.BounceRopes(updateContext, ambulator);
                     updateContext.PlayCueWorld(CueName.RopeBounceSound, ropes2);
 
@@ -65,10 +65,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
                 // Minus one so the test uses the last column inside the body rather than the one
                 // beyond it.
                 int frontX = ambulator.position.X + ambulator.animationSet.physicsEndX - 1;
-                var shape = ring.GetWrestlingRingSurfaceMaskXZ(new TagSet(new[] { Story.Symbols.RunRight }));
+                var shape = ring.GetWrestlingRingSurfaceMaskXZ(new TagSet(new[] { Symbols.RunRight }));
                 if (shape.GetOrDefault(frontX, ambulator.position.Z, false))
                 {
-                    var ropes2 = GetActor<WrestlingRingRopesRight>(updateContext, mustBePresent: true);
+                    var ropes2 = GetActor<WrestlingRingRopesRight>(updateContext);
                     ropes2.BounceRopes(updateContext, ambulator);
                     updateContext.PlayCueWorld(CueName.RopeBounceSound, ropes2);
 
