@@ -57,9 +57,9 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 
 			// Draw order is back to front. The border goes last so it covers the edges of the
 			// other layers.
-			background.CurrentFrame.Draw(drawContext, Position.Zero);
-			frontRow.CurrentFrame.Draw(drawContext, new Position(0, 55,0));
-			border.CurrentFrame.Draw(drawContext, Position.Zero);
+			background.CurrentFrame.Draw(drawContext, Position.Zero, false);
+			frontRow.CurrentFrame.Draw(drawContext, new Position(0, 55,0), false);
+			border.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 	}
 }

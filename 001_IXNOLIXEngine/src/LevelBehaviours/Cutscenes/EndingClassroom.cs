@@ -82,11 +82,11 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			
 			// Each layer is drawn at its base X minus its own offset, so raising an offset moves
 			// that layer left. The border is drawn last, on top.
-			background.CurrentFrame.Draw(drawContext, new Position(-backgroundX, 29, 0));
-			backRow.CurrentFrame.Draw(drawContext, new Position(100-backRowX, 33, 0));
-			middleRow.CurrentFrame.Draw(drawContext, new Position(225-middleRowX, 30, 0));
-			frontRow.CurrentFrame.Draw(drawContext, new Position(275-frontRowX, 29, 0));
-			border.CurrentFrame.Draw(drawContext, Position.Zero);
+			background.CurrentFrame.Draw(drawContext, new Position(-backgroundX, 29, 0), false);
+			backRow.CurrentFrame.Draw(drawContext, new Position(100-backRowX, 33, 0), false);
+			middleRow.CurrentFrame.Draw(drawContext, new Position(225-middleRowX, 30, 0), false);
+			frontRow.CurrentFrame.Draw(drawContext, new Position(275-frontRowX, 29, 0), false);
+			border.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 	}
 }

@@ -144,36 +144,36 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {
         public override void AfterDraw(CustomDrawContext drawContext) {
             base.AfterDraw(drawContext);
             // Layer order: background first, then the state's layers, then the border on top.
-            background.CurrentFrame.Draw(drawContext, worldPosition: Position.Zero, forceShowGameFromAncestors: false);
+            background.CurrentFrame.Draw(drawContext, Position.Zero, false);
             switch (state) {
                 case SceneState.TheEnd:
                     break;
                 case SceneState.Bikes:
-                    bikes.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+                    bikes.CurrentFrame.Draw(drawContext, Position.Zero, false);
                     break;
                 case SceneState.Hand:
                     if (hand.frame >= 5) {
-                        lightning.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+                        lightning.CurrentFrame.Draw(drawContext, Position.Zero, false);
                     }
                     if (drawHand) {
-                        hand.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+                        hand.CurrentFrame.Draw(drawContext, Position.Zero, false);
                     }
                     break;
                 case SceneState.Lightning:
                     // These layers stop drawing once finished, while the hand keeps showing its
                     // current frame.
                     if (!lightningHand.Done) {
-                        lightningHand.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+                        lightningHand.CurrentFrame.Draw(drawContext, Position.Zero, false);
                     }
                     if (!lightning.Done) {
-                        lightning.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+                        lightning.CurrentFrame.Draw(drawContext, Position.Zero, false);
                     }
-                    hand.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+                    hand.CurrentFrame.Draw(drawContext, Position.Zero, false);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
-            border.CurrentFrame.Draw(drawContext, Position.Zero, forceShowGameFromAncestors: false);
+            border.CurrentFrame.Draw(drawContext, Position.Zero, false);
         }
 
         protected override bool IsCutsceneDone(UpdateContext updateContext) {

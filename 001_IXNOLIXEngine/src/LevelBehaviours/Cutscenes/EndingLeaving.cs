@@ -146,11 +146,11 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 		{
 			base.AfterDraw(drawContext);
 
-			frontRow.CurrentFrame.Draw(drawContext, Position.Zero);
+			frontRow.CurrentFrame.Draw(drawContext, Position.Zero, false);
 			
 			DrawLines(drawContext);
 
-			border.CurrentFrame.Draw(drawContext, Position.Zero);
+			border.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 
 		private void DrawLines(CustomDrawContext drawContext)

@@ -51,8 +51,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 		{
 			base.AfterDraw(drawContext);
 
-			background.CurrentFrame.Draw(drawContext, Position.Zero);
-			abobo.CurrentFrame.Draw(drawContext, Position.Zero);
+			background.CurrentFrame.Draw(drawContext, Position.Zero, false);
+			abobo.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 
 		private static void TickWithCue(UpdateContext updateContext, ref AnimationPlayer animation)

@@ -45,7 +45,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {
         }
 
         public override void BeforeBackgroundDraw(CustomDrawContext drawContext) {
-            player.CurrentFrame.Draw(drawContext, Position.Zero);
+            player.CurrentFrame.Draw(drawContext, Position.Zero, false);
         }
     }
 }

@@ -35,12 +35,12 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {
         public override void BeforeBackgroundDraw(CustomDrawContext drawContext) {
             // Fills the screen first so the scene frame draws over a solid colour.
             drawContext.DrawFilledScreen(NESColors.MidnightGreen);
-            scenePlayer.CurrentFrame.Draw(drawContext, Position.Zero);
+            scenePlayer.CurrentFrame.Draw(drawContext, Position.Zero, false);
         }
 
         public override void AfterDraw(CustomDrawContext drawContext) {
             // Frame 0 of the default animation is drawn over the whole scene on every draw.
-            drawContext.definitions.cutsceneFlashbackStart.DefaultAnimation.Frames[0].Draw(drawContext, Position.Zero);
+            drawContext.definitions.cutsceneFlashbackStart.DefaultAnimation.Frames[0].Draw(drawContext, Position.Zero, false);
             base.AfterDraw(drawContext);
         }
     }

@@ -83,7 +83,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes {
                     var player = playersInSauna[i];
                     var playerPosition = player.position + positionDeltas[i];
                     drawContext.DrawWorld(shadowSprite, playerPosition + player.CurrentFrame.shadowOffset, Color.White, false);
-                    player.currentAnimation.CurrentFrame.Draw(drawContext, playerPosition);
+                    player.currentAnimation.CurrentFrame.Draw(drawContext, playerPosition, false);
                 }
             }
         }

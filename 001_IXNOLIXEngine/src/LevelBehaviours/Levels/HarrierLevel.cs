@@ -189,7 +189,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 var x = bounds.X + updateContext.random.Next(bounds.Width);
                 var y = bounds.Y + updateContext.random.Next(bounds.Height);
 
-                if (alphaMask[x, y]) // It's on the harrier.
+                if (alphaMask.GetOrDefault(x, y, false)) // It's on the harrier.
                 {
                     var z = harrier.position.Z + harrier.animationSet.physicsStartZ - 1;
                     var position = new Position(x, y - z, z);

@@ -156,7 +156,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     int mapY = imageBounds.Y + updateContext.random.Next(imageBounds.Height);
                     // Only points where the rubble's alpha mask is set get a boom, so explosions
                     // land on the visible wreck and not in the empty parts of its bounds.
-                    if (alpha[mapX, mapY])
+                    if (alpha.GetOrDefault(mapX, mapY, false))
                     {
                         var startZ = rubble.position.Z + rubble.animationSet.physicsStartZ - 1;
                         // Map Y here equals Y + Z, so Y is mapY minus the Z height. For example,

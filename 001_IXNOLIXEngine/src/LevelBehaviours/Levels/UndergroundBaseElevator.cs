@@ -199,7 +199,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
             foreach (RocketBoomEffect boom in this.storyBooms)
             {
-                boom.CurrentFrame.Draw(drawContext, boom.position);
+                boom.CurrentFrame.Draw(drawContext, boom.position, false);
             }
         }
 
