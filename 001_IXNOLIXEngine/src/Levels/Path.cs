@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Common.Collections;
 using Microsoft.Xna.Framework;
+using Pixel3D;
 
 namespace IXNOLIX.Engine.Levels
 {

@@ -37,7 +37,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 		/// </summary>
 		void State_Idle_BeginState(UpdateContext updateContext, StateProvider.State previousState)
 		{
-			SetAnimation(Symbols.Idle.ToSet(), updateContext);
+			SetAnimation(new TagSet(Symbols.Idle), updateContext);
 		}
 
 		void State_Idle_Update(UpdateContext updateContext) {}

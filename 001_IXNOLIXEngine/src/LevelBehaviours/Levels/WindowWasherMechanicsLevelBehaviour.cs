@@ -39,7 +39,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
         void State_Moving_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
-            SetAnimation(Symbols.Moving.ToSet(), updateContext);
+            SetAnimation(new TagSet(Symbols.Moving), updateContext);
         }
 
         void State_Moving_Update(UpdateContext updateContext)
@@ -117,7 +117,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
         void State_Moving_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
-            SetAnimation(Symbols.Moving.ToSet(), updateContext);
+            SetAnimation(new TagSet(Symbols.Moving), updateContext);
         }
 
         void State_Moving_Update(UpdateContext updateContext)
@@ -184,7 +184,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
         void State_Moving_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
-            SetAnimation(Symbols.Moving.ToSet(), updateContext);
+            SetAnimation(new TagSet(Symbols.Moving), updateContext);
         }
 
         void State_Moving_Update(UpdateContext updateContext)
