@@ -1680,7 +1680,7 @@ namespace IXNOLIX.Engine.Story
 					Unlock mike = unlocks.GetHeroIfUnlockedAndHasData(CharacterType.Mike);
 					if (mike != null)
 					{
-						mike.UnlockMove((int) Move.HeroJumpKickMike);
+						mike.UnlockMove((int) CharacterMove.HeroJumpKickMike);
 					}
 				}
 			}
@@ -1702,7 +1702,7 @@ namespace IXNOLIX.Engine.Story
 						Unlock rudy = unlocks.GetHeroIfUnlockedAndHasData(CharacterType.Rudy);
 						if (rudy != null)
 						{
-							rudy.UnlockMove((int) Move.HeroTaunt3);
+							rudy.UnlockMove((int) CharacterMove.HeroTaunt3);
 						}
 					}
 				}

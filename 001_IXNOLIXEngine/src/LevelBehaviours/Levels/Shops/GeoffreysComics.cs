@@ -13,6 +13,7 @@ using Pixel3D;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Engine.Actors.Heroes;
+using IXNOLIX.Engine.LocalData;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 {
@@ -82,7 +83,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 					{
 						var bruno = unlockCollection.GetHeroIfUnlockedAndHasData(CharacterType.Bruno);
 						if (bruno != null)
-							bruno.UnlockMove((byte)MoveIndex.BrunoEvade);
+							bruno.UnlockMove((byte)CharacterMove.BrunoEvade);
 					}
 				}
 			}

@@ -2,6 +2,7 @@ using System;
 using Pixel3D;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Story;
+using IXNOLIX.Engine.LocalData;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 {
@@ -66,7 +67,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 					if (unlock == null)
 						continue;
 					
-					unlock.UnlockMove((int)MoveType.WD40);
+					unlock.UnlockMove((int)CharacterMove.WD40);
 				}
 			}
 		}
