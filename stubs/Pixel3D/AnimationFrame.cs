@@ -18,7 +18,8 @@ namespace Pixel3D.Animations
         public string cue;
         /// <summary>Null when the frame has no triggers.</summary>
         public List<string> triggers;
-        public readonly List<Cel> layers = new List<Cel>();
+        /// <summary>No art is shipped: every frame has the one blank layer.</summary>
+        public readonly List<Cel> layers = new List<Cel> { new Cel() };
         public readonly TagLookup<Mask> masks = new TagLookup<Mask>();
         public readonly TagLookup<Position> incomingAttachments = new TagLookup<Position>();
         public readonly TagLookup<OutgoingAttachment> outgoingAttachments = new TagLookup<OutgoingAttachment>();
@@ -97,18 +98,17 @@ namespace Pixel3D.Animations
 
         public Cel firstLayer
         {
-            get { return layers.Count > 0 ? layers[0] : new Cel(); }
+            get { return layers[0]; }
         }
 
-        public void Draw(DrawContext drawContext, Position position, bool flipX)
+        /// <summary>
+        /// No art is shipped, so this draws the blank placeholder (in white when no colour is given)
+        /// whichever layers are asked for: reverse mirrors it on X, forceShowGameFromAncestors and
+        /// lightingLayer choose among layers that a placeholder does not have.
+        /// </summary>
+        public void Draw(DrawContext drawContext, Position position, bool reverse = false, Color? color = null, bool forceShowGameFromAncestors = false, bool lightingLayer = false)
         {
-            Draw(drawContext, position, flipX, Color.White);
-        }
-
-        /// <summary>No art is shipped, so this draws the blank placeholder.</summary>
-        public void Draw(DrawContext drawContext, Position position, bool flipX, Color color)
-        {
-            drawContext.DrawPlaceholder(position, color);
+            drawContext.DrawPlaceholder(position, color ?? Color.White);
         }
 
         public void DrawBeforeAttachment(DrawContext drawContext, Position position, bool flipX, Color color)

@@ -48,11 +48,12 @@ namespace Pixel3D.Animations
             get { return sb.GraphicsDevice; }
         }
 
+        /// <summary>Draws through the camera's ViewMatrix (display coordinates to the viewport).</summary>
         public void Begin(object camera, ShadowCasterList shadowCasterList = null)
         {
             Camera = camera;
             this.shadowCasterList = shadowCasterList;
-            sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, spriteEffect);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, spriteEffect, (Matrix)Camera.ViewMatrix);
         }
 
         public void End()
