@@ -23,7 +23,19 @@ namespace IXNOLIX
             LogManager.Configuration = config;
 
             using (var game = new IXNOLIXGame())
-                game.Run();
+            {
+                try
+                {
+                    game.Run();
+                }
+                catch (Exception exception)
+                {
+                    // The support archive goes beside the log, one per crash.
+                    using (var output = File.Create(Path.GetFullPath("ixnolix-crash-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".tar")))
+                        CrashHelper.DumpDiagnosticsToTarFile(output, game, exception, null);
+                    throw;
+                }
+            }
         }
     }
 }
