@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using Common.Collections;
+using GlobalInput = Common.GlobalInput;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -263,7 +264,7 @@ namespace IXNOLIX.Engine
 			string levelName = level == null ? "(null)" : (level.EditorName ?? "(no name)");
 			string levelBehaviourName = levelBehaviour == null ? "(null)" : levelBehaviour.GetType().Name;
 			string levelMusicName = level == null || level.levelAnimation == null || level.levelAnimation.cue == null ? "(null)" : (level.levelAnimation.cue ?? "(no name)");
-			string currentMusicName = currentMusic == null ? "(null)" : (currentMusic.EditorName ?? "(no name)");
+			string currentMusicName = currentMusic == null ? "(null)" : (currentMusic.friendlyName ?? "(no name)");
 			string pendingSpawns = levelBehaviour == null ? "(null)" : levelBehaviour.pendingSpawns.Count.ToString();
 
 			string outText = string.Format(
@@ -435,7 +436,7 @@ namespace IXNOLIX.Engine
 				}
 				else
 				{
-					foreach (var zone in level.regions.SelectMany())
+					foreach (var zone in level.regions.Values)
 					{
 						if (this.flatMode) this.voxelRenderer.DrawMaskXZ(new TransformedMaskData(zone.mask, false), 0, Color.Yellow);
 						else this.voxelRenderer.DrawWorldPhysicsXZRegion(worldPhysics, zone.mask, ColorGradientExtension.zoneHeightGradient);
@@ -469,7 +470,7 @@ namespace IXNOLIX.Engine
 					if (tt.startY != 0 || tt.endY != 10000)
 						this.voxelRenderer.DrawMaskXZSolidRange(new TransformedMaskData(tt.mask, false), tt.startY, tt.endY, ColorGradientExtension.zoneHeightGradient);
 				}
-				foreach (var rr in this.gameState.currentLevel.regions.SelectMany())
+				foreach (var rr in this.gameState.currentLevel.regions.Values)
 				{
 					if (rr.startY != 0 || rr.endY != 10000)
 						this.voxelRenderer.DrawMaskXZSolidRange(new TransformedMaskData(rr.mask, false), rr.startY, rr.endY, ColorGradientExtension.zoneHeightGradient);
@@ -1224,7 +1225,7 @@ namespace IXNOLIX.Engine
 
 				// Draw path
 				var nav = kv.Value;
-				if (nav.CurrentStrategy == NavStrategy.FollowPath &&
+				if (nav.CurrentStrategy == Navigator.Strategy.Pathfind &&
 					nav.path != null && nav.path.Count > 0)
 				{
 					var previousPoint = actorPos;
@@ -1431,8 +1432,8 @@ namespace IXNOLIX.Engine
 					// The method is unsafe because a pointer to the stack-local aim is passed. The
 					// local never moves, so no pinning is needed.
 					MovePrediction.GetMovePredictionLive(character, 0, updateContext.physics, updateContext.Definitions, null, &aim);
-					// Ground hit bounds are drawn only when the aim carries Aim_IsGround.
-					if ((aim.aim.flags & AsdMove.Aim_IsGround) != 0)
+					// Ground hit bounds are drawn only when the aim holds a ground hit (AimFlags.Set).
+					if ((aim.aim.flags & AI.AimFlags.Set) != 0)
 					{
 						var aimBounds = aim.aim.GroundHitBounds + character.position.ToWorldZero;
 						sb.Draw(whitePixel, aimBounds.AsXNARectangle().FlipYNonIndexable(), Color.DarkCyan * 0.5f);

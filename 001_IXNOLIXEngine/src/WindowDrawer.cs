@@ -27,7 +27,7 @@ namespace IXNOLIX.Engine
             Bottom = new TagSet(new[] { "window", "b" }),
             Left = new TagSet(new[] { "window", "l" }),
             Right = new TagSet(new[] { "window", "r" });
-        public static void Draw(CustomDrawContext drawContext, Position position, int width, int height, bool drawBackground, Color? backColor = null)
+        public static void Draw(CustomDrawContext drawContext, Position position, int width, int height, bool drawBackground = true, Color? backColor = null)
         {
             // A null colour falls back to the default, so backColor.Value below cannot throw.
             backColor = backColor ?? DefaultBackground;
