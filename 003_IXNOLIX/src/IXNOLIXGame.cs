@@ -35,6 +35,7 @@ namespace IXNOLIX
         ScreenManager screenManager;
         readonly Camera camera = new Camera();
         readonly Camera screenCamera = new Camera();
+        CameraDirector cameraDirector;
 
         public Definitions definitions;
         public GameStateManager gameStateManager;
@@ -117,6 +118,7 @@ namespace IXNOLIX
             SelectedCharacter player1 = saveGame.FirstSelectedCharacterOrDefault;
             gameStateManager.LocalAddPlayer(0, saveGame.unlocks, player1.characterType, player1.skinIndex);
             rollbackDriver = new RollbackDriver(gameStateManager);
+            cameraDirector = new CameraDirector { camera = camera };
 
             SpriteFont defaultFont = Content.Load<SpriteFont>("DefaultFont");
             screenManager = new ScreenManager(this, new UIContext(definitions, localSettings, new LocalAudioPlayer(definitions), defaultFont), definitions, localSettings);
@@ -135,6 +137,8 @@ namespace IXNOLIX
             screenManager.Update(null, gameTime, screenCamera);
             rollbackDriver.Update(InputMapping.GetMultiInputState(localSettings, !IsActive, screenManager.GetPureLocalScreen()));
             gameStateManager.UpdateSmoothing();
+            // The camera follows the players automatically.
+            cameraDirector.Update(gameStateManager.GameState, -1);
 
             base.Update(gameTime);
         }
