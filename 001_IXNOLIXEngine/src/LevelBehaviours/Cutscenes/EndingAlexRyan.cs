@@ -23,7 +23,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			frontRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingAlexRyan[new TagSet(Symbols.One)]);
 			border = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomBorder)]);
 
-			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingAlexRyan), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingAlexRyan), false);
 		}
 
 		protected override bool IsCutsceneDone(UpdateContext updateContext)
@@ -57,9 +57,9 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 
 			// Draw order is back to front. The border goes last so it covers the edges of the
 			// other layers.
-			background.CurrentFrame.Draw(drawContext, Position.Zero);
-			frontRow.CurrentFrame.Draw(drawContext, new Position(0, 55,0));
-			border.CurrentFrame.Draw(drawContext, Position.Zero);
+			background.CurrentFrame.Draw(drawContext, Position.Zero, false);
+			frontRow.CurrentFrame.Draw(drawContext, new Position(0, 55,0), false);
+			border.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 	}
 }

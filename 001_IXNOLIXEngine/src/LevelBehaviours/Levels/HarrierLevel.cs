@@ -13,15 +13,12 @@ using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Navigation;
 
-using Actors = IXNOLIX.Engine.Actors.Actors;
 using Pickup = IXNOLIX.Engine.Actors.Pickup;
-using Enemies = IXNOLIX.Engine.Actors.Enemies.Enemies;
 using CharmType = IXNOLIX.Engine.Actors.CharmType;
 using State = IXNOLIX.Engine.Actors.MortalHost.State;
 using IdleState = IXNOLIX.Engine.Actors.Ambulator.IdleState;
 using LandingState = IXNOLIX.Engine.Actors.Ambulator.LandingState;
 using CharacterType = IXNOLIX.Engine.Actors.CharacterType;
-using CharacterSelect = IXNOLIX.Engine.Actors.CharacterSelect;
 using InputState = fwd.rollback.InputState;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels
@@ -192,7 +189,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 var x = bounds.X + updateContext.random.Next(bounds.Width);
                 var y = bounds.Y + updateContext.random.Next(bounds.Height);
 
-                if (alphaMask[x, y]) // It's on the harrier.
+                if (alphaMask.GetOrDefault(x, y, false)) // It's on the harrier.
                 {
                     var z = harrier.position.Z + harrier.animationSet.physicsStartZ - 1;
                     var position = new Position(x, y - z, z);

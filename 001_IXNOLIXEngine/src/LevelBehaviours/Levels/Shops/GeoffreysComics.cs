@@ -13,6 +13,7 @@ using Pixel3D;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Engine.Actors.Heroes;
+using IXNOLIX.Engine.LocalData;
 
 namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 {
@@ -35,7 +36,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 				updateContext.PlayCueGlobal(CueName.NavNegativeSound);
 				this.orderTransition = OrderTransition.Choose;
 
-				Speaker.SayRandomLine(updateContext, shopkeeper, new TagSet(Symbols.ShopAlreadyOwned), reuseChoice : false, stopTalking : true, backgroundDialog : true);
+				Speaker.SayRandomLine(updateContext, shopkeeper, new TagSet(Symbols.ShopAlreadyOwned), false, true, true);
 				return;
 			}
 
@@ -82,7 +83,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 					{
 						var bruno = unlockCollection.GetHeroIfUnlockedAndHasData(CharacterType.Bruno);
 						if (bruno != null)
-							bruno.UnlockMove((byte)MoveIndex.BrunoEvade);
+							bruno.UnlockMove((byte)CharacterMove.BrunoEvade);
 					}
 				}
 			}
