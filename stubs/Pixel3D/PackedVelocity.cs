@@ -25,10 +25,11 @@ namespace Pixel3D
             set { packedValue = (value << 8) | (packedValue & 0xff); }
         }
 
-        /// <summary>Whole units per frame, truncated toward zero.</summary>
+        /// <summary>Whole units per frame, truncated toward zero; setting it keeps the sub-unit position.</summary>
         public int WholeVelocity
         {
             get { return Velocity256 / 256; }
+            set { Velocity256 = value * 256; }
         }
 
         /// <summary>Stops the motion and forgets the sub-unit position.</summary>
