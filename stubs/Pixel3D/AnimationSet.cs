@@ -35,9 +35,10 @@ namespace Pixel3D.Animations
         /// <summary>
         /// The package layout: friendlyName, behaviour, cue (nullable strings: a Boolean "present",
         /// then the string), physicsStartX, physicsEndX, physicsStartZ, physicsEndZ, physicsHeight
-        /// (Int32), Heightmap and Ceiling (each a Boolean "present", then the heightmap), then an
-        /// Int32 count of animations, each a TagSet (Int32 count, then strings) followed by an
-        /// Animation.
+        /// (Int32), Heightmap and Ceiling (each a Boolean "present", then the heightmap), the shadow
+        /// layers (a Boolean "present", then an Int32 count of start heights as Int32; their sprites
+        /// are blank), then an Int32 count of animations, each a TagSet (Int32 count, then strings)
+        /// followed by an Animation.
         /// </summary>
         public AnimationSet(AnimationDeserializeContext context)
         {
@@ -52,6 +53,14 @@ namespace Pixel3D.Animations
             physicsHeight = br.ReadInt32();
             Heightmap = context.ReadNullableHeightmap();
             Ceiling = context.ReadNullableHeightmap();
+            if (br.ReadBoolean())
+            {
+                shadowLayers = new List<ShadowLayer>();
+                for (int i = br.ReadInt32(); i > 0; i--)
+                {
+                    shadowLayers.Add(new ShadowLayer(br.ReadInt32(), new SpriteRef()));
+                }
+            }
             int count = br.ReadInt32();
             for (int i = 0; i < count; i++)
             {
@@ -74,6 +83,15 @@ namespace Pixel3D.Animations
             bw.Write(physicsHeight);
             context.WriteNullableHeightmap(Heightmap);
             context.WriteNullableHeightmap(Ceiling);
+            bw.Write(shadowLayers != null);
+            if (shadowLayers != null)
+            {
+                bw.Write(shadowLayers.Count);
+                foreach (ShadowLayer layer in shadowLayers)
+                {
+                    bw.Write(layer.startHeight);
+                }
+            }
             bw.Write(animations.Count);
             foreach (KeyValuePair<TagSet, Animation> entry in animations)
             {
