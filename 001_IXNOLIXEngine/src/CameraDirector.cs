@@ -22,8 +22,8 @@ namespace IXNOLIX.Engine
 		const int tweenTimeOut = 30;
 		const int doNotCareTimeout = 600;
 
-		private readonly TrackedPlayer[] trackedPlayers = new TrackedPlayer[EnumerablePlayers.MaxPlayers];
-		private readonly int[] playerIndiciesByIdleTime = new int[EnumerablePlayers.MaxPlayers];
+		private readonly TrackedPlayer[] trackedPlayers = new TrackedPlayer[IXNOLIXGameState.maxPlayers];
+		private readonly int[] playerIndiciesByIdleTime = new int[IXNOLIXGameState.maxPlayers];
 
 		// Track across frames:
 		private TrackType lastTrackType;
@@ -101,7 +101,7 @@ namespace IXNOLIX.Engine
 		public void Update(IXNOLIXGameState gameState, int focusPlayerIndex)
 		{
 			// -1 means the focus is chosen automatically.
-			if (focusPlayerIndex < -1 || focusPlayerIndex >= EnumerablePlayers.MaxPlayers)
+			if (focusPlayerIndex < -1 || focusPlayerIndex >= IXNOLIXGameState.maxPlayers)
 				throw new ArgumentOutOfRangeException("focusPlayerIndex");
 
 			EnumerablePlayers players = gameState.GetAllPlayers(false);
@@ -168,7 +168,7 @@ namespace IXNOLIX.Engine
 					{
 						// Find players who have been idle long enough not to matter.
 						uint indulgedPlayerBits = 0U;
-						for (int playerIndex = 0; playerIndex < EnumerablePlayers.MaxPlayers; playerIndex++)
+						for (int playerIndex = 0; playerIndex < IXNOLIXGameState.maxPlayers; playerIndex++)
 						{
 							if (trackedPlayers[playerIndex].idleTime >= doNotCareTimeout)
 								indulgedPlayerBits |= 1U << playerIndex;
@@ -218,7 +218,7 @@ namespace IXNOLIX.Engine
 							// The pickup frame is 5 px smaller than the fitting limit and is
 							// shifted by the current offset, so it matches the area on view.
 							Rectangle frame = new Rectangle(center.X - width / 2 + allPlayersOffset.X, center.Y - height / 2 + allPlayersOffset.Y, width, height);
-							for (int i = 0; i < EnumerablePlayers.MaxPlayers; i++)
+							for (int i = 0; i < IXNOLIXGameState.maxPlayers; i++)
 							{
 								int playerIndex = playerIndiciesByIdleTime[i];
 								bool notYetTracked = (this.lastTrackAllPlayersBits & (1U << playerIndex)) == 0;
@@ -242,7 +242,7 @@ namespace IXNOLIX.Engine
 							{
 								// Drift no faster than the tracked players move
 								int stepX = 0, stepY = 0;
-								for (int playerIndex = 0; playerIndex < EnumerablePlayers.MaxPlayers; playerIndex++)
+								for (int playerIndex = 0; playerIndex < IXNOLIXGameState.maxPlayers; playerIndex++)
 								{
 									if ((newPlayersBits & (1U << playerIndex)) != 0)
 									{
@@ -512,7 +512,7 @@ namespace IXNOLIX.Engine
 			// Players are tested in order of idle time, least idle first.
 			singlePlayerIndex = -1;
 			int playerCount = 0;
-			for (int i = 0; i < EnumerablePlayers.MaxPlayers; i++)
+			for (int i = 0; i < IXNOLIXGameState.maxPlayers; i++)
 			{
 				int playerIndex = playerIndiciesByIdleTime[i];
 				bool playerInMask = ((playersMaskBits & (1U << playerIndex)) != 0);
@@ -539,7 +539,7 @@ namespace IXNOLIX.Engine
 
 		private static void GatherAllPlayersState(TrackedPlayer[] trackedPlayers, int[] playerIndiciesByIdleTime, EnumerablePlayers players)
 		{
-			for (int playerIndex = 0; playerIndex < EnumerablePlayers.MaxPlayers; playerIndex++)
+			for (int playerIndex = 0; playerIndex < IXNOLIXGameState.maxPlayers; playerIndex++)
 			{
 				if ((trackedPlayers[playerIndex].lastExists = (players[playerIndex] != null)) == true)
 				{
@@ -563,7 +563,7 @@ namespace IXNOLIX.Engine
 		private static void GatherAllPlayersIdleTimes(TrackedPlayer[] trackedPlayers, int[] playerIndiciesByIdleTime, EnumerablePlayers players)
 		{
 			// Update idle times for all players, and keep a list of players in order of their least-idle to most-idle...
-			for (int playerIndex = 0; playerIndex < EnumerablePlayers.MaxPlayers; playerIndex++)
+			for (int playerIndex = 0; playerIndex < IXNOLIXGameState.maxPlayers; playerIndex++)
 			{
 				if (players[playerIndex] != null)
 				{
