@@ -247,6 +247,7 @@ namespace IXNOLIX.Engine
 
 		public void LoadSaveGame(SaveGame save)
 		{
+			gameState.FillUpdateContextNoInput(updateContext, /*firstTimeSimulated*/ true);
 			gameState.LoadSaveGame(save, updateContext);
 			this.GameStateChanged();
 		}
