@@ -4,8 +4,8 @@ using IXNOLIX.Engine.Levels;
 namespace IXNOLIX.Engine.Actors.Props
 {
     /// <summary>
-    /// A street pop machine: one of the coin-giving objects, like the parking meters. Each hit
-    /// spills some of its change and counts as vandalism.
+    /// A drinks machine in the street. Like a parking meter, each hit spills part of the coins
+    /// inside, and hitting it is vandalism.
     /// </summary>
     public class PopMachine : Prop
     {
@@ -15,7 +15,7 @@ namespace IXNOLIX.Engine.Actors.Props
         public PopMachine(Thing thing, UpdateContext updateContext)
             : base(thing, updateContext)
         {
-            money = updateContext.random.Next(0, 100);
+            money = updateContext.random.Next(0, 200);
             tags = thing.properties.GetString(Symbols.Tags);
             SetState<IdleState>(updateContext, false);
         }
@@ -47,9 +47,7 @@ namespace IXNOLIX.Engine.Actors.Props
         void State_Hit_Update(UpdateContext updateContext)
         {
             if (currentAnimation.Done)
-            {
                 SetState<IdleState>(updateContext, false);
-            }
         }
     }
 }
