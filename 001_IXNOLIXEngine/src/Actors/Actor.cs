@@ -254,17 +254,26 @@ namespace IXNOLIX.Engine.Actors
 
         #region Masks and physics
 
+        /// <summary>
+        /// An empty mask where the frame has no alpha mask (nothing drawn).
+        /// </summary>
         public TransformedMaskData GetAlphaMask()
         {
-            return CurrentFrame.masks.GetBaseFallback().GetTransformedMaskData(position, facingLeft);
+            return Place(CurrentFrame.masks.GetBaseFallback());
         }
 
         /// <summary>
-        /// The current frame's mask for the context, or the frame's alpha mask where it has none.
+        /// The current frame's mask for the context, or the frame's alpha mask where it has none;
+        /// an empty mask where it has neither.
         /// </summary>
         public TransformedMaskData GetMask(string context)
         {
-            return CurrentFrame.masks[context].GetTransformedMaskData(position, facingLeft);
+            return Place(CurrentFrame.masks[context]);
+        }
+
+        private TransformedMaskData Place(Mask mask)
+        {
+            return mask != null ? mask.GetTransformedMaskData(position, facingLeft) : default(TransformedMaskData);
         }
 
         /// <summary>
@@ -284,8 +293,10 @@ namespace IXNOLIX.Engine.Actors
         /// </summary>
         public TransformedMaskData GetMaskXZ(TagSet maskContext)
         {
-            MaskData data = CurrentFrame.masks[maskContext].maskData;
-            return new TransformedMaskData(data.CopyWithNewBounds(data.Bounds), facingLeft, new Point(position.X, position.Z));
+            Mask mask = CurrentFrame.masks[maskContext];
+            if (mask == null)
+                return default(TransformedMaskData);
+            return new TransformedMaskData(mask.maskData.CopyWithNewBounds(mask.maskData.Bounds), facingLeft, new Point(position.X, position.Z));
         }
 
         /// <summary>
