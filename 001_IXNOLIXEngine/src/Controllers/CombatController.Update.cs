@@ -439,16 +439,18 @@ namespace IXNOLIX.Engine.Controllers
 				if (owner.DirectionX != direction && !(owner.CurrentState is Character.IAmAttacking))
 					return towardsTarget;
 
-				if (airMove && !jumpingToDoAMove && owner.OnGround)
+				// An air move starts with a jump (pressed again if a hit cut the last one short),
+				// and is made once the jump has risen for a while.
+				if (airMove && owner.OnGround)
 				{
 					jumpingToDoAMove = true;
 					sharedRunJumpMoveCountdown = (byte)Math.Max(0, personality.JumpMoveDelayTimeScaled(updateContext) - personality.JumpMoveOffsetTime);
-					return InputState.Jump;
+					return (lastInput & InputState.Jump) == 0 ? InputState.Jump : 0;
 				}
 				if (jumpingToDoAMove && sharedRunJumpMoveCountdown > 0)
 				{
 					sharedRunJumpMoveCountdown--;
-					return owner.OnGround ? InputState.Jump : 0;
+					return 0;
 				}
 
 				if (owner.TryGoToMoveDirectly(updateContext, i, target))
