@@ -327,7 +327,8 @@ namespace IXNOLIX.Engine
             // file would make CreateFromFile throw.
             long fileLength = Math.Max(existingFileLength, neededFileLength);
 
-            var gz = MemoryMappedFile.CreateFromFile(localStatsPath, FileMode.OpenOrCreate, "stats.dat", fileLength);
+            // Unnamed: named maps exist only on Windows.
+            var gz = MemoryMappedFile.CreateFromFile(localStatsPath, FileMode.OpenOrCreate, null, fileLength);
             var view = gz.CreateViewAccessor();
 
             if (existingFileLength > 0)

@@ -388,7 +388,10 @@ namespace IXNOLIX.Engine
 		/// Bit n enables player slot n. Only bits 0..3 can ever match.
 		/// </summary>
 		private uint validPlayerBits;
-		private uint backgroundPlayerBits;
+		/// <summary>
+		/// All four players until SetLocalPlayerBits says otherwise, as in local play.
+		/// </summary>
+		private uint backgroundPlayerBits = 0xF;
 		/// <summary>
 		/// This is one counter for all local players together, not one per player.
 		/// </summary>

@@ -73,8 +73,8 @@ namespace IXNOLIX.Engine.LocalData
         // Controllers
         public bool rumble;
 
-        // Online co-op
-        public int localPlayerBits;
+        // Online co-op; in local play all four players are on this machine.
+        public int localPlayerBits = 0xF;
         public SaveGame currentSave;
         public SaveMode currentSaveMode;
 
