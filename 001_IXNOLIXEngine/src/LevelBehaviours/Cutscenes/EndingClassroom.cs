@@ -33,7 +33,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			middleRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomMiddleRow)]);
 			frontRow = new AnimationPlayer(updateContext.Definitions.cutsceneEndingClassroom[new TagSet(Symbols.EndingClassroomFrontRow)]);
 
-			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.One), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.One), false);
 		}
 
 		protected override void SetCutscene(UpdateContext updateContext)
@@ -66,7 +66,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			// The second dialogue set is only cued after all current dialogue has finished, and
 			// only on a tick where DutyCycle(300) holds.
 			if (FinishedAllDialogue(updateContext) && updateContext.DutyCycle(300))
-				Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.Two), false, cueAsFirst: false);
+				Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingClassroom, Symbols.Two), false);
 		}
 
 		protected override bool IsCutsceneDone(UpdateContext updateContext)
@@ -82,11 +82,11 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			
 			// Each layer is drawn at its base X minus its own offset, so raising an offset moves
 			// that layer left. The border is drawn last, on top.
-			background.CurrentFrame.Draw(drawContext, new Position(-backgroundX, 29, 0));
-			backRow.CurrentFrame.Draw(drawContext, new Position(100-backRowX, 33, 0));
-			middleRow.CurrentFrame.Draw(drawContext, new Position(225-middleRowX, 30, 0));
-			frontRow.CurrentFrame.Draw(drawContext, new Position(275-frontRowX, 29, 0));
-			border.CurrentFrame.Draw(drawContext, Position.Zero);
+			background.CurrentFrame.Draw(drawContext, new Position(-backgroundX, 29, 0), false);
+			backRow.CurrentFrame.Draw(drawContext, new Position(100-backRowX, 33, 0), false);
+			middleRow.CurrentFrame.Draw(drawContext, new Position(225-middleRowX, 30, 0), false);
+			frontRow.CurrentFrame.Draw(drawContext, new Position(275-frontRowX, 29, 0), false);
+			border.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 			background = new AnimationPlayer(updateContext.Definitions.cutsceneEndingNewspaper[Definitions.GetSymbol(winnerCharacterType)]);
 			abobo = new AnimationPlayer(updateContext.Definitions.cutsceneEndingNewspaper[new TagSet(Symbols.Abobo)]);
 
-			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingNewspaper), false, cueAsFirst: true);
+			Engine.Levels.LevelBehaviour.CueSentences(updateContext, new TagSet(Symbols.EndingNewspaper), false);
 		}
 
 		protected override void SetCutscene(UpdateContext updateContext)
@@ -51,8 +51,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Cutscenes
 		{
 			base.AfterDraw(drawContext);
 
-			background.CurrentFrame.Draw(drawContext, Position.Zero);
-			abobo.CurrentFrame.Draw(drawContext, Position.Zero);
+			background.CurrentFrame.Draw(drawContext, Position.Zero, false);
+			abobo.CurrentFrame.Draw(drawContext, Position.Zero, false);
 		}
 
 		private static void TickWithCue(UpdateContext updateContext, ref AnimationPlayer animation)
