@@ -5,7 +5,7 @@ using IXNOLIX.Engine.LocalData;
 
 namespace IXNOLIX.Engine.UI.Options
 {
-    public class LocalGameplaySettingsMenu : GameplaySettingsMenu
+    public class LocalGameplaySettingsMenu : GameplaySettingsMenu, IDrawableGameMenuHost, IGameMenuHost, IAbandonChanges, ISubMenu
     {
 
         public LocalGameplaySettingsMenu(GameMenu parent, OptionsMenu optionsMenu, Language language, TypingSpeed typeSpeed, bool friendlyFire) :

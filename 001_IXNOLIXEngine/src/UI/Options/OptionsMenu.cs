@@ -225,17 +225,29 @@ namespace IXNOLIX.Engine.UI.Options
             ILocalizationProvider loc,
             int playerIndex)
         {
+            // Each submenu replaces this host on the parent and returns to it when left. The
+            // graphics, audio and input submenus edit and save the local settings.
+            LocalSettings localSettings;
             switch (itemIndex)
             {
                 case 0: // Graphics settings
+                    if (context.TryGetLocalSettings(out localSettings))
+                    {
+                        parent.Reset();
+                        parent.host = new GraphicsSettingsMenu(parent, this, localSettings.isFullScreen, localSettings.retrosity, localSettings.displayDamage,
+                            localSettings.vsync, localSettings.screenWidth, localSettings.screenHeight);
+                    }
                     return true;
 
-                case 1:
+                case 1: // Audio settings
+                    parent.Reset();
+                    parent.host = new AudioSettingsMenu(parent, this);
                     return true;
 
                 // In game, copies the current language, typing speed and friendly-fire values into
                 // a new submenu that replaces this host on the parent. The submenu gets this menu
-                // as its return target. From the title screen nothing changes.
+                // as its return target. From the title screen the local settings' values are
+                // edited instead.
                 case 2: // Gameplay settings
                     if (!fromTitleScreen)
                     {
@@ -249,10 +261,22 @@ namespace IXNOLIX.Engine.UI.Options
                         parent.Reset();
                         parent.host = new SimulationGameplaySettingsMenu(parent, this, language, typingSpeed, friendlyFire);
                     }
+                    else if (context.TryGetLocalSettings(out localSettings))
+                    {
+                        parent.Reset();
+                        parent.host = new LocalGameplaySettingsMenu(parent, this, localSettings.language, localSettings.typeSpeed, localSettings.friendlyFire);
+                    }
 
                     return true;
 
                 case 3: // Input profiles
+                    if (context.TryGetLocalSettings(out localSettings))
+                    {
+                        var bindings = localSettings.inputBindings;
+                        parent.Reset();
+                        parent.host = new InputProfilesMenu(parent, this, definitions, bindings.GamePadProfileIndices, bindings.KeyboardProfileIndex,
+                            bindings.GamePadProfiles, bindings.KeyboardProfiles, localSettings.rumble);
+                    }
                     return true;
 
                 // Only acts in game, on an update context, and only when the pause menu's modal
