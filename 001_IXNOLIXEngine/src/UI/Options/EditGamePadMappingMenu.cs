@@ -427,9 +427,32 @@ namespace IXNOLIX.Engine.UI.Options
 			audioPlayer.PlayCueGlobal(CueName.NavNegativeSound);
 		}
 
+		/// <summary>
+		/// The edited slot's gamepad at the previous CustomInput, so that only a button pressed
+		/// after selecting a row binds it (not the button that selected it).
+		/// </summary>
+		GamePadState lastGamePadState;
+
+		/// <summary>
+		/// While a row is selected, the next button pressed on the slot's gamepad becomes its
+		/// binding.
+		/// </summary>
 		public void CustomInput(IReadOnlyContext context, IAudioPlayer audioPlayer, ILocalizationProvider loc, PlayerInput input, int playerIndex)
 		{
-
+			GamePadState gamePadState = GamePad.GetState(slotIndex);
+			if (parent.selectedItemIndex >= 0)
+			{
+				foreach (Buttons button in System.Enum.GetValues<Buttons>())
+				{
+					if (gamePadState.IsButtonDown(button) && !lastGamePadState.IsButtonDown(button))
+					{
+						SetGamePadProfileButton(context, parent.selectedItemIndex, button);
+						parent.ResetSelectedItemIndex();
+						break;
+					}
+				}
+			}
+			lastGamePadState = gamePadState;
 		}
 
 		public bool OnPreviousItem(IReadOnlyContext context, int previousIndex, IAudioPlayer audioPlayer)

@@ -529,9 +529,32 @@ namespace IXNOLIX.Engine.UI.Options
             audioPlayer.PlayCueGlobal(CueName.NavNegativeSound, source: null);
         }
 
+        /// <summary>
+        /// Keys down at the previous CustomInput, so that only a key pressed after selecting a row
+        /// binds it (not the key that selected it).
+        /// </summary>
+        Keys[] lastPressedKeys = new Keys[0];
+
+        /// <summary>
+        /// While a row is selected, the next key pressed becomes its binding.
+        /// </summary>
         public void CustomInput(IReadOnlyContext context, IAudioPlayer audioPlayer, ILocalizationProvider loc,
                                 PlayerInput input, int playerIndex)
         {
+            Keys[] pressedKeys = Keyboard.GetState().GetPressedKeys();
+            if (parent.selectedItemIndex >= 0)
+            {
+                foreach (Keys key in pressedKeys)
+                {
+                    if (System.Array.IndexOf(lastPressedKeys, key) < 0)
+                    {
+                        SetKeyboardProfileKey(context, parent.selectedItemIndex, key);
+                        parent.ResetSelectedItemIndex();
+                        break;
+                    }
+                }
+            }
+            lastPressedKeys = pressedKeys;
         }
 
         /// <summary>
