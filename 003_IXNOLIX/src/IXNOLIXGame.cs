@@ -82,6 +82,8 @@ namespace IXNOLIX
             }
             localSettings.inputBindings = InputBindings.ReadFromFileAndSync();
             localSettings.ApplyGraphicsSettings();
+            Engine.Audio.MusicManager.Volume = localSettings.musicVolume;
+            SafeSoundEffect.SoundEffectVolume = localSettings.sfxVolume;
 
             base.Initialize();
         }
