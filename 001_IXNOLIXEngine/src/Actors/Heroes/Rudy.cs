@@ -1,7 +1,8 @@
 namespace IXNOLIX.Engine.Actors.Heroes
 {
     /// <summary>
-    /// Rudy: a playable hero with the standard move set.
+    /// Rudy: a playable hero with the standard move set and the plain attacks (punch and kick on
+    /// the ground, a running kick, a jump kick).
     /// </summary>
     public sealed class Rudy : Character, Gangs.ICanBeCloned
     {
@@ -35,7 +36,33 @@ namespace IXNOLIX.Engine.Actors.Heroes
         {
             MoveTableBuilder<Rudy> builder = new MoveTableBuilder<Rudy>(out moveTable);
             MoveTableAddStandardMoves(builder);
+
+            var ground = builder.CreateSequencer(MoveFlags.Grounded);
+            ground.Sequence<PunchState>(PlayerButton.Punch);
+            ground.Sequence<KickState>(PlayerButton.Kick);
+            builder.CreateSequencer(MoveFlags.Running).Sequence<RunningKickState>(PlayerButton.Kick);
+            builder.CreateSequencer(MoveFlags.Airborne).Sequence<JumpKickState>(PlayerButton.Kick);
             return moveTable;
+        }
+
+        private class PunchState : AttackState
+        {
+            public override string Symbol { get { return Symbols.Punch; } }
+        }
+
+        private class KickState : AttackState
+        {
+            public override string Symbol { get { return Symbols.Kick; } }
+        }
+
+        private class RunningKickState : RunningAttackState
+        {
+            public override string Symbol { get { return Symbols.Kick; } }
+        }
+
+        private class JumpKickState : AirAttackState
+        {
+            public override string Symbol { get { return Symbols.JumpKick; } }
         }
     }
 }
