@@ -195,6 +195,24 @@ namespace IXNOLIX.Engine.Actors.Effects
                         tagSet = new TagSet(Symbols.Bubble, Symbols.Talking);
                     }
                     break;
+                case CharmType.Exclamation:
+                case CharmType.Fear:
+                case CharmType.Music:
+                case CharmType.Star:
+                case CharmType.OhNo:
+                case CharmType.Upbeat:
+                case CharmType.Sonix:
+                case CharmType.TepidMoon:
+                case CharmType.HolySymbol:
+                case CharmType.BossFight:
+                case CharmType.MushroomBomb:
+                case CharmType.MasterWords:
+                case CharmType.MasterMushrooms:
+                case CharmType.HighconFistGift1:
+                case CharmType.HighconFistGift3:
+                    // These bubbles are tagged with the charm's own name.
+                    tagSet = new TagSet(Symbols.Bubble, charmType.ToString());
+                    break;
                 default:
                     // Any CharmType without a case throws here, so a new type needs its own case.
                     throw new ArgumentOutOfRangeException();
