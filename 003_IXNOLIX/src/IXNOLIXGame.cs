@@ -35,6 +35,7 @@ namespace IXNOLIX
         ScreenManager screenManager;
         readonly Camera camera = new Camera();
         readonly Camera screenCamera = new Camera();
+        CameraDirector cameraDirector;
 
         public Definitions definitions;
         public GameStateManager gameStateManager;
@@ -81,6 +82,8 @@ namespace IXNOLIX
             }
             localSettings.inputBindings = InputBindings.ReadFromFileAndSync();
             localSettings.ApplyGraphicsSettings();
+            Engine.Audio.MusicManager.Volume = localSettings.musicVolume;
+            SafeSoundEffect.SoundEffectVolume = localSettings.sfxVolume;
 
             base.Initialize();
         }
@@ -97,6 +100,9 @@ namespace IXNOLIX
             Task<ImageBundleManager> imageBundleManagerTask = Task.Run(() => new ImageBundleManager());
             definitions = Definitions.Create(Services, GraphicsDevice, stateSetupTask, moveTableSetupTask, imageBundleManagerTask, personalityTask,
                 out Task<Engine.AssetManagement.AssetManager> assetManagerTask, out Task<Engine.OggVorbis.ReadAudioPackage.Result> readAudioPackageTask).Result;
+            // Only the audio package's header is read so far: the sounds decode in the background and
+            // each plays once it is ready.
+            Task.Run(() => Engine.OggVorbis.ReadAudioPackage.ReadSounds(readAudioPackageTask.Result));
 
             // Writing the definitions once fills the table that game states refer to them by; the
             // hash of what was written tells definitions apart.
@@ -117,6 +123,7 @@ namespace IXNOLIX
             SelectedCharacter player1 = saveGame.FirstSelectedCharacterOrDefault;
             gameStateManager.LocalAddPlayer(0, saveGame.unlocks, player1.characterType, player1.skinIndex);
             rollbackDriver = new RollbackDriver(gameStateManager);
+            cameraDirector = new CameraDirector { camera = camera };
 
             SpriteFont defaultFont = Content.Load<SpriteFont>("DefaultFont");
             screenManager = new ScreenManager(this, new UIContext(definitions, localSettings, new LocalAudioPlayer(definitions), defaultFont), definitions, localSettings);
@@ -135,6 +142,8 @@ namespace IXNOLIX
             screenManager.Update(null, gameTime, screenCamera);
             rollbackDriver.Update(InputMapping.GetMultiInputState(localSettings, !IsActive, screenManager.GetPureLocalScreen()));
             gameStateManager.UpdateSmoothing();
+            // The camera follows the players automatically.
+            cameraDirector.Update(gameStateManager.GameState, -1);
 
             base.Update(gameTime);
         }

@@ -18,7 +18,8 @@ namespace Pixel3D.Animations
         public string cue;
         /// <summary>Null when the frame has no triggers.</summary>
         public List<string> triggers;
-        public readonly List<Cel> layers = new List<Cel>();
+        /// <summary>No art is shipped: every frame has the one blank layer.</summary>
+        public readonly List<Cel> layers = new List<Cel> { new Cel() };
         public readonly TagLookup<Mask> masks = new TagLookup<Mask>();
         public readonly TagLookup<Position> incomingAttachments = new TagLookup<Position>();
         public readonly TagLookup<OutgoingAttachment> outgoingAttachments = new TagLookup<OutgoingAttachment>();
@@ -29,19 +30,19 @@ namespace Pixel3D.Animations
 
         /// <summary>
         /// The package layout: delay (Int32), positionDelta and shadowOffset (three Int32 each),
-        /// SnapToGround (Boolean), cue (string), an Int32 count of trigger strings, then an Int32
-        /// count of masks, each a TagSet and its MaskData (OffsetX, OffsetY, Width, Height as Int32,
-        /// then the packed words from the context's mask reader), then an Int32 count of incoming
-        /// attachments, each a TagSet and three Int32.
+        /// SnapToGround (Boolean), cue (nullable string), an Int32 count of trigger strings, then an
+        /// Int32 count of masks, each a TagSet and its MaskData (OffsetX, OffsetY, Width, Height as
+        /// Int32, then the packed words from the context's mask reader), then an Int32 count of
+        /// incoming attachments, each a TagSet and three Int32.
         /// </summary>
         public AnimationFrame(AnimationDeserializeContext context)
         {
             BinaryReader br = context.br;
             delay = br.ReadInt32();
-            positionDelta = context.ReadPosition();
-            shadowOffset = context.ReadPosition();
+            positionDelta = br.ReadPosition();
+            shadowOffset = br.ReadPosition();
             SnapToGround = br.ReadBoolean();
-            cue = br.ReadString();
+            cue = br.ReadNullableString();
             int triggerCount = br.ReadInt32();
             if (triggerCount > 0)
             {
@@ -61,24 +62,53 @@ namespace Pixel3D.Animations
             for (int i = 0; i < attachmentCount; i++)
             {
                 TagSet tags = context.ReadTagSet();
-                incomingAttachments.Add(tags, context.ReadPosition());
+                incomingAttachments.Add(tags, br.ReadPosition());
+            }
+        }
+
+        public void Serialize(AnimationSerializeContext context)
+        {
+            BinaryWriter bw = context.bw;
+            bw.Write(delay);
+            bw.Write(positionDelta);
+            bw.Write(shadowOffset);
+            bw.Write(SnapToGround);
+            bw.WriteNullableString(cue);
+            bw.Write(triggers == null ? 0 : triggers.Count);
+            if (triggers != null)
+            {
+                foreach (string trigger in triggers)
+                {
+                    bw.Write(trigger);
+                }
+            }
+            bw.Write(masks.Count);
+            foreach (KeyValuePair<TagSet, Mask> entry in masks)
+            {
+                context.WriteTagSet(entry.Key);
+                context.WriteMaskData(entry.Value.maskData);
+            }
+            bw.Write(incomingAttachments.Count);
+            foreach (KeyValuePair<TagSet, Position> entry in incomingAttachments)
+            {
+                context.WriteTagSet(entry.Key);
+                bw.Write(entry.Value);
             }
         }
 
         public Cel firstLayer
         {
-            get { return layers.Count > 0 ? layers[0] : new Cel(); }
+            get { return layers[0]; }
         }
 
-        public void Draw(DrawContext drawContext, Position position, bool flipX)
+        /// <summary>
+        /// No art is shipped, so this draws the blank placeholder (in white when no colour is given)
+        /// whichever layers are asked for: reverse mirrors it on X, forceShowGameFromAncestors and
+        /// lightingLayer choose among layers that a placeholder does not have.
+        /// </summary>
+        public void Draw(DrawContext drawContext, Position position, bool reverse = false, Color? color = null, bool forceShowGameFromAncestors = false, bool lightingLayer = false)
         {
-            Draw(drawContext, position, flipX, Color.White);
-        }
-
-        /// <summary>No art is shipped, so this draws the blank placeholder.</summary>
-        public void Draw(DrawContext drawContext, Position position, bool flipX, Color color)
-        {
-            drawContext.DrawPlaceholder(position, color);
+            drawContext.DrawPlaceholder(position, color ?? Color.White);
         }
 
         public void DrawBeforeAttachment(DrawContext drawContext, Position position, bool flipX, Color color)

@@ -48,11 +48,12 @@ namespace Pixel3D.Animations
             get { return sb.GraphicsDevice; }
         }
 
+        /// <summary>Draws through the camera's ViewMatrix (display coordinates to the viewport).</summary>
         public void Begin(object camera, ShadowCasterList shadowCasterList = null)
         {
             Camera = camera;
             this.shadowCasterList = shadowCasterList;
-            sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, spriteEffect);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, spriteEffect, (Matrix)Camera.ViewMatrix);
         }
 
         public void End()
@@ -68,12 +69,7 @@ namespace Pixel3D.Animations
 
         public void DrawWorld(Sprite sprite, Position position, Color color, bool flipX = false)
         {
-            if (sprite.texture == null)
-            {
-                return;
-            }
-            Vector2 display = position.ToDisplay;
-            sb.Draw(sprite.texture, display, sprite.sourceRectangle, color, 0f, sprite.DrawOrigin, 1f, flipX ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0f);
+            sb.DrawWorld(sprite, position, color, flipX);
         }
 
         public void DrawWorldPixel(Position position, Color color, Vector2 origin, bool flipX, Vector2 scale)
@@ -113,6 +109,11 @@ namespace Pixel3D.Animations
         }
 
         public void DrawString(SpriteFont font, string text, Vector2 position, Color color, Vector2 origin, float scale = 1f)
+        {
+            sb.DrawString(font, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
+        }
+
+        public void DrawString(SpriteFont font, StringBuilder text, Vector2 position, Color color, Vector2 origin, float scale = 1f)
         {
             sb.DrawString(font, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
         }

@@ -23,6 +23,8 @@ namespace IXNOLIX.Engine.Actors
         public AnimationSet animationSet;
         public AnimationPlayer currentAnimation;
 
+        protected const int drawTag0 = 0;
+
         protected State currentState;
 
         protected Actor(AnimationSet animationSet)
@@ -146,7 +148,15 @@ namespace IXNOLIX.Engine.Actors
         /// </summary>
         public void ResetAnimation(TagSet tagSet, UpdateContext updateContext)
         {
-            currentAnimation = new AnimationPlayer(animationSet[AddContextTo(tagSet)]);
+            ResetAnimation(animationSet[AddContextTo(tagSet)], updateContext);
+        }
+
+        /// <summary>
+        /// Plays an animation from anywhere (such as a shared effect set) from its start.
+        /// </summary>
+        public void ResetAnimation(Animation animation, UpdateContext updateContext)
+        {
+            currentAnimation = new AnimationPlayer(animation);
             AnimationDidChange(updateContext);
         }
 
@@ -226,7 +236,7 @@ namespace IXNOLIX.Engine.Actors
         public virtual void RegisterToDraw(SortedDrawList sortedDrawList, IXNOLIXGameState readOnlyGameState, ISortSmoothProvider sp)
         {
             Position renderPosition = GetRenderPosition(sp);
-            sortedDrawList.Add(this, 0, renderPosition, facingLeft, animationSet, currentAnimation.animation.GetBoundsInWorld(renderPosition, facingLeft));
+            sortedDrawList.Add(this, drawTag0, renderPosition, facingLeft, animationSet, currentAnimation.animation.GetBoundsInWorld(renderPosition, facingLeft));
         }
 
         public virtual void RegisterShadow(ShadowCasterList shadowCasterList, Definitions definitions, IDrawSmoothProvider sp)
@@ -244,17 +254,26 @@ namespace IXNOLIX.Engine.Actors
 
         #region Masks and physics
 
+        /// <summary>
+        /// An empty mask where the frame has no alpha mask (nothing drawn).
+        /// </summary>
         public TransformedMaskData GetAlphaMask()
         {
-            return CurrentFrame.masks.GetBaseFallback().GetTransformedMaskData(position, facingLeft);
+            return Place(CurrentFrame.masks.GetBaseFallback());
         }
 
         /// <summary>
-        /// The current frame's mask for the context, or the frame's alpha mask where it has none.
+        /// The current frame's mask for the context, or the frame's alpha mask where it has none;
+        /// an empty mask where it has neither.
         /// </summary>
         public TransformedMaskData GetMask(string context)
         {
-            return CurrentFrame.masks[context].GetTransformedMaskData(position, facingLeft);
+            return Place(CurrentFrame.masks[context]);
+        }
+
+        private TransformedMaskData Place(Mask mask)
+        {
+            return mask != null ? mask.GetTransformedMaskData(position, facingLeft) : default(TransformedMaskData);
         }
 
         /// <summary>
@@ -274,8 +293,10 @@ namespace IXNOLIX.Engine.Actors
         /// </summary>
         public TransformedMaskData GetMaskXZ(TagSet maskContext)
         {
-            MaskData data = CurrentFrame.masks[maskContext].maskData;
-            return new TransformedMaskData(data.CopyWithNewBounds(data.Bounds), facingLeft, new Point(position.X, position.Z));
+            Mask mask = CurrentFrame.masks[maskContext];
+            if (mask == null)
+                return default(TransformedMaskData);
+            return new TransformedMaskData(mask.maskData.CopyWithNewBounds(mask.maskData.Bounds), facingLeft, new Point(position.X, position.Z));
         }
 
         /// <summary>
