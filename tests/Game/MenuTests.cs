@@ -1,0 +1,51 @@
+using fwd.rollback;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.LevelBehaviours;
+using IXNOLIX.Engine.LocalData;
+using Xunit;
+
+namespace Tests.Game
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        readonly GameFixture fixture;
+        public MenuTests(GameFixture fixture) { this.fixture = fixture; }
+
+        static void Press(GameStateManager gsm, InputState button)
+        {
+            GameFixture.Run(gsm, 1, button);
+            GameFixture.Run(gsm, 1);
+        }
+
+        /// <summary>
+        /// Player 1's buttons reach the menus through the game state: they move the game setup
+        /// menu's caret and pick the story, which starts the save's level; in a level, Start opens
+        /// the player's pause menu and closes it again.
+        /// </summary>
+        [Fact]
+        public void PlayerInputMovesThroughTheMenus()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var state = gsm.GameState;
+            var menu = ((MenuLevel)state.currentLevelBehaviour).gameMenu;
+            GameFixture.Run(gsm, 10);
+            int story = menu.itemIndex;
+
+            Press(gsm, InputState.Up);
+            Assert.Equal(story - 1, menu.itemIndex);
+            Press(gsm, InputState.Down);
+            Assert.Equal(story, menu.itemIndex);
+            Press(gsm, InputState.Jump);
+            Assert.Same(fixture.Definitions.levels[SaveGame.DefaultSaveGameLevel], state.currentLevel);
+
+            fixture.Enter(gsm, GameFixture.QuietLevel);
+            GameFixture.Run(gsm, 60);
+            Press(gsm, InputState.Start);
+            Assert.True(state.IsPlayerPaused(0));
+            Assert.NotNull(state.GetPauseMenuControlledBy(state.GetPlayerController(0)));
+            Press(gsm, InputState.Start);
+            Assert.False(state.IsPlayerPaused(0));
+        }
+    }
+}
