@@ -2,6 +2,7 @@ using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LocalData;
+using IXNOLIX.Engine.UI.Options;
 using Xunit;
 
 namespace Tests.Game
@@ -21,31 +22,49 @@ namespace Tests.Game
         /// <summary>
         /// Player 1's buttons reach the menus through the game state: they move the game setup
         /// menu's caret and pick the story, which starts the save's level; in a level, Start opens
-        /// the player's pause menu and closes it again.
+        /// the player's pause menu, whose options change the music volume and save the settings,
+        /// and Start closes it again.
         /// </summary>
         [Fact]
         public void PlayerInputMovesThroughTheMenus()
         {
-            var gsm = fixture.NewGameState("uilevels\\game-setup");
-            var state = gsm.GameState;
-            var menu = ((MenuLevel)state.currentLevelBehaviour).gameMenu;
-            GameFixture.Run(gsm, 10);
-            int story = menu.itemIndex;
+            fixture.InNewDirectory(() =>
+            {
+                var gsm = fixture.NewGameState("uilevels\\game-setup");
+                var state = gsm.GameState;
+                var menu = ((MenuLevel)state.currentLevelBehaviour).gameMenu;
+                GameFixture.Run(gsm, 10);
+                int story = menu.itemIndex;
 
-            Press(gsm, InputState.Up);
-            Assert.Equal(story - 1, menu.itemIndex);
-            Press(gsm, InputState.Down);
-            Assert.Equal(story, menu.itemIndex);
-            Press(gsm, InputState.Jump);
-            Assert.Same(fixture.Definitions.levels[SaveGame.DefaultSaveGameLevel], state.currentLevel);
+                Press(gsm, InputState.Up);
+                Assert.Equal(story - 1, menu.itemIndex);
+                Press(gsm, InputState.Down);
+                Assert.Equal(story, menu.itemIndex);
+                Press(gsm, InputState.Jump);
+                Assert.Same(fixture.Definitions.levels[SaveGame.DefaultSaveGameLevel], state.currentLevel);
 
-            fixture.Enter(gsm, GameFixture.QuietLevel);
-            GameFixture.Run(gsm, 60);
-            Press(gsm, InputState.Start);
-            Assert.True(state.IsPlayerPaused(0));
-            Assert.NotNull(state.GetPauseMenuControlledBy(state.GetPlayerController(0)));
-            Press(gsm, InputState.Start);
-            Assert.False(state.IsPlayerPaused(0));
+                fixture.Enter(gsm, GameFixture.QuietLevel);
+                GameFixture.Run(gsm, 60);
+                Press(gsm, InputState.Start);
+                Assert.True(state.IsPlayerPaused(0));
+                var pause = state.GetPauseMenuControlledBy(state.GetPlayerController(0));
+                for (int i = 0; i < 4; i++)
+                    Press(gsm, InputState.Down);
+                Press(gsm, InputState.Jump);
+                Assert.IsType<OptionsMenu>(pause.gameMenu.host);
+                Press(gsm, InputState.Down);
+                Press(gsm, InputState.Jump);
+                Assert.IsType<AudioSettingsMenu>(pause.gameMenu.host);
+                Press(gsm, InputState.Left);
+                Press(gsm, InputState.Left);
+                Press(gsm, InputState.Kick);
+                Assert.IsType<OptionsMenu>(pause.gameMenu.host);
+                Assert.Equal(LocalSettings.DefaultMusicVolume - 0.2f, LocalSettings.ReadFromFile(null).musicVolume, 3);
+
+                Press(gsm, InputState.Kick);
+                Press(gsm, InputState.Start);
+                Assert.False(state.IsPlayerPaused(0));
+            });
         }
     }
 }
