@@ -122,6 +122,9 @@ namespace IXNOLIX
             gameStateManager.LoadSaveGame(saveGame);
             SelectedCharacter player1 = saveGame.FirstSelectedCharacterOrDefault;
             gameStateManager.LocalAddPlayer(0, saveGame.unlocks, player1.characterType, player1.skinIndex);
+            // The game opens on its first menu, the game setup, from which a story or arena game starts.
+            gameStateManager.GameState.FillUpdateContextNoInput(gameStateManager.updateContext, firstTimeSimulated: true);
+            gameStateManager.GameState.SetAsCurrentLevel(definitions.levels["uilevels\\game-setup"], Symbols.DefaultSpawn, gameStateManager.updateContext);
             rollbackDriver = new RollbackDriver(gameStateManager);
             cameraDirector = new CameraDirector { camera = camera };
 
