@@ -24,7 +24,10 @@ namespace IXNOLIX.Engine
         public const int BottomBarHeight = 64;
 
         public Point ContentSize { get; private set; }
-        public Point ContentTargetInPixels { get; private set; }
+        /// <summary>
+        /// Where WorldTarget shows, in pixels from the content's top-left corner (the centre unless set).
+        /// </summary>
+        public Point ContentTargetInPixels { get; set; }
         public Position WorldTarget { get; set; }
         public int RenderContentZoom { get; private set; }
 
@@ -93,7 +96,7 @@ namespace IXNOLIX.Engine
             get
             {
                 Point target = WorldTarget.ToWorldZero;
-                return new Rectangle(target.X - ContentTargetInPixels.X, target.Y - ContentTargetInPixels.Y, ContentSize.X, ContentSize.Y);
+                return new Rectangle(target.X - ContentTargetInPixels.X, target.Y + ContentTargetInPixels.Y - ContentSize.Y, ContentSize.X, ContentSize.Y);
             }
         }
 

@@ -34,7 +34,8 @@ namespace IXNOLIX
         RollbackDriver rollbackDriver;
         ScreenManager screenManager;
         readonly Camera camera = new Camera();
-        readonly Camera screenCamera = new Camera();
+        // The menus and screens are laid out with world zero at the bottom centre of the screen.
+        readonly Camera screenCamera = new Camera { ContentTargetInPixels = new Point(Camera.NativeWidth / 2, Camera.NativeHeight) };
         CameraDirector cameraDirector;
 
         public Definitions definitions;
@@ -81,6 +82,11 @@ namespace IXNOLIX
                 localSettings.SetFirstRunDefaultGraphicsSettings();
             }
             localSettings.inputBindings = InputBindings.ReadFromFileAndSync();
+            // The window takes the settings' size before it goes full screen: without a window
+            // manager (as under Xvfb) going full screen does not resize it.
+            graphics.PreferredBackBufferWidth = localSettings.screenWidth;
+            graphics.PreferredBackBufferHeight = localSettings.screenHeight;
+            graphics.ApplyChanges();
             localSettings.ApplyGraphicsSettings();
             Engine.Audio.MusicManager.Volume = localSettings.musicVolume;
             SafeSoundEffect.SoundEffectVolume = localSettings.sfxVolume;
