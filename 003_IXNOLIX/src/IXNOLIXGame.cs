@@ -15,6 +15,8 @@ using Serialization.Context;
 using Common.GlobalInput;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.AI;
+using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.Unlocks;
 using IXNOLIX.Screens;
@@ -128,17 +130,65 @@ namespace IXNOLIX
             gameStateManager.LoadSaveGame(saveGame);
             SelectedCharacter player1 = saveGame.FirstSelectedCharacterOrDefault;
             gameStateManager.LocalAddPlayer(0, saveGame.unlocks, player1.characterType, player1.skinIndex);
-            // The game opens on its first menu, the game setup, from which a story or arena game starts.
-            gameStateManager.GameState.FillUpdateContextNoInput(gameStateManager.updateContext, firstTimeSimulated: true);
-            gameStateManager.GameState.SetAsCurrentLevel(definitions.levels["uilevels\\game-setup"], Symbols.DefaultSpawn, gameStateManager.updateContext);
+            EnterFirstMenu();
             rollbackDriver = new RollbackDriver(gameStateManager);
             cameraDirector = new CameraDirector { camera = camera };
 
             SpriteFont defaultFont = Content.Load<SpriteFont>("DefaultFont");
             screenManager = new ScreenManager(this, new UIContext(definitions, localSettings, new LocalAudioPlayer(definitions), defaultFont), definitions, localSettings);
             screenManager.LoadContent(new FadeEffect(Content.Load<Effect>("FadeEffect")), defaultFont, Content.Load<SpriteFont>("ThinFontJP"), achievementTracker.storage);
+            screenManager.AddScreen(new HUD());
 
             DidFinishLoading = true;
+        }
+
+        /// <summary>
+        /// The first menu, the game setup, from which a story or arena game starts; exit to title
+        /// comes back to it.
+        /// </summary>
+        void EnterFirstMenu()
+        {
+            gameStateManager.GameState.FillUpdateContextNoInput(gameStateManager.updateContext, firstTimeSimulated: true);
+            gameStateManager.GameState.SetAsCurrentLevel(definitions.levels["uilevels\\game-setup"], Symbols.DefaultSpawn, gameStateManager.updateContext);
+        }
+
+        /// <summary>
+        /// What the simulation leaves to this machine: a player pressing to join on a menu level
+        /// that takes drop-ins joins in their own slot as the character saved for it, and exit to
+        /// title (the pause menu's last item, or the options' last), once its yes/no question is
+        /// answered yes, goes back to the first menu.
+        /// </summary>
+        void HandOnMenuRequests()
+        {
+            IXNOLIXGameState gameState = gameStateManager.GameState;
+            if (gameState.currentLevelBehaviour is MenuLevel menuLevel && menuLevel.SupportsDropIns)
+            {
+                for (int i = 0; i < 4; i++)
+                {
+                    if (menuLevel.dropInStates[i] != (byte)RefreshPlayerDropInState.NoJoin && gameState.GetAllPlayers(true)[i] == null)
+                    {
+                        SelectedCharacter selected = localSettings.currentSave.selectedCharacters[i];
+                        gameStateManager.LocalAddPlayer(i, localSettings.currentSave.unlocks, selected.characterType, selected.skinIndex);
+                    }
+                }
+            }
+
+            foreach (PauseMenu pauseMenu in gameState.pauseMenus)
+            {
+                if (pauseMenu.IsModalDismissed && pauseMenu.gameMenu != null && pauseMenu.gameMenu.host == pauseMenu && pauseMenu.gameMenu.selectedItemIndex == pauseMenu.ItemsPerPage - 1)
+                {
+                    // Asked first, as the options' exit to title and the arena's exit do.
+                    pauseMenu.gameMenu.ResetSelectedItemIndex();
+                    pauseMenu.SetModalToNo();
+                }
+                else if (pauseMenu.IsModalConfirmed)
+                {
+                    gameState.FillUpdateContextNoInput(gameStateManager.updateContext, firstTimeSimulated: true);
+                    gameState.UnpausePlayer(gameStateManager.updateContext, pauseMenu.playerInControl.playerIndex);
+                    EnterFirstMenu();
+                    break;
+                }
+            }
         }
 
         protected override void Update(GameTime gameTime)
@@ -150,6 +200,7 @@ namespace IXNOLIX
 
             screenManager.Update(null, gameTime, screenCamera);
             rollbackDriver.Update(InputMapping.GetMultiInputState(localSettings, !IsActive, screenManager.GetPureLocalScreen()));
+            HandOnMenuRequests();
             gameStateManager.UpdateSmoothing();
             // The camera follows the players automatically.
             cameraDirector.Update(gameStateManager.GameState, -1);
