@@ -7,6 +7,8 @@ namespace Pixel3D.Animations.Serialization
     public class AnimationSerializeContext
     {
         public readonly BinaryWriter bw;
+        /// <summary>When set, mask words go to it rather than into the stream.</summary>
+        public ICustomMaskDataWriter customMaskDataWriter;
 
         public AnimationSerializeContext(BinaryWriter bw)
         {
@@ -32,13 +34,18 @@ namespace Pixel3D.Animations.Serialization
             }
         }
 
-        /// <summary>OffsetX, OffsetY, Width, Height as Int32, then the packed words (always inline).</summary>
+        /// <summary>OffsetX, OffsetY, Width, Height as Int32, then the packed words: inline, or through the context's mask writer when set.</summary>
         public void WriteMaskData(MaskData maskData)
         {
             bw.Write(maskData.OffsetX);
             bw.Write(maskData.OffsetY);
             bw.Write(maskData.Width);
             bw.Write(maskData.Height);
+            if (customMaskDataWriter != null)
+            {
+                customMaskDataWriter.Write(maskData.packedData);
+                return;
+            }
             foreach (uint word in maskData.packedData)
             {
                 bw.Write(word);
