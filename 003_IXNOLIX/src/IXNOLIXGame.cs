@@ -38,6 +38,7 @@ namespace IXNOLIX
         readonly Camera camera = new Camera();
         // The menus and screens are laid out with world zero at the bottom centre of the screen.
         readonly Camera screenCamera = new Camera { ContentTargetInPixels = new Point(Camera.NativeWidth / 2, Camera.NativeHeight) };
+        readonly Camera tvCamera = new Camera { ContentTargetInPixels = new Point(Camera.NativeWidth / 2, Camera.NativeHeight) };
         CameraDirector cameraDirector;
 
         public Definitions definitions;
@@ -212,6 +213,11 @@ namespace IXNOLIX
         {
             camera.Viewport = GraphicsDevice.Viewport;
             screenCamera.Viewport = GraphicsDevice.Viewport;
+            // The TV view is the content area in the middle of the window, at the same zoom: what
+            // the screens draw outside it is cut off.
+            int zoom = screenCamera.RenderContentZoom;
+            tvCamera.Viewport = new Viewport((GraphicsDevice.Viewport.Width - Camera.NativeWidth * zoom) / 2, (GraphicsDevice.Viewport.Height - Camera.NativeHeight * zoom) / 2,
+                Camera.NativeWidth * zoom, Camera.NativeHeight * zoom);
 
             var sortedDrawList = new SortedDrawList();
             var shadowCasterList = new ShadowCasterList();
@@ -219,8 +225,7 @@ namespace IXNOLIX
             gameState.RegisterForDrawing(sortedDrawList, shadowCasterList, gameStateManager.smoothingManager);
             gameState.Draw(camera, GraphicsDevice, screenManager.drawContext, sortedDrawList, shadowCasterList, localSettings.displayDamage, null, gameStateManager.smoothingManager);
 
-            // The screens' TV view and root view are the same whole window here.
-            screenManager.Draw(null, gameTime, screenCamera, screenCamera);
+            screenManager.Draw(null, gameTime, screenCamera, tvCamera);
 
             base.Draw(gameTime);
         }
