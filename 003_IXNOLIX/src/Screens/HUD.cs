@@ -7,14 +7,23 @@ using IXNOLIX.Engine.UI;
 namespace IXNOLIX.Screens
 {
 	/// <summary>
-	/// Draws over the world what the game state shows its players: the level's pop-ups and each
-	/// player's pause menu, with its yes/no question while one is asked.
+	/// Draws over the world what the game state shows its players: the level's pop-ups, each
+	/// player's pause menu, with its yes/no question while one is asked, and the line of dialogue
+	/// being typed (the screen manager shows it on TV menus).
 	/// </summary>
 	public class HUD : GameScreen
 	{
 		private readonly DrawableGameMenu yesNo = new DrawableGameMenu { host = new YesNoMenu( new Position( -38, 30, 0 ) ) };
+		private readonly DialogueDrawer dialogueDrawer = new DialogueDrawer();
 
 		public override bool IsHUD { get { return true; } }
+
+		public override void Update( GameMenu gameMenu, GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen )
+		{
+			base.Update( gameMenu, gameTime, otherScreenHasFocus, coveredByOtherScreen );
+			IXNOLIXGameState gameState = ScreenManager.game.gameStateManager.GameState;
+			dialogueDrawer.Update( gameState.typeSpeed, null, false, gameState.dialogue, ScreenManager.game.definitions, ScreenManager.drawContext.localSettings.language );
+		}
 
 		public override void Draw( DrawableGameMenu gameMenu, GameTime gameTime, Camera camera )
 		{
@@ -31,6 +40,8 @@ namespace IXNOLIX.Screens
 					yesNo.Draw( drawContext );
 				}
 			}
+			if ( !gameState.currentLevelBehaviour.IsTvMenu )
+				dialogueDrawer.Draw( drawContext, camera, new Position( -175, 27, 0 ), drawContext.localSettings.language );
 			drawContext.End();
 		}
 	}
