@@ -1,6 +1,8 @@
-// Stand-in for the GOG Galaxy SDK (Galaxy.Api), answering as a machine with no Galaxy client: Init fails, and the
-// services are refused as before a successful Init. Listeners can be registered, but no event ever arrives.
+// Stand-in for the GOG Galaxy SDK (Galaxy.Api), answering as a machine with no Galaxy client: Init works, but signing
+// in fails, as there is no client to sign in through (the auth listeners hear it at the next ProcessData), and the
+// services are refused as before a sign-in. Other listeners can be registered, but no other event ever arrives.
 using System;
+using System.Collections.Generic;
 
 namespace Galaxy.Api
 {
@@ -14,21 +16,30 @@ namespace Galaxy.Api
 		}
 
 		static readonly IListenerRegistrar listenerRegistrar = new IListenerRegistrar();
+		static readonly NoClientUser user = new NoClientUser();
 
-		public static void Init(string clientID, string clientSecret) => throw new InvalidOperationException("No Galaxy client is running.");
+		public static void Init(string clientID, string clientSecret) { }
 
 		public static void Shutdown() { }
 
-		public static void ProcessData() { }
+		public static void ProcessData()
+		{
+			if (user.signInFailed)
+			{
+				user.signInFailed = false;
+				foreach (IAuthListener listener in listenerRegistrar.ListenersOf(ListenerType.AUTH))
+					listener.OnAuthFailure(IAuthListener.FailureReason.FAILURE_REASON_GALAXY_SERVICE_NOT_AVAILABLE);
+			}
+		}
 
 		public static IListenerRegistrar ListenerRegistrar() => listenerRegistrar;
 
-		public static IUser User() => throw NotInitialized();
+		public static IUser User() => user;
 		public static IFriends Friends() => throw NotInitialized();
 		public static IStats Stats() => throw NotInitialized();
 		public static IMatchmaking Matchmaking() => throw NotInitialized();
 
-		static InvalidOperationException NotInitialized() => new InvalidOperationException("Galaxy is not initialized.");
+		static InvalidOperationException NotInitialized() => new InvalidOperationException("Not signed in to Galaxy.");
 	}
 
 	public interface IUser
@@ -66,8 +77,24 @@ namespace Galaxy.Api
 
 	public class IListenerRegistrar
 	{
-		public void Register(ListenerType listenerType, IGalaxyListener listener) { }
+		readonly List<KeyValuePair<ListenerType, IGalaxyListener>> listeners = new List<KeyValuePair<ListenerType, IGalaxyListener>>();
 
-		public void Unregister(ListenerType listenerType, IGalaxyListener listener) { }
+		public void Register(ListenerType listenerType, IGalaxyListener listener) => listeners.Add(new KeyValuePair<ListenerType, IGalaxyListener>(listenerType, listener));
+
+		public void Unregister(ListenerType listenerType, IGalaxyListener listener) => listeners.Remove(new KeyValuePair<ListenerType, IGalaxyListener>(listenerType, listener));
+
+		internal List<IGalaxyListener> ListenersOf(ListenerType listenerType) => listeners.FindAll(l => l.Key == listenerType).ConvertAll(l => l.Value);
+	}
+
+	/// <summary>
+	/// Never signed in: a sign-in request fails.
+	/// </summary>
+	class NoClientUser : IUser
+	{
+		internal bool signInFailed;
+
+		public bool SignedIn() => false;
+		public bool IsLoggedOn() => false;
+		public void SignIn() => signInFailed = true;
 	}
 }

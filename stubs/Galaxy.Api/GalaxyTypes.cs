@@ -50,6 +50,7 @@ namespace Galaxy.Api
 		public enum FailureReason
 		{
 			FAILURE_REASON_UNDEFINED,
+			FAILURE_REASON_GALAXY_SERVICE_NOT_AVAILABLE,
 		}
 
 		public abstract void OnAuthSuccess();
