@@ -49,6 +49,7 @@ namespace Tests.Game
         {
             var localSettings = new LocalSettings((GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceManager)));
             SaveGame saveGame = SaveGame.NewGame(Definitions, localSettings.language, beta: false, exclusiveKunioRiki: false);
+            localSettings.currentSave = saveGame;
             var gsm = new GameStateManager(saveGame, Definitions, new DefinitionObjectTable(), new Camera(), localSettings, tracker);
             gsm.LoadSaveGame(saveGame);
             gsm.LocalAddPlayer(0, saveGame.unlocks, character, 0);

@@ -122,5 +122,42 @@ namespace Tests.Game
                 Assert.False(heroBack.IsMoveUnlocked(4));
             });
         }
+
+        /// <summary>
+        /// The story's auto save writes the play where the story says to resume: the resume point,
+        /// the story flags, the players and their hero's money. In act 0 only Kunio and Riki can
+        /// be played; a hero asked for joins once act 1 has begun.
+        /// </summary>
+        [Fact]
+        public void PlayIsSavedLocallyAndReadBack()
+        {
+            fixture.InNewDirectory(() =>
+            {
+                var definitions = fixture.Definitions;
+                var gsm = fixture.NewGameState(GameFixture.QuietLevel, CharacterType.Alex);
+                var uc = gsm.updateContext;
+                Assert.Contains(uc.players[0].Type, new[] { CharacterType.Kunio, CharacterType.Riki });
+
+                uc.TryGetLocalSettings(out LocalSettings settings);
+                gsm.GameState.storyProgress.SetAct1Conditions();
+                gsm.LocalRemovePlayer(0);
+                gsm.LocalAddPlayer(0, settings.currentSave.unlocks, CharacterType.Alex, 0);
+                var player = uc.players[0];
+                Assert.Equal(CharacterType.Alex, player.Type);
+                GameFixture.Run(gsm, 60);
+                ((IXNOLIX.Engine.Controllers.PlayerController)player.controller).SetMoney(1234);
+
+                gsm.GameState.FillUpdateContextNoInput(uc, true);
+                SaveGame.AutoSaveLocallyAfterSavingRudy(uc, gsm.GameState, definitions);
+
+                var back = Assert.Single(SaveGame.LoadSaveGamePreviews(definitions));
+                Assert.Same(definitions.levels["levels\\rchs-gym"], back.storyProgress.lastLevel);
+                Assert.Equal("RCHSLobby", back.storyProgress.lastLevelTargetSpawn);
+                Assert.True(back.storyProgress.ivanDefeated);
+                Assert.Equal(CharacterType.Alex, back.selectedCharacters[0].characterType);
+                var hero = back.unlocks.GetHeroIfUnlockedAndHasData(CharacterType.Alex);
+                Assert.Equal(1234, Assert.Single(hero.backpacks).money);
+            });
+        }
     }
 }

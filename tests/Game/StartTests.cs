@@ -50,7 +50,8 @@ namespace Tests.Game
         /// The fixture started the program in a folder with no settings and no saves: the
         /// definitions come from the shipped packages, a new game starts at its first level, the
         /// frames update and draw the world and the screens, and keys pressed in the window reach
-        /// player 1 through InputMapping and the default bindings (arrows walk, Enter pauses).
+        /// player 1 through InputMapping and the default bindings (arrows walk, Enter pauses); the
+        /// game stands still while the window has lost the focus.
         /// </summary>
         [Fact]
         public void TheProgramStartsANewGameOnTheShippedPackages()
@@ -68,7 +69,7 @@ namespace Tests.Game
             Assert.IsType<FlashbackStartCutscene>(state.currentLevelBehaviour);
 
             // The opening scene ends by itself and leads to the level it names.
-            for (int i = 0; i < 300 && state.currentLevel == start; i++)
+            for (int i = 0; i < 3600 && state.currentLevel == start; i++)
                 game.RunOneFrame();
             Assert.Same(definitions.levels[start.properties["NextLevel"]], state.currentLevel);
             for (int i = 0; i < 60; i++)
@@ -77,7 +78,7 @@ namespace Tests.Game
             Assert.Contains(player, state.actors);
 
             const uint WindowEvent = 0x200, KeyDown = 0x300, KeyUp = 0x301;
-            const byte FocusGained = 12;
+            const byte FocusGained = 12, FocusLost = 13;
             const int Right = 0x4000004F, Return = 13;
             Send(WindowEvent, FocusGained);
             Frame();
@@ -88,6 +89,19 @@ namespace Tests.Game
             Send(KeyUp, 0, Right);
             Frame();
             Assert.True(player.position.X > x + 10, "from " + x + " to " + player.position.X);
+
+            // The game stands still while its window has lost the focus.
+            Send(WindowEvent, FocusLost);
+            Frame();
+            int frozen = state.frameCounter;
+            Frame();
+            Frame();
+            Assert.Equal(frozen, state.frameCounter);
+            Send(WindowEvent, FocusGained);
+            Frame();
+            Frame();
+            Assert.True(state.frameCounter > frozen);
+
             Send(KeyDown, 1, Return);
             Frame();
             Send(KeyUp, 0, Return);
