@@ -71,6 +71,13 @@ namespace Tests.Game
                 gsm.Update(new MultiInputState { Player1 = player1 }, true);
         }
 
+        /// <summary>Player 1 presses a button and lets go.</summary>
+        public static void Press(GameStateManager gsm, InputState button)
+        {
+            Run(gsm, 1, button);
+            Run(gsm, 1);
+        }
+
         /// <summary>Runs a test in an empty working directory of its own.</summary>
         public void InNewDirectory(Action test)
         {

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using IXNOLIX.Engine;
+using fwd.rollback;
+using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.AssetManagement;
+using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;
@@ -56,22 +59,16 @@ namespace Tests.Game
         }
 
         /// <summary>
-        /// The game state enters a menu level (players wait off it, its menu is up), a story level
-        /// (players at its spawn, its script running) and a versus level (an arena match), and
-        /// runs frames in each.
+        /// The game state enters a story level (players at its spawn, its script running) and a
+        /// menu level (players wait off it, its menu is up), and from the game setup menu, with a
+        /// CPU added, a versus match in an arena level, running frames in each.
         /// </summary>
         [Fact]
-        public void EnteringMenuStoryAndVersusLevels()
+        public void EnteringStoryMenuAndVersusLevels()
         {
-            var gsm = fixture.NewGameState("uilevels\\game-setup");
-            var state = gsm.GameState;
-            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
-            Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
-            Assert.Empty(state.actors);
-            GameFixture.Run(gsm, 30);
-
             // The first floor's script pops up its tutorial once the players are in.
-            fixture.Enter(gsm, "levels\\rchs-level-1");
+            var gsm = fixture.NewGameState("levels\\rchs-level-1");
+            var state = gsm.GameState;
             Assert.Equal("RiverCityHighFirstFloor", state.currentLevelBehaviour.GetType().Name);
             var player = gsm.updateContext.players[0];
             Assert.Contains(player, state.actors);
@@ -79,12 +76,33 @@ namespace Tests.Game
             GameFixture.Run(gsm, 120);
             Assert.NotNull(state.currentLevelBehaviour.popupMenu);
 
-            // The training arena sets up a match and brings on its dummy.
-            fixture.Enter(gsm, "levels\\versus\\trial");
-            Assert.True(state.currentLevelBehaviour.IsArena);
-            Assert.NotNull(state.currentLevelBehaviour.arenaState);
+            fixture.Enter(gsm, "uilevels\\game-setup");
+            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            Assert.Empty(state.actors);
+            GameFixture.Run(gsm, 10);
+
+            // Game type (the top row) to versus, add a CPU, then Ready (the bottom row).
+            for (int i = 0; i < 5; i++)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            ArenaState match = setup.ArenaState;
+            Assert.NotNull(match);
+            for (int i = 0; i < 5; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(2, setup.TotalPlayersCount);
+            for (int i = 0; i < setup.ItemsPerPage; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+
+            Assert.True(state.currentLevel.IsDefinedAsAnArena);
+            Assert.Same(match, state.currentLevelBehaviour.arenaState);
+            var cpu = Assert.Single(state.actors.OfType<Character>(), c => !c.IsPlayer);
+            Assert.True(player.team.IsArena() && cpu.team.IsArena() && player.team != cpu.team, player.team + " against " + cpu.team);
             GameFixture.Run(gsm, 300);
-            Assert.Contains(state.actors, a => a.GetType().Name == "Dummy");
+            Assert.Contains(cpu, state.actors);
+            Assert.IsType<CombatController>(cpu.controller);
         }
     }
 }

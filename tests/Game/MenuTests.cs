@@ -13,12 +13,6 @@ namespace Tests.Game
         readonly GameFixture fixture;
         public MenuTests(GameFixture fixture) { this.fixture = fixture; }
 
-        static void Press(GameStateManager gsm, InputState button)
-        {
-            GameFixture.Run(gsm, 1, button);
-            GameFixture.Run(gsm, 1);
-        }
-
         /// <summary>
         /// Player 1's buttons reach the menus through the game state: they move the game setup
         /// menu's caret and pick the story, which starts the save's level; in a level, Start opens
@@ -36,33 +30,33 @@ namespace Tests.Game
                 GameFixture.Run(gsm, 10);
                 int story = menu.itemIndex;
 
-                Press(gsm, InputState.Up);
+                GameFixture.Press(gsm, InputState.Up);
                 Assert.Equal(story - 1, menu.itemIndex);
-                Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Down);
                 Assert.Equal(story, menu.itemIndex);
-                Press(gsm, InputState.Jump);
+                GameFixture.Press(gsm, InputState.Jump);
                 Assert.Same(fixture.Definitions.levels[SaveGame.DefaultSaveGameLevel], state.currentLevel);
 
                 fixture.Enter(gsm, GameFixture.QuietLevel);
                 GameFixture.Run(gsm, 60);
-                Press(gsm, InputState.Start);
+                GameFixture.Press(gsm, InputState.Start);
                 Assert.True(state.IsPlayerPaused(0));
                 var pause = state.GetPauseMenuControlledBy(state.GetPlayerController(0));
                 for (int i = 0; i < 4; i++)
-                    Press(gsm, InputState.Down);
-                Press(gsm, InputState.Jump);
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
                 Assert.IsType<OptionsMenu>(pause.gameMenu.host);
-                Press(gsm, InputState.Down);
-                Press(gsm, InputState.Jump);
+                GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
                 Assert.IsType<AudioSettingsMenu>(pause.gameMenu.host);
-                Press(gsm, InputState.Left);
-                Press(gsm, InputState.Left);
-                Press(gsm, InputState.Kick);
+                GameFixture.Press(gsm, InputState.Left);
+                GameFixture.Press(gsm, InputState.Left);
+                GameFixture.Press(gsm, InputState.Kick);
                 Assert.IsType<OptionsMenu>(pause.gameMenu.host);
                 Assert.Equal(LocalSettings.DefaultMusicVolume - 0.2f, LocalSettings.ReadFromFile(null).musicVolume, 3);
 
-                Press(gsm, InputState.Kick);
-                Press(gsm, InputState.Start);
+                GameFixture.Press(gsm, InputState.Kick);
+                GameFixture.Press(gsm, InputState.Start);
                 Assert.False(state.IsPlayerPaused(0));
             });
         }
