@@ -61,7 +61,8 @@ namespace Tests.Game
         /// <summary>
         /// The game state enters a story level (players at its spawn, its script running) and a
         /// menu level (players wait off it, its menu is up), and from the game setup menu, with a
-        /// CPU added, a versus match in an arena level, running frames in each.
+        /// CPU added and a time limit, a versus match in an arena level, whose round the time out
+        /// decides before the match summary.
         /// </summary>
         [Fact]
         public void EnteringStoryMenuAndVersusLevels()
@@ -82,7 +83,8 @@ namespace Tests.Game
             Assert.Empty(state.actors);
             GameFixture.Run(gsm, 10);
 
-            // Game type (the top row) to versus, add a CPU, then Ready (the bottom row).
+            // Game type (the top row) to versus, add a CPU, a one minute time limit (row 4), then
+            // Ready (the bottom row).
             for (int i = 0; i < 5; i++)
                 GameFixture.Press(gsm, InputState.Up);
             GameFixture.Press(gsm, InputState.Jump);
@@ -92,17 +94,29 @@ namespace Tests.Game
                 GameFixture.Press(gsm, InputState.Down);
             GameFixture.Press(gsm, InputState.Jump);
             Assert.Equal(2, setup.TotalPlayersCount);
+            while (menu.gameMenu.itemIndex > 4)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(60 * 60, match.timeLimit);
             for (int i = 0; i < setup.ItemsPerPage; i++)
                 GameFixture.Press(gsm, InputState.Down);
             GameFixture.Press(gsm, InputState.Jump);
 
-            Assert.True(state.currentLevel.IsDefinedAsAnArena);
+            Level arena = state.currentLevel;
+            Assert.True(arena.IsDefinedAsAnArena);
             Assert.Same(match, state.currentLevelBehaviour.arenaState);
             var cpu = Assert.Single(state.actors.OfType<Character>(), c => !c.IsPlayer);
             Assert.True(player.team.IsArena() && cpu.team.IsArena() && player.team != cpu.team, player.team + " against " + cpu.team);
             GameFixture.Run(gsm, 300);
             Assert.Contains(cpu, state.actors);
             Assert.IsType<CombatController>(cpu.controller);
+
+            // Time out decides the round, and the match summary follows.
+            for (int i = 0; i < 6000 && state.currentLevel == arena; i++)
+                GameFixture.Run(gsm, 1);
+            Assert.Equal(0, match.timeRemaining);
+            Assert.Equal(1, match.teamWins.Sum(w => w));
+            Assert.IsType<MatchSummaryLevel>(state.currentLevelBehaviour);
         }
     }
 }
