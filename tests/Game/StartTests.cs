@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using IXNOLIX.Engine;
-using IXNOLIX.Engine.LevelBehaviours.Cutscenes;
+using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.LocalData;
 using Xunit;
@@ -24,6 +24,11 @@ namespace Tests.Game
             [FieldOffset(12)] public byte stateOrWindowEvent;
             [FieldOffset(20)] public int keySym;
         }
+
+        // SDL's event types, window events and key symbols.
+        const uint WindowEvent = 0x200, KeyDown = 0x300, KeyUp = 0x301;
+        const byte FocusGained = 12, FocusLost = 13;
+        const int Right = 0x4000004F, Down = 0x40000051, Up = 0x40000052, Space = 32, Return = 13;
 
         [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(ref SdlEvent e);
         [DllImport("libSDL2-2.0.so.0")] static extern uint SDL_GetWindowID(IntPtr window);
@@ -48,40 +53,44 @@ namespace Tests.Game
 
         /// <summary>
         /// The fixture started the program in a folder with no settings and no saves: the
-        /// definitions come from the shipped packages, a new game starts at its first level, the
-        /// frames update and draw the world and the screens, and keys pressed in the window reach
-        /// player 1 through InputMapping and the default bindings (arrows walk, Enter pauses); the
-        /// game stands still while the window has lost the focus.
+        /// definitions come from the shipped packages and the game opens on its first menu, the
+        /// game setup. Keys pressed in the window reach player 1 through InputMapping and the
+        /// default bindings: the arrows move through the menu and Space starts the story, whose
+        /// opening scene leads to its first level; there the arrows walk and Enter pauses. The
+        /// game stands still while the window has lost the focus. The frames update and draw the
+        /// world and the screens.
         /// </summary>
         [Fact]
-        public void TheProgramStartsANewGameOnTheShippedPackages()
+        public void TheProgramOpensOnItsMenuAndPlaysFromTheKeyboard()
         {
             var game = fixture.Game;
             Definitions definitions = game.definitions;
             Assert.True(game.DidFinishLoading);
             Assert.Equal(definitions.levels.Count, definitions.levelsList.Count);
-            Assert.All(new[] { "uilevels\\game-setup", "uilevels\\character-select", "uilevels\\arena-select", "levels\\versus\\trial" },
-                key => Assert.True(definitions.levels.ContainsKey(key), key));
-
             var state = game.gameStateManager.GameState;
+            var setup = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            Assert.Same(definitions.levels["uilevels\\game-setup"], state.currentLevel);
+
+            Send(WindowEvent, FocusGained);
+            Frame();
+            int story = setup.gameMenu.itemIndex;
+            Key(Up);
+            Assert.Equal(story - 1, setup.gameMenu.itemIndex);
+            Key(Down);
+            Assert.Equal(story, setup.gameMenu.itemIndex);
+            Key(Space);
             Level start = definitions.levels[SaveGame.DefaultSaveGameLevel];
             Assert.Same(start, state.currentLevel);
-            Assert.IsType<FlashbackStartCutscene>(state.currentLevelBehaviour);
 
             // The opening scene ends by itself and leads to the level it names.
             for (int i = 0; i < 3600 && state.currentLevel == start; i++)
-                game.RunOneFrame();
+                Frame();
             Assert.Same(definitions.levels[start.properties["NextLevel"]], state.currentLevel);
             for (int i = 0; i < 60; i++)
-                game.RunOneFrame();
+                Frame();
             var player = game.gameStateManager.updateContext.players[0];
             Assert.Contains(player, state.actors);
 
-            const uint WindowEvent = 0x200, KeyDown = 0x300, KeyUp = 0x301;
-            const byte FocusGained = 12, FocusLost = 13;
-            const int Right = 0x4000004F, Return = 13;
-            Send(WindowEvent, FocusGained);
-            Frame();
             int x = player.position.X;
             Send(KeyDown, 1, Right);
             for (int i = 0; i < 20; i++)
@@ -90,7 +99,6 @@ namespace Tests.Game
             Frame();
             Assert.True(player.position.X > x + 10, "from " + x + " to " + player.position.X);
 
-            // The game stands still while its window has lost the focus.
             Send(WindowEvent, FocusLost);
             Frame();
             int frozen = state.frameCounter;
@@ -102,11 +110,17 @@ namespace Tests.Game
             Frame();
             Assert.True(state.frameCounter > frozen);
 
-            Send(KeyDown, 1, Return);
-            Frame();
-            Send(KeyUp, 0, Return);
-            Frame();
+            Key(Return);
             Assert.True(state.IsPlayerPaused(0));
+        }
+
+        /// <summary>A key pressed and let go, a frame each.</summary>
+        void Key(int keySym)
+        {
+            Send(KeyDown, 1, keySym);
+            Frame();
+            Send(KeyUp, 0, keySym);
+            Frame();
         }
     }
 }
