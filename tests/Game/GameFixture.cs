@@ -49,6 +49,7 @@ namespace Tests.Game
         {
             var localSettings = new LocalSettings((GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceManager)));
             SaveGame saveGame = SaveGame.NewGame(Definitions, localSettings.language, beta: false, exclusiveKunioRiki: false);
+            localSettings.currentSave = saveGame;
             var gsm = new GameStateManager(saveGame, Definitions, new DefinitionObjectTable(), new Camera(), localSettings, tracker);
             gsm.LoadSaveGame(saveGame);
             gsm.LocalAddPlayer(0, saveGame.unlocks, character, 0);
@@ -68,6 +69,13 @@ namespace Tests.Game
         {
             for (int i = 0; i < frames; i++)
                 gsm.Update(new MultiInputState { Player1 = player1 }, true);
+        }
+
+        /// <summary>Player 1 presses a button and lets go.</summary>
+        public static void Press(GameStateManager gsm, InputState button)
+        {
+            Run(gsm, 1, button);
+            Run(gsm, 1);
         }
 
         /// <summary>Runs a test in an empty working directory of its own.</summary>
