@@ -15,6 +15,7 @@ using Serialization.Context;
 using Common.GlobalInput;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.AI;
+using IXNOLIX.Engine.Audio;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LocalData;
@@ -40,6 +41,10 @@ namespace IXNOLIX
         readonly Camera screenCamera = new Camera { ContentTargetInPixels = new Point(Camera.NativeWidth / 2, Camera.NativeHeight) };
         readonly Camera tvCamera = new Camera { ContentTargetInPixels = new Point(Camera.NativeWidth / 2, Camera.NativeHeight) };
         CameraDirector cameraDirector;
+        // Rain and snow run here, beside the game state: the level behaviour only says which weather it has.
+        RainDrops rainDrops;
+        readonly SnowFlakes snowFlakes = new SnowFlakes();
+        readonly XorShift weatherRandom = new XorShift();
 
         public Definitions definitions;
         public GameStateManager gameStateManager;
@@ -134,6 +139,7 @@ namespace IXNOLIX
             EnterFirstMenu();
             rollbackDriver = new RollbackDriver(gameStateManager);
             cameraDirector = new CameraDirector { camera = camera };
+            rainDrops = new RainDrops(definitions.effects, definitions.GetSound(definitions.GetCue(CueName.Rain, null)));
 
             SpriteFont defaultFont = Content.Load<SpriteFont>("DefaultFont");
             screenManager = new ScreenManager(this, new UIContext(definitions, localSettings, new LocalAudioPlayer(definitions), defaultFont), definitions, localSettings);
@@ -202,11 +208,25 @@ namespace IXNOLIX
             screenManager.Update(null, gameTime, screenCamera);
             rollbackDriver.Update(InputMapping.GetMultiInputState(localSettings, !IsActive, screenManager.GetPureLocalScreen()));
             HandOnMenuRequests();
+            UpdateWeather(gameStateManager.GameState);
             gameStateManager.UpdateSmoothing();
             // The camera follows the players automatically.
             cameraDirector.Update(gameStateManager.GameState, -1);
 
             base.Update(gameTime);
+        }
+
+        void UpdateWeather(IXNOLIXGameState gameState)
+        {
+            WeatherType weather = gameState.currentLevelBehaviour.weatherType;
+            if (weather == WeatherType.Raining)
+                rainDrops.Update(gameState, gameStateManager.updateContext.physics, weatherRandom);
+            else
+                rainDrops.Reset();
+            if (weather == WeatherType.Snowing)
+                snowFlakes.Update(gameState, gameStateManager.updateContext.physics, weatherRandom);
+            else
+                snowFlakes.Reset();
         }
 
         protected override void Draw(GameTime gameTime)
@@ -223,6 +243,8 @@ namespace IXNOLIX
             var shadowCasterList = new ShadowCasterList();
             IXNOLIXGameState gameState = gameStateManager.GameState;
             gameState.RegisterForDrawing(sortedDrawList, shadowCasterList, gameStateManager.smoothingManager);
+            rainDrops.RegisterToDraw(sortedDrawList, definitions, camera, gameState.currentLevel.cameraBounds);
+            snowFlakes.RegisterToDraw(sortedDrawList, definitions, camera, gameState.currentLevel.cameraBounds);
             gameState.Draw(camera, GraphicsDevice, screenManager.drawContext, sortedDrawList, shadowCasterList, localSettings.displayDamage, null, gameStateManager.smoothingManager);
 
             screenManager.Draw(null, gameTime, screenCamera, tvCamera);
