@@ -33,7 +33,8 @@ namespace Pixel3D.Animations
         /// SnapToGround (Boolean), cue (nullable string), an Int32 count of trigger strings, then an
         /// Int32 count of masks, each a TagSet and its MaskData (OffsetX, OffsetY, Width, Height as
         /// Int32, then the packed words from the context's mask reader), then an Int32 count of
-        /// incoming attachments, each a TagSet and three Int32.
+        /// incoming attachments, each a TagSet and three Int32, then an Int32 count of outgoing
+        /// attachments, each a TagSet and an OutgoingAttachment.
         /// </summary>
         public AnimationFrame(AnimationDeserializeContext context)
         {
@@ -64,6 +65,12 @@ namespace Pixel3D.Animations
                 TagSet tags = context.ReadTagSet();
                 incomingAttachments.Add(tags, br.ReadPosition());
             }
+            int outgoingCount = br.ReadInt32();
+            for (int i = 0; i < outgoingCount; i++)
+            {
+                TagSet tags = context.ReadTagSet();
+                outgoingAttachments.Add(tags, new OutgoingAttachment(context));
+            }
         }
 
         public void Serialize(AnimationSerializeContext context)
@@ -93,6 +100,12 @@ namespace Pixel3D.Animations
             {
                 context.WriteTagSet(entry.Key);
                 bw.Write(entry.Value);
+            }
+            bw.Write(outgoingAttachments.Count);
+            foreach (KeyValuePair<TagSet, OutgoingAttachment> entry in outgoingAttachments)
+            {
+                context.WriteTagSet(entry.Key);
+                entry.Value.Serialize(context);
             }
         }
 

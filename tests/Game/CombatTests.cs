@@ -34,7 +34,9 @@ namespace Tests.Game
             var controller = Assert.IsType<CombatController>(fighter.controller);
             Position idleStart = idle.position;
 
-            GameFixture.Run(gsm, 90);
+            // It comes at the player (and, within reach, strikes and steps back).
+            for (int i = 0; i < 90 && Math.Abs(fighter.position.X - player.position.X) >= 40; i++)
+                GameFixture.Run(gsm, 1);
             Assert.Same(player, controller.Target);
             Assert.True(Math.Abs(fighter.position.X - player.position.X) < 40, "fighter at " + fighter.position + ", player at " + player.position);
             Assert.True(fighter.facingLeft);

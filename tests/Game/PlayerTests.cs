@@ -17,9 +17,7 @@ namespace Tests.Game
 
         /// <summary>
         /// Player 1's buttons reach the character through its PlayerController: it walks and turns
-        /// with the stick, jumps and comes down, and Punch starts an attack. (The shipped character
-        /// sets hold no animations, so an attack never ends, hits nothing, and grabs find nothing
-        /// to hold: see the report.)
+        /// with the stick, jumps and comes down, and Punch starts an attack.
         /// </summary>
         [Fact]
         public void InputWalksJumpsAndAttacks()

@@ -1,0 +1,142 @@
+using System.Linq;
+using fwd.rollback;
+using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.Heroes;
+using IXNOLIX.Engine.Actors.OG;
+using IXNOLIX.Engine.Actors.Projectiles;
+using IXNOLIX.Engine.Actors.Weapons;
+using IXNOLIX.Engine.Story;
+using Pixel3D;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// The fighting jobs on the shipped character, weapon and projectile sets: their animations
+    /// end, their attack frames strike what their masks reach, their attachment points hold what
+    /// is grabbed.
+    /// </summary>
+    [Collection("Game")]
+    public class FightingTests
+    {
+        readonly GameFixture fixture;
+        public FightingTests(GameFixture fixture) { this.fixture = fixture; }
+
+        /// <summary>Player 1 (Kunio) on the quiet level, and a fighter with no controller in front of them, facing them.</summary>
+        GameStateManager PlayerAndFighter(out Character player, out Thug fighter, int distance)
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            GameFixture.Run(gsm, 60);
+            player = uc.players[0];
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            fighter = Thug.Create(uc, player.position + new Position(distance, 0, 0), ControllerType.None, Team.Evil);
+            fighter.facingLeft = true;
+            gsm.GameState.actors.Add(fighter);
+            GameFixture.Run(gsm, 2);
+            return gsm;
+        }
+
+        /// <summary>Punch hurts the fighter in reach; the punch and the hurt both end.</summary>
+        [Fact]
+        public void APunchHitsAndDamagesAFighter()
+        {
+            var gsm = PlayerAndFighter(out var player, out var fighter, 24);
+            int stamina = fighter.stamina;
+
+            GameFixture.Press(gsm, InputState.Punch);
+            Assert.IsAssignableFrom<Character.IAmAttacking>(player.CurrentState);
+            GameFixture.Run(gsm, 10);
+            Assert.True(fighter.stamina < stamina);
+            GameFixture.Run(gsm, 30);
+            Assert.IsType<Ambulator.IdleState>(player.CurrentState);
+            Assert.IsType<Ambulator.IdleState>(fighter.CurrentState);
+        }
+
+        /// <summary>A fighter the combat controller drives comes at the player and hurts them.</summary>
+        [Fact]
+        public void AComputerFighterAttacksThePlayer()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            GameFixture.Run(gsm, 60);
+            var player = uc.players[0];
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            gsm.GameState.actors.Add(Thug.Create(uc, player.position + new Position(90, 0, 0), ControllerType.Combat, Team.Evil));
+            int stamina = player.stamina;
+
+            GameFixture.Run(gsm, 240);
+            Assert.True(player.stamina < stamina);
+        }
+
+        /// <summary>
+        /// Grab takes hold of the fighter in reach; a downed fighter picked up is thrown with Kick,
+        /// flies and lands away.
+        /// </summary>
+        [Fact]
+        public void GrabHoldsAFighterAndAThrowSendsItFlying()
+        {
+            var gsm = PlayerAndFighter(out var player, out var fighter, 22);
+            GameFixture.Press(gsm, InputState.Grab);
+            GameFixture.Run(gsm, 10);
+            Assert.IsType<Character.GrabCharacterState>(player.CurrentState);
+            Assert.Same(fighter, player.HeldActor);
+            Assert.IsType<Character.GrabbedState>(fighter.CurrentState);
+
+            gsm = PlayerAndFighter(out player, out fighter, 24);
+            gsm.GameState.FillUpdateContextNoInput(gsm.updateContext, true);
+            fighter.KnockDown(gsm.updateContext, player);
+            GameFixture.Run(gsm, 40);
+            GameFixture.Press(gsm, InputState.Grab);
+            GameFixture.Run(gsm, 10);
+            Assert.Same(fighter, player.HeldActor);
+            Position held = fighter.position;
+            GameFixture.Press(gsm, InputState.Kick);
+            GameFixture.Run(gsm, 40);
+            Assert.Null(player.HeldActor);
+            Assert.True(fighter.position.X > held.X + 30, "from " + held + " to " + fighter.position);
+            Assert.IsAssignableFrom<Character.IAmDowned>(fighter.CurrentState);
+        }
+
+        /// <summary>A bat picked up with Grab and thrown with Kick flies at the fighter and hurts it.</summary>
+        [Fact]
+        public void AWeaponPickedUpAndThrownHits()
+        {
+            var gsm = PlayerAndFighter(out var player, out var fighter, 100);
+            gsm.GameState.FillUpdateContextNoInput(gsm.updateContext, true);
+            var bat = Weapon.Create(gsm.updateContext, WeaponType.Bat, player.position + new Position(16, 0, 0));
+            gsm.GameState.actors.Add(bat);
+            int stamina = fighter.stamina;
+
+            GameFixture.Press(gsm, InputState.Grab);
+            GameFixture.Run(gsm, 20);
+            Assert.Same(bat, player.HeldActor);
+            GameFixture.Press(gsm, InputState.Kick);
+            GameFixture.Run(gsm, 30);
+            Assert.Null(player.HeldActor);
+            Assert.True(fighter.stamina < stamina);
+        }
+
+        /// <summary>Glen's Hadouglen fires its projectile on its trigger; the shot flies into the fighter, hurts it and bursts.</summary>
+        [Fact]
+        public void AProjectileFiredByAMoveHitsAndDamages()
+        {
+            var gsm = PlayerAndFighter(out var player, out var fighter, 100);
+            var uc = gsm.updateContext;
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            var glen = Glen.Create(uc, player.position + new Position(30, 0, 0), ControllerType.None, Team.Good);
+            glen.facingLeft = false;
+            gsm.GameState.actors.Add(glen);
+            int stamina = fighter.stamina;
+
+            glen.SetState<Glen.HadouglenState>(uc);
+            GameFixture.Run(gsm, 8);
+            Assert.Single(gsm.GameState.actors.OfType<Hadouglen>());
+            GameFixture.Run(gsm, 50);
+            Assert.True(fighter.stamina < stamina);
+            Assert.Empty(gsm.GameState.actors.OfType<Hadouglen>());
+            Assert.IsType<Ambulator.IdleState>(glen.CurrentState);
+        }
+    }
+}
