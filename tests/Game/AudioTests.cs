@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.OggVorbis;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace Tests.Game
@@ -45,6 +51,34 @@ namespace Tests.Game
                 File.WriteAllBytes("bad.ixnolix", new byte[] { 1, 2, 3, 4, 0, 0, 0, 0 });
                 Assert.ThrowsAny<Exception>(() => ReadAudioPackage.ReadHeader(Path.GetFullPath("bad.ixnolix")));
             });
+        }
+
+        /// <summary>
+        /// The shipped packages as the program loads them: every name of CueName is a cue whose
+        /// sound decodes, and a move on the game setup menu plays its cue, which MonoGame starts
+        /// on an OpenAL source of its own.
+        /// </summary>
+        [Fact]
+        public void EveryCueNameHasASoundAndAMenuMoveStartsOne()
+        {
+            var definitions = fixture.Definitions;
+            var sounds = typeof(CueName).GetFields().Select(f => definitions.GetSound(definitions.GetCue((string)f.GetValue(null), null))).ToList();
+            Assert.DoesNotContain(null, sounds);
+            Assert.True(SpinWait.SpinUntil(() => sounds.All(s => s.soundEffect != null), 10000));
+
+            var controller = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController").GetProperty("Instance").GetValue(null);
+            var sourcesInUse = (List<int>)controller.GetType().GetField("inUseSourcesCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            GameFixture.Run(gsm, 10);
+            // The game keeps no hold on a sound it plays: no collection may finalize it and free its source.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            int before = sourcesInUse.Count;
+            Assert.True(GC.TryStartNoGCRegion(16 << 20));
+            GameFixture.Run(gsm, 1, InputState.Down);
+            int after = sourcesInUse.Count;
+            GC.EndNoGCRegion();
+            Assert.Equal(before + 1, after);
         }
     }
 }
