@@ -7,6 +7,7 @@ using System.Threading;
 using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.OggVorbis;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
@@ -56,7 +57,8 @@ namespace Tests.Game
         /// <summary>
         /// The shipped packages as the program loads them: every name of CueName is a cue whose
         /// sound decodes, and a move on the game setup menu plays its cue, which MonoGame starts
-        /// on an OpenAL source of its own.
+        /// on an OpenAL source of its own; with every source busy, a cue plays nothing, and the
+        /// sources of the sounds that ended are taken back.
         /// </summary>
         [Fact]
         public void EveryCueNameHasASoundAndAMenuMoveStartsOne()
@@ -70,15 +72,16 @@ namespace Tests.Game
             var sourcesInUse = (List<int>)controller.GetType().GetField("inUseSourcesCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
             var gsm = fixture.NewGameState("uilevels\\game-setup");
             GameFixture.Run(gsm, 10);
-            // The game keeps no hold on a sound it plays: no collection may finalize it and free its source.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             int before = sourcesInUse.Count;
-            Assert.True(GC.TryStartNoGCRegion(16 << 20));
-            GameFixture.Run(gsm, 1, InputState.Down);
-            int after = sourcesInUse.Count;
-            GC.EndNoGCRegion();
-            Assert.Equal(before + 1, after);
+            // The frame alone, without the framework's update that takes back the sounds that ended.
+            gsm.Update(new MultiInputState { Player1 = InputState.Down }, true);
+            Assert.Equal(before + 1, sourcesInUse.Count);
+
+            // More sounds at once than OpenAL has sources: those over are left out.
+            for (int i = 0; i < 300; i++)
+                gsm.updateContext.PlayCueGlobal(CueName.NavSelectSound);
+            // Once they end, the framework's update takes their sources back.
+            Assert.True(SpinWait.SpinUntil(() => { FrameworkDispatcher.Update(); return sourcesInUse.Count <= before; }, 5000));
         }
     }
 }

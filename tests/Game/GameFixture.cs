@@ -64,11 +64,17 @@ namespace Tests.Game
             gsm.GameState.SetAsCurrentLevel(Definitions.levels[level], Symbols.DefaultSpawn, gsm.updateContext);
         }
 
-        /// <summary>Runs frames with player 1 holding the buttons given.</summary>
+        /// <summary>
+        /// Runs frames with player 1 holding the buttons given, each after the framework's own
+        /// update, as MonoGame's loop runs them (it takes back the sounds that have ended).
+        /// </summary>
         public static void Run(GameStateManager gsm, int frames, InputState player1 = 0)
         {
             for (int i = 0; i < frames; i++)
+            {
+                FrameworkDispatcher.Update();
                 gsm.Update(new MultiInputState { Player1 = player1 }, true);
+            }
         }
 
         /// <summary>Player 1 presses a button and lets go.</summary>

@@ -20,11 +20,22 @@ namespace IXNOLIX.Engine.Audio
 			if (sound == null || sound.soundEffect == null)
 				return;
 
+			float volume = Math.Clamp(parameters.volume * fpp.fade * SafeSoundEffect.SoundEffectVolume, 0f, 1f);
+			float pitch = Math.Clamp(parameters.pitch + fpp.pitch, -1f, 1f);
+			float pan = Math.Clamp(parameters.pan + fpp.pan, -1f, 1f);
+			if (!loop)
+			{
+				// MonoGame's own pool takes back the instance once it ends; with every voice busy
+				// the sound is left out.
+				sound.soundEffect.Play(volume, pitch, pan);
+				return;
+			}
+
 			SoundEffectInstance instance = sound.soundEffect.CreateInstance();
-			instance.Volume = Math.Clamp(parameters.volume * fpp.fade * SafeSoundEffect.SoundEffectVolume, 0f, 1f);
-			instance.Pitch = Math.Clamp(parameters.pitch + fpp.pitch, -1f, 1f);
-			instance.Pan = Math.Clamp(parameters.pan + fpp.pan, -1f, 1f);
-			instance.IsLooped = loop;
+			instance.Volume = volume;
+			instance.Pitch = pitch;
+			instance.Pan = pan;
+			instance.IsLooped = true;
 			instance.Play();
 		}
 	}
