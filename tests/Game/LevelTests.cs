@@ -59,10 +59,10 @@ namespace Tests.Game
         }
 
         /// <summary>
-        /// The game state enters a story level (players at its spawn, its script running) and a
-        /// menu level (players wait off it, its menu is up), and from the game setup menu, with a
-        /// CPU added and a time limit, a versus match in an arena level, whose round the time out
-        /// decides before the match summary.
+        /// The game state enters a story level (players at its spawn, its script running, its
+        /// tutorial pop-up closed by OK) and a menu level (players wait off it, its menu is up),
+        /// and from the game setup menu, with a CPU added and a time limit, a versus match in an
+        /// arena level, whose round the time out decides before the match summary.
         /// </summary>
         [Fact]
         public void EnteringStoryMenuAndVersusLevels()
@@ -76,6 +76,14 @@ namespace Tests.Game
             Assert.Contains(player.position, state.currentLevel.playerSpawns[Symbols.DefaultSpawn]);
             GameFixture.Run(gsm, 120);
             Assert.NotNull(state.currentLevelBehaviour.popupMenu);
+            // Its OK (Punch) closes it once its cooldown is over, and the players move again.
+            GameFixture.Run(gsm, 120);
+            GameFixture.Press(gsm, InputState.Punch);
+            GameFixture.Run(gsm, 30);
+            Assert.Null(state.currentLevelBehaviour.popupMenu);
+            int x = player.position.X;
+            GameFixture.Run(gsm, 20, InputState.Right);
+            Assert.True(player.position.X > x + 10, "from " + x + " to " + player.position.X);
 
             fixture.Enter(gsm, "uilevels\\game-setup");
             var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);

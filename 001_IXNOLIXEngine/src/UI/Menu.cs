@@ -597,6 +597,8 @@ namespace IXNOLIX.Engine.UI
 			{
 				default:
 				case TransitionDirection.None:
+					// Without a slide the menu is in, or out, at once.
+					this.menuTransition = MenuTransition.None;
 					break;
 
 				case TransitionDirection.RightToLeft:
