@@ -249,7 +249,7 @@ namespace IXNOLIX.Engine.UI
                 foreach (var mapObjectiveInstance in this.mapObjectives)
                 {
                     var mapObjectiveData = drawContext.definitions.mapObjectives[mapObjectiveInstance.index];
-                    var isSelected = mapObjectiveInstance.index == selectedObjectiveIndex;
+                    var isSelected = mapObjectiveInstance.index == this.mapObjectives[selectedObjectiveIndex].index;
                     // Objectives without a pip head use the generic marker. The selected one uses
                     // the Selected variant and appears only on blink frames, so it flashes.
                     if (mapObjectiveData.pipHead == null)
