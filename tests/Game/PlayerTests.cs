@@ -2,7 +2,9 @@ using System.Linq;
 using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.NPCs;
 using IXNOLIX.Engine.Controllers;
+using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Story;
 using Pixel3D;
 using Xunit;
@@ -92,6 +94,41 @@ namespace Tests.Game
             Money.SpawnMoneyExplosion(1350, uc, player.position, WantedFor.NoCrime, coinsOnly: true);
             Assert.Equal(8, uc.deferredSpawn.Count);
             Assert.Same(fixture.Definitions.coin, uc.deferredSpawn.Last().animationSet);
+        }
+
+        /// <summary>
+        /// A player who walks up to the suit store's counter buys from its menu (Jump picks, Jump
+        /// says yes): the hat is refused, the money kept, while a part of the suit is missing;
+        /// once the other four parts are owned it sells for its price and completes the suit.
+        /// </summary>
+        [Fact]
+        public void TheSuitStoreSellsTheHatOnceTheRestOfTheSuitIsOwned()
+        {
+            var gsm = fixture.NewGameState("levels\\suit-store");
+            var uc = gsm.updateContext;
+            var player = uc.players[0];
+            var controller = (PlayerController)player.controller;
+            var story = gsm.GameState.storyProgress;
+            // The shipped level holds no shop keeper: one stands in as the level's own would.
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            gsm.GameState.actors.Add(new ShopKeeper(fixture.Definitions.levels["levels\\merlins"].things.Single(), uc));
+            var shop = (ShopBehaviour)gsm.GameState.currentLevelBehaviour;
+            // Led from the counter's region to the counter, then shopping.
+            for (int i = 0; i < 900 && !(player.CurrentState is Character.ShoppingState && shop.playerWaitingForShoppingPath == null); i++)
+                GameFixture.Run(gsm, 1, shop.shopMenu.playerIndex == -1 ? InputState.Right : 0);
+            Assert.IsAssignableFrom<Character.ShoppingState>(player.CurrentState);
+
+            controller.SetMoney(5000);
+            story.suitParts = SuitParts.Shoes | SuitParts.Pants | SuitParts.Tie;
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(5000, controller.Money);
+
+            story.suitParts |= SuitParts.Jacket;
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(2000, controller.Money);
+            Assert.Equal(SuitParts.All, story.suitParts);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace IXNOLIX.Engine.Story
 	}
 
 	/// <summary>
-	/// CanBuyHat is a permission, not a part, so it is outside All.
+	/// CanBuyHat is no part of its own: the suit store sells the hat once the four other parts
+	/// are owned.
 	/// </summary>
 	[Flags]
 	public enum SuitParts : byte
@@ -29,7 +30,7 @@ namespace IXNOLIX.Engine.Story
 		Jacket = 1 << 3,
 		Hat = 1 << 4,
 		All = Shoes | Pants | Tie | Jacket | Hat,
-		CanBuyHat = 1 << 5,
+		CanBuyHat = Shoes | Pants | Tie | Jacket,
 	}
 
 	[Flags]
