@@ -60,5 +60,50 @@ namespace Tests.Game
                 Assert.False(state.IsPlayerPaused(0));
             });
         }
+
+        /// <summary>
+        /// Backing out of a mapping editor puts the caret back on the row that opened it: the
+        /// game pad 1P row and the keyboard row of the input profiles (below the rumble row), and
+        /// the player's row of a new keyboard profile (below its delete row).
+        /// </summary>
+        [Fact]
+        public void MappingEditorsReturnToTheirRows()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var state = gsm.GameState;
+            GameFixture.Run(gsm, 60);
+            GameFixture.Press(gsm, InputState.Start);
+            var menu = state.GetPauseMenuControlledBy(state.GetPlayerController(0)).gameMenu;
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            for (int i = 0; i < 3; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.IsType<InputProfilesMenu>(menu.host);
+
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.IsType<EditGamePadMappingMenu>(menu.host);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.IsType<InputProfilesMenu>(menu.host);
+            Assert.Equal(1, menu.itemIndex);
+
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Left);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.False(Assert.IsType<EditKeyboardMappingsMenu>(menu.host).IsReadOnly);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.IsType<EditKeyboardMappingMenu>(menu.host);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.IsType<EditKeyboardMappingsMenu>(menu.host);
+            Assert.Equal(2, menu.itemIndex);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.IsType<InputProfilesMenu>(menu.host);
+            Assert.Equal(5, menu.itemIndex);
+        }
     }
 }

@@ -416,14 +416,14 @@ namespace IXNOLIX.Engine.UI.Options
 
 		/// <summary>
 		/// Reset runs first. The host and indices set after it are the ones left in place, so the
-		/// caret returns to the edited profile's slot.
+		/// caret returns to the edited profile's slot, whose row is below the rumble row.
 		/// </summary>
 		public void ExitToParentMenu(IReadOnlyContext updateContext, IAudioPlayer audioPlayer)
 		{
 			parent.Reset();
 			parent.host = inputProfilesMenu;
-			parent.itemIndex = slotIndex;
-			parent.caretIndex = slotIndex;
+			parent.itemIndex = (byte)(slotIndex + 1);
+			parent.caretIndex = (byte)(slotIndex + 1);
 			audioPlayer.PlayCueGlobal(CueName.NavNegativeSound);
 		}
 

@@ -518,11 +518,12 @@ namespace IXNOLIX.Engine.UI.Options
         public void ExitToParentMenu(IReadOnlyContext context, IAudioPlayer audioPlayer)
         {
             // Reset comes first. The index, caret and host set afterwards return the parent to
-            // this slot's row under previous, and slotIndex is narrowed to a byte.
+            // this slot's row under previous (one lower when previous has its delete row), and
+            // slotIndex is narrowed to a byte.
             parent.Reset();
 
-            parent.itemIndex = (byte)slotIndex;
-            parent.caretIndex = (byte)slotIndex;
+            parent.itemIndex = (byte)(previous.IsReadOnly ? slotIndex : slotIndex + 1);
+            parent.caretIndex = (byte)(previous.IsReadOnly ? slotIndex : slotIndex + 1);
             parent.host = previous;
 
             // The same negative cue as a refused selection.

@@ -239,15 +239,15 @@ namespace IXNOLIX.Engine.UI.Options
         }
 
         /// <summary>
-        /// Item and caret are set after Reset, both to 4, so the profiles menu reopens with that
-        /// row selected and the caret on it.
+        /// Item and caret are set after Reset, both to 5, so the profiles menu reopens with the
+        /// keyboard row selected and the caret on it.
         /// </summary>
         public void ExitToParentMenu(IReadOnlyContext context, IAudioPlayer audioPlayer)
         {
             parent.Reset();
             parent.host = inputProfilesMenu;
-            parent.itemIndex = 4;
-            parent.caretIndex = 4;
+            parent.itemIndex = 5;
+            parent.caretIndex = 5;
             audioPlayer.PlayCueGlobal(CueName.NavNegativeSound, null);
         }
 
