@@ -434,13 +434,13 @@ namespace IXNOLIX.Engine.UI.Options
 		GamePadState lastGamePadState;
 
 		/// <summary>
-		/// While a row is selected, the next button pressed on the slot's gamepad becomes its
-		/// binding.
+		/// While a button's row is selected, the next button pressed on the slot's gamepad becomes
+		/// its binding (the delete row has no button to bind).
 		/// </summary>
 		public void CustomInput(IReadOnlyContext context, IAudioPlayer audioPlayer, ILocalizationProvider loc, PlayerInput input, int playerIndex)
 		{
 			GamePadState gamePadState = GamePad.GetState(slotIndex);
-			if (parent.selectedItemIndex >= 0)
+			if (GetButtonIndex(parent.selectedItemIndex) >= 0)
 			{
 				foreach (Buttons button in System.Enum.GetValues<Buttons>())
 				{
