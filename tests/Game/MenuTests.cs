@@ -105,5 +105,30 @@ namespace Tests.Game
             Assert.IsType<InputProfilesMenu>(menu.host);
             Assert.Equal(5, menu.itemIndex);
         }
+
+        /// <summary>
+        /// Rumble, switched on the input profiles and applied, is saved with the settings.
+        /// </summary>
+        [Fact]
+        public void AppliedRumbleIsSaved()
+        {
+            fixture.InNewDirectory(() =>
+            {
+                var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+                GameFixture.Run(gsm, 60);
+                GameFixture.Press(gsm, InputState.Start);
+                for (int i = 0; i < 4; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                for (int i = 0; i < 3; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                GameFixture.Press(gsm, InputState.Jump);
+                for (int i = 0; i < 6; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                Assert.Equal(!LocalSettings.DefaultRumble, LocalSettings.ReadFromFile(null).rumble);
+            });
+        }
     }
 }

@@ -556,8 +556,8 @@ namespace IXNOLIX.Engine.UI.Options
 
 		/// <summary>
 		/// A slot left on New is stored as profile 0. The lists are replaced with fresh copies so
-		/// that later edits here do not alias the saved data. The file is written only after every
-		/// field is set.
+		/// that later edits here do not alias the saved data. The files (bindings, and the settings
+		/// that hold rumble) are written only after every field is set.
 		/// </summary>
 		private void ApplyChanges(IReadOnlyContext context)
 		{
@@ -585,6 +585,7 @@ namespace IXNOLIX.Engine.UI.Options
 			localSettings.rumble = rumble;
 
 			inputBindings.WriteToFileAndSync();
+			localSettings.WriteToFile();
 		}
 
 		public void ResetToDefaults(IReadOnlyContext context)
