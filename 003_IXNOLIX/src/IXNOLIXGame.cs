@@ -20,7 +20,9 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.Unlocks;
+using IXNOLIX.Engine.UI;
 using IXNOLIX.Screens;
+using IXNOLIX.Screens.Modals;
 
 namespace IXNOLIX
 {
@@ -163,7 +165,8 @@ namespace IXNOLIX
         /// What the simulation leaves to this machine: a player pressing to join on a menu level
         /// that takes drop-ins joins in their own slot as the character saved for it, and exit to
         /// title (the pause menu's last item, or the options' last), once its yes/no question is
-        /// answered yes, goes back to the first menu.
+        /// answered yes, goes back to the first menu. A settings page waiting to reset to its
+        /// defaults, or left with changes not applied, asks its player first.
         /// </summary>
         void HandOnMenuRequests()
         {
@@ -182,6 +185,28 @@ namespace IXNOLIX
 
             foreach (PauseMenu pauseMenu in gameState.pauseMenus)
             {
+                IGameMenuHost host = pauseMenu.gameMenu?.host;
+                var player = (PlayerIndex)pauseMenu.playerInControl.playerIndex;
+                if (!screenManager.HasModal && host is IResetToDefaults reset && reset.IsWaitingToReset)
+                {
+                    screenManager.AddScreen(new ConfirmModalScreen(gameStateManager.updateContext, Symbols.ResetToDefaults, yes =>
+                    {
+                        reset.IsWaitingToReset = false;
+                        if (yes)
+                            reset.ResetToDefaults(gameStateManager.updateContext);
+                    }), player);
+                }
+                else if (!screenManager.HasModal && host is IAbandonChanges abandon && abandon.IsDirty)
+                {
+                    screenManager.AddScreen(new ConfirmModalScreen(gameStateManager.updateContext, Symbols.AbandonChanges, yes =>
+                    {
+                        if (yes)
+                            abandon.AbandonChanges();
+                        else
+                            abandon.PreserveChanges();
+                    }), player);
+                }
+
                 if (pauseMenu.IsModalDismissed && pauseMenu.gameMenu != null && pauseMenu.gameMenu.host == pauseMenu && pauseMenu.gameMenu.selectedItemIndex == pauseMenu.ItemsPerPage - 1)
                 {
                     // Asked first, as the options' exit to title and the arena's exit do.

@@ -52,18 +52,23 @@ namespace IXNOLIX.Engine.UI
 	}
 
 	/// <summary>
-	/// Marks a settings page that holds edits not applied yet (IsDirty, AbandonChanges,
-	/// PreserveChanges).
+	/// A settings page that holds edits not applied yet: once leaving it was refused (IsDirty), its
+	/// player is asked whether to abandon them (AbandonChanges) or stay (PreserveChanges).
 	/// </summary>
 	public interface IAbandonChanges
 	{
+		bool IsDirty { get; set; }
+		void AbandonChanges();
+		void PreserveChanges();
 	}
 
 	/// <summary>
-	/// Marks a settings page with a "reset to defaults" row that asks for confirmation first
-	/// (IsWaitingToReset, ResetToDefaults).
+	/// A settings page with a "reset to defaults" row: picking it only sets IsWaitingToReset, and
+	/// its player is asked before ResetToDefaults runs.
 	/// </summary>
 	public interface IResetToDefaults
 	{
+		bool IsWaitingToReset { get; set; }
+		void ResetToDefaults(IReadOnlyContext context);
 	}
 }
