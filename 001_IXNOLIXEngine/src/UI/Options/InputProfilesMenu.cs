@@ -597,7 +597,8 @@ namespace IXNOLIX.Engine.UI.Options
 			// The loaded bindings replace the whole inputBindings object.
 			InputBindings.ExtractDefaultBindingsFromAssembly(null, "IXNOLIX.defaultBindings.yaml");
 			localSettings.inputBindings = InputBindings.ReadFromFileAndSync();
-			localSettings.rumble = true;
+			localSettings.rumble = rumble = true;
+			localSettings.WriteToFile();
 			// Re-copies the new defaults so the menu shows them and discards pending edits.
 			SyncSavedProfilesToMenu(localSettings.inputBindings.GamePadProfiles, localSettings.inputBindings.KeyboardProfiles,
 				localSettings.inputBindings.GamePadProfileIndices, localSettings.inputBindings.KeyboardProfileIndex);
