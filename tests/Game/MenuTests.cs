@@ -134,6 +134,26 @@ namespace Tests.Game
             });
         }
 
+        /// <summary>
+        /// The pause menu's Save Game, in the hideout, writes the save.
+        /// </summary>
+        [Fact]
+        public void SaveGameInTheHideoutWritesTheSave()
+        {
+            fixture.InNewDirectory(() =>
+            {
+                var gsm = fixture.NewGameState("levels\\hideout-garage");
+                GameFixture.Run(gsm, 60);
+                foreach (string save in System.IO.Directory.GetFiles(SaveGame.GetSavesDirectory()))
+                    System.IO.File.Delete(save);
+                GameFixture.Press(gsm, InputState.Start);
+                for (int i = 0; i < 5; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                Assert.NotEmpty(System.IO.Directory.GetFiles(SaveGame.GetSavesDirectory()));
+            });
+        }
+
         [StructLayout(LayoutKind.Explicit, Size = 56)]
         struct SdlEvent
         {

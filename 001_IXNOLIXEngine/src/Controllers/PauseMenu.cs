@@ -406,8 +406,8 @@ namespace IXNOLIX.Engine.Controllers
                     return false;
                 case 5:
                     // Stored weapons are saved only in the hideout. SavePlayerChanges runs in
-                    // every case, but outside the hideout it returns false without showing a
-                    // message.
+                    // every case, but outside the hideout it returns false without saving or
+                    // showing a message.
                     if (context.GameState.currentLevelBehaviour is HideoutBehaviour hideout && context is UpdateContext)
                     {
                         hideout.SaveStoredWeapons((UpdateContext)context);
@@ -422,6 +422,7 @@ namespace IXNOLIX.Engine.Controllers
                     {
                         return false;
                     }
+                    LocalData.SaveGame.SaveLocally(context, context.GameState, definitions);
 
                     // Clearing first makes the save line replace any dialogue already showing.
                     context.GameState.dialogue.Clear();
