@@ -9,6 +9,7 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;
+using IXNOLIX.Engine.Unlocks;
 using Xunit;
 
 namespace Tests.Game
@@ -125,6 +126,35 @@ namespace Tests.Game
             Assert.Equal(0, match.timeRemaining);
             Assert.Equal(1, match.teamWins.Sum(w => w));
             Assert.IsType<MatchSummaryLevel>(state.currentLevelBehaviour);
+        }
+
+        /// <summary>
+        /// A second player who drops in on the versus game setup, where a lone player was set to
+        /// train, gets a team of their own, and Ready takes the two to an arena to fight.
+        /// </summary>
+        [Fact]
+        public void APlayerDroppingInOnVersusSetupFightsInAnArena()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var state = gsm.GameState;
+            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Same(fixture.Definitions.levels["levels\\versus\\trial"], state.lastArenaLevel);
+
+            gsm.LocalAddPlayer(1, new UnlockCollection(), CharacterType.Riki, 0);
+            GameFixture.Run(gsm, 2);
+            Assert.Equal(2, setup.TotalPlayersCount);
+            while (menu.gameMenu.itemIndex < setup.ItemsPerPage - 1)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+
+            Assert.True(state.currentLevel.IsDefinedAsAnArena, state.currentLevel.friendlyName);
+            var players = state.GetAllPlayers(true);
+            Assert.True(players[0].team.IsArena() && players[1].team.IsArena() && players[0].team != players[1].team, players[0].team + " and " + players[1].team);
         }
     }
 }

@@ -37,6 +37,14 @@ public class GameSetupLevel : MenuLevel {
         updateContext.PlayMenuMusic(CueName.TitlesMusic, true, false);
     }
 
+    /// <summary>
+    /// A player dropping in is handed to the menu, which gives them a slot and a team of their own
+    /// and, now that two can fight, an arena in place of the training level.
+    /// </summary>
+    public override void PlayerDidJoin(UpdateContext updateContext, int playerIndex) {
+        host.EnsureLevelIsCorrect(updateContext, true);
+    }
+
     public void SetCpuPlayer(IReadOnlyContext context, byte i, CharacterType characterType, Pixel3D.Animations.AnimationSet animationSet) {
         host.SetCpuPlayer(context, i, characterType, animationSet);
     }
