@@ -156,5 +156,35 @@ namespace Tests.Game
             var players = state.GetAllPlayers(true);
             Assert.True(players[0].team.IsArena() && players[1].team.IsArena() && players[0].team != players[1].team, players[0].team + " and " + players[1].team);
         }
+
+        /// <summary>
+        /// When a player leaves the versus setup, the teams left are numbered afresh, so a CPU
+        /// added next gets a team of its own rather than joining another fighter's.
+        /// </summary>
+        [Fact]
+        public void ACpuAddedAfterAPlayerLeavesTheVersusSetupHasATeamOfItsOwn()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            gsm.LocalAddPlayer(1, new UnlockCollection(), CharacterType.Riki, 0);
+            var menu = Assert.IsType<GameSetupLevel>(gsm.GameState.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            ArenaState match = setup.ArenaState;
+            // Add a CPU (row 9): three fighters, each on a team of their own.
+            while (menu.gameMenu.itemIndex < 9)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(3, match.GetTeamCount());
+
+            gsm.LocalRemovePlayer(1);
+            GameFixture.Run(gsm, 2);
+            Assert.Equal(2, setup.TotalPlayersCount);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(3, setup.TotalPlayersCount);
+            Assert.Equal(3, match.GetTeamCount());
+        }
     }
 }

@@ -284,10 +284,10 @@ namespace IXNOLIX.Engine.UI.Helpers
 
             bool hasGap = false;
 
-            // Walks team numbers downward from teams.Length - 1. Once a higher number has been
+            // Walks team numbers downward from the highest, 3. Once a higher number has been
             // found in use, each unused lower number shifts every number above it down by one.
             // Example: [0, 0, 3, 3] becomes [0, 0, 2, 2], then [0, 0, 1, 1].
-            for (int i = teams.Length - 1; i >= 0; i--)
+            for (int i = teamIndices.Length - 1; i >= 0; i--)
             {
                 bool found = false;
 
