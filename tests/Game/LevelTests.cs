@@ -186,5 +186,54 @@ namespace Tests.Game
             Assert.Equal(3, setup.TotalPlayersCount);
             Assert.Equal(3, match.GetTeamCount());
         }
+
+        /// <summary>
+        /// In the versus setup's team capsule, a CPU chosen after the fighters were reordered
+        /// opens the character select for that CPU, and the character picked goes to it.
+        /// </summary>
+        [Fact]
+        public void PickingACpusCharacterAfterReorderingTheCapsuleChangesThatCpu()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var state = gsm.GameState;
+            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            ArenaState match = setup.ArenaState;
+            // Two CPUs (row 5, then row 9), then on the capsule (row 10) the first CPU slides
+            // right twice: onto the second CPU's team, then past it.
+            while (menu.gameMenu.itemIndex < 5)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.Equal(new byte[] { 0, 2, 1, 3 }, match.playerIndices);
+            CharacterType first = match.arenaPlayers[1].characterType, second = match.arenaPlayers[2].characterType;
+
+            // The first CPU, now third in the capsule, is chosen twice to pick its character.
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            var select = Assert.IsType<CharacterSelectLevel>(state.currentLevelBehaviour);
+            var characters = Assert.IsType<CharacterSelectMenu>(select.gameMenu.host);
+            Assert.Equal(1, characters.GetPlayerIndexForSlot(0));
+            GameFixture.Run(gsm, 30);
+            GameFixture.Press(gsm, InputState.Right);
+            CharacterType picked = characters.selectedCharacters[0].characterType;
+            Assert.NotEqual(first, picked);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+
+            Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            Assert.Equal(picked, match.arenaPlayers[1].characterType);
+            Assert.Equal(second, match.arenaPlayers[2].characterType);
+        }
     }
 }

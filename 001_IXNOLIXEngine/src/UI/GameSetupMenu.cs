@@ -1477,7 +1477,7 @@ namespace IXNOLIX.Engine.UI
                         {
                             var whoAreWeTalkingAbout = ArenaState.playerIndices[capsuleIndex];
                             var cpuPlayer = ResolveCpuPlayer(context, whoAreWeTalkingAbout);
-                            SelectCpuCharacter(context, playerIndex, whoAreWeTalkingAbout, cpuPlayer);
+                            SelectCpuCharacter(context, playerIndex, capsuleIndex, cpuPlayer);
                             canSelectCpuPlayer = false;
                         }
                         else
