@@ -101,11 +101,11 @@ namespace Pixel3D
 
         /// <summary>
         /// The lowest underside, at or above startY and below endY, of a static heightmap over the
-        /// columns startX to endX; int.MaxValue when nothing is in the way.
+        /// columns startX to endX; endY when nothing is in the way.
         /// </summary>
         public int GetCeilingHeightInXRange(int startX, int endX, int z, int startY, int endY, object ignoredPhysicsObject = null, bool staticOnly = false)
         {
-            int ceiling = int.MaxValue;
+            int ceiling = endY;
             for (int i = 0; i < staticViews.Count; i++)
             {
                 HeightmapView view = staticViews[i];
