@@ -9,6 +9,7 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;
+using IXNOLIX.Engine.Unlocks;
 using Xunit;
 
 namespace Tests.Game
@@ -125,6 +126,114 @@ namespace Tests.Game
             Assert.Equal(0, match.timeRemaining);
             Assert.Equal(1, match.teamWins.Sum(w => w));
             Assert.IsType<MatchSummaryLevel>(state.currentLevelBehaviour);
+        }
+
+        /// <summary>
+        /// A second player who drops in on the versus game setup, where a lone player was set to
+        /// train, gets a team of their own, and Ready takes the two to an arena to fight.
+        /// </summary>
+        [Fact]
+        public void APlayerDroppingInOnVersusSetupFightsInAnArena()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var state = gsm.GameState;
+            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Same(fixture.Definitions.levels["levels\\versus\\trial"], state.lastArenaLevel);
+
+            gsm.LocalAddPlayer(1, new UnlockCollection(), CharacterType.Riki, 0);
+            GameFixture.Run(gsm, 2);
+            Assert.Equal(2, setup.TotalPlayersCount);
+            while (menu.gameMenu.itemIndex < setup.ItemsPerPage - 1)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+
+            Assert.True(state.currentLevel.IsDefinedAsAnArena, state.currentLevel.friendlyName);
+            var players = state.GetAllPlayers(true);
+            Assert.True(players[0].team.IsArena() && players[1].team.IsArena() && players[0].team != players[1].team, players[0].team + " and " + players[1].team);
+        }
+
+        /// <summary>
+        /// When a player leaves the versus setup, the teams left are numbered afresh, so a CPU
+        /// added next gets a team of its own rather than joining another fighter's.
+        /// </summary>
+        [Fact]
+        public void ACpuAddedAfterAPlayerLeavesTheVersusSetupHasATeamOfItsOwn()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            gsm.LocalAddPlayer(1, new UnlockCollection(), CharacterType.Riki, 0);
+            var menu = Assert.IsType<GameSetupLevel>(gsm.GameState.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            ArenaState match = setup.ArenaState;
+            // Add a CPU (row 9): three fighters, each on a team of their own.
+            while (menu.gameMenu.itemIndex < 9)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(3, match.GetTeamCount());
+
+            gsm.LocalRemovePlayer(1);
+            GameFixture.Run(gsm, 2);
+            Assert.Equal(2, setup.TotalPlayersCount);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(3, setup.TotalPlayersCount);
+            Assert.Equal(3, match.GetTeamCount());
+        }
+
+        /// <summary>
+        /// In the versus setup's team capsule, a CPU chosen after the fighters were reordered
+        /// opens the character select for that CPU, and the character picked goes to it.
+        /// </summary>
+        [Fact]
+        public void PickingACpusCharacterAfterReorderingTheCapsuleChangesThatCpu()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var state = gsm.GameState;
+            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            ArenaState match = setup.ArenaState;
+            // Two CPUs (row 5, then row 9), then on the capsule (row 10) the first CPU slides
+            // right twice: onto the second CPU's team, then past it.
+            while (menu.gameMenu.itemIndex < 5)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.Equal(new byte[] { 0, 2, 1, 3 }, match.playerIndices);
+            CharacterType first = match.arenaPlayers[1].characterType, second = match.arenaPlayers[2].characterType;
+
+            // The first CPU, now third in the capsule, is chosen twice to pick its character.
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            var select = Assert.IsType<CharacterSelectLevel>(state.currentLevelBehaviour);
+            var characters = Assert.IsType<CharacterSelectMenu>(select.gameMenu.host);
+            Assert.Equal(1, characters.GetPlayerIndexForSlot(0));
+            GameFixture.Run(gsm, 30);
+            GameFixture.Press(gsm, InputState.Right);
+            CharacterType picked = characters.selectedCharacters[0].characterType;
+            Assert.NotEqual(first, picked);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+
+            Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            Assert.Equal(picked, match.arenaPlayers[1].characterType);
+            Assert.Equal(second, match.arenaPlayers[2].characterType);
         }
     }
 }

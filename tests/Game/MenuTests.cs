@@ -1,3 +1,6 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.LevelBehaviours;
@@ -58,6 +61,182 @@ namespace Tests.Game
                 GameFixture.Press(gsm, InputState.Kick);
                 GameFixture.Press(gsm, InputState.Start);
                 Assert.False(state.IsPlayerPaused(0));
+            });
+        }
+
+        /// <summary>
+        /// Backing out of a mapping editor puts the caret back on the row that opened it: the
+        /// game pad 1P row and the keyboard row of the input profiles (below the rumble row), and
+        /// the player's row of a new keyboard profile (below its delete row).
+        /// </summary>
+        [Fact]
+        public void MappingEditorsReturnToTheirRows()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var state = gsm.GameState;
+            GameFixture.Run(gsm, 60);
+            GameFixture.Press(gsm, InputState.Start);
+            var menu = state.GetPauseMenuControlledBy(state.GetPlayerController(0)).gameMenu;
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            for (int i = 0; i < 3; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.IsType<InputProfilesMenu>(menu.host);
+
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.IsType<EditGamePadMappingMenu>(menu.host);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.IsType<InputProfilesMenu>(menu.host);
+            Assert.Equal(1, menu.itemIndex);
+
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Left);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.False(Assert.IsType<EditKeyboardMappingsMenu>(menu.host).IsReadOnly);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.IsType<EditKeyboardMappingMenu>(menu.host);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.IsType<EditKeyboardMappingsMenu>(menu.host);
+            Assert.Equal(2, menu.itemIndex);
+            GameFixture.Press(gsm, InputState.Kick);
+            Assert.IsType<InputProfilesMenu>(menu.host);
+            Assert.Equal(5, menu.itemIndex);
+        }
+
+        /// <summary>
+        /// Rumble, switched on the input profiles and applied, is saved with the settings.
+        /// </summary>
+        [Fact]
+        public void AppliedRumbleIsSaved()
+        {
+            fixture.InNewDirectory(() =>
+            {
+                var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+                GameFixture.Run(gsm, 60);
+                GameFixture.Press(gsm, InputState.Start);
+                for (int i = 0; i < 4; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                for (int i = 0; i < 3; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                GameFixture.Press(gsm, InputState.Jump);
+                for (int i = 0; i < 6; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                Assert.Equal(!LocalSettings.DefaultRumble, LocalSettings.ReadFromFile(null).rumble);
+            });
+        }
+
+        /// <summary>
+        /// The pause menu's Save Game, in the hideout, writes the save.
+        /// </summary>
+        [Fact]
+        public void SaveGameInTheHideoutWritesTheSave()
+        {
+            fixture.InNewDirectory(() =>
+            {
+                var gsm = fixture.NewGameState("levels\\hideout-garage");
+                GameFixture.Run(gsm, 60);
+                foreach (string save in System.IO.Directory.GetFiles(SaveGame.GetSavesDirectory()))
+                    System.IO.File.Delete(save);
+                GameFixture.Press(gsm, InputState.Start);
+                for (int i = 0; i < 5; i++)
+                    GameFixture.Press(gsm, InputState.Down);
+                GameFixture.Press(gsm, InputState.Jump);
+                Assert.NotEmpty(System.IO.Directory.GetFiles(SaveGame.GetSavesDirectory()));
+            });
+        }
+
+        [StructLayout(LayoutKind.Explicit, Size = 56)]
+        struct SdlEvent
+        {
+            [FieldOffset(0)] public uint type;
+            [FieldOffset(8)] public uint windowID;
+            [FieldOffset(12)] public byte stateOrWindowEvent;
+            [FieldOffset(20)] public int keySym;
+        }
+
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(ref SdlEvent e);
+        [DllImport("libSDL2-2.0.so.0")] static extern uint SDL_GetWindowID(IntPtr window);
+
+        /// <summary>
+        /// The window gets an event (SDL's type and state or window event) and the program runs a
+        /// frame, its window's events first.
+        /// </summary>
+        void Frame(uint type, byte stateOrWindowEvent, int keySym = 0)
+        {
+            var e = new SdlEvent { type = type, windowID = SDL_GetWindowID(fixture.Game.Window.Handle), stateOrWindowEvent = stateOrWindowEvent, keySym = keySym };
+            Assert.Equal(1, SDL_PushEvent(ref e));
+            object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Game);
+            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+            fixture.Game.RunOneFrame();
+        }
+
+        void Key(int keySym, int times = 1)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Frame(0x300, 1, keySym);
+                Frame(0x301, 0, keySym);
+            }
+        }
+
+        /// <summary>
+        /// In the program, the audio settings' reset to defaults asks its player first, over the
+        /// pause menu, from the keyboard: No keeps the volume, Yes resets it and saves it.
+        /// </summary>
+        [Fact]
+        public void ResetToDefaultsAsksFirst()
+        {
+            const int Down = 0x40000051, Left = 0x40000050, Right = 0x4000004F, Space = 32, Return = 13;
+            fixture.InNewDirectory(() =>
+            {
+                var gsm = fixture.Game.gameStateManager;
+                gsm.updateContext.TryGetLocalSettings(out LocalSettings localSettings);
+                Frame(0x200, 12); // focus gained
+                fixture.Enter(gsm, "uilevels\\game-setup");
+                Key(Space);
+                fixture.Enter(gsm, GameFixture.QuietLevel);
+                for (int i = 0; i < 60; i++)
+                    fixture.Game.RunOneFrame();
+                // A pause left open by an earlier test closes first.
+                if (gsm.GameState.IsPlayerPaused(0))
+                {
+                    Key(Return);
+                    fixture.Game.RunOneFrame();
+                }
+                Key(Return);
+                var menu = gsm.GameState.GetPauseMenuControlledBy(gsm.GameState.GetPlayerController(0)).gameMenu;
+                Key(Down, 4);
+                Key(Space);
+                Key(Down);
+                Key(Space);
+                var audio = Assert.IsType<AudioSettingsMenu>(menu.host);
+                Key(Left);
+                float lowered = localSettings.musicVolume;
+                Key(Down, 2);
+                Key(Space);
+                Assert.True(audio.IsWaitingToReset);
+                Key(Right);
+                Key(Space);
+                Assert.False(audio.IsWaitingToReset);
+                Assert.Equal(lowered, localSettings.musicVolume);
+
+                Key(Space);
+                Key(Space);
+                Assert.False(audio.IsWaitingToReset);
+                Assert.Equal(LocalSettings.DefaultMusicVolume, localSettings.musicVolume);
+                Assert.Equal(LocalSettings.DefaultMusicVolume, LocalSettings.ReadFromFile(null).musicVolume);
+                Key(Return);
+                Key(Return);
+                fixture.Enter(gsm, "uilevels\\game-setup");
             });
         }
     }

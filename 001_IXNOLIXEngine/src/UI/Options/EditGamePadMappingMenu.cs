@@ -416,14 +416,14 @@ namespace IXNOLIX.Engine.UI.Options
 
 		/// <summary>
 		/// Reset runs first. The host and indices set after it are the ones left in place, so the
-		/// caret returns to the edited profile's slot.
+		/// caret returns to the edited profile's slot, whose row is below the rumble row.
 		/// </summary>
 		public void ExitToParentMenu(IReadOnlyContext updateContext, IAudioPlayer audioPlayer)
 		{
 			parent.Reset();
 			parent.host = inputProfilesMenu;
-			parent.itemIndex = slotIndex;
-			parent.caretIndex = slotIndex;
+			parent.itemIndex = (byte)(slotIndex + 1);
+			parent.caretIndex = (byte)(slotIndex + 1);
 			audioPlayer.PlayCueGlobal(CueName.NavNegativeSound);
 		}
 
@@ -434,13 +434,13 @@ namespace IXNOLIX.Engine.UI.Options
 		GamePadState lastGamePadState;
 
 		/// <summary>
-		/// While a row is selected, the next button pressed on the slot's gamepad becomes its
-		/// binding.
+		/// While a button's row is selected, the next button pressed on the slot's gamepad becomes
+		/// its binding (the delete row has no button to bind).
 		/// </summary>
 		public void CustomInput(IReadOnlyContext context, IAudioPlayer audioPlayer, ILocalizationProvider loc, PlayerInput input, int playerIndex)
 		{
 			GamePadState gamePadState = GamePad.GetState(slotIndex);
-			if (parent.selectedItemIndex >= 0)
+			if (GetButtonIndex(parent.selectedItemIndex) >= 0)
 			{
 				foreach (Buttons button in System.Enum.GetValues<Buttons>())
 				{
