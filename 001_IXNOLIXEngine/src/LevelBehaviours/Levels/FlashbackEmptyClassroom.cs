@@ -135,7 +135,8 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     break;
             }
             Cyndi cyndi = this.GetActor<Cyndi>(updateContext, true);
-            if (cyndi == null)
+            // Step 4 waits for her to be gone, so it runs without her.
+            if (cyndi == null && this.currentScenarioStep != 4)
                 return (sbyte)Scenarios.None;
             // Each case returns the step to run next tick. Returning the same step waits for the
             // current dialogue to finish.
