@@ -2,6 +2,7 @@ using System.Linq;
 using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.Actors.Projectiles;
@@ -137,6 +138,34 @@ namespace Tests.Game
             Assert.True(fighter.stamina < stamina);
             Assert.Empty(gsm.GameState.actors.OfType<Hadouglen>());
             Assert.IsType<Ambulator.IdleState>(glen.CurrentState);
+        }
+
+        /// <summary>
+        /// A story boss beaten by a player, once its last line is read, is unlocked for everyone
+        /// and its defeat moves the story on: Purple Bee beaten in the alley lets Calvin appear.
+        /// </summary>
+        [Fact]
+        public void BeatingABossUnlocksItAndMovesTheStoryOn()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            GameFixture.Run(gsm, 60);
+            var player = uc.players[0];
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            var bee = PurpleBee.CreateBoss(uc, player.position + new Position(24, 0, 0), Team.Evil);
+            bee.stamina = 1;
+            gsm.GameState.actors.Add(bee);
+            // Past the lines it opens with, a hit from the player finishes it.
+            bee.GoToGeneralState(uc);
+            GameFixture.Run(gsm, 2);
+            bee.TakeDamage(uc, 10, player, true);
+            for (int i = 0; i < 60 && !gsm.GameState.storyProgress.purpleBeeDefeatedInAlley; i++)
+            {
+                GameFixture.Press(gsm, InputState.Punch);
+                GameFixture.Run(gsm, 10);
+            }
+            Assert.True(gsm.GameState.storyProgress.purpleBeeDefeatedInAlley);
+            Assert.NotEqual(0ul, gsm.GameState.GetUnlockedForAnyoneBits() & CharacterType.PurpleBee.GetUnlockBit());
         }
     }
 }

@@ -6,8 +6,9 @@ namespace IXNOLIX.Engine.Actors
 	/// <summary>
 	/// Stored as one byte in save games. The twelve heroes come first (names are kept at
 	/// (int)type - 1), and a type's unlock bit is 1 &lt;&lt; ((int)type - 1), so the masks written
-	/// as numbers in the code depend on this order: 0x0FFF is the heroes, 0x110 is Kunio and Riki,
-	/// the cops and Thug are never unlocked.
+	/// as numbers in the code depend on this order: 0x0FFF is the heroes, from Alex to Bruno (as
+	/// the loops over them run), 0x110 is Kunio and Riki, the cops and Thug are never unlocked, and
+	/// the bosses unlocked when beaten (Character.8.cs) leave out Chris, Bruno and the Dummy.
 	/// </summary>
 	public enum CharacterType : byte
 	{
@@ -15,7 +16,7 @@ namespace IXNOLIX.Engine.Actors
 
 		// Heroes: bits 0..11 of the unlock masks
 		Alex,
-		Bruno,
+		Wes,
 		Chris,
 		Glen,
 		Kunio,
@@ -25,7 +26,7 @@ namespace IXNOLIX.Engine.Actors
 		Riki,
 		Rudy,
 		Ryan,
-		Wes,
+		Bruno,
 
 		Alexis,
 		Agent,
@@ -57,7 +58,7 @@ namespace IXNOLIX.Engine.Actors
 		Ivan,
 		Me,
 		Otis,
-		PurpleBee,
+		Dummy,
 		PinkBee,
 		Randy,
 		Simon,
@@ -68,7 +69,7 @@ namespace IXNOLIX.Engine.Actors
 		ShieldCop,
 		BatonCop,
 		GasCop,
-		Dummy,
+		PurpleBee,
 		Zombie,
 		Sentinel,
 		Balto,

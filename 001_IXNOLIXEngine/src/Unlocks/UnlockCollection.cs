@@ -28,7 +28,7 @@ namespace IXNOLIX.Engine.Unlocks
 		private static readonly ulong OriginalsMask = CharacterType.Kunio.GetUnlockBit() | CharacterType.Riki.GetUnlockBit();
 
 		private ulong unlockBits;
-		private readonly Unlock[] heroes = new Unlock[(int)CharacterType.Wes];
+		private readonly Unlock[] heroes = new Unlock[(int)CharacterType.Bruno];
 
 		public bool HasExclusiveKunioAndRiki { get; set; }
 
