@@ -128,6 +128,15 @@ namespace Tests.Game
             Assert.IsType<MatchSummaryLevel>(state.currentLevelBehaviour);
         }
 
+        /// <summary>The game setup's game type (its top row) switched to versus.</summary>
+        static void SwitchToVersus(GameStateManager gsm, GameSetupLevel menu)
+        {
+            GameFixture.Run(gsm, 10);
+            while (menu.gameMenu.itemIndex > 0)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+        }
+
         /// <summary>
         /// A second player who drops in on the versus game setup, where a lone player was set to
         /// train, gets a team of their own, and Ready takes the two to an arena to fight.
@@ -139,10 +148,7 @@ namespace Tests.Game
             var state = gsm.GameState;
             var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
             var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
-            GameFixture.Run(gsm, 10);
-            while (menu.gameMenu.itemIndex > 0)
-                GameFixture.Press(gsm, InputState.Up);
-            GameFixture.Press(gsm, InputState.Jump);
+            SwitchToVersus(gsm, menu);
             Assert.Same(fixture.Definitions.levels["levels\\versus\\trial"], state.lastArenaLevel);
 
             gsm.LocalAddPlayer(1, new UnlockCollection(), CharacterType.Riki, 0);
@@ -168,10 +174,7 @@ namespace Tests.Game
             gsm.LocalAddPlayer(1, new UnlockCollection(), CharacterType.Riki, 0);
             var menu = Assert.IsType<GameSetupLevel>(gsm.GameState.currentLevelBehaviour);
             var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
-            GameFixture.Run(gsm, 10);
-            while (menu.gameMenu.itemIndex > 0)
-                GameFixture.Press(gsm, InputState.Up);
-            GameFixture.Press(gsm, InputState.Jump);
+            SwitchToVersus(gsm, menu);
             ArenaState match = setup.ArenaState;
             // Add a CPU (row 9): three fighters, each on a team of their own.
             while (menu.gameMenu.itemIndex < 9)
@@ -198,10 +201,7 @@ namespace Tests.Game
             var state = gsm.GameState;
             var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
             var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
-            GameFixture.Run(gsm, 10);
-            while (menu.gameMenu.itemIndex > 0)
-                GameFixture.Press(gsm, InputState.Up);
-            GameFixture.Press(gsm, InputState.Jump);
+            SwitchToVersus(gsm, menu);
             ArenaState match = setup.ArenaState;
             // Two CPUs (row 5, then row 9), then on the capsule (row 10) the first CPU slides
             // right twice: onto the second CPU's team, then past it.

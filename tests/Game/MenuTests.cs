@@ -75,14 +75,8 @@ namespace Tests.Game
             var gsm = fixture.NewGameState(GameFixture.QuietLevel);
             var state = gsm.GameState;
             GameFixture.Run(gsm, 60);
-            GameFixture.Press(gsm, InputState.Start);
+            OpenInputProfiles(gsm);
             var menu = state.GetPauseMenuControlledBy(state.GetPlayerController(0)).gameMenu;
-            for (int i = 0; i < 4; i++)
-                GameFixture.Press(gsm, InputState.Down);
-            GameFixture.Press(gsm, InputState.Jump);
-            for (int i = 0; i < 3; i++)
-                GameFixture.Press(gsm, InputState.Down);
-            GameFixture.Press(gsm, InputState.Jump);
             Assert.IsType<InputProfilesMenu>(menu.host);
 
             GameFixture.Press(gsm, InputState.Down);
@@ -109,6 +103,18 @@ namespace Tests.Game
             Assert.Equal(5, menu.itemIndex);
         }
 
+        /// <summary>Player 1 pauses and opens the options' input profiles page.</summary>
+        static void OpenInputProfiles(GameStateManager gsm)
+        {
+            GameFixture.Press(gsm, InputState.Start);
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            for (int i = 0; i < 3; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+        }
+
         /// <summary>
         /// Rumble, switched on the input profiles and applied, is saved with the settings.
         /// </summary>
@@ -119,13 +125,7 @@ namespace Tests.Game
             {
                 var gsm = fixture.NewGameState(GameFixture.QuietLevel);
                 GameFixture.Run(gsm, 60);
-                GameFixture.Press(gsm, InputState.Start);
-                for (int i = 0; i < 4; i++)
-                    GameFixture.Press(gsm, InputState.Down);
-                GameFixture.Press(gsm, InputState.Jump);
-                for (int i = 0; i < 3; i++)
-                    GameFixture.Press(gsm, InputState.Down);
-                GameFixture.Press(gsm, InputState.Jump);
+                OpenInputProfiles(gsm);
                 GameFixture.Press(gsm, InputState.Jump);
                 for (int i = 0; i < 6; i++)
                     GameFixture.Press(gsm, InputState.Down);

@@ -522,8 +522,9 @@ namespace IXNOLIX.Engine.UI.Options
             // slotIndex is narrowed to a byte.
             parent.Reset();
 
-            parent.itemIndex = (byte)(previous.IsReadOnly ? slotIndex : slotIndex + 1);
-            parent.caretIndex = (byte)(previous.IsReadOnly ? slotIndex : slotIndex + 1);
+            byte row = (byte)(previous.IsReadOnly ? slotIndex : slotIndex + 1);
+            parent.itemIndex = row;
+            parent.caretIndex = row;
             parent.host = previous;
 
             // The same negative cue as a refused selection.
