@@ -100,6 +100,34 @@ namespace Tests.Game
             Assert.IsAssignableFrom<Character.IAmDowned>(fighter.CurrentState);
         }
 
+        /// <summary>
+        /// The first hit the player blocks in the story, from a fighter the combat controller
+        /// drives, turns into a block push with its tutorial pop-up; once the pop-up is closed the
+        /// push ends with its animation and the player moves again.
+        /// </summary>
+        [Fact]
+        public void ABlockPushEndsAndThePlayerMovesAgain()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            GameFixture.Run(gsm, 60);
+            var player = uc.players[0];
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            gsm.GameState.actors.Add(Thug.Create(uc, player.position + new Position(90, 0, 0), ControllerType.Combat, Team.Evil));
+
+            for (int i = 0; i < 240 && !(player.CurrentState is Character.BlockPushState); i++)
+                GameFixture.Run(gsm, 1, InputState.Block);
+            Assert.IsType<Character.BlockPushState>(player.CurrentState);
+            GameFixture.Run(gsm, 120);
+            GameFixture.Press(gsm, InputState.Punch);
+            GameFixture.Run(gsm, 10);
+            Assert.Null(gsm.GameState.currentLevelBehaviour.popupMenu);
+            Assert.IsType<Ambulator.IdleState>(player.CurrentState);
+            int x = player.position.X;
+            GameFixture.Run(gsm, 20, InputState.Left);
+            Assert.True(player.position.X < x - 10, "from " + x + " to " + player.position.X);
+        }
+
         /// <summary>A bat picked up with Grab and thrown with Kick flies at the fighter and hurts it.</summary>
         [Fact]
         public void AWeaponPickedUpAndThrownHits()

@@ -460,6 +460,7 @@ namespace IXNOLIX.Engine.Actors
 
 		void State_BlockPush_Update(UpdateContext updateContext)
 		{
+			State_SpecialAttack_Update(updateContext);
 		}
 		#endregion
 		#region SwingWeapon
