@@ -164,6 +164,45 @@ namespace Tests.Game
         }
 
         /// <summary>
+        /// At a versus round's time out sudden death drops every fighter, the player and the CPU
+        /// alike, to 1 stamina, so the round is left to the next knock-out rather than handed to
+        /// the CPU by the stamina count.
+        /// </summary>
+        [Fact]
+        public void SuddenDeathDropsEveryFighterOfAVersusRoundToOneStamina()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var state = gsm.GameState;
+            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            SwitchToVersus(gsm, menu);
+            ArenaState match = setup.ArenaState;
+            // Add a CPU (row 5), a one minute time limit (row 4), then Ready (the bottom row).
+            while (menu.gameMenu.itemIndex < 5)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            while (menu.gameMenu.itemIndex > 4)
+                GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Equal(60 * 60, match.timeLimit);
+            for (int i = 0; i < setup.ItemsPerPage; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.Same(match, state.currentLevelBehaviour.arenaState);
+            var fighters = state.actors.OfType<Character>().ToList();
+            Assert.Equal(2, fighters.Count);
+            GameFixture.Run(gsm, 300);
+
+            // The last second of the round runs out.
+            match.timeRemaining = 60;
+            GameFixture.Run(gsm, 60);
+            Assert.Equal(0, match.timeRemaining);
+            Assert.All(fighters, c => Assert.Equal(1, c.stamina));
+            Assert.Equal(-1, match.winningTeamIndex);
+            Assert.Equal(0, match.teamWins.Sum(w => w));
+        }
+
+        /// <summary>
         /// When a player leaves the versus setup, the teams left are numbered afresh, so a CPU
         /// added next gets a team of its own rather than joining another fighter's.
         /// </summary>

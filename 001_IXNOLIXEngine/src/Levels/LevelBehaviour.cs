@@ -1660,14 +1660,16 @@ namespace IXNOLIX.Engine.Levels
 				}
 
 				// If another scenario is running, the SuddenDeath step is not started, but stamina
-				// still drops to 1 for everyone returned by GetAllPlayers(false).
+				// still drops to 1 for every fighter of the round, human or CPU.
 				if (arenaState.timeRemaining == 0 && seconds == 1)
 				{
 					// SUDDEN DEATH
 					SetScenarioIfNotStarted(updateContext, (sbyte) UniversalScenarios.SuddenDeath);
-					foreach (var player in updateContext.GameState.GetAllPlayers(false))
+					foreach (var actor in updateContext.GameState.actors)
 					{
-						player.stamina = 1;
+						var character = actor as Character;
+						if (character != null && (character.IsPlayer || character.cpuPlayerIndex > -1))
+							character.stamina = 1;
 					}
 				}
 			}
