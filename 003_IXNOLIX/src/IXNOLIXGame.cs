@@ -47,6 +47,9 @@ namespace IXNOLIX
         RainDrops rainDrops;
         readonly SnowFlakes snowFlakes = new SnowFlakes();
         readonly XorShift weatherRandom = new XorShift();
+        // Music plays here too, as the weather does: the game state only says which it has. This is
+        // what was last handed to the music manager.
+        Cue music;
 
         public Definitions definitions;
         public GameStateManager gameStateManager;
@@ -234,6 +237,7 @@ namespace IXNOLIX
             rollbackDriver.Update(InputMapping.GetMultiInputState(localSettings, !IsActive, screenManager.GetPureLocalScreen()));
             HandOnMenuRequests();
             UpdateWeather(gameStateManager.GameState);
+            UpdateAudio(gameStateManager.GameState);
             gameStateManager.UpdateSmoothing();
             // The camera follows the players automatically.
             cameraDirector.Update(gameStateManager.GameState, -1);
@@ -252,6 +256,19 @@ namespace IXNOLIX
                 snowFlakes.Update(gameState, gameStateManager.updateContext.physics, weatherRandom);
             else
                 snowFlakes.Reset();
+        }
+
+        /// <summary>
+        /// The game state's music plays as it changes, but not on the menu levels, which play their
+        /// own; the ambient sounds play while a player is in their reach.
+        /// </summary>
+        void UpdateAudio(IXNOLIXGameState gameState)
+        {
+            if (gameState.currentLevelBehaviour is MenuLevel)
+                music = null;
+            else if (gameState.currentMusic != music)
+                MusicManager.SetMenuMusic(definitions.LocalGetSoundForMusicCue(music = gameState.currentMusic));
+            AmbientSoundManager.Update(gameState);
         }
 
         protected override void Draw(GameTime gameTime)

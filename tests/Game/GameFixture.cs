@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using fwd.rollback;
 using IXNOLIX;
@@ -82,6 +83,42 @@ namespace Tests.Game
         {
             Run(gsm, 1, button);
             Run(gsm, 1);
+        }
+
+        [StructLayout(LayoutKind.Explicit, Size = 56)]
+        struct SdlEvent
+        {
+            [FieldOffset(0)] public uint type;
+            [FieldOffset(8)] public uint windowID;
+            [FieldOffset(12)] public byte stateOrWindowEvent;
+            [FieldOffset(20)] public int keySym;
+        }
+
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(ref SdlEvent e);
+        [DllImport("libSDL2-2.0.so.0")] static extern uint SDL_GetWindowID(IntPtr window);
+
+        /// <summary>
+        /// One turn of the program's run loop: the window's events first (with the one given, if
+        /// any: SDL's type and state or window event), then the frame.
+        /// </summary>
+        public void Frame(uint type = 0, byte stateOrWindowEvent = 0, int keySym = 0)
+        {
+            var e = new SdlEvent { type = type, windowID = SDL_GetWindowID(Game.Window.Handle), stateOrWindowEvent = stateOrWindowEvent, keySym = keySym };
+            if (type != 0)
+                Assert.Equal(1, SDL_PushEvent(ref e));
+            object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+            Game.RunOneFrame();
+        }
+
+        /// <summary>A key pressed and let go in the program's window, a frame each.</summary>
+        public void Key(int keySym, int times = 1)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Frame(0x300, 1, keySym);
+                Frame(0x301, 0, keySym);
+            }
         }
 
         /// <summary>Runs a test in an empty working directory of its own.</summary>

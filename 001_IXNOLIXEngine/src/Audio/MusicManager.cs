@@ -5,7 +5,8 @@ using Pixel3D.Animations;
 namespace IXNOLIX.Engine.Audio
 {
 	/// <summary>
-	/// The one music track that plays behind the menus. A null track stops the music.
+	/// The one music track that plays: the menus' own, or the game state's music that the program
+	/// hands on. A null track stops the music.
 	/// </summary>
 	public static class MusicManager
 	{
