@@ -63,7 +63,8 @@ namespace Tests.Game
         /// The game state enters a story level (players at its spawn, its script running, its
         /// tutorial pop-up closed by OK) and a menu level (players wait off it, its menu is up),
         /// and from the game setup menu, with a CPU added and a time limit, a versus match in an
-        /// arena level, whose round the time out decides before the match summary.
+        /// arena level: at the time out sudden death drops every fighter, the player and the CPU
+        /// alike, to 1 stamina, and the next knock-out decides the round before the match summary.
         /// </summary>
         [Fact]
         public void EnteringStoryMenuAndVersusLevels()
@@ -120,10 +121,15 @@ namespace Tests.Game
             Assert.Contains(cpu, state.actors);
             Assert.IsType<CombatController>(cpu.controller);
 
-            // Time out decides the round, and the match summary follows.
+            // The last second of the round runs out.
+            match.timeRemaining = 60;
+            GameFixture.Run(gsm, 60);
+            Assert.Equal(0, match.timeRemaining);
+            Assert.Equal(1, player.stamina);
+            Assert.Equal(1, cpu.stamina);
+            Assert.Equal(0, match.teamWins.Sum(w => w));
             for (int i = 0; i < 6000 && state.currentLevel == arena; i++)
                 GameFixture.Run(gsm, 1);
-            Assert.Equal(0, match.timeRemaining);
             Assert.Equal(1, match.teamWins.Sum(w => w));
             Assert.IsType<MatchSummaryLevel>(state.currentLevelBehaviour);
         }
@@ -161,45 +167,6 @@ namespace Tests.Game
             Assert.True(state.currentLevel.IsDefinedAsAnArena, state.currentLevel.friendlyName);
             var players = state.GetAllPlayers(true);
             Assert.True(players[0].team.IsArena() && players[1].team.IsArena() && players[0].team != players[1].team, players[0].team + " and " + players[1].team);
-        }
-
-        /// <summary>
-        /// At a versus round's time out sudden death drops every fighter, the player and the CPU
-        /// alike, to 1 stamina, so the round is left to the next knock-out rather than handed to
-        /// the CPU by the stamina count.
-        /// </summary>
-        [Fact]
-        public void SuddenDeathDropsEveryFighterOfAVersusRoundToOneStamina()
-        {
-            var gsm = fixture.NewGameState("uilevels\\game-setup");
-            var state = gsm.GameState;
-            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
-            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
-            SwitchToVersus(gsm, menu);
-            ArenaState match = setup.ArenaState;
-            // Add a CPU (row 5), a one minute time limit (row 4), then Ready (the bottom row).
-            while (menu.gameMenu.itemIndex < 5)
-                GameFixture.Press(gsm, InputState.Down);
-            GameFixture.Press(gsm, InputState.Jump);
-            while (menu.gameMenu.itemIndex > 4)
-                GameFixture.Press(gsm, InputState.Up);
-            GameFixture.Press(gsm, InputState.Jump);
-            Assert.Equal(60 * 60, match.timeLimit);
-            for (int i = 0; i < setup.ItemsPerPage; i++)
-                GameFixture.Press(gsm, InputState.Down);
-            GameFixture.Press(gsm, InputState.Jump);
-            Assert.Same(match, state.currentLevelBehaviour.arenaState);
-            var fighters = state.actors.OfType<Character>().ToList();
-            Assert.Equal(2, fighters.Count);
-            GameFixture.Run(gsm, 300);
-
-            // The last second of the round runs out.
-            match.timeRemaining = 60;
-            GameFixture.Run(gsm, 60);
-            Assert.Equal(0, match.timeRemaining);
-            Assert.All(fighters, c => Assert.Equal(1, c.stamina));
-            Assert.Equal(-1, match.winningTeamIndex);
-            Assert.Equal(0, match.teamWins.Sum(w => w));
         }
 
         /// <summary>

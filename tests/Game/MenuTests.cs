@@ -1,6 +1,4 @@
 using System;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.LevelBehaviours;
@@ -154,40 +152,6 @@ namespace Tests.Game
             });
         }
 
-        [StructLayout(LayoutKind.Explicit, Size = 56)]
-        struct SdlEvent
-        {
-            [FieldOffset(0)] public uint type;
-            [FieldOffset(8)] public uint windowID;
-            [FieldOffset(12)] public byte stateOrWindowEvent;
-            [FieldOffset(20)] public int keySym;
-        }
-
-        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(ref SdlEvent e);
-        [DllImport("libSDL2-2.0.so.0")] static extern uint SDL_GetWindowID(IntPtr window);
-
-        /// <summary>
-        /// The window gets an event (SDL's type and state or window event) and the program runs a
-        /// frame, its window's events first.
-        /// </summary>
-        void Frame(uint type, byte stateOrWindowEvent, int keySym = 0)
-        {
-            var e = new SdlEvent { type = type, windowID = SDL_GetWindowID(fixture.Game.Window.Handle), stateOrWindowEvent = stateOrWindowEvent, keySym = keySym };
-            Assert.Equal(1, SDL_PushEvent(ref e));
-            object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Game);
-            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
-            fixture.Game.RunOneFrame();
-        }
-
-        void Key(int keySym, int times = 1)
-        {
-            for (int i = 0; i < times; i++)
-            {
-                Frame(0x300, 1, keySym);
-                Frame(0x301, 0, keySym);
-            }
-        }
-
         /// <summary>
         /// In the program, the audio settings' reset to defaults asks its player first, over the
         /// pause menu, from the keyboard: No keeps the volume, Yes resets it and saves it.
@@ -200,42 +164,42 @@ namespace Tests.Game
             {
                 var gsm = fixture.Game.gameStateManager;
                 gsm.updateContext.TryGetLocalSettings(out LocalSettings localSettings);
-                Frame(0x200, 12); // focus gained
+                fixture.Frame(0x200, 12); // focus gained
                 fixture.Enter(gsm, "uilevels\\game-setup");
-                Key(Space);
+                fixture.Key(Space);
                 fixture.Enter(gsm, GameFixture.QuietLevel);
                 for (int i = 0; i < 60; i++)
                     fixture.Game.RunOneFrame();
                 // A pause left open by an earlier test closes first.
                 if (gsm.GameState.IsPlayerPaused(0))
                 {
-                    Key(Return);
+                    fixture.Key(Return);
                     fixture.Game.RunOneFrame();
                 }
-                Key(Return);
+                fixture.Key(Return);
                 var menu = gsm.GameState.GetPauseMenuControlledBy(gsm.GameState.GetPlayerController(0)).gameMenu;
-                Key(Down, 4);
-                Key(Space);
-                Key(Down);
-                Key(Space);
+                fixture.Key(Down, 4);
+                fixture.Key(Space);
+                fixture.Key(Down);
+                fixture.Key(Space);
                 var audio = Assert.IsType<AudioSettingsMenu>(menu.host);
-                Key(Left);
+                fixture.Key(Left);
                 float lowered = localSettings.musicVolume;
-                Key(Down, 2);
-                Key(Space);
+                fixture.Key(Down, 2);
+                fixture.Key(Space);
                 Assert.True(audio.IsWaitingToReset);
-                Key(Right);
-                Key(Space);
+                fixture.Key(Right);
+                fixture.Key(Space);
                 Assert.False(audio.IsWaitingToReset);
                 Assert.Equal(lowered, localSettings.musicVolume);
 
-                Key(Space);
-                Key(Space);
+                fixture.Key(Space);
+                fixture.Key(Space);
                 Assert.False(audio.IsWaitingToReset);
                 Assert.Equal(LocalSettings.DefaultMusicVolume, localSettings.musicVolume);
                 Assert.Equal(LocalSettings.DefaultMusicVolume, LocalSettings.ReadFromFile(null).musicVolume);
-                Key(Return);
-                Key(Return);
+                fixture.Key(Return);
+                fixture.Key(Return);
                 fixture.Enter(gsm, "uilevels\\game-setup");
             });
         }

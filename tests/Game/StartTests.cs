@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.Levels;
@@ -16,40 +14,10 @@ namespace Tests.Game
         readonly GameFixture fixture;
         public StartTests(GameFixture fixture) { this.fixture = fixture; }
 
-        [StructLayout(LayoutKind.Explicit, Size = 56)]
-        struct SdlEvent
-        {
-            [FieldOffset(0)] public uint type;
-            [FieldOffset(8)] public uint windowID;
-            [FieldOffset(12)] public byte stateOrWindowEvent;
-            [FieldOffset(20)] public int keySym;
-        }
-
         // SDL's event types, window events and key symbols.
         const uint WindowEvent = 0x200, KeyDown = 0x300, KeyUp = 0x301;
         const byte FocusGained = 12, FocusLost = 13;
         const int Right = 0x4000004F, Down = 0x40000051, Up = 0x40000052, Space = 32, Return = 13;
-
-        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(ref SdlEvent e);
-        [DllImport("libSDL2-2.0.so.0")] static extern uint SDL_GetWindowID(IntPtr window);
-
-        /// <summary>What the window system sends the game's window: focus, a key down or up.</summary>
-        void Send(uint type, byte stateOrWindowEvent, int keySym = 0)
-        {
-            var e = new SdlEvent { type = type, windowID = SDL_GetWindowID(fixture.Game.Window.Handle), stateOrWindowEvent = stateOrWindowEvent, keySym = keySym };
-            Assert.Equal(1, SDL_PushEvent(ref e));
-        }
-
-        /// <summary>
-        /// One turn of MonoGame's run loop, which RunOneFrame leaves out: the window's events
-        /// first, then the frame.
-        /// </summary>
-        void Frame()
-        {
-            object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Game);
-            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
-            fixture.Game.RunOneFrame();
-        }
 
         /// <summary>
         /// The fixture started the program in a folder with no settings and no saves: the
@@ -71,56 +39,43 @@ namespace Tests.Game
             var setup = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
             Assert.Same(definitions.levels["uilevels\\game-setup"], state.currentLevel);
 
-            Send(WindowEvent, FocusGained);
-            Frame();
+            fixture.Frame(WindowEvent, FocusGained);
             int story = setup.gameMenu.itemIndex;
-            Key(Up);
+            fixture.Key(Up);
             Assert.Equal(story - 1, setup.gameMenu.itemIndex);
-            Key(Down);
+            fixture.Key(Down);
             Assert.Equal(story, setup.gameMenu.itemIndex);
-            Key(Space);
+            fixture.Key(Space);
             Level start = definitions.levels[SaveGame.DefaultSaveGameLevel];
             Assert.Same(start, state.currentLevel);
 
             // The opening scene ends by itself and leads to the level it names.
             for (int i = 0; i < 3600 && state.currentLevel == start; i++)
-                Frame();
+                fixture.Frame();
             Assert.Same(definitions.levels[start.properties["NextLevel"]], state.currentLevel);
             for (int i = 0; i < 60; i++)
-                Frame();
+                fixture.Frame();
             var player = game.gameStateManager.updateContext.players[0];
             Assert.Contains(player, state.actors);
 
             int x = player.position.X;
-            Send(KeyDown, 1, Right);
-            for (int i = 0; i < 20; i++)
-                Frame();
-            Send(KeyUp, 0, Right);
-            Frame();
+            fixture.Frame(KeyDown, 1, Right);
+            for (int i = 0; i < 19; i++)
+                fixture.Frame();
+            fixture.Frame(KeyUp, 0, Right);
             Assert.True(player.position.X > x + 10, "from " + x + " to " + player.position.X);
 
-            Send(WindowEvent, FocusLost);
-            Frame();
+            fixture.Frame(WindowEvent, FocusLost);
             int frozen = state.frameCounter;
-            Frame();
-            Frame();
+            fixture.Frame();
+            fixture.Frame();
             Assert.Equal(frozen, state.frameCounter);
-            Send(WindowEvent, FocusGained);
-            Frame();
-            Frame();
+            fixture.Frame(WindowEvent, FocusGained);
+            fixture.Frame();
             Assert.True(state.frameCounter > frozen);
 
-            Key(Return);
+            fixture.Key(Return);
             Assert.True(state.IsPlayerPaused(0));
-        }
-
-        /// <summary>A key pressed and let go, a frame each.</summary>
-        void Key(int keySym)
-        {
-            Send(KeyDown, 1, keySym);
-            Frame();
-            Send(KeyUp, 0, keySym);
-            Frame();
         }
     }
 }
