@@ -3,6 +3,7 @@ using fwd.rollback;
 using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
+using IXNOLIX.Engine.Actors.Effects;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.Actors.Projectiles;
@@ -69,6 +70,38 @@ namespace Tests.Game
 
             GameFixture.Run(gsm, 240);
             Assert.True(player.stamina < stamina);
+        }
+
+        /// <summary>
+        /// The sparks of a fight (a blocked hit's, a landed hit's) end and leave the level: once the
+        /// fighter is beaten none is left.
+        /// </summary>
+        [Fact]
+        public void TheSparksOfAFightEndAndLeaveTheLevel()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            var actors = gsm.GameState.actors;
+            GameFixture.Run(gsm, 60);
+            var player = uc.players[0];
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            var thug = Thug.Create(uc, player.position + new Position(40, 0, 0), ControllerType.Combat, Team.Evil);
+            actors.Add(thug);
+            bool sparked = false;
+            for (int i = 0; i < 200 && actors.Contains(thug); i++)
+            {
+                if (!(thug.CurrentState is Character.IAmBeingKnockedDown || thug.CurrentState is Character.IAmDowned))
+                {
+                    GameFixture.Press(gsm, player.position.X > thug.position.X ? InputState.Left : InputState.Right);
+                    GameFixture.Press(gsm, InputState.Punch);
+                }
+                GameFixture.Run(gsm, 8);
+                sparked |= actors.Any(a => a is BlockSpark || a is HitSparkSmall);
+            }
+            Assert.DoesNotContain(thug, actors);
+            Assert.True(sparked);
+            GameFixture.Run(gsm, 30);
+            Assert.Empty(actors.OfType<SimpleEffect>());
         }
 
         /// <summary>

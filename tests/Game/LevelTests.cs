@@ -4,9 +4,11 @@ using System.Linq;
 using IXNOLIX.Engine;
 using fwd.rollback;
 using IXNOLIX.Engine.Actors;
+using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.AssetManagement;
 using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
+using IXNOLIX.Engine.LevelBehaviours.Levels.Subways;
 using IXNOLIX.Engine.Levels;
 using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.Unlocks;
@@ -126,6 +128,65 @@ namespace Tests.Game
             Assert.Equal(0, match.timeRemaining);
             Assert.Equal(1, match.teamWins.Sum(w => w));
             Assert.IsType<MatchSummaryLevel>(state.currentLevelBehaviour);
+        }
+
+        /// <summary>
+        /// Player 1 walks right for the tens of frames given, or until the level changes, closing
+        /// pop-ups with OK.
+        /// </summary>
+        static void WalkRight(GameStateManager gsm, int tens)
+        {
+            Level level = gsm.GameState.currentLevel;
+            for (int i = 0; i < tens && gsm.GameState.currentLevel == level; i++)
+            {
+                if (gsm.GameState.currentLevelBehaviour.popupMenu != null)
+                {
+                    GameFixture.Run(gsm, 120);
+                    GameFixture.Press(gsm, InputState.Punch);
+                }
+                GameFixture.Run(gsm, 10, InputState.Right);
+            }
+        }
+
+        /// <summary>
+        /// Players leave a level on foot through the doors its behaviour names, when it lets them:
+        /// in the school entrance the gate keeps them from the gym door while Ivan stands, and once
+        /// he is beaten the door takes them into the gym. Boarding the train at the health club rides
+        /// to the station the health club names, the freeway tunnel.
+        /// </summary>
+        [Fact]
+        public void DoorsAndTrainsTakePlayersWhereTheLevelsName()
+        {
+            var gsm = fixture.NewGameState("levels\\og-rchs-entrance");
+            var state = gsm.GameState;
+            var player = gsm.updateContext.players[0];
+            Level entrance = state.currentLevel;
+            // Ivan steps out and fights; the gate keeps the player from the door.
+            WalkRight(gsm, 40);
+            Assert.Same(entrance, state.currentLevel);
+            var ivan = state.actors.OfType<Ivan>().Single();
+            ivan.stamina = 1;
+            for (int i = 0; i < 60 && !state.storyProgress.ivanDefeated; i++)
+            {
+                if (!(ivan.CurrentState is Character.IAmBeingKnockedDown || ivan.CurrentState is Character.IAmDowned))
+                {
+                    GameFixture.Press(gsm, player.position.X > ivan.position.X ? InputState.Left : InputState.Right);
+                    GameFixture.Press(gsm, InputState.Punch);
+                }
+                GameFixture.Run(gsm, 10);
+            }
+            Assert.True(state.storyProgress.ivanDefeated);
+            WalkRight(gsm, 40);
+            Assert.Same(fixture.Definitions.levels["levels\\og-rchs-gym"], state.currentLevel);
+
+            gsm = fixture.NewGameState("levels\\subway-health-club");
+            state = gsm.GameState;
+            // The train at the platform takes the player, rides, and stops at the next station.
+            WalkRight(gsm, 40);
+            Assert.IsType<SubwayInsideTrain>(state.currentLevelBehaviour);
+            for (int i = 0; i < 2000 && state.currentLevelBehaviour is SubwayInsideTrain; i++)
+                GameFixture.Run(gsm, 1);
+            Assert.Same(fixture.Definitions.levels["levels\\subway-freeway-tunnel"], state.currentLevel);
         }
 
         /// <summary>The game setup's game type (its top row) switched to versus.</summary>

@@ -214,8 +214,14 @@ namespace IXNOLIX.Engine.Actors
             StateMethods.Update(this, updateContext);
         }
 
+        /// <summary>
+        /// An actor whose set has a heightmap (a closed door, a gate) stands as static ground and
+        /// walls for the others; the rest take no part in physics.
+        /// </summary>
         public virtual void RegisterPhysics(UpdateContext updateContext)
         {
+            if (animationSet.Heightmap != null)
+                updateContext.physics.AddMover(this, animationSet, true);
         }
 
         public Position GetRenderPosition(IDrawSmoothProvider sp)
