@@ -25,15 +25,15 @@ namespace Tests.Game
         readonly GameFixture fixture;
         public FightingTests(GameFixture fixture) { this.fixture = fixture; }
 
-        /// <summary>Player 1 (Kunio) on the quiet level, and a fighter with no controller in front of them, facing them.</summary>
-        GameStateManager PlayerAndFighter(out Character player, out Thug fighter, int distance)
+        /// <summary>Player 1 (Kunio) on the quiet level, and a fighter (with no controller unless one is given) in front of them, facing them.</summary>
+        GameStateManager PlayerAndFighter(out Character player, out Thug fighter, int distance, ControllerType controller = ControllerType.None)
         {
             var gsm = fixture.NewGameState(GameFixture.QuietLevel);
             var uc = gsm.updateContext;
             GameFixture.Run(gsm, 60);
             player = uc.players[0];
             gsm.GameState.FillUpdateContextNoInput(uc, true);
-            fighter = Thug.Create(uc, player.position + new Position(distance, 0, 0), ControllerType.None, Team.Evil);
+            fighter = Thug.Create(uc, player.position + new Position(distance, 0, 0), controller, Team.Evil);
             fighter.facingLeft = true;
             gsm.GameState.actors.Add(fighter);
             GameFixture.Run(gsm, 2);
@@ -60,12 +60,7 @@ namespace Tests.Game
         [Fact]
         public void AComputerFighterAttacksThePlayer()
         {
-            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
-            var uc = gsm.updateContext;
-            GameFixture.Run(gsm, 60);
-            var player = uc.players[0];
-            gsm.GameState.FillUpdateContextNoInput(uc, true);
-            gsm.GameState.actors.Add(Thug.Create(uc, player.position + new Position(90, 0, 0), ControllerType.Combat, Team.Evil));
+            var gsm = PlayerAndFighter(out var player, out _, 90, ControllerType.Combat);
             int stamina = player.stamina;
 
             GameFixture.Run(gsm, 240);
@@ -79,14 +74,8 @@ namespace Tests.Game
         [Fact]
         public void TheSparksOfAFightEndAndLeaveTheLevel()
         {
-            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
-            var uc = gsm.updateContext;
+            var gsm = PlayerAndFighter(out var player, out var thug, 40, ControllerType.Combat);
             var actors = gsm.GameState.actors;
-            GameFixture.Run(gsm, 60);
-            var player = uc.players[0];
-            gsm.GameState.FillUpdateContextNoInput(uc, true);
-            var thug = Thug.Create(uc, player.position + new Position(40, 0, 0), ControllerType.Combat, Team.Evil);
-            actors.Add(thug);
             bool sparked = false;
             for (int i = 0; i < 200 && actors.Contains(thug); i++)
             {
@@ -141,12 +130,7 @@ namespace Tests.Game
         [Fact]
         public void ABlockPushEndsAndThePlayerMovesAgain()
         {
-            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
-            var uc = gsm.updateContext;
-            GameFixture.Run(gsm, 60);
-            var player = uc.players[0];
-            gsm.GameState.FillUpdateContextNoInput(uc, true);
-            gsm.GameState.actors.Add(Thug.Create(uc, player.position + new Position(90, 0, 0), ControllerType.Combat, Team.Evil));
+            var gsm = PlayerAndFighter(out var player, out _, 90, ControllerType.Combat);
 
             for (int i = 0; i < 240 && !(player.CurrentState is Character.BlockPushState); i++)
                 GameFixture.Run(gsm, 1, InputState.Block);
