@@ -191,6 +191,40 @@ namespace Tests.Game
         }
 
         /// <summary>
+        /// In the versus setup's team capsule, a fighter who shares the first fighter's team and
+        /// slides right splits off into a team of its own, not into the team on its right.
+        /// </summary>
+        [Fact]
+        public void SlidingRightOffTheFirstTeamMakesANewTeam()
+        {
+            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            var menu = Assert.IsType<GameSetupLevel>(gsm.GameState.currentLevelBehaviour);
+            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
+            SwitchToVersus(gsm, menu);
+            ArenaState match = setup.ArenaState;
+            // Two CPUs (row 5, then row 9); on the capsule (row 10) the second CPU slides left
+            // four times, [P1][CPU1, CPU2], [P1][CPU2, CPU1], [P1][CPU2][CPU1], to [P1, CPU2][CPU1].
+            while (menu.gameMenu.itemIndex < 5)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Jump);
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Left);
+            Assert.Equal(new byte[] { 0, 2, 1 }, match.playerIndices[..3]);
+            Assert.Equal(match.teamIndices[0], match.teamIndices[2]);
+            Assert.Equal(2, match.GetTeamCount());
+
+            GameFixture.Press(gsm, InputState.Right);
+            Assert.Equal(new byte[] { 0, 2, 1 }, match.playerIndices[..3]);
+            Assert.Equal(3, match.GetTeamCount());
+            Assert.Equal(3, match.teamIndices[..3].Distinct().Count());
+        }
+
+        /// <summary>
         /// In the versus setup's team capsule, a CPU chosen after the fighters were reordered
         /// opens the character select for that CPU, and the character picked goes to it.
         /// </summary>

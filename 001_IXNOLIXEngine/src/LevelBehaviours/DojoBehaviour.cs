@@ -234,15 +234,15 @@ namespace IXNOLIX.Engine.LevelBehaviours
         }
 
         /// <summary>
-        /// The range runs from minIndex inclusive to maxIndex exclusive. An empty range counts as
-        /// all unlocked.
+        /// The range runs from minIndex to maxIndex, both inclusive. A character with no moves in
+        /// the dojo counts as all unlocked.
         /// </summary>
         private static bool PlayerMovesUnlockedForDojo(UpdateContext updateContext, Character player, DojoType dojoType)
         {
             var allDojoMoves = updateContext.Definitions.dojoItemsBank[(int)dojoType];
             int minIndex = -1, maxIndex = -1;
             DojoMenu.GetMoveIndicesForPlayer(allDojoMoves, player.Type, ref minIndex, ref maxIndex);
-            for (int i = minIndex; i < maxIndex; ++i)
+            for (int i = Math.Max(0, minIndex); i <= maxIndex; ++i)
             {
                 DojoItem dojoItem = allDojoMoves[i];
                 if (!player.IsMoveUnlocked(dojoItem.unlockIndex))

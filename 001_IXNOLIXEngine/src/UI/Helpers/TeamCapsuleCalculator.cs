@@ -704,16 +704,13 @@ namespace IXNOLIX.Engine.UI.Helpers
 
         /// <summary>
         /// Highest team number found; callers add one to open a new team. Entry 0 is the starting
-        /// value whatever its state. Each active entry in the upper half is compared and also
-        /// brings in the next lower-half entry, so with four entries and entries 2 and 3 active,
-        /// all four are compared.
+        /// value whatever its state, and every active entry is compared.
         /// </summary>
         private static byte GetMax(byte[] teamIndices, byte[] slotStates)
         {
             byte max = teamIndices[0];
-            int playerCount = 0;
 
-            for (int i = teamIndices.Length / 2; i < teamIndices.Length; i++)
+            for (int i = 0; i < teamIndices.Length; i++)
             {
                 if (slotStates[i] != 0)
                 {
@@ -721,14 +718,6 @@ namespace IXNOLIX.Engine.UI.Helpers
                     {
                         max = teamIndices[i];
                     }
-
-
-                    if (teamIndices[playerCount] > max)
-                    {
-                        max = teamIndices[playerCount];
-                    }
-
-                    playerCount++;
                 }
             }
 
