@@ -7,7 +7,8 @@ namespace IXNOLIX.Engine
 	/// <summary>
 	/// The strings of one language, looked up by tag set; a tag set can hold several choices.
 	/// Read from strings.ixnolix as: entry count, then per entry its tags (count, then each tag)
-	/// and its strings (count, then each string). A tag set not held answers an empty string.
+	/// and its strings (count, then each string). A tag set not held answers null from
+	/// the single-string and choice lookups.
 	/// </summary>
 	public class StringBank
 	{
@@ -75,7 +76,7 @@ namespace IXNOLIX.Engine
 		private static string Choose(List<string> list, StringRange range, int choiceIndex)
 		{
 			if (range.count == 0)
-				return string.Empty;
+				return null;
 			return list[range.start + (int)((uint)choiceIndex % (uint)range.count)];
 		}
 	}

@@ -1,11 +1,16 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using fwd.rollback;
 using IXNOLIX.Engine;
+using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LocalData;
+using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.UI.Options;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Tests.Game
@@ -152,6 +157,56 @@ namespace Tests.Game
                 GameFixture.Press(gsm, InputState.Jump);
                 Assert.NotEmpty(System.IO.Directory.GetFiles(SaveGame.GetSavesDirectory()));
             });
+        }
+
+        /// <summary>
+        /// The pause menu's moves list names a move that the strings package has no name for by
+        /// the definitions' MissingMove text, drawn before its combo.
+        /// </summary>
+        [Fact]
+        public void TheMovesListShowsMissingMoveNames()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel, CharacterType.Alex);
+            var state = gsm.GameState;
+            GameFixture.Run(gsm, 60);
+            GameFixture.Press(gsm, InputState.Start);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            var menu = state.GetPauseMenuControlledBy(state.GetPlayerController(0)).gameMenu;
+            Assert.IsType<MovesListMenu>(menu.host);
+
+            // Drawn as the screen manager's draw context draws, on a clear native-size target.
+            GraphicsDevice device = fixture.Game.GraphicsDevice;
+            var white = new Texture2D(device, 1, 1);
+            white.SetData(new[] { Color.White });
+            gsm.updateContext.TryGetLocalSettings(out LocalSettings localSettings);
+            var font = fixture.Game.Content.Load<SpriteFont>("DefaultFont");
+            var dc = new CustomDrawContext(fixture.Definitions, localSettings, null, new SpriteBatch(device), null, null, null, null, font, font, white);
+            var camera = new Camera { Viewport = new Viewport(0, 0, Camera.NativeWidth, Camera.NativeHeight) };
+            byte[] Draw(Action draw)
+            {
+                using var target = new RenderTarget2D(device, Camera.NativeWidth, Camera.NativeHeight);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                dc.Begin(camera);
+                draw();
+                dc.End();
+                device.SetRenderTarget(null);
+                var pixels = new Color[Camera.NativeWidth * Camera.NativeHeight];
+                target.GetData(pixels);
+                return pixels.Select(p => p.A).ToArray();
+            }
+            byte[] page = Draw(() => ((DrawableGameMenu)menu).Draw(dc));
+            byte[] missing = Draw(() => dc.DrawString(font, fixture.Definitions.MissingMove, Vector2.Zero, Color.White));
+
+            // The text's coverage (whatever its colour) is found somewhere on the page.
+            const int w = Camera.NativeWidth;
+            var ink = Enumerable.Range(0, missing.Length).Where(i => missing[i] != 0).ToArray();
+            int left = ink.Min(i => i % w), top = ink.Min(i => i / w), right = ink.Max(i => i % w), bottom = ink.Max(i => i / w);
+            bool At(int x, int y) => Enumerable.Range(top, bottom - top + 1).All(ty => Enumerable.Range(left, right - left + 1)
+                .All(tx => page[(y + ty - top) * w + x + tx - left] == missing[ty * w + tx]));
+            Assert.Contains(Enumerable.Range(0, Camera.NativeHeight - (bottom - top)).SelectMany(y => Enumerable.Range(0, w - (right - left)).Select(x => (x, y))),
+                p => At(p.x, p.y));
         }
 
         [StructLayout(LayoutKind.Explicit, Size = 56)]
