@@ -155,6 +155,21 @@ namespace Tests.Game
         }
 
         /// <summary>
+        /// A tag set the strings package does not hold answers null, and its caller shows its
+        /// missing text: entering a hideout titles it with its name, and under it the missing gang
+        /// text stands for the hideout subtitle the package has no string for.
+        /// </summary>
+        [Fact]
+        public void AMissingStringShowsItsCallersMissingText()
+        {
+            var gsm = fixture.NewGameState("levels\\hideout-garage");
+            GameFixture.Run(gsm, 30);
+            var title = gsm.GameState.dialogue.CurrentLine;
+            Assert.Equal("Hideout Garage", title.line);
+            Assert.Equal(fixture.Definitions.MissingGangName, title.sub.line);
+        }
+
+        /// <summary>
         /// Players leave a level on foot through the doors its behaviour names, when it lets them:
         /// in the school entrance the gate keeps them from the gym door while Ivan stands, and once
         /// he is beaten the door takes them into the gym. Boarding the train at the health club rides
@@ -258,25 +273,57 @@ namespace Tests.Game
         }
 
         /// <summary>
+        /// The versus game setup with two CPUs added (row 5, then row 9), its caret on the team
+        /// capsule (row 10).
+        /// </summary>
+        ArenaState VersusWithTwoCpus(out GameStateManager gsm)
+        {
+            gsm = fixture.NewGameState("uilevels\\game-setup");
+            var menu = Assert.IsType<GameSetupLevel>(gsm.GameState.currentLevelBehaviour);
+            SwitchToVersus(gsm, menu);
+            while (menu.gameMenu.itemIndex < 5)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Down);
+            return Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host).ArenaState;
+        }
+
+        /// <summary>
+        /// In the versus setup's team capsule, a fighter who shares the first fighter's team and
+        /// slides right splits off into a team of its own, not into the team on its right.
+        /// </summary>
+        [Fact]
+        public void SlidingRightOffTheFirstTeamMakesANewTeam()
+        {
+            ArenaState match = VersusWithTwoCpus(out var gsm);
+            // The second CPU slides left four times, [P1][CPU1, CPU2], [P1][CPU2, CPU1],
+            // [P1][CPU2][CPU1], to [P1, CPU2][CPU1].
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Right);
+            GameFixture.Press(gsm, InputState.Jump);
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Left);
+            Assert.Equal(new byte[] { 0, 2, 1 }, match.playerIndices[..3]);
+            Assert.Equal(match.teamIndices[0], match.teamIndices[2]);
+            Assert.Equal(2, match.GetTeamCount());
+
+            GameFixture.Press(gsm, InputState.Right);
+            Assert.Equal(new byte[] { 0, 2, 1 }, match.playerIndices[..3]);
+            Assert.Equal(3, match.GetTeamCount());
+            Assert.Equal(3, match.teamIndices[..3].Distinct().Count());
+        }
+
+        /// <summary>
         /// In the versus setup's team capsule, a CPU chosen after the fighters were reordered
         /// opens the character select for that CPU, and the character picked goes to it.
         /// </summary>
         [Fact]
         public void PickingACpusCharacterAfterReorderingTheCapsuleChangesThatCpu()
         {
-            var gsm = fixture.NewGameState("uilevels\\game-setup");
+            ArenaState match = VersusWithTwoCpus(out var gsm);
             var state = gsm.GameState;
-            var menu = Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
-            var setup = Assert.IsType<SimulationGameSetupMenu>(menu.gameMenu.host);
-            SwitchToVersus(gsm, menu);
-            ArenaState match = setup.ArenaState;
-            // Two CPUs (row 5, then row 9), then on the capsule (row 10) the first CPU slides
-            // right twice: onto the second CPU's team, then past it.
-            while (menu.gameMenu.itemIndex < 5)
-                GameFixture.Press(gsm, InputState.Down);
-            GameFixture.Press(gsm, InputState.Jump);
-            GameFixture.Press(gsm, InputState.Jump);
-            GameFixture.Press(gsm, InputState.Down);
+            // The first CPU slides right twice: onto the second CPU's team, then past it.
             GameFixture.Press(gsm, InputState.Right);
             GameFixture.Press(gsm, InputState.Jump);
             GameFixture.Press(gsm, InputState.Right);
