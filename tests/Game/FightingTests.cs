@@ -4,6 +4,7 @@ using IXNOLIX.Engine;
 using IXNOLIX.Engine.Actors;
 using IXNOLIX.Engine.Actors.Bosses;
 using IXNOLIX.Engine.Actors.Effects;
+using IXNOLIX.Engine.Actors.Gangs;
 using IXNOLIX.Engine.Actors.Heroes;
 using IXNOLIX.Engine.Actors.OG;
 using IXNOLIX.Engine.Actors.Projectiles;
@@ -183,6 +184,34 @@ namespace Tests.Game
             Assert.True(fighter.stamina < stamina);
             Assert.Empty(gsm.GameState.actors.OfType<Hadouglen>());
             Assert.IsType<Ambulator.IdleState>(glen.CurrentState);
+        }
+
+        /// <summary>
+        /// The effects set's animations that states wait on: the Warlock's air attack throws bats
+        /// at its frame 2, and a burnt character stops burning, falls and lands.
+        /// </summary>
+        [Fact]
+        public void TheWarlocksBatsFlyAndABurnEnds()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            gsm.GameState.ChangePlayer(uc, 0, fixture.Definitions.GetAnimationSet(CharacterType.Warlock, new UnsanitizedSkinIndex(0)));
+            GameFixture.Run(gsm, 60);
+            var warlock = (Warlock)uc.players[0];
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Run(gsm, 3);
+            GameFixture.Press(gsm, InputState.Punch);
+            Assert.IsType<Warlock.BattackState>(warlock.CurrentState);
+            GameFixture.Run(gsm, 20);
+            Assert.Contains(gsm.GameState.actors, a => a is Bats);
+
+            GameFixture.Run(gsm, 120);
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            warlock.FireDamaged(uc, null);
+            Assert.Equal("FireDamageState", warlock.CurrentState.GetType().Name);
+            string[] states = Enumerable.Range(0, 60).Select(i => { GameFixture.Run(gsm, 1); return warlock.CurrentState.GetType().Name; }).ToArray();
+            Assert.Contains("FireDamageFallingState", states);
+            Assert.Contains("BounceState", states);
         }
 
         /// <summary>
