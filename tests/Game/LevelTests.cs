@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IXNOLIX.Engine;
@@ -10,6 +11,7 @@ using IXNOLIX.Engine.Controllers;
 using IXNOLIX.Engine.LevelBehaviours;
 using IXNOLIX.Engine.LevelBehaviours.Levels.Subways;
 using IXNOLIX.Engine.Levels;
+using IXNOLIX.Engine.LocalData;
 using IXNOLIX.Engine.UI;
 using IXNOLIX.Engine.Unlocks;
 using Xunit;
@@ -348,6 +350,51 @@ namespace Tests.Game
             Assert.IsType<GameSetupLevel>(state.currentLevelBehaviour);
             Assert.Equal(picked, match.arenaPlayers[1].characterType);
             Assert.Equal(second, match.arenaPlayers[2].characterType);
+        }
+
+        /// <summary>
+        /// Once Simon is beaten on the flashback's rooftop, the flashback's end and outro
+        /// cutscenes lead to the character select, where the hero player 1 picks enters act one's
+        /// first floor, and the save written there resumes at it.
+        /// </summary>
+        [Fact]
+        public void TheFlashbacksEndLeadsThroughTheCharacterSelectToActOne()
+        {
+            fixture.InNewDirectory(() =>
+            {
+                var definitions = fixture.Definitions;
+                var gsm = fixture.NewGameState("levels\\flashback-school-rooftop");
+                var state = gsm.GameState;
+                state.storyProgress.simonDefeated = true;
+                // The cutscenes play out, each leading to the next.
+                var visited = new List<string> { state.currentLevel.friendlyName };
+                for (int i = 0; i < 3000 && !(state.currentLevelBehaviour is CharacterSelectLevel); i++)
+                {
+                    GameFixture.Run(gsm, 1);
+                    if (state.currentLevel.friendlyName != visited[^1])
+                        visited.Add(state.currentLevel.friendlyName);
+                }
+                Assert.Equal(new[] { "levels\\flashback-school-rooftop", "cutscenes\\flashback-end", "levels\\flashback-outro-cutscene", "uilevels\\character-select" }, visited);
+                var select = Assert.IsType<CharacterSelectLevel>(state.currentLevelBehaviour);
+                var characters = Assert.IsType<CharacterSelectMenu>(select.gameMenu.host);
+
+                // Player 1 steps to the next hero, then picks it (Jump) and OK (Jump).
+                GameFixture.Run(gsm, 30);
+                var player = state.GetAllPlayers(true)[0];
+                GameFixture.Press(gsm, InputState.Right);
+                CharacterType picked = characters.selectedCharacters[0].characterType;
+                Assert.NotEqual(player.Type, picked);
+                Assert.Empty(SaveGame.LoadSaveGamePreviews(definitions));
+                GameFixture.Press(gsm, InputState.Jump);
+                GameFixture.Press(gsm, InputState.Jump);
+
+                Assert.Same(definitions.levels["levels\\rchs-level-1"], state.currentLevel);
+                Assert.Equal(picked, state.GetAllPlayers(true)[0].Type);
+                Assert.Equal(1, state.storyProgress.Act);
+                var back = Assert.Single(SaveGame.LoadSaveGamePreviews(definitions));
+                Assert.Same(definitions.levels["levels\\rchs-level-1"], back.storyProgress.lastLevel);
+                Assert.Equal(picked, back.selectedCharacters[0].characterType);
+            });
         }
     }
 }
