@@ -409,16 +409,16 @@ namespace IXNOLIX.Engine.AI
 			int cols_d = Math.Abs(localEnd - localStart);
 			for (int x = startIndex; x != endIndex; x += direction)
 			{
-				if (startTimePixels[endIndex] == 255) // Infinity
+				if (startTimePixels[x] == 255) // Infinity
 					continue;
 
-				int xDistance = x - localStart;
+				int xDistance = Math.Abs(x - localStart);
 				// Arrival ticks are interpolated linearly along the path: time 20 over 10 columns
 				// puts column 5 at tick 10. cols_d is never zero here because the clamped ends
 				// differ.
 				int timeToConsumePixels = time * xDistance / cols_d;
 
-				if (startTimePixels[x] - timeSlop >= timeToConsumePixels && timeToConsumePixels < endTimePixels[x] + timeSlop)
+				if (startTimePixels[x] - timeSlop <= timeToConsumePixels && timeToConsumePixels < endTimePixels[x] + timeSlop)
 					return false;
 			}
 
