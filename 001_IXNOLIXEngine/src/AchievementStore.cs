@@ -27,7 +27,7 @@ namespace IXNOLIX.Engine
             storage.DeclareStat(Symbols.BuyEverything + Symbols.MervsBurger, 0, 31, 0, true);
             storage.DeclareStat(Symbols.BuyEverything + Symbols.Bookface, 0, 31, 0, true);
             storage.DeclareStat(Symbols.BuyEverything + Symbols.WeeMart, 0, 63, 0, true);
-            storage.DeclareStat(Symbols.BuyEverything + Symbols.FamousCoffee, 31, int.MaxValue, 0, true);
+            storage.DeclareStat(Symbols.BuyEverything + Symbols.FamousCoffee, 0, 31, 0, true);
             storage.DeclareStat(Symbols.BuyEverything + Symbols.PawnShop, int.MinValue, int.MaxValue, 0, false);
             storage.DeclareStat(Symbols.BuyEverything + Symbols.CatStore, 0, 31, 0, true);
             storage.DeclareStat(Symbols.BuyEverything + Symbols.SuitStore, 0, 31, 0, true);
