@@ -1337,7 +1337,7 @@ namespace IXNOLIX.Engine.Actors
             }
             MoveHorizontalByInput(updateContext, movement);
             // Turning during a run jump sets cancelRunFromJump, and landing then forces a walk.
-            if (didRun && ApplyInputFacing(updateContext, inputMovement.X))
+            if (ApplyInputFacing(updateContext, inputMovement.X) && didRun)
             {
                 cancelRunFromJump = true;
             }
