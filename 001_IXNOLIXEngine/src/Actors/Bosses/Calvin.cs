@@ -757,14 +757,13 @@ namespace IXNOLIX.Engine.Actors.Bosses
 		}
 		unsafe void State_LaserCutter_MovePrediction(PredictionStart start, int groundY, Animation animation, int frameNumber, List<string> triggers, Definitions definitions, byte* dangerBuffer, AimSetup* aim)
 		{
-			// These offsets mirror the spawned waves, and the third value matches each wave's
-			// power. Change both lists together.
+			// These offsets mirror the spawned waves. Change both lists together.
 			if (triggers != null && triggers.Contains(Symbols.ThrowRelease))
 			{
-				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(64, 0, 10), dangerBuffer, aim, 0, 0);
-				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(104, 0, 20), dangerBuffer, aim, 0, 0);
-				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(144, 0, 30), dangerBuffer, aim, 0, 0);
-				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(184, 0, 40), dangerBuffer, aim, 0, 0);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(64, 0, 0), dangerBuffer, aim, 0, 0);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(104, 0, 0), dangerBuffer, aim, 0, 0);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(144, 0, 0), dangerBuffer, aim, 0, 0);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(184, 0, 0), dangerBuffer, aim, 0, 0);
 			}
 		}
 		#endregion
