@@ -697,7 +697,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 		void State_GlitchOrbStraight_BeginState(UpdateContext updateContext, StateProvider.State previousState)
 		{
 			didWalk = false;
-			ResetAnimation(updateContext, Symbols.GlitchOrbUpper);
+			ResetAnimation(updateContext, Symbols.GlitchOrbStraight);
 		}
 
 		void State_GlitchOrbStraight_AnimationTriggers(List<string> triggers, UpdateContext updateContext)
@@ -712,7 +712,7 @@ namespace IXNOLIX.Engine.Actors.Bosses
 		{
 			if (triggers != null && triggers.Contains(Symbols.ThrowRelease))
 			{
-				MovePrediction.GetPredictionForEffectAnimation(definitions.glitchOrbStraight.DefaultAnimation, start.Offset(33, 21, 0), dangerBuffer, aim);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.glitchOrbStraight.DefaultAnimation, start.Offset(33, 31, 0), dangerBuffer, aim);
 			}
 		}
 
