@@ -82,7 +82,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
         {
             #region Implementation of IHaveSymbol
 
-            public string Symbol { get { return Symbols.GroundPound; } }
+            public string Symbol { get { return Symbols.LeftPunch; } }
 
             #endregion
 
