@@ -286,7 +286,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                 laserStartingPoint.Y += 5;
 
                 if (this.facingLeft)
-                    laserStartingPoint = laserStartingPoint.FlipX;
+                    laserStartingPoint.X = this.position.X - (laserStartingPoint.X - this.position.X);
 
                 var v = Ballistics.GetVelocityToHit(laserStartingPoint, opponent.position, 0, -51);
 
