@@ -845,7 +845,7 @@ namespace IXNOLIX.Engine.Actors
 
             MoveFlags currentFixedMoveConditions = GetCurrentFixedMoveConditions(); // things like IsOnGround or currentAnimationDone
             if (useReplacement)
-                currentFixedMoveConditions = LimitFixedMoveConditionsToCurrentlyLegal(pc.moveReplacementFlags & MoveFlags.AllFixedConditions, currentMoveCategories);
+                currentFixedMoveConditions = LimitFixedMoveConditionsToCurrentlyLegal(pc.moveReplacementFlags & MoveFlags.AllFixedConditions, currentFixedMoveConditions);
 
             // go through each move in order and return if one is found
             int moveIndex = useReplacement ? pc.moveReplacementPriorMoveIndex : this.priorMoveIndex;
