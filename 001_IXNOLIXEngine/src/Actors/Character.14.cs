@@ -1160,7 +1160,7 @@ namespace IXNOLIX.Engine.Actors {
             UseJavelinAnimation = 2,
             NoBounce = 4,
             ForceRolling = 8,
-            UseFlyingPhysics = 10,
+            UseFlyingPhysics = 16,
             /// <summary>
             /// Default is 1, rolling animation only. CallerSetsState is bit 128, set apart from the
             /// other flags.
