@@ -1050,16 +1050,17 @@ namespace IXNOLIX.Engine.Actors
 		private void State_FullNelsonHurt_BeginState(UpdateContext updateContext, StateProvider.State previousState)
 		{
 			ResetAnimation(new TagSet(Symbols.FullNelsonHurt), updateContext);
-			// A hit that empties health knocks us down and frees the grabber. The grabber is moved
-			// to its general state before the hold is released.
+			// A hit that empties health knocks us down and frees the grabber. The hold is released
+			// before the grabber is moved to its general state.
 			if (this.HasNoHealth)
 			{
 				this.KnockDown(updateContext, lastHitBy);
 				// Release the hold if damaged enough to fall down
 				if (grabbedBy != null)
 				{
-					grabbedBy.ReplaceWithGeneralStateOrJump(updateContext);
-					grabbedBy.ReleaseHoldOn(updateContext, this);
+					var grabber = grabbedBy;
+					grabber.ReleaseHoldOn(updateContext, this);
+					grabber.ReplaceWithGeneralStateOrJump(updateContext);
 				}
 			}
 		}
@@ -1105,6 +1106,7 @@ namespace IXNOLIX.Engine.Actors
 		protected void State_ShoulderThrowVictimFall_Update(UpdateContext updateContext)
 		{
 			TryHitAsRagDoll(updateContext);
+			MoveTryFallToGround(updateContext);
 			if (OnGround)
 			{
 				this.SetState<ShoulderThrowVictimLandState>(updateContext);
