@@ -482,6 +482,13 @@ namespace IXNOLIX.Engine.Actors
         {
             // costly but prevents pass through missed attacks
             TryHitAsRagDoll(updateContext);
+
+            MoveTryFallToGround(updateContext);
+
+            if (OnGround)
+            {
+                this.SetState<ScissorExploderVictimLandState>(updateContext);
+            }
         }
 
         private void State_ScissorExploderVictimLand_BeginState(UpdateContext updateContext, StateProvider.State previousState)
