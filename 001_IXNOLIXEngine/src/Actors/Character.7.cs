@@ -848,7 +848,7 @@ namespace IXNOLIX.Engine.Actors
           {
             velocityY.Reset();
           }
-          this.SetState<GrabJumpingState>(updateContext);
+          this.SetState<GrabFallingState>(updateContext);
         }
       }
 
