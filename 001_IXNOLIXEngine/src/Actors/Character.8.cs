@@ -66,10 +66,9 @@ namespace IXNOLIX.Engine.Actors
                 damage = Math.Max((short)1, damage);
             }
 
-            // This reads lastHitBy before SetLastHitBy runs further down, so the weapon checked
-            // here is the one from the previous hit. When that weapon has an owner, the owner
-            // becomes the attacker for the block and pushback rules.
-            if (lastHitBy is Weapons.Weapon lastHitByWeapon && lastHitByWeapon.owner != null)
+            // The weapon checked here is the one doing this hit. When that weapon has an owner,
+            // the owner becomes the attacker for the block and pushback rules.
+            if (hitBy is Weapons.Weapon lastHitByWeapon && lastHitByWeapon.owner != null)
             {
                 var weaponOwner = lastHitByWeapon.owner;
                 attackingCharacter = weaponOwner as Character;
