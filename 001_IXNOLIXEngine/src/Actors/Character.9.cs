@@ -55,7 +55,6 @@ namespace IXNOLIX.Engine.Actors
 					attackMask.CollidesWith(otherMask))
 				{
 					otherHitByConEffect.Add(otherActor);
-					if(otherAsTakeImpact is Citizen) hitButDidntKnockdownCounter = 0;
 					otherAsTakeImpact.TryTakeImpact(updateContext, this.CurrentFrame.triggers, 
 						attackMask, otherMask, this, totalDamage, shouldBump: true);
 				}
