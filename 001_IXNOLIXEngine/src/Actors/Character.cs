@@ -895,9 +895,7 @@ namespace IXNOLIX.Engine.Actors
 
 
             // Only when ForceRoll is unset does horizontal velocity drive the rolling frame.
-            if (!bs.ForceRoll)
-
-                this.UpdateRollingFrame(!bs.ForceRoll ? this.velocityX.Velocity256 : Rotation256PerFrame);
+            this.UpdateRollingFrame(!bs.ForceRoll ? this.velocityX.Velocity256 : Rotation256PerFrame);
 
 
 
