@@ -43,6 +43,7 @@ namespace IXNOLIX.Engine.Actors
         {
             if (!(CurrentState is ClosingState))
             {
+                openedAt = -1;
                 SetState<ClosingState>(updateContext, false);
             }
         }
@@ -152,8 +153,8 @@ namespace IXNOLIX.Engine.Actors
                 }
             }
          
-            // openedAt is -1 while no timer runs. Opening stamps it once fully open, and Closing
-            // resets it once fully closed. Close ignores repeat calls while closing, so calling it
+            // openedAt is -1 while no timer runs. Opening stamps it once fully open, and Close
+            // resets it when closing starts. Close ignores repeat calls while closing, so calling it
             // every tick after 120 frames does not restart the animation.
             if (openedAt > -1)
             {
