@@ -203,7 +203,7 @@ namespace IXNOLIX.Engine.Actors.Effects
             {
                 if (actor != this && owner != actor) //hit something
                 {
-                    if (owner.IsInAttackZRangeOf(this)) //in the same z
+                    if (actor.IsInAttackZRangeOf(this)) //in the same z
                     {
                         // Each actor is struck at most once by a given cherub.
                         if (!hitByContinuousEffect.Contains(actor)) // was not hit by this effect before
