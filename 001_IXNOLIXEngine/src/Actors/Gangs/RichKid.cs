@@ -194,7 +194,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 					var twoHit3 = twoHit2.Sequence<StraightState>(PlayerButton.Punch);
 					twoHit3.Sequence<UppercutState>(PlayerButton.Kick);
 
-					var threeHit1 = twoHit1.Sequence<JabState>(PlayerButton.Punch);
+					var threeHit1 = seq.Sequence<JabState>(PlayerButton.Punch);
 					var threeHit2 = threeHit1.Sequence<JabState>(PlayerButton.Punch);
 					var threeHit3 = threeHit2.Sequence<UppercutState>(PlayerButton.Kick);
 				}
