@@ -162,7 +162,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 			{
 				get
 				{
-					return false;
+					return true;
 				}
 			}
 		}
