@@ -148,7 +148,7 @@ namespace IXNOLIX.Engine.Actors.Gangs
 
 		private class DownAttackState : AttackState
 		{
-			public override string Symbol { get { return Symbols.BloodSlash; } }
+			public override string Symbol { get { return Symbols.DownAttack; } }
 			public override byte BaseDamage { get { return 2; } }
 			public override bool AllowDownedHits { get { return true; } }
 			public override bool DownedHitsOnly { get { return true; } }
