@@ -551,11 +551,12 @@ namespace IXNOLIX.Engine.Actors.Heroes
         bool chainingDownedPunch = false;
         private void State_DownedPunch_Update(UpdateContext updateContext)
         {
-            // There is no return after this, so the input and hit checks below still run in the
-            // same tick.
+            // Returns after this, so the input and hit checks below do not run once the state
+            // has been left.
             if (currentAnimation.Done)
             {
                 ReplaceWithGeneralStateOrJump(updateContext);
+                return;
             }
             // WentDown needs a new press; a held Punch does not chain. Without a reachable downed
             // target the chain drops back to the general state instead of punching air.
