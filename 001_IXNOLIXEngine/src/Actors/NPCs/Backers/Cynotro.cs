@@ -39,15 +39,19 @@ namespace IXNOLIX.Engine.Actors.NPCs.Backers
 
         void State_Special_Update(UpdateContext updateContext)
         {
+            // CustomRunMotionTick applies runXReversed to the motion it is given, so each step
+            // starts from the unreversed direction.
             Point motion = new Point(DirectionX, 0);
-            if (runXReversed)
+            // Up to three movement steps per update, so this runs at triple step rate until blocked.
+            if (this.CustomRunMotionTick(updateContext, ref motion, true))
             {
-                motion.X = -motion.X;
+                motion = new Point(DirectionX, 0);
+                if (this.CustomRunMotionTick(updateContext, ref motion, true))
+                {
+                    motion = new Point(DirectionX, 0);
+                    this.CustomRunMotionTick(updateContext, ref motion, true);
+                }
             }
-            // Three movement steps per update, so this runs at triple step rate.
-            this.CustomRunMotionTick(updateContext, ref motion, true);
-            this.CustomRunMotionTick(updateContext, ref motion, true);
-            this.CustomRunMotionTick(updateContext, ref motion, true);
         }
 
         /// <summary>
