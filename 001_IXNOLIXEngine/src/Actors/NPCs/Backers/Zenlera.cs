@@ -124,8 +124,8 @@ namespace IXNOLIX.Engine.Actors.NPCs.Backers
 
             position.Y = velocityY.Update(position.Y, -40);
 
-            // Removal happens only when Y equals 0 exactly.
-            if (position.Y == 0)
+            // Removal happens once Y reaches or passes 0.
+            if (position.Y <= 0)
                 updateContext.Destroy(this);
         }
 
