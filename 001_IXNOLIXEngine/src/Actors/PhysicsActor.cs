@@ -162,8 +162,8 @@ namespace IXNOLIX.Engine.Actors
 			{
 				var result = this;
 				result.firstTick += ticks;
-				// Only positive ticks are shifted, so the -1 "no result" markers stay -1.
-				if(result.lastTick > 0)
+				// The -1 "no result" markers are not shifted, so they stay -1.
+				if(result.lastTick >= 0)
 					result.lastTick += ticks;
 				if(result.hitGroundTick > 0)
 					result.hitGroundTick += ticks;
@@ -426,7 +426,7 @@ namespace IXNOLIX.Engine.Actors
 			if(this.CurrentState is PhysicsActor.BallisticState)
 			{
 				// Only horizontal speed decides tumbling; vertical speed is ignored.
-				bool tumble = System.Math.Abs(velocityX.Velocity256) < tumbleThresholdX256;
+				bool tumble = System.Math.Abs(velocityX.Velocity256) >= tumbleThresholdX256;
 				// Stack children are only checked when the animation has a heightmap.
 				if(tumble && animationSet.Heightmap != null)
 				{
@@ -523,7 +523,7 @@ namespace IXNOLIX.Engine.Actors
 		
 		public bool DoPhysics(UpdateContext updateContext, bool lockVertical)
 		{
-			var physicsInfo = new CharacterPhysicsInfo(animationSet, this);
+			var physicsInfo = GetCharacterPhysicsInfo();
 			var velocity = new ThreeDVelocity { X = velocityX, Y = velocityY, Z = new PackedVelocity() };	// We have no Z velocity
 			// Taken before the horizontal step so OnHitWall receives the pre-collision velocity.
 			var velocityXBackup = this.velocityX;
