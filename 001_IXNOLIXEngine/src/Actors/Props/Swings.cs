@@ -58,6 +58,7 @@ namespace IXNOLIX.Engine.Actors.Props
 
         private void State_HitLeft_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
+            UndoHitOffset(previousState);
             SetAnimation(new TagSet(Symbols.HitLeft), updateContext);
 
             // Undone in the update when the animation finishes, just before returning to idle.
@@ -83,6 +84,7 @@ namespace IXNOLIX.Engine.Actors.Props
 
         private void State_HitRight_BeginState(UpdateContext updateContext, StateProvider.State previousState)
         {
+            UndoHitOffset(previousState);
             SetAnimation(new TagSet(Symbols.HitRight), updateContext);
 
             // Matched with -6,+7 in the HitRight update.
@@ -99,6 +101,20 @@ namespace IXNOLIX.Engine.Actors.Props
                 position.X -= 6;
                 position.Y += 7;
                 SetState<IdleState>(updateContext);
+            }
+        }
+
+        private void UndoHitOffset(StateProvider.State state)
+        {
+            if (state is HitLeftState)
+            {
+                position.X += 1;
+                position.Y += 7;
+            }
+            else if (state is HitRightState)
+            {
+                position.X -= 6;
+                position.Y += 7;
             }
         }
 
