@@ -730,7 +730,7 @@ namespace IXNOLIX.Engine.Actors.Weapons
                 case WeaponType.Tire:
 					return definitions.weaponTire;
 				case WeaponType.Snowball:
-					return definitions.weaponBat;
+					return definitions.weaponSnowball;
                 case WeaponType.IceBlock:
 					return definitions.weaponIceBlock;
                 case WeaponType.BrassKnuckles:
