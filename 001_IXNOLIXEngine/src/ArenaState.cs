@@ -571,8 +571,8 @@ namespace IXNOLIX.Engine
 			{
 				previousArena = null;
 				usedIndex = startAt - 1;
-				// The scan stops at index 1, so the level at index 0 is never returned.
-				for (int i = usedIndex; i > 0; i--)
+				// The scan runs down to index 0.
+				for (int i = usedIndex; i >= 0; i--)
 				{
 					var level = levels[i];
 					if (level.IsDefinedAsAnArena)
