@@ -267,6 +267,7 @@ namespace IXNOLIX.Engine
 							lastAllPlayersTarget = center;
 							target = center.Add(allPlayersOffset);
 							this.lastTrackAllPlayersBits = newPlayersBits;
+							trackType = TrackType.MultiPlayer;
 						}
 					}
 
@@ -289,6 +290,7 @@ namespace IXNOLIX.Engine
 							lastAllPlayersTarget = target;
 							lastTrackAllPlayersBits = newPlayersBits;
 							forceInstantSnap = true;
+							trackType = TrackType.MultiPlayer;
 						}
 					}
 				}
