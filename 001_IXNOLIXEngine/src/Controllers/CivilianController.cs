@@ -125,21 +125,21 @@ namespace IXNOLIX.Engine.Controllers
             }
 
             if (bounds.Contains(to.X, to.Z))
-                return false;
+                return true;
 
             if ((from.X < bounds.startX) && (to.X < bounds.startX))
-                return true;
+                return false;
 
             if ((from.X >= bounds.endX) && (to.X >= bounds.endX))
-                return true;
+                return false;
 
             if ((from.Z < bounds.startY) && (to.Z < bounds.startY))
-                return true;
+                return false;
 
             if ((from.Z >= bounds.endY) && (to.Z >= bounds.endY))
-                return true;
+                return false;
 
-            return false;
+            return true;
         }
 
         /// <summary>
