@@ -98,7 +98,7 @@ namespace IXNOLIX.Engine.Controllers
                 // Probes one step past the leading edge of the physics box on the side it is
                 // facing.
                 var endPointX = owner.facingLeft
-                    ? owner.position.X - owner.animationSet.physicsStartX - 1
+                    ? owner.position.X + owner.animationSet.physicsStartX - 1
                     : owner.position.X + owner.animationSet.physicsEndX;
                 var platformEndPoint = updateContext.physics.GetGroundHeightAt(
                     endPointX,
