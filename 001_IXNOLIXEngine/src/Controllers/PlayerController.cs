@@ -980,7 +980,7 @@ namespace IXNOLIX.Engine.Controllers
             var maxSpecialPowerIncrement = item.CalculateMaxSpecialPower(pc.specialPower, pc.maxSpecialPower);
             if (item.specialPower > 0)
             {
-                var maxSpecialPower = maxSpecialPowerIncrement;
+                var maxSpecialPower = pc.maxSpecialPower;
                 if (pc.specialPower < maxSpecialPower)
                 {
                     pc.specialPower = (byte)Math.Min(maxSpecialPower, pc.specialPower + item.specialPower);
