@@ -112,7 +112,8 @@ namespace IXNOLIX.Engine
 				new Task[] { definitions, loadCuesTask,
 					loadSoundEffectsTask, loadLevelsTask,
 					levelsListTask, loadStringsTask,
-					personalityTask, setAmbientSoundTask, animationSetupTask, setupLogicTask, loadStaticAnimationsTask
+					personalityTask, setAmbientSoundTask, animationSetupTask, setupLogicTask, loadStaticAnimationsTask,
+					loadMovesListsTask
 				},
 				(tasks) =>
 				{
