@@ -20,7 +20,7 @@ namespace IXNOLIX.Engine
                 (string.Equals(this.name, other.name)) &&
                 (string.Equals(this.line, other.line)) &&
                 (this.ignoreIfLineLastSpoken == other.ignoreIfLineLastSpoken) &&
-                (this.sub != null) && (other.sub != null) && (this.sub.Equals(other.sub));
+                (this.sub == null ? other.sub == null : this.sub.Equals(other.sub));
         }
 
         /// <summary>
