@@ -296,7 +296,7 @@ namespace IXNOLIX.Engine
                 if (y == null)
                     return -1;
                 if (x.actor == y.actor)
-                    return -1;
+                    return 0;
                 bool xBoss = x.actor is Character cx && cx.IsBoss;
                 bool yBoss = y.actor is Character cy && cy.IsBoss;
                 return xBoss.CompareTo(yBoss);
