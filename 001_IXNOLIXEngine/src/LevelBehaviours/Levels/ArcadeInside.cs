@@ -86,18 +86,25 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 // Reduce by N
                 for (int i = 0; i < 5;)
                 {
+                    bool anySito = false;
                     foreach (var actor in updateContext.GameState.actors)
                     {
                         // This skip means a Sito already queued for removal is not counted twice.
                         if (!updateContext.actorsToRemove.Contains(actor))
                         {
-                            if (actor is Sito && updateContext.random.NextBoolean())
+                            if (actor is Sito)
                             {
-                                updateContext.Destroy(actor);
-                                i++;
+                                anySito = true;
+                                if (updateContext.random.NextBoolean())
+                                {
+                                    updateContext.Destroy(actor);
+                                    i++;
+                                }
                             }
                         }
                     }
+                    if (!anySito)
+                        break;
                 }
             }
 
