@@ -156,11 +156,12 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Versus
 				{
 					continue;
 				}
-				if (this.arenaState.arenaPlayers[slotIndex].animationSet == null)
+				var animationSet = this.arenaState.arenaPlayers[slotIndex].animationSet;
+				if (animationSet == null)
 				{
-					updateContext.Definitions.GetAnimationSet(this.arenaState.arenaPlayers[slotIndex].characterType, new UnsanitizedSkinIndex(0));
+					animationSet = updateContext.Definitions.GetAnimationSet(this.arenaState.arenaPlayers[slotIndex].characterType, new UnsanitizedSkinIndex(0));
 				}
-				npcsForSlots[slotIndex] = LevelBehaviour.PickUnlockedCpuPlayer(updateContext, this.arenaState.arenaPlayers[slotIndex].animationSet, updateContext.GameState.language);
+				npcsForSlots[slotIndex] = LevelBehaviour.PickUnlockedCpuPlayer(updateContext, animationSet, updateContext.GameState.language);
 			}
 
 			EnumerablePlayers players = updateContext.GameState.GetAllPlayers(true);
