@@ -3044,7 +3044,7 @@ namespace IXNOLIX.Engine.Levels
 
 			if (spawnEnemies && !updateContext.GameState.peaceful &&
 				// Randomized modifiers will control whether to spawn enemies
-			    (arenaState == null || arenaState.modifiers == ArenaModifiers.Enemies))
+			    (arenaState == null || ArenaHasEnemies))
 			{
 				SpawnEnemies(updateContext, gangChoices, avoidGangSpawns);
 			}
