@@ -127,7 +127,7 @@ namespace IXNOLIX.Engine.Navigation
 				pathStartSector = nextSector;
 				path = new List<PathEdge>();
 				NavRegion afterClip;
-				NavRegion.GetWeightedDistanceAndClip(fromNavRegion, goalNavRegion, DefaultSpeedX, DefaultSpeedZ, out afterClip);
+				return NavRegion.GetWeightedDistanceAndClip(fromNavRegion, goalNavRegion, DefaultSpeedX, DefaultSpeedZ, out afterClip);
 			}
 
 			int[] visited = new int[navEdges.Count];
