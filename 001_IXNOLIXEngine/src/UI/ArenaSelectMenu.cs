@@ -215,7 +215,7 @@ namespace IXNOLIX.Engine.UI
             {
                 nextLevel = null;
                 nextIndex = startAt - 1;
-                for (int i = nextIndex; i > 0; i--)
+                for (int i = nextIndex; i >= 0; i--)
                 {
                     if (levels[i].IsDefinedAsAnArena)
                     {
