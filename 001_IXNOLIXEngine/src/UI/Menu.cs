@@ -345,11 +345,10 @@ namespace IXNOLIX.Engine.UI
 				if (this.host.OnPreviousItem(context, oldItemIndex, audioPlayer))
 				{
 					int count = this.host.GetCount(context.Definitions);
-					int pages = this.host.ItemsPerPage > 0 ? (count / this.host.ItemsPerPage) : 1;
 
 					this.itemIndex = (byte)(count - 1);
-					this.caretIndex = (byte)(this.host.ItemsPerPage - 1);
-					this.pageStart = (byte)(pages - 1);
+					this.caretIndex = (byte)(count - 1);
+					this.pageStart = (byte)(this.host.ItemsPerPage > 0 ? Math.Max(0, count - this.host.ItemsPerPage) : 0);
 
 					if (immediateMode)
 						audioPlayer.PlayCueGlobal(CueName.NavPositiveSound);
