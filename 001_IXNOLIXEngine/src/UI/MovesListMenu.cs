@@ -138,7 +138,7 @@ namespace IXNOLIX.Engine.UI {
 
         void UpdateMoveVisitation(IReadOnlyContext context, Definitions definitions, CharacterType characterType, PlayerController controller) {
             // Arena play is skipped, so no visited flags are looked up there.
-            if(context.GameState.currentLevelBehaviour.IsArena)
+            if(context.GameState.currentLevelBehaviour.IsArena || visitedIndices == null)
                 return;
 
             foreach(var index in definitions.movesListIndices) {
