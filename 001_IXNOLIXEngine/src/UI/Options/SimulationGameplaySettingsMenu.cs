@@ -98,12 +98,12 @@ namespace IXNOLIX.Engine.UI.Options
 
 		/// <summary>
 		/// Sets Medium speed and friendly fire off, and leaves language unchanged. The local
-		/// typeSpeed field is updated too, so the screen matches.
+		/// typeSpeed and friendlyFire fields are updated too, so the screen matches.
 		/// </summary>
 		protected override void ResetToDefaults(IReadOnlyContext context)
 		{
 			context.GameState.typeSpeed = (byte) (typeSpeed = TypingSpeed.Medium);
-			context.GameState.friendlyFire = false;
+			context.GameState.friendlyFire = (friendlyFire = false);
 		}
 	}
 }
