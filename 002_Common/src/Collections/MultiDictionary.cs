@@ -14,7 +14,7 @@ namespace Common.Collections
 		{
 				private readonly OrderedDictionary<TKey, List<TValue>> dict;
 				/// <summary>
-				/// This is the shared result for missing keys and is never stored under a key.
+				/// This empty list is never stored under a key.
 				/// </summary>
 				private static readonly List<TValue> EmptyList = new List<TValue>();
 
@@ -127,7 +127,7 @@ namespace Common.Collections
 								{
 										return list;
 								}
-								return EmptyList;
+								return new List<TValue>();
 						}
 				}
 
