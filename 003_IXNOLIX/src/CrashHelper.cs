@@ -148,10 +148,12 @@ namespace IXNOLIX
                             {
                                 if (File.Exists(fileName))
                                 {
-                                    // Disposing the target releases its open handle on the file
-                                    // before it is read.
-                                    fileTarget.Dispose();
-                                    fileLog = File.ReadAllText(fileName);
+                                    // Reading with shared access leaves the target's open handle
+                                    // on the file in place, so logging continues afterwards.
+                                    using (StreamReader reader = new StreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                                    {
+                                        fileLog = reader.ReadToEnd();
+                                    }
                                     // The cap counts characters, not bytes, and keeps the tail,
                                     // which holds the newest entries. For example, a
                                     // 1,500,000-character log skips 451,424 characters and keeps
