@@ -172,7 +172,7 @@ namespace IXNOLIX.Screens
 				screensToUpdate.RemoveAt( screensToUpdate.Count - 1 );
 
 				screen.Update( gameMenu, gameTime, otherScreenHasFocus, coveredByOtherScreen );
-				if ( screen.ScreenTransition == ScreenTransition.Hidden || screen.ScreenTransition == ScreenTransition.Active )
+				if ( screen.ScreenTransition == ScreenTransition.Active )
 				{
 					if ( !otherScreenHasFocus )
 					{
