@@ -333,8 +333,8 @@ namespace IXNOLIX.Engine.Actors.Bosses
 				// The X offsets 45, 90 and 135 equal ShockwaveX times 1, 2 and 3, matching the
 				// spawn positions; change them together with ShockwaveX or the predicted danger
 				// drifts from the real shockwaves.
-				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(90, 0, Proto.ShockwaveInterval), dangerBuffer, aim);
-				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(135, 0, Proto.ShockwaveInterval*2), dangerBuffer, aim);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(90, 0, 0), dangerBuffer, aim);
+				MovePrediction.GetPredictionForEffectAnimation(definitions.shockWave.DefaultAnimation, start.Grounded(groundY).Offset(135, 0, 0), dangerBuffer, aim);
 			}
 		}
 		private bool State_RisingKnee_MoveCondition(State state, UpdateContext updateContext, bool moveSelection)
