@@ -376,10 +376,8 @@ namespace IXNOLIX.Engine.Actors.NPCs
             if (DoPhysics(updateContext, false, state.GravityUp, state.GravityDown))
                 return;
 
-            // Forced-roll states keep their current frame instead of spinning with horizontal
-            // velocity.
-            if (!state.ForceRoll)
-                UpdateRollingFrame(!state.ForceRoll ? velocityX.Velocity256 : Rotation256PerFrame);
+            // Forced-roll states spin at a fixed rate instead of with horizontal velocity.
+            UpdateRollingFrame(!state.ForceRoll ? velocityX.Velocity256 : Rotation256PerFrame);
 
             SetStateFromPhysics(updateContext);
         }
