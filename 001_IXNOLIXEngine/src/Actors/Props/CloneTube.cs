@@ -103,7 +103,7 @@ namespace IXNOLIX.Engine.Actors.Props
 
         private static Pixel3D.Bounds RegisterToDrawPassenger(Pixel3D.Sorting.SortedDrawList sortedDrawList, ISortSmoothProvider sp, Pixel3D.Bounds myBounds, Character passenger)
         {
-            if (passenger != null && passenger.CurrentState is Ambulator.RidingHelicopterState)
+            if (passenger != null && passenger.CurrentState is Ambulator.RidingCloneTubeState)
             {
                 Pixel3D.Position passengerRenderPosition = passenger.GetRenderPosition(sp);
                 Pixel3D.Bounds passengerBounds = passenger.currentAnimation.animation.GetBoundsInWorld(passengerRenderPosition, passenger.facingLeft);
