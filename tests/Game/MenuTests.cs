@@ -114,6 +114,36 @@ namespace Tests.Game
         }
 
         /// <summary>
+        /// In game, the gameplay settings' reset to defaults turns friendly fire (on in a new game)
+        /// off for good: applying afterwards keeps it off.
+        /// </summary>
+        [Fact]
+        public void GameplayResetToDefaultsKeepsFriendlyFireOff()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var state = gsm.GameState;
+            GameFixture.Run(gsm, 60);
+            GameFixture.Press(gsm, InputState.Start);
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            var menu = state.GetPauseMenuControlledBy(state.GetPlayerController(0)).gameMenu;
+            Assert.IsType<SimulationGameplaySettingsMenu>(menu.host);
+
+            Assert.True(state.friendlyFire);
+            for (int i = 0; i < 4; i++)
+                GameFixture.Press(gsm, InputState.Down);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.False(state.friendlyFire);
+            GameFixture.Press(gsm, InputState.Up);
+            GameFixture.Press(gsm, InputState.Jump);
+            Assert.False(state.friendlyFire);
+        }
+
+        /// <summary>
         /// Rumble, switched on the input profiles and applied, is saved with the settings.
         /// </summary>
         [Fact]
