@@ -97,6 +97,27 @@ namespace Tests.Game
         }
 
         /// <summary>
+        /// Food that restores special power, eaten from the backpack, restores it up to the
+        /// player's maximum: a churro pie gives 4.
+        /// </summary>
+        [Fact]
+        public void EatingFoodRestoresSpecialPower()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            var player = uc.players[0];
+            var controller = (PlayerController)player.controller;
+            GameFixture.Run(gsm, 60);
+            controller.specialPower = 0;
+
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            controller.itemIndex = (byte)controller.AddInventory(uc, ShopType.CarnitasWay, 4);
+            // As the eat animation's trigger does.
+            Assert.True(controller.ConsumeCurrentInventoryItem(uc, player));
+            Assert.Equal(4, controller.specialPower);
+        }
+
+        /// <summary>
         /// A player who walks up to the suit store's counter buys from its menu (Jump picks, Jump
         /// says yes): the hat is refused, the money kept, while a part of the suit is missing;
         /// once the other four parts are owned it sells for its price and completes the suit.
