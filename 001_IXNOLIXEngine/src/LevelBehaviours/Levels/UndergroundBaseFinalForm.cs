@@ -75,7 +75,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 // TurfWaveCooldown, clamped at frame 0.
                 updateContext.GameState.storyProgress.baseDestructStartedAt = Math.Max(
                     0,
-                    updateContext.GameState.frameCounter + TurfWaveCooldown - 10800);
+                    updateContext.GameState.frameCounter + TurfWaveCooldown - Story.StoryProgress.TimeUntilBaseExplodes);
             }
         }
 
@@ -231,7 +231,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                     // Remaining time is 10800 minus the frames since the start, but at least 900.
                     // A start at 1000 with the frame now at 4600 gives 7200. 10500 elapsed frames
                     // gives 300, raised to 900. The start is then cleared.
-                    this.baseDestructTimeRemaining = Math.Max(900, 10800 - (updateContext.GameState.frameCounter - updateContext.GameState.storyProgress.baseDestructStartedAt));
+                    this.baseDestructTimeRemaining = Math.Max(900, Story.StoryProgress.TimeUntilBaseExplodes - (updateContext.GameState.frameCounter - updateContext.GameState.storyProgress.baseDestructStartedAt));
                     updateContext.GameState.storyProgress.baseDestructStartedAt = -1;
 
                     return 2;

@@ -68,7 +68,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 // Frames remaining. Started at frame 1000 and now at 5000 gives 10800 - 4000 =
                 // 6800. After expiry it keeps falling below zero, and the stages below are keyed
                 // to those negative values.
-                var time = 10800 - (updateContext.GameState.frameCounter - lastmovementtime);
+                var time = Story.StoryProgress.TimeUntilBaseExplodes - (updateContext.GameState.frameCounter - lastmovementtime);
                 if (time > 0)
                 {
                     // The warning sound is built once and kept while time remains. It is cleared

@@ -267,7 +267,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                     // Example: with frameCounter 5000 and baseDestructTimeRemaining 12000, the
                     // value is 5000 + 12000 - 10800 = 6200. It is clamped so it never goes below
                     // 0.
-                    updateContext.GameState.storyProgress.baseDestructStartedAt = Math.Max(0, updateContext.GameState.frameCounter + levelBehaviour.baseDestructTimeRemaining - 10800);
+                    updateContext.GameState.storyProgress.baseDestructStartedAt = Math.Max(0, updateContext.GameState.frameCounter + levelBehaviour.baseDestructTimeRemaining - Story.StoryProgress.TimeUntilBaseExplodes);
                 }
 				updateContext.Destroy(this);
 			}
