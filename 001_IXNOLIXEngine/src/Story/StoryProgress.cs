@@ -27,9 +27,9 @@ namespace IXNOLIX.Engine.Story
 		/// </summary>
 		public const int TimeUntilClassStarts = 0x4650; // 30 minutes
 		/// <summary>
-		/// 10800 = 18 minutes
+		/// 10800 = 3 minutes
 		/// </summary>
-		public const int TimeUntilBaseExplodes = 0x2A30; // ~18 minutes
+		public const int TimeUntilBaseExplodes = 0x2A30; // 3 minutes
 		public const int TimeUntilNextSubwayStop = 1800;
 
 		/// <summary>
