@@ -138,7 +138,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
             if (updateContext.GameState.storyProgress.studyBreakStartedAt > -1)
             {
 				// For example, a break started at frame 1000 has 500 frames left at frame 18500.
-				int timeRemaining = updateContext.GameState.storyProgress.studyBreakStartedAt + 18000 - updateContext.GameState.frameCounter;
+				int timeRemaining = updateContext.GameState.storyProgress.studyBreakStartedAt + StoryProgress.TimeUntilClassStarts - updateContext.GameState.frameCounter;
 				// The warning loop exists only during the last DefaultWaveCooldown frames.
 				// Clearing the field outside that window stops the loop.
 				if(0 < timeRemaining && timeRemaining <= DefaultWaveCooldown)
@@ -157,7 +157,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 
 				// Setting -2 after the cue makes the timeout sound play only once and ends this
 				// countdown branch.
-				if(updateContext.GameState.storyProgress.studyBreakStartedAt > -2 && updateContext.TimeElapsed(updateContext.GameState.storyProgress.studyBreakStartedAt, 18000))
+				if(updateContext.GameState.storyProgress.studyBreakStartedAt > -2 && updateContext.TimeElapsed(updateContext.GameState.storyProgress.studyBreakStartedAt, StoryProgress.TimeUntilClassStarts))
 				{
 					updateContext.PlayCueGlobal(CueName.ArenaTimeoutSound);
 					updateContext.GameState.storyProgress.studyBreakStartedAt = -2;
