@@ -72,7 +72,7 @@ namespace IXNOLIX.Engine
 				}
 			}
 
-			if (updateContext.DutyCycle(1800))
+			if (updateContext.DutyCycle(Actors.Vehicles.Subway.DurationBetweenArrivals))
 			{
 				updateContext.GameState.storyProgress.lastSubwayArrivedAt = updateContext.GameState.frameCounter;
 
