@@ -71,7 +71,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Subways
             updateContext.GameState.thumpCountdownTime = 0;
             // Records the arrival as 599 frames before now. For example, at frame 10000 it stores
             // 9401.
-            updateContext.GameState.storyProgress.lastSubwayArrivedAt = updateContext.GameState.frameCounter - 600 + 1;
+            updateContext.GameState.storyProgress.lastSubwayArrivedAt = updateContext.GameState.frameCounter - Actors.Vehicles.Subway.DurationFromArrivalToDoorsClosing + 1;
             updateContext.GameState.RegisterEndSubwayRide(updateContext);
         }
 

@@ -163,19 +163,19 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Subways
             var subwayLastArrivedAtFrame = updateContext.GameState.storyProgress.lastSubwayArrivedAt;
             var numberOfTicksSinceArrival = updateContext.GameState.frameCounter - subwayLastArrivedAtFrame;
 
-            if (updateContext.TimeElapsed(subwayLastArrivedAtFrame, 720))
+            if (updateContext.TimeElapsed(subwayLastArrivedAtFrame, Subway.DurationFromArrivalToDeparture))
             {
-                subway.DepartedFor(updateContext, numberOfTicksSinceArrival - 720);
+                subway.DepartedFor(updateContext, numberOfTicksSinceArrival - Subway.DurationFromArrivalToDeparture);
             }
 
-            else if (updateContext.TimeElapsed(subwayLastArrivedAtFrame, 600))
+            else if (updateContext.TimeElapsed(subwayLastArrivedAtFrame, Subway.DurationFromArrivalToDoorsClosing))
             {
                 SubwayDoorsAreClosing(updateContext, numberOfTicksSinceArrival);
             }
 
-            else if (!updateContext.TimeElapsed(subwayLastArrivedAtFrame, 153))
+            else if (!updateContext.TimeElapsed(subwayLastArrivedAtFrame, Subway.DurationFromArrivalToDoorsOpening))
             {
-                subway.ArrivingFor(updateContext, numberOfTicksSinceArrival - 153);
+                subway.ArrivingFor(updateContext, numberOfTicksSinceArrival - Subway.DurationFromArrivalToDoorsOpening);
             }
 
             else
