@@ -687,7 +687,7 @@ namespace IXNOLIX.Engine.AI
 		public static int TimeToJumpDanger(int jumpToHeight, int dangerStartTime, int dangerEndTime)
 		{
 			// Don't know how to reach
-			if (jumpToHeight >= 60)
+			if (jumpToHeight >= Ambulator.MaxJumpHeight)
 				return -1;
 
 			var jumpToPeakY = new Fixed65536(-23552 * jumpToHeight + 1413721);
@@ -697,7 +697,7 @@ namespace IXNOLIX.Engine.AI
 				return -1;
 
 			var timeFromPeakToReachHeightFraction = Fixed65536.Sqrt(jumpToPeakY);
-			var timeFromInitialJumpToReachHeight = ((timeFromPeakToReachHeightFraction.value65536 >> 8) - 1189) / -46;
+			var timeFromInitialJumpToReachHeight = ((timeFromPeakToReachHeightFraction.value65536 >> 8) - Ambulator.JumpStartVelocity256) / -46;
 			// Reaching the height after the danger starts is too late.
 			if (timeFromInitialJumpToReachHeight > dangerStartTime)
 				return -1;
