@@ -145,9 +145,9 @@ namespace IXNOLIX.Engine.Navigation
 				{
 					// The goal will likely change rapidly while the player is holding 
 					// a direction for a while so we don't want to launch a new path immediately.
-					UInt32 whenced = (UInt32)this.accumulateGoalChange + (UInt32)Math.Abs(newGoal.X - this.goal.X) + (UInt32)Math.Abs(newGoal.Z - this.goal.Z);
+					UInt32 accumulatedGoalChange = (UInt32)this.accumulateGoalChange + (UInt32)Math.Abs(newGoal.X - this.goal.X) + (UInt32)Math.Abs(newGoal.Z - this.goal.Z);
 
-					if (whenced > goalChangeThreshold)
+					if (accumulatedGoalChange > goalChangeThreshold)
 					{
 						this.accumulateGoalChange = 0;
 
@@ -161,7 +161,7 @@ namespace IXNOLIX.Engine.Navigation
 					{
 						// The value is at most goalChangeThreshold here, so the byte cast cannot
 						// wrap.
-						this.accumulateGoalChange = (byte)whenced;
+						this.accumulateGoalChange = (byte)accumulatedGoalChange;
 					}
 				}
 			}
