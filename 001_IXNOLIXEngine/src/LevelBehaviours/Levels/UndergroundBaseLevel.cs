@@ -62,13 +62,13 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
         {
             base.BeforeUpdate(updateContext);
             // A negative value means the countdown has not started.
-            int lastmovementtime = updateContext.GameState.storyProgress.baseDestructStartedAt;
-            if (lastmovementtime > -1)
+            int destructStartedAt = updateContext.GameState.storyProgress.baseDestructStartedAt;
+            if (destructStartedAt > -1)
             {
                 // Frames remaining. Started at frame 1000 and now at 5000 gives 10800 - 4000 =
                 // 6800. After expiry it keeps falling below zero, and the stages below are keyed
                 // to those negative values.
-                var time = Story.StoryProgress.TimeUntilBaseExplodes - (updateContext.GameState.frameCounter - lastmovementtime);
+                var time = Story.StoryProgress.TimeUntilBaseExplodes - (updateContext.GameState.frameCounter - destructStartedAt);
                 if (time > 0)
                 {
                     // The warning sound is built once and kept while time remains. It is cleared
