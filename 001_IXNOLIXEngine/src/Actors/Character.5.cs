@@ -803,7 +803,7 @@ using IXNOLIX.Engine.Story;
 			Position rp = GetRenderPosition(sp);
 			// When blinking off, the fighter's own layers are skipped, but a held actor in the
 			// normal case is still drawn.
-			bool spsb = !BlinkOff;
+			bool drawSelf = !BlinkOff;
 			int fadeLevel = GetFadeLevel();
 			// Every BeginFade here is matched by EndFade after the switch.
 			if (fadeLevel > 0)
@@ -812,7 +812,7 @@ using IXNOLIX.Engine.Story;
 			switch (tag)
 			{
 			case normal:
-				if (spsb)
+				if (drawSelf)
 					currentAnimation.CurrentFrame.DrawBeforeAttachment(drawContext, rp, facingLeft, c);
 				if (HeldActor != null && HeldActor.animationSet.Heightmap == null)
 				{
@@ -820,18 +820,18 @@ using IXNOLIX.Engine.Story;
 					if (!didDoubleJump || !(CurrentState is Ambulator.JumpingState || CurrentState is Ambulator.JumpFallingState))
 						HeldActor.Draw(drawContext, normal, sp);
 				}
-				if (spsb)
+				if (drawSelf)
 				{
 					if (HeldActor == null || HeldActor.animationSet.Heightmap == null || !currentAnimation.CurrentFrame.canDrawLayersAboveSortedAttachees)
 						currentAnimation.CurrentFrame.DrawAfterAttachment(drawContext, rp, facingLeft, c);
 				}
 				break;
 			case cookHeldItem:
-				if (spsb && HeldActor != null)
+				if (drawSelf && HeldActor != null)
 				{
 					HeldActor.Draw(drawContext, normal, sp); // draw held by us position
 				}
-				if (spsb && currentAnimation.CurrentFrame.canDrawLayersAboveSortedAttachees)
+				if (drawSelf && currentAnimation.CurrentFrame.canDrawLayersAboveSortedAttachees)
 				{
 					currentAnimation.CurrentFrame.DrawAfterAttachment(drawContext, rp, facingLeft, c);
 				}
@@ -862,7 +862,7 @@ using IXNOLIX.Engine.Story;
 			case eatAttempt:
 				{
 					var backAttachment = CurrentFrame.outgoingAttachments.GetBaseFallback(); // You better have a back attachment!
-					if (spsb && backAttachment != null)
+					if (drawSelf && backAttachment != null)
 					{
 						var playerController = controller as PlayerController;
 						if (playerController != null)
