@@ -784,8 +784,8 @@ namespace IXNOLIX.Engine.Controllers
                 var slot = new InventorySlot(shopType, index);
                 int insertionIndex;
                 {
-                    var tilist = backpack.inventory;
-                    insertionIndex = tilist.Count;
+                    var inventory = backpack.inventory;
+                    insertionIndex = inventory.Count;
                 }
                 backpack.inventory.Add(slot);
                 if (!updateContext.GameState.storyProgress.firstTimeInventoryItem)
@@ -823,8 +823,8 @@ namespace IXNOLIX.Engine.Controllers
                 // selected.
                 if (item != null && ConsumeInventoryItem(updateContext, owner, item))
                 {
-                    var tilist = backpack.inventory;
-                    tilist.RemoveAt(itemIndex);
+                    var inventory = backpack.inventory;
+                    inventory.RemoveAt(itemIndex);
                     // Removing the last slot wraps the selection to the first item rather than to
                     // the new last one.
                     if (itemIndex >= backpack.inventory.Count)
