@@ -67,22 +67,22 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 				// unlock. For example, players [no unlock, Rudy] give false. Otherwise one player
 				// without the Rudy unlock is enough. Every player's controller must be a
 				// PlayerController.
-				bool flag = false;
+				bool shouldSpawnRudy = false;
 				EnumerablePlayers allPlayers = updateContext.GameState.GetAllPlayers(true);
 				foreach (Character player in allPlayers)
 				{
 					if (player is Rudy)
 					{
-						flag = false;
+						shouldSpawnRudy = false;
 						break;
 					}
 					PlayerController playerController = (PlayerController)player.controller;
 					if (!playerController.unlockCollection.IsUnlocked(CharacterType.Rudy))
 					{
-						flag = true;
+						shouldSpawnRudy = true;
 					}
 				}
-				if (flag)
+				if (shouldSpawnRudy)
 				{
 					Position position = updateContext.GameState.currentLevel.positions[Symbols.Rudy][0].position;
 					updateContext.Spawn(Rudy.Create(updateContext, position, ControllerType.Combat, Team.Good));
