@@ -148,10 +148,10 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 		public override void BeforeUpdate(UpdateContext updateContext)
 		{
 			base.BeforeUpdate(updateContext);
-			bool flag = !updateContext.GameState.storyProgress.arrivedAtLobbyInEscapeMode && vent != null && !updateContext.GameState.storyProgress.lobbyAirVentDestroyed && updateContext.GameState.storyProgress.GangsAreHostile;
+			bool airVentHintDue = !updateContext.GameState.storyProgress.arrivedAtLobbyInEscapeMode && vent != null && !updateContext.GameState.storyProgress.lobbyAirVentDestroyed && updateContext.GameState.storyProgress.GangsAreHostile;
 			if (vent != null)
 			{
-				if (flag && NavigationHelpers.IsAnyPlayerWithinXRangeOf(updateContext, vent.position, 100))
+				if (airVentHintDue && NavigationHelpers.IsAnyPlayerWithinXRangeOf(updateContext, vent.position, 100))
 				{
 					SetScenarioIfNotStarted(updateContext, 0);
 				}
