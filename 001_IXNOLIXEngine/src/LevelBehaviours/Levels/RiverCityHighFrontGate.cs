@@ -335,16 +335,16 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
 				{
 					// With more than one player the reply is tagged Many and goes to random
 					// players. A single player answers with Single lines.
-					bool flag = updateContext.players.Count > 1;
+					bool multiplePlayers = updateContext.players.Count > 1;
 					TagSet tagSet = new TagSet(new[]
 					{
 						Symbols.SlickRedux,
 						Symbols.Entrance,
 						Symbols.Two,
 						Symbols.Reply,
-						flag ? Symbols.Many : Symbols.Single
+						multiplePlayers ? Symbols.Many : Symbols.Single
 					});
-					if (flag)
+					if (multiplePlayers)
 					{
 						CueLinesToRandomPlayers(updateContext, tagSet, slick, true);
 					}
