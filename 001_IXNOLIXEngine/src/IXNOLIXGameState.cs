@@ -2353,11 +2353,11 @@ public void RegisterForDrawing(SortedDrawList sortedDrawList, ShadowCasterList s
             sortedDrawList.ForceDrawOrder(drawOrder, 0);
         }
 
-        String str2;
-        int drawOrder2;
-        if (shim.properties.TryGetValue("DrawBehind", out str2) && Int32.TryParse(str2, out drawOrder2))
+        String drawBehindValue;
+        int drawBehindOrder;
+        if (shim.properties.TryGetValue("DrawBehind", out drawBehindValue) && Int32.TryParse(drawBehindValue, out drawBehindOrder))
         {
-            sortedDrawList.ForceDrawOrder(0, drawOrder2);
+            sortedDrawList.ForceDrawOrder(0, drawBehindOrder);
         }
 
         Animation animation = shim.AnimationSet.DefaultAnimation;
