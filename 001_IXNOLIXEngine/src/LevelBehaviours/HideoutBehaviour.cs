@@ -75,12 +75,12 @@ namespace IXNOLIX.Engine.LevelBehaviours
 			{
 				foreach (var pos in poss)
 				{
-					var ucol = updateContext.random.MaskGetRandom(unlocked);
+					var characterType = updateContext.random.MaskGetRandom(unlocked);
 					// A default result means no character was picked, and this position is left
 					// empty.
-					if (ucol != default(CharacterType))
+					if (characterType != default(CharacterType))
 					{
-						var c = SpawnGnome(updateContext, ucol, pos.position);
+						var c = SpawnGnome(updateContext, characterType, pos.position);
 						if (c != null)
 						{
 							c.SetState<Character.SleepingGnomeState>(updateContext, false);
@@ -90,7 +90,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 						// The bit is cleared even when SpawnGnome returns null, so each type is
 						// tried at most once. Once the set is empty, the remaining positions stay
 						// empty.
-						unlocked &= ~ucol.GetUnlockBit();
+						unlocked &= ~characterType.GetUnlockBit();
 					}
 					if (unlocked == 0) return;
 				}
