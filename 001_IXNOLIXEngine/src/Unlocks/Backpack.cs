@@ -29,9 +29,9 @@ namespace IXNOLIX.Engine.Unlocks
         /// </summary>
         public bool IsInUse(EnumerablePlayers allPlayers)
         {
-            foreach (Actors.Character chaa in allPlayers)
+            foreach (Actors.Character player in allPlayers)
             {
-                PlayerController pc = ((PlayerController)chaa.controller);
+                PlayerController pc = ((PlayerController)player.controller);
                 if (object.ReferenceEquals(pc.backpack, this))
                     return true;
             }
