@@ -64,16 +64,16 @@ namespace IXNOLIX.Engine.Actors.Weapons
 				// Only a loose ball reacts to things stacked on it.
 				GamePhysics.ChildListEnumerable onTop = updateContext.physics.GetStackChildren(this);
 				bool bounce = false;
-				foreach (var thimg in onTop)
+				foreach (var actorOnTop in onTop)
 				{
-					if (!bounceList.Contains(thimg))
+					if (!bounceList.Contains(actorOnTop))
 					{
-						var child = thimg as Ambulator;
+						var child = actorOnTop as Ambulator;
 						// Non-ambulators always count. Ambulators count only when not moving
 						// upward, so jumping off the top does not trigger a bounce.
 						if (child == null || child.velocityY.Velocity256 <= 0)
 						{
-							bounceList.Add(thimg);
+							bounceList.Add(actorOnTop);
 							bounce = true;
 						}
 					}
