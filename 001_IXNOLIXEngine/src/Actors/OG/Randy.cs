@@ -23,9 +23,7 @@ namespace IXNOLIX.Engine.Actors.OG
         {
             // Spawned through the boss path with the twin definitions, not through the standard
             // character factory.
-            Randy thing = CharacterFactory.Boss<Randy>(updateContext, position, team, updateContext.GameState.definitions.twin);
-
-            return thing;
+            return CharacterFactory.Boss<Randy>(updateContext, position, team, updateContext.GameState.definitions.twin);
         }
 
         /// <summary>
