@@ -57,9 +57,9 @@ namespace IXNOLIX.Engine.Navigation
         /// </summary>
         public static bool IsWithinXZRangeOf(this Position l, Position r, int slopX = 3, int slopZ = 3)
         {
-            bool XisWithinRange = l.X >= r.X - slopX && l.X <= r.X + slopX;
-            bool ZisWithinRange = l.Z >= r.Z - slopZ && l.Z <= r.Z + slopZ;
-            return XisWithinRange && ZisWithinRange;
+            bool xInRange = l.X >= r.X - slopX && l.X <= r.X + slopX;
+            bool zInRange = l.Z >= r.Z - slopZ && l.Z <= r.Z + slopZ;
+            return xInRange && zInRange;
         }
 
         public static bool IsWithinXRangeOf(this Position l, Position r, int slop = 3)
