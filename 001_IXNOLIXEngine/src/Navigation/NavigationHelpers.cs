@@ -64,8 +64,7 @@ namespace IXNOLIX.Engine.Navigation
 
         public static bool IsWithinXRangeOf(this Position l, Position r, int slop = 3)
         {
-            bool XisWithinRange = l.X >= r.X - slop && l.X <= r.X + slop;
-            return XisWithinRange;
+            return l.X >= r.X - slop && l.X <= r.X + slop;
         }
 
         /// <summary>
