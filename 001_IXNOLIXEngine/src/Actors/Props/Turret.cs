@@ -157,9 +157,8 @@ namespace IXNOLIX.Engine.Actors.Props
         {
             // True when the player is on the side the turret is not facing. A player at exactly
             // the same X never triggers it.
-            bool res = !facingLeft && player.position.X < position.X ||
+            return !facingLeft && player.position.X < position.X ||
                 facingLeft && player.position.X > position.X;
-            return res;
         }
         #endregion
 
