@@ -149,8 +149,7 @@ namespace IXNOLIX.Engine.LevelBehaviours
 				var ch = a as Actors.Character;
 				if (ch != null && ch.CurrentState is Actors.IAmAGnome)
 				{
-					var tpe = ch.Type;
-					if (tpe == player.Type)
+					if (ch.Type == player.Type)
 					{
 						ch.FlashOut(updateContext);
 					}
