@@ -147,11 +147,11 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(-45, 0, 0), (byte)(3 * laserDamage)));
 
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(-30, 0, 0), (byte)(2 * laserDamage)));
-                updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(-15, 0, 0), (byte)laserDamage));
+                updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(-15, 0, 0), laserDamage));
 
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(0, 0, 0), 0));
 
-                updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(15, 0, 0), (byte)laserDamage));
+                updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(15, 0, 0), laserDamage));
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(30, 0, 0), (byte)(2 * laserDamage)));
 
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(45, 0, 0), (byte)(3 * laserDamage)));
@@ -193,7 +193,7 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
               
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(0, 0, 0), 0));
 
-                updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(0, 0, -10), (byte)laserDamage));
+                updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(0, 0, -10), laserDamage));
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(0, 0, -20), (byte)(2 * laserDamage)));
                 updateContext.Spawn(new FinalFormExplosion(updateContext, laserCentre + new Position(0, 0, -30), (byte)(3 * laserDamage)));
 
