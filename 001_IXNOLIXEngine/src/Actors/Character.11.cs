@@ -230,7 +230,7 @@ namespace IXNOLIX.Engine.Actors
         public bool IsMoveUnlocked(int moveIndex)
         {
             var moveController = controller as IMoveController;
-            return moveController == null || moveIndex == -1 || (int)((uint)moveController.UnlockFlags & (uint)(1 << (moveIndex))) != 0;
+            return moveController == null || moveIndex == -1 || (int)(moveController.UnlockFlags & (uint)(1 << (moveIndex))) != 0;
         }
 
         protected override void AfterInputBeforeStateUpdate(UpdateContext updateContext)
