@@ -28,7 +28,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
 		{
 			// Each set bit is a weapon still to stock. Bits are cleared as slots fill, and the
 			// loop stops once none remain.
-			var weaponFlags = (uint)updateContext.GameState.storyProgress.pawnShopWeapons;
+			var weaponFlags = updateContext.GameState.storyProgress.pawnShopWeapons;
 
 			var allWeaponTypes = (WeaponType[])Enum.GetValues(typeof(WeaponType));
 			var todaysIndex = 0;
@@ -63,7 +63,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
         protected uint RemoveWeaponChoice(WeaponType weaponType, uint availableWeapons)
 		{
 			// Example: weaponType 3 clears bit 3, so 0b1111 becomes 0b0111.
-			return availableWeapons & ~(uint)(1u << (byte)weaponType);
+			return availableWeapons & ~(1u << (byte)weaponType);
 		}
 
 		protected override string Symbol { get { return Symbols.PawnShop; } }
