@@ -25,7 +25,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Shops
         protected override void TryBuySomething(UpdateContext updateContext, Character player, ShopKeeper shopkeeper)
 		{
 			var menu = (ShoppingMenu)shopMenu.host;
-			var inventory = (InventoryItem[])menu.inventory;            
+			var inventory = menu.inventory;            
 			var item = inventory[shopMenu.itemIndex];
 			
 			// A part whose flag is already in suitParts is refused, because buying it records the
