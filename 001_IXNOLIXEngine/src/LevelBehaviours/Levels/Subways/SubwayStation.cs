@@ -95,7 +95,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels.Subways
                         // Picks a spawn by index: Next() % Count, then walks that many entries.
                         // With 3 spawns and Next() = 7 the index is 1, the second key. Default
                         // remains only if the walk ends first.
-                        var playerSpawn = updateContext.random.Next() % (int)nextLevel.playerSpawns.Count;
+                        var playerSpawn = updateContext.random.Next() % nextLevel.playerSpawns.Count;
 
                         var shortistSpawnSymbol = Symbols.Default;
                         foreach (var shortestPlayerSpawnKeyPair in nextLevel.playerSpawns)
