@@ -166,7 +166,7 @@ namespace IXNOLIX.Engine.LevelBehaviours.Levels
                 {
                     // Jet and cockpit get the same start frame so their crash timing matches the
                     // level's.
-                    crashStartedAt = (int)updateContext.GameState.frameCounter;
+                    crashStartedAt = updateContext.GameState.frameCounter;
                     harrier.crashingStartedAt = crashStartedAt;
                     cockpit.crashingStartedAt = crashStartedAt;
                 }
