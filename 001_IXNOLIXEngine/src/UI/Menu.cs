@@ -87,7 +87,7 @@ namespace IXNOLIX.Engine.UI
 
 				if (input.WentDown(PlayerButton.Select))
 				{
-					byte oldItemIndex = (byte)this.itemIndex;
+					byte oldItemIndex = this.itemIndex;
 
 					for (int i = 0; i < this.host.ItemsPerPage; i++)
 						this.PreviousItem(context, audioPlayer, false);
