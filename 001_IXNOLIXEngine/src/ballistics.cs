@@ -23,7 +23,7 @@ namespace IXNOLIX.Engine {
             int peakHeight = Math.Max(position.Y, goal.Y) + clearanceHeight;
             int ascentPhaseDistance = peakHeight - position.Y;
             int descentPhaseDistance = goal.Y - peakHeight;
-            Fixed65536 gravity = new Fixed65536((int)gravity256 * 256);
+            Fixed65536 gravity = new Fixed65536(gravity256 * 256);
             
             // Our object is under constant acceleration.
             // Thus, we can use the physics equation `v_final * v_final = v_initial * v_initial + 2 * acceleration * distance`.
