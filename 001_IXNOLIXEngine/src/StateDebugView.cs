@@ -392,7 +392,7 @@ namespace IXNOLIX.Engine
 			else
 			{
 				foreach (var hh in this.heightmapDrawList)
-					drawOffset = Math.Min(drawOffset, (int)hh.Bounds.Y);
+					drawOffset = Math.Min(drawOffset, hh.Bounds.Y);
 			}
 			this.voxelRenderer.DepthBias = -drawOffset;
 
