@@ -336,7 +336,7 @@ namespace IXNOLIX.Engine.Actors.Vehicles
             if (passenger != null)
             {
                 // A null attachment leaves the passenger where it is for this frame.
-                var attachment = (OutgoingAttachment)currentAnimation.CurrentFrame.outgoingAttachments[symbol];
+                var attachment = currentAnimation.CurrentFrame.outgoingAttachments[symbol];
                 if (attachment != null)
                 {
                     passenger.SetAttachedPosition(this, attachment);
