@@ -8,7 +8,7 @@ namespace IXNOLIX.Engine.Actors
 	/// (int)type - 1), and a type's unlock bit is 1 &lt;&lt; ((int)type - 1), so the masks written
 	/// as numbers in the code depend on this order: 0x0FFF is the heroes, from Alex to Bruno (as
 	/// the loops over them run), 0x110 is Kunio and Riki, the cops and Thug are never unlocked, and
-	/// the bosses unlocked when beaten (Character.8.cs) leave out Chris, Bruno and the Dummy.
+	/// the bosses unlocked when beaten (Character.DamageAndDefeat.cs) leave out Chris, Bruno and the Dummy.
 	/// </summary>
 	public enum CharacterType : byte
 	{
