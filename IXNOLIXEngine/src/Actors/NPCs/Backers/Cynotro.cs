@@ -39,18 +39,14 @@ namespace IXNOLIX.Engine.Actors.NPCs.Backers
 
         void State_Special_Update(UpdateContext updateContext)
         {
-            // CustomRunMotionTick applies runXReversed to the motion it is given, so each step
-            // starts from the unreversed direction.
-            Point motion = new Point(DirectionX, 0);
             // Up to three movement steps per update, so this runs at triple step rate until blocked.
-            if (this.CustomRunMotionTick(updateContext, ref motion, true))
+            for (int step = 0; step < 3; step++)
             {
-                motion = new Point(DirectionX, 0);
-                if (this.CustomRunMotionTick(updateContext, ref motion, true))
-                {
-                    motion = new Point(DirectionX, 0);
-                    this.CustomRunMotionTick(updateContext, ref motion, true);
-                }
+                // CustomRunMotionTick applies runXReversed to the motion it is given, so each step
+                // starts from the unreversed direction.
+                Point motion = new Point(DirectionX, 0);
+                if (!this.CustomRunMotionTick(updateContext, ref motion, true))
+                    break;
             }
         }
 
