@@ -68,9 +68,9 @@ namespace IXNOLIX.Engine.Actors
 
             // The weapon checked here is the one doing this hit. When that weapon has an owner,
             // the owner becomes the attacker for the block and pushback rules.
-            if (hitBy is Weapons.Weapon lastHitByWeapon && lastHitByWeapon.owner != null)
+            if (hitBy is Weapons.Weapon hitByWeapon && hitByWeapon.owner != null)
             {
-                var weaponOwner = lastHitByWeapon.owner;
+                var weaponOwner = hitByWeapon.owner;
                 attackingCharacter = weaponOwner as Character;
             }
 
