@@ -782,11 +782,7 @@ namespace IXNOLIX.Engine.Controllers
             if (backpack != null)
             {
                 var slot = new InventorySlot(shopType, index);
-                int insertionIndex;
-                {
-                    var inventory = backpack.inventory;
-                    insertionIndex = inventory.Count;
-                }
+                int insertionIndex = backpack.inventory.Count;
                 backpack.inventory.Add(slot);
                 if (!updateContext.GameState.storyProgress.firstTimeInventoryItem)
                 {
@@ -823,8 +819,7 @@ namespace IXNOLIX.Engine.Controllers
                 // selected.
                 if (item != null && ConsumeInventoryItem(updateContext, owner, item))
                 {
-                    var inventory = backpack.inventory;
-                    inventory.RemoveAt(itemIndex);
+                    backpack.inventory.RemoveAt(itemIndex);
                     // Removing the last slot wraps the selection to the first item rather than to
                     // the new last one.
                     if (itemIndex >= backpack.inventory.Count)
