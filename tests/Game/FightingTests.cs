@@ -214,6 +214,25 @@ namespace Tests.Game
             Assert.Contains("BounceState", states);
         }
 
+        /// <summary>Tex's stick tornado, started as the move table starts it, plays its animation through three times before it ends.</summary>
+        [Fact]
+        public void TexsStickTornadoPlaysThrough()
+        {
+            var gsm = fixture.NewGameState(GameFixture.QuietLevel);
+            var uc = gsm.updateContext;
+            gsm.GameState.ChangePlayer(uc, 0, fixture.Definitions.tex);
+            GameFixture.Run(gsm, 60);
+            var tex = (Tex)uc.players[0];
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            tex.EquipWeapon(uc, WeaponType.Stick, false);
+            GameFixture.Run(gsm, 2);
+            gsm.GameState.FillUpdateContextNoInput(uc, true);
+            Assert.True(tex.TryGoToMoveDirectly(uc, System.Array.IndexOf(tex.GetMoveTable().internalName, "WeaponTornado"), null));
+            string[] states = Enumerable.Range(0, 60).Select(i => { GameFixture.Run(gsm, 1); return tex.CurrentState.GetType().Name; }).ToArray();
+            Assert.All(states.Take(30), state => Assert.Equal("WeaponTornadoState", state));
+            Assert.Equal("IdleState", states.Last());
+        }
+
         /// <summary>
         /// A story boss beaten by a player, once its last line is read, is unlocked for everyone
         /// and its defeat moves the story on: Purple Bee beaten in the alley lets Calvin appear.

@@ -177,14 +177,15 @@ namespace IXNOLIX.Engine.Actors.OG
             // hit.
             TryHitSomething(updateContext, CurrentFrame.triggers);
 
-            // walkFrameCounter is reused as a repeat count: starting from 2, the first two updates
-            // restart the animation and the third leaves for a general or jump state.
-            if (walkFrameCounter > 0)
+            // walkFrameCounter is reused as a repeat count: starting from 2, the first two plays
+            // restart the animation as they end and the end of the third leaves for a general or
+            // jump state.
+            if (currentAnimation.Done && walkFrameCounter > 0)
             {
                 walkFrameCounter--;
                 this.ResetAnimation(new TagSet(Symbols.WeaponTornado), updateContext);
             }
-            else
+            else if (currentAnimation.Done)
             {
                 this.ReplaceWithGeneralStateOrJump(updateContext);
             }
