@@ -180,6 +180,11 @@ namespace IXNOLIX.Engine.Actors.Bosses.FinalForm
                 {
                     this.MaybeFireLasers(updateContext);
                 }
+                // An attack has started once the body has left Idle; the cooldown runs from here.
+                if (!(this.CurrentState is IdleState))
+                {
+                    this.lastAttackStartedAt = updateContext.GameState.frameCounter;
+                }
             }
 		}
         /// <summary>
