@@ -60,9 +60,10 @@ namespace Tests.Game
 
         /// <summary>
         /// The shipped packages as the program loads them: every name of CueName is a cue whose
-        /// sound decodes, and a move on the game setup menu plays its cue, which MonoGame starts
-        /// on an OpenAL source of its own; with every source busy, a cue plays nothing, and the
-        /// sources of the sounds that ended are taken back.
+        /// sound decodes, and a cue written and read back keeps its sounds' flags. A move on the
+        /// game setup menu plays its cue, which MonoGame starts on an OpenAL source of its own;
+        /// with every source busy, a cue plays nothing, and the sources of the sounds that ended
+        /// are taken back.
         /// </summary>
         [Fact]
         public void EveryCueNameHasASoundAndAMenuMoveStartsOne()
@@ -71,6 +72,12 @@ namespace Tests.Game
             var sounds = typeof(CueName).GetFields().Select(f => definitions.GetSound(definitions.GetCue((string)f.GetValue(null), null))).ToList();
             Assert.DoesNotContain(null, sounds);
             Assert.True(SpinWait.SpinUntil(() => sounds.All(s => s.soundEffect != null), 10000));
+
+            // A cue written and read back keeps its sound muted.
+            var cue = new IXNOLIX.Engine.Audio.Cue { sounds = { new Sound { path = "muted", muted = true } } };
+            var written = new MemoryStream();
+            cue.Serialize(new CueSerializeContext(new BinaryWriter(written)));
+            Assert.True(new IXNOLIX.Engine.Audio.Cue(new CueDeserializeContext(new BinaryReader(new MemoryStream(written.ToArray())))).sounds[0].muted);
 
             var controller = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController").GetProperty("Instance").GetValue(null);
             var sourcesInUse = (List<int>)controller.GetType().GetField("inUseSourcesCollection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);

@@ -38,7 +38,7 @@ namespace IXNOLIX.Engine.Audio
         /// <summary>
         /// Raise this whenever the written layout changes, since readers reject anything newer.
         /// </summary>
-        public const int formatVersion = 3;
+        public const int formatVersion = 4;
 
         public readonly BinaryWriter bw;
 

@@ -32,6 +32,8 @@ namespace IXNOLIX.Engine.Audio
             context.bw.WriteNullableSingle(this.volume);
             // The obsolete flag is still written and read so the binary layout stays unchanged.
             context.bw.WriteBoolean(this.isLooped);
+            if (context.Version >= 4)
+                context.bw.WriteBoolean(this.muted);
         }
 
         public Sound(CueDeserializeContext context)
@@ -41,6 +43,8 @@ namespace IXNOLIX.Engine.Audio
             this.pan = context.br.ReadNullableSingle();
             this.volume = context.br.ReadNullableSingle();
             this.isLooped = context.br.ReadBoolean();
+            if (context.Version >= 4)
+                this.muted = context.br.ReadBoolean();
         }
 
         public Sound() { }
