@@ -150,9 +150,8 @@ namespace IXNOLIX.Engine.LocalData
 
             if (context.Version >= 6)
             {
-                // With 4 slots this loop covers slots 1 and 2 only. Slot 0 is written earlier, and
-                // slot 3 is neither written nor read.
-                for (int i = 1; i < this.selectedSkinIndex.Length - 1; i++)
+                // Slot 0 is written earlier, so this loop covers slots 1 to 3.
+                for (int i = 1; i < this.selectedSkinIndex.Length; i++)
                 {
                     context.bw.Write(this.selectedSkinIndex[i]);
                 }
@@ -208,7 +207,7 @@ namespace IXNOLIX.Engine.LocalData
 
             if (context.Version >= 6)
             {
-                for (int i = 1; i < this.selectedSkinIndex.Length - 1; i++)
+                for (int i = 1; i < this.selectedSkinIndex.Length; i++)
                 {
                     this.selectedSkinIndex[i] = context.br.ReadByte();
                 }
